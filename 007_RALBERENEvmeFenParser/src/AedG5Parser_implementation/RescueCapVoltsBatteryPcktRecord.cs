@@ -1,0 +1,31 @@
+namespace RALBEREN.EvmeFen.Parser.AedG5Parser_implementation
+{
+    using System.Collections.Generic;
+    using System.Xml.Serialization;
+
+    /// <summary>
+    /// Record for capacitor-voltage or battery packets. It is named by the type string, which may
+    /// be null.
+    /// </summary>
+    internal class RescueCapVoltsBatteryPcktRecord : RescueMetaData
+	{
+		public string AnnotationType;
+
+		public RescueCapVoltsBatteryPcktRecord() { }
+		/// <summary>
+		/// The sub-info list, when given, holds the decoded packet values.
+		/// </summary>
+		public RescueCapVoltsBatteryPcktRecord(int index, AEDRescueData p, string t, List<GenericSubAnn_SubInfo> l) : base(index, p, l)
+		{
+			this.AnnotationType = t;
+		}
+
+		public RescueCapVoltsBatteryPcktRecord(int index, AEDRescueData p, string t) : base(index, p)
+		{
+			this.AnnotationType = t;
+		}
+
+		[XmlIgnore]
+		public override string AnnotationName { get => this.AnnotationType; }
+	}
+}

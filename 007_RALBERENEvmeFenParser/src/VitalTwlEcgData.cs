@@ -1,0 +1,53 @@
+using System;
+using System.Linq;
+using System.Runtime.InteropServices;
+
+namespace RALBEREN.EvmeFen.Parser
+{
+    /// <summary>
+    /// Equality compares the sample sets element by element, so two separately parsed recordings
+    /// with the same samples compare equal.
+    /// </summary>
+    [ComVisible(false)]
+    internal class VitalTwlEcgData : IEquatable<IVitalTwlEcgData>, IVitalTwlEcgData
+    {
+        public bool Equals(IVitalTwlEcgData other)
+        {
+            if (other == null)
+            {
+                return false;
+            }
+            if (ReferenceEquals(this, other))
+            {
+                return true;
+            }
+            // Both null counts as equal; SequenceEqual throws if this side is non-null and the
+            // other side's array is null.
+            return (SampleSets == null && other.SampleSets == null) || (SampleSets != null && SampleSets.SequenceEqual(other.SampleSets));
+        }
+
+        public IVitalTwlEcgDataSampleSet[] SampleSets { get; set; }
+
+        public override int GetHashCode()
+        {
+            // Hashes the array reference, not its contents, so equal objects holding different
+            // arrays can hash differently.
+            return SampleSets == null ? 0 : SampleSets.GetHashCode();
+        }
+
+        public static bool operator ==(VitalTwlEcgData left, VitalTwlEcgData right)
+        {
+            return Equals(left, right);
+        }
+
+        public static bool operator !=(VitalTwlEcgData left, VitalTwlEcgData right)
+        {
+            return !Equals(left, right);
+        }
+
+        public override bool Equals(object obj)
+        {
+            return obj is IVitalTwlEcgData && Equals((IVitalTwlEcgData) obj);
+        }
+    }
+}

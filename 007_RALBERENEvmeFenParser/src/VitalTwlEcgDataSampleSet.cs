@@ -1,0 +1,51 @@
+using System;
+using System.Linq;
+using System.Runtime.InteropServices;
+
+namespace RALBEREN.EvmeFen.Parser
+{
+    /// <summary>
+    /// One time slice holding a sample per lead; equality compares the leads in order.
+    /// </summary>
+    [ComVisible(false)]
+    internal class VitalTwlEcgDataSampleSet : IEquatable<IVitalTwlEcgDataSampleSet>, IVitalTwlEcgDataSampleSet
+    {
+        public IVitalTwlEcgDataSample[] Leads { get; set; }
+
+        public bool Equals(IVitalTwlEcgDataSampleSet other)
+        {
+            if (other == null)
+            {
+                return false;
+            }
+            if (ReferenceEquals(this, other))
+            {
+                return true;
+            }
+            // Null on both sides is equal; a null other.Leads with non-null Leads makes
+            // SequenceEqual throw.
+            return (Leads == null && other.Leads == null) || (Leads != null && Leads.SequenceEqual<IVitalTwlEcgDataSample>(other.Leads));
+        }
+
+        public override int GetHashCode()
+        {
+            // Hashes the array reference, so content-equal sets may hash differently.
+            return Leads == null ? 0 : Leads.GetHashCode();
+        }
+
+        public static bool operator ==(VitalTwlEcgDataSampleSet left, VitalTwlEcgDataSampleSet right)
+        {
+            return Equals(left, right);
+        }
+
+        public static bool operator !=(VitalTwlEcgDataSampleSet left, VitalTwlEcgDataSampleSet right)
+        {
+            return !Equals(left, right);
+        }
+
+        public override bool Equals(object obj)
+        {
+            return obj is IVitalTwlEcgDataSampleSet && Equals((IVitalTwlEcgDataSampleSet) obj);
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace Telranor.eNet.Alert
+{
+    /// <summary>
+    /// Empty placeholder type for on-screen alerts, with no members yet.
+    /// </summary>
+    internal class AlertItem
+    {
+
+    }
+}

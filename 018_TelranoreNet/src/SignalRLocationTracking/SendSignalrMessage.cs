@@ -1,0 +1,54 @@
+using System.Collections.Generic;
+
+namespace Telranor.eNet.SignalRLocationTracking
+{
+    public class SendSignalrMessage : ISignalrMessage
+    {
+        private Dictionary<string, string> _fields;
+
+        public int MessageId { get; set; }
+
+        public string MessageType { get; set; }
+
+        public Dictionary<string, string> Fields
+        {
+            get
+            {
+                if (this._fields == null)
+                {
+                    this._fields = new Dictionary<string, string>();
+                }
+
+                return this._fields;
+            }
+
+            set
+            {
+                this._fields = value;
+            }
+        }
+
+        /// <summary>
+        /// Missing "MessageId" and "MessageType" keys are added to the passed-in dictionary, not to
+        /// Fields. This is because Fields is copied from that dictionary before the keys are added.
+        /// </summary>
+        public SendSignalrMessage(int _messageId, string _messageType, Dictionary<string, string> _data)
+        {
+            this.MessageId = _messageId;
+
+            this.MessageType = _messageType;
+            
+            this._fields = new Dictionary<string, string>(_data);
+
+            if (!_data.ContainsKey("MessageId"))
+            {
+                _data.Add("MessageId", _messageId.ToString());
+            }
+
+            if (!_data.ContainsKey("MessageType"))
+            {
+                _data.Add("MessageType", _messageType);
+            }
+        }
+    }
+}

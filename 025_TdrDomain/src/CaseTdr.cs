@@ -1,0 +1,11 @@
+namespace TdrDomain
+{
+    using Domain;
+
+    /// <summary>
+    /// Holds no members.
+    /// </summary>
+    public class CaseTdr
+    {
+    }
+}

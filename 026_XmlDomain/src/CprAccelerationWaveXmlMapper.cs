@@ -1,0 +1,93 @@
+using System;
+using System.Xml.Linq;
+using Domain;
+
+namespace XmlDomain
+{
+    /// <summary>
+    /// This class is used to convert a CprAccelerationWave object into an XML string, and conversely, to convert a CprAccelerationWave XML
+    /// string into a CprAccelerationWave object.
+    /// </summary>
+    public class CprAccelerationWaveXmlMapper : XmlBase
+    {
+        #region XML Element names
+
+        public const string XNameCprAccelerationWave = "CprAccelWaveRec";
+        public const string XNameTimestamp = "TimeStamp";
+        public const string XNameWaveformData = "WaveData";
+        #endregion
+
+        // Methods
+        /// <summary>
+        /// Convert this Domain object to XML &lt;CprAccelerationWave&gt; element
+        /// </summary>
+        public static XElement ToXml(CprAccelerationWave dobj, IMediaInfo mediaInfo)
+        {
+            var result = new XElement(XNameCprAccelerationWave);
+            try
+            {
+                if (TdrProperties.OptionalXml)
+                {
+                    result.Add(new XAttribute("TdrRecVer", dobj.Header.RecordVersion));
+                }
+                result.Add(StandardHeaderXmlMapper.ToXml(dobj.Header, dobj.Case, mediaInfo));
+                result.Add(new XElement(XNameTimestamp, dobj.Timestamp));
+                UInt32 n = dobj.SampleCount;
+                // The sample rate is divided by 100 to give a base frequency. A rate below 100
+                // gives 0 and then a divide-by-zero on the next line, which ends up in the catch.
+                UInt32 baseNominalFreq = dobj.WaveSampleRate(0)/100;
+                // The integer division truncates before scaling. For example, 250 samples at a
+                // rate of 100 give 2 × 1000000 = 2000000, and 150 samples also give 1000000.
+                UInt32 runTime = (n/baseNominalFreq)*1000000;
+                // Wave type 30 marks CPR acceleration, which FromXml checks on read. The cast to
+                // UInt16 wraps sample counts above 65535.
+                result.Add(WaveRecXmlMapper.ToXml(dobj.WaveformData, 30, runTime, (UInt16) dobj.SampleCount));
+            }
+            catch (Exception ex)
+            {
+                mediaInfo.AddException(ex);
+            }
+            return result;
+        }
+        /// <summary>
+        /// Create from XML &lt;CprAccelerationWave&gt; element
+        /// </summary>
+        public static CprAccelerationWave FromXml(XElement xml, IMediaInfo mediaInfo)
+        {
+            var result = new CprAccelerationWave();
+            try
+            {
+                result.Header = StandardHeaderXmlMapper.FromXml(
+                    xml.Element(StandardHeaderXmlMapper.XNameStandardHeader), mediaInfo);
+                // The record id is not stored in XML, so the read always assigns 32 to this record
+                // type.
+                result.Header.RecordId = 32;
+                result.Header.RecordVersion = Byte.Parse(XmlBase.GetAttr(xml, "TdrRecVer", "5"));
+                result.Timestamp = XmlBase.GetUlongValue(xml, XNameTimestamp, 0, mediaInfo);
+                var wave = xml.Element("WaveRec");
+                // Without a WaveRec child, WaveformData and SampleCount keep their defaults and no
+                // error is recorded.
+                if (wave != null)
+                {
+                    UInt32 duration;
+                    int type;
+                    UInt16 sampleCount;
+                    result.WaveformData = WaveRecXmlMapper.FromXmlToUshortArray(wave, result, out type, out duration, out sampleCount);
+                    result.SampleCount = sampleCount;
+                    // The type is checked only after the data has been assigned. A wrong type
+                    // therefore leaves the data in place and also records an exception.
+                    if (type != 30)
+                    {
+                        throw new ApplicationException(String.Format("Expected wave type {0} (CPR Acceleration); found wave type {1}",
+                            (UInt16)30, type));
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                mediaInfo.AddException(ex);
+            }
+            return result;
+        }
+    }
+}
