@@ -128,6 +128,10 @@ namespace SolveRel.EvmeFen.Interop.SELDEZAReceiver {
             [In] int port,
             [In] int baud,
             [In, MarshalAs(UnmanagedType.BStr)] string directory);
+        public virtual extern event _IReceiverEvents_ErrorEventHandler Error;
+        public virtual extern event _IReceiverEvents_FatalErrorEventHandler FatalError;
+        public virtual extern event _IReceiverEvents_StatusUpdateEventHandler StatusUpdate;
+        public virtual extern event _IReceiverEvents_ReceiveCompleteEventHandler ReceiveComplete;
     }
 
     /// <summary>

@@ -291,7 +291,7 @@ namespace SolveRel.EvmeFen.Interop.SELDEZAReceiver
         // Implementation of the Dispose Pattern
         public void Dispose()
         {
-            this.Finalize();
+            ReleaseSinks();
             GC.SuppressFinalize(this); // this is a performance speedup
         }
 

@@ -89,6 +89,10 @@ namespace SolveRel.EvmeFen.Interop.SecureSend {
 		[MethodImpl(MethodImplOptions.InternalCall)]
 		[DispId(3)]
 		public virtual extern int SecureSend ([MarshalAs(UnmanagedType.BStr)] [In] string filename);
+
+		public virtual extern event _IFileSendEvents_SendCompleteEventHandler SendComplete;
+		public virtual extern event _IFileSendEvents_SendErrorEventHandler SendError;
+		public virtual extern event _IFileSendEvents_SendStatusEventHandler SendStatus;
 	}
 
 	[ComImport]

@@ -296,7 +296,7 @@ namespace SolveRel.EvmeFen.Interop.SecureSend
 		{
 			// The finalizer logic runs directly here, then finalization is suppressed so the
 			// garbage collector does not run it a second time.
-			Finalize();
+			ReleaseSinks();
 			GC.SuppressFinalize(this);
 		}
 		#endregion // IDisposable implementation
