@@ -9,6 +9,12 @@ namespace PubNubSdk
         Undefined, // If this device has no info on which devices the Device supports, send to all device types
         Windows,
         iOS,
-        Android
+        Android,
+        // Names the program uses for the same values.
+        Unknown = Undefined,
+        Apple = iOS,
+        Dispatcher = Windows,
+        Monitor = Windows,
+        DASHBOARD = Windows
     }
 }

@@ -52,5 +52,7 @@ namespace PubNubSdk
         Action<RestartAppMessage> ReceivedRestartAppMessage { get; set; }
         Action<ReloginUserMessage> ReceivedReloginUserMessage { get; set; }
         Action<GoToPercentageMessage> ReceivedGoToPercentageMessage { get; set; }
+        Action<LogoutUserMessage> ReceivedLogoutUserMessage { get; set; }
+        Action<DeviceStatusChangedMessage> ReceivedDeviceStatusChangedMessage { get; set; }
     }
 }

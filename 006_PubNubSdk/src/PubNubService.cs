@@ -395,6 +395,8 @@ namespace PubNubSdk
         public Action<RestartAppMessage> ReceivedRestartAppMessage { get; set; }
         public Action<ReloginUserMessage> ReceivedReloginUserMessage { get; set; }
         public Action<GoToPercentageMessage> ReceivedGoToPercentageMessage { get; set; }
+        public Action<LogoutUserMessage> ReceivedLogoutUserMessage { get; set; }
+        public Action<DeviceStatusChangedMessage> ReceivedDeviceStatusChangedMessage { get; set; }
 
         /// <summary>
         /// Any parse or handler-lookup failure is logged and the message dropped; a missing
@@ -534,6 +536,16 @@ namespace PubNubSdk
                     case MessageType.GoToPercentage:
                     {
                         ReceivedMessage(ReceivedGoToPercentageMessage, message.ExtractMessage<GoToPercentageMessage>());
+                        break;
+                    }
+                    case MessageType.LogoutUser:
+                    {
+                        ReceivedMessage(ReceivedLogoutUserMessage, message.ExtractMessage<LogoutUserMessage>());
+                        break;
+                    }
+                    case MessageType.DeviceStatusChanged:
+                    {
+                        ReceivedMessage(ReceivedDeviceStatusChangedMessage, message.ExtractMessage<DeviceStatusChangedMessage>());
                         break;
                     }
                     default:

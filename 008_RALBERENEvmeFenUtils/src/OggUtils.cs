@@ -3,7 +3,6 @@ using System.IO;
 using System.Collections.Generic;
 using System.Diagnostics;
 
-using RALBEREN.EvmeFen.Utilities.MixedMode;
 using OggVorbis = RALBEREN.EvmeFen.Utilities.OggVorbis;
 
 namespace RALBEREN.EvmeFen.Utils
@@ -202,8 +201,8 @@ namespace RALBEREN.EvmeFen.Utils
 				{
 					BroadcastVerboseInformation( string.Format( "Processing took {0}: Decoding {1}, encoding {2}",
 						swOverall.Elapsed,
-						swEncoding.Elapsed,
-						swDecoding.Elapsed ) );
+						swDecoding.Elapsed,
+						swEncoding.Elapsed ) );
 				}
 			}
 		}

@@ -3337,5 +3337,59 @@ namespace RALBEREN.EvmeFen.Resource {
                 return ResourceManager.GetString("XidCodeWiFiProfileSelected", resourceCulture);
             }
         }
+
+        public static string AedRescue {
+            get {
+                return ResourceManager.GetString("AedRescue", resourceCulture);
+            }
+        }
+
+        public static string AnnotationName {
+            get {
+                return ResourceManager.GetString("AnnotationName", resourceCulture);
+            }
+        }
+
+        public static string AnnotationValue {
+            get {
+                return ResourceManager.GetString("AnnotationValue", resourceCulture);
+            }
+        }
+
+        public static string DeviceInfoFirmware {
+            get {
+                return ResourceManager.GetString("DeviceInfoFirmware", resourceCulture);
+            }
+        }
+
+        public static string DeviceInfoFirmwareBuild {
+            get {
+                return ResourceManager.GetString("DeviceInfoFirmwareBuild", resourceCulture);
+            }
+        }
+
+        public static string DeviceInfoModel {
+            get {
+                return ResourceManager.GetString("DeviceInfoModel", resourceCulture);
+            }
+        }
+
+        public static string DeviceInfoSerial {
+            get {
+                return ResourceManager.GetString("DeviceInfoSerial", resourceCulture);
+            }
+        }
+
+        public static string FirmwareSeparator {
+            get {
+                return ResourceManager.GetString("FirmwareSeparator", resourceCulture);
+            }
+        }
+
+        public static string Timestamp {
+            get {
+                return ResourceManager.GetString("Timestamp", resourceCulture);
+            }
+        }
     }
 }

@@ -2201,5 +2201,23 @@ namespace RALBEREN.EvmeFen.Resource {
                 return ResourceManager.GetString("MiscCheckInfoResetOccurredDuringCheck", resourceCulture);
             }
         }
+        
+        public static string FIBluetoothDeviceUUID {
+            get {
+                return ResourceManager.GetString("FIBluetoothDeviceUUID", resourceCulture);
+            }
+        }
+        
+        public static string FileNotSupported {
+            get {
+                return ResourceManager.GetString("FileNotSupported", resourceCulture);
+            }
+        }
+        
+        public static string FilePath {
+            get {
+                return ResourceManager.GetString("FilePath", resourceCulture);
+            }
+        }
     }
 }

@@ -2187,5 +2187,29 @@ namespace RALBEREN.EvmeFen.Resource {
                 return ResourceManager.GetString("RelayFax", resourceCulture);
             }
         }
+        
+        public static string NullString {
+            get {
+                return ResourceManager.GetString("NullString", resourceCulture);
+            }
+        }
+        
+        public static string Parser_CantFindCaseData {
+            get {
+                return ResourceManager.GetString("Parser_CantFindCaseData", resourceCulture);
+            }
+        }
+        
+        public static string Pattern {
+            get {
+                return ResourceManager.GetString("Pattern", resourceCulture);
+            }
+        }
+        
+        public static string RealtimeFilesNotSupportedByReport {
+            get {
+                return ResourceManager.GetString("RealtimeFilesNotSupportedByReport", resourceCulture);
+            }
+        }
     }
 }

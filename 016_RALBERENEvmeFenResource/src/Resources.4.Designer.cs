@@ -1332,5 +1332,59 @@ namespace RALBEREN.EvmeFen.Resource {
                 return ResourceManager.GetString(ResourceKeys.Get(1473873298), resourceCulture);
             }
         }
+
+        public static string ReportIncidentLog {
+            get {
+                return ResourceManager.GetString("ReportIncidentLog", resourceCulture);
+            }
+        }
+
+        public static string ReportIncidentLog_DataTime_Hours {
+            get {
+                return ResourceManager.GetString("ReportIncidentLog_DataTime_Hours", resourceCulture);
+            }
+        }
+
+        public static string ReportIncidentLog_FieldDisplayName {
+            get {
+                return ResourceManager.GetString("ReportIncidentLog_FieldDisplayName", resourceCulture);
+            }
+        }
+
+        public static string ReportIncidentLog_ImageNotSupportedException {
+            get {
+                return ResourceManager.GetString("ReportIncidentLog_ImageNotSupportedException", resourceCulture);
+            }
+        }
+
+        public static string ReportName {
+            get {
+                return ResourceManager.GetString("ReportName", resourceCulture);
+            }
+        }
+
+        public static string ReportName_FieldDisplayName {
+            get {
+                return ResourceManager.GetString("ReportName_FieldDisplayName", resourceCulture);
+            }
+        }
+
+        public static string ReportThermalRowInvalid {
+            get {
+                return ResourceManager.GetString("ReportThermalRowInvalid", resourceCulture);
+            }
+        }
+
+        public static string RestDiscoveryDefaultPassword {
+            get {
+                return ResourceManager.GetString("RestDiscoveryDefaultPassword", resourceCulture);
+            }
+        }
+
+        public static string RestDiscoveryDefaultUserName {
+            get {
+                return ResourceManager.GetString("RestDiscoveryDefaultUserName", resourceCulture);
+            }
+        }
     }
 }

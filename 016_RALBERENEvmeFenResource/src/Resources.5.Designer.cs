@@ -1387,5 +1387,11 @@ namespace RALBEREN.EvmeFen.Resource {
                 return ResourceManager.GetString(ResourceKeys.Get(1473878201), resourceCulture);
             }
         }
+
+        public static string Source {
+            get {
+                return ResourceManager.GetString("Source", resourceCulture);
+            }
+        }
     }
 }

@@ -469,5 +469,7 @@ namespace RALBEREN.EvmeFen.Resource
         public static string WaveformTypeTwelveLead_Lead_aVL { get { return ResourceManager.GetString("WaveformTypeTwelveLead_Lead_aVL", resourceCulture); } }
 
         public static string WaveformTypeTwelveLead_Lead_aVR { get { return ResourceManager.GetString("WaveformTypeTwelveLead_Lead_aVR", resourceCulture); } }
+
+        public static string UIDPattern { get { return ResourceManager.GetString("UIDPattern", resourceCulture); } }
     }
 }

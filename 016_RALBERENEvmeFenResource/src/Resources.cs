@@ -1521,5 +1521,11 @@ namespace RALBEREN.EvmeFen.Resource {
                 return ResourceManager.GetString(ResourceKeys.aj(1473838208), resourceCulture);
             }
         }
+        
+        public static string CPRBluetoothDeviceUUID {
+            get {
+                return ResourceManager.GetString("CPRBluetoothDeviceUUID", resourceCulture);
+            }
+        }
     }
 }

@@ -2,6 +2,230 @@ namespace RALBEREN.EvmeFen.Resource
 {
     public partial class Resources
     {
+        public static string DFBluetoothDeviceUUID
+        {
+            get
+            {
+                return ResourceManager.GetString("DFBluetoothDeviceUUID", resourceCulture);
+            }
+        }
+
+        public static string DateTimeFormat
+        {
+            get
+            {
+                return ResourceManager.GetString("DateTimeFormat", resourceCulture);
+            }
+        }
+
+        public static string DefibTestAborted
+        {
+            get
+            {
+                return ResourceManager.GetString("DefibTestAborted", resourceCulture);
+            }
+        }
+
+        public static string DefibTestChargeFailedError
+        {
+            get
+            {
+                return ResourceManager.GetString("DefibTestChargeFailedError", resourceCulture);
+            }
+        }
+
+        public static string DefibTestDefibStateError
+        {
+            get
+            {
+                return ResourceManager.GetString("DefibTestDefibStateError", resourceCulture);
+            }
+        }
+
+        public static string DefibTestFailed
+        {
+            get
+            {
+                return ResourceManager.GetString("DefibTestFailed", resourceCulture);
+            }
+        }
+
+        public static string DefibTestGeneralDefibError
+        {
+            get
+            {
+                return ResourceManager.GetString("DefibTestGeneralDefibError", resourceCulture);
+            }
+        }
+
+        public static string DefibTestInterrupted
+        {
+            get
+            {
+                return ResourceManager.GetString("DefibTestInterrupted", resourceCulture);
+            }
+        }
+
+        public static string DefibTestPaddleFault
+        {
+            get
+            {
+                return ResourceManager.GetString("DefibTestPaddleFault", resourceCulture);
+            }
+        }
+
+        public static string DefibTestPatienceImpedanceFault
+        {
+            get
+            {
+                return ResourceManager.GetString("DefibTestPatienceImpedanceFault", resourceCulture);
+            }
+        }
+
+        public static string DefibTestPostError
+        {
+            get
+            {
+                return ResourceManager.GetString("DefibTestPostError", resourceCulture);
+            }
+        }
+
+        public static string DefibTestPowerFault
+        {
+            get
+            {
+                return ResourceManager.GetString("DefibTestPowerFault", resourceCulture);
+            }
+        }
+
+        public static string DefibTestResetOccurredWhileDefibChargingError
+        {
+            get
+            {
+                return ResourceManager.GetString("DefibTestResetOccurredWhileDefibChargingError", resourceCulture);
+            }
+        }
+
+        public static string DefibTestShockDataPipeError
+        {
+            get
+            {
+                return ResourceManager.GetString("DefibTestShockDataPipeError", resourceCulture);
+            }
+        }
+
+        public static string DefibTestSkipped
+        {
+            get
+            {
+                return ResourceManager.GetString("DefibTestSkipped", resourceCulture);
+            }
+        }
+
+        public static string Disabled
+        {
+            get
+            {
+                return ResourceManager.GetString("Disabled", resourceCulture);
+            }
+        }
+
+        public static string EcgLeadsOff
+        {
+            get
+            {
+                return ResourceManager.GetString("EcgLeadsOff", resourceCulture);
+            }
+        }
+
+        public static string EcgLeadsOn
+        {
+            get
+            {
+                return ResourceManager.GetString("EcgLeadsOn", resourceCulture);
+            }
+        }
+
+        public static string EcgMultiLeadFault
+        {
+            get
+            {
+                return ResourceManager.GetString("EcgMultiLeadFault", resourceCulture);
+            }
+        }
+
+        public static string EcgMultiLeadOutOfFault
+        {
+            get
+            {
+                return ResourceManager.GetString("EcgMultiLeadOutOfFault", resourceCulture);
+            }
+        }
+
+        public static string EcgSelfTestInvalidFlashMemoryId
+        {
+            get
+            {
+                return ResourceManager.GetString("EcgSelfTestInvalidFlashMemoryId", resourceCulture);
+            }
+        }
+
+        public static string EcgSelfTestLeadGainCalibrationError
+        {
+            get
+            {
+                return ResourceManager.GetString("EcgSelfTestLeadGainCalibrationError", resourceCulture);
+            }
+        }
+
+        public static string EcgSelfTestMcuTimedOut
+        {
+            get
+            {
+                return ResourceManager.GetString("EcgSelfTestMcuTimedOut", resourceCulture);
+            }
+        }
+
+        public static string EcgSelfTestMemoryErrorOccurrred
+        {
+            get
+            {
+                return ResourceManager.GetString("EcgSelfTestMemoryErrorOccurrred", resourceCulture);
+            }
+        }
+
+        public static string EcgSelfTestPrimaryAppProgramCorrupted
+        {
+            get
+            {
+                return ResourceManager.GetString("EcgSelfTestPrimaryAppProgramCorrupted", resourceCulture);
+            }
+        }
+
+        public static string EcgSelfTestPrimaryBootProgramCorrupted
+        {
+            get
+            {
+                return ResourceManager.GetString("EcgSelfTestPrimaryBootProgramCorrupted", resourceCulture);
+            }
+        }
+
+        public static string EcgSelfTestPrimaryCalibrationDataCorrupted
+        {
+            get
+            {
+                return ResourceManager.GetString("EcgSelfTestPrimaryCalibrationDataCorrupted", resourceCulture);
+            }
+        }
+
+        public static string EcgSelfTestSecondaryAppProgramCorrupted
+        {
+            get
+            {
+                return ResourceManager.GetString("EcgSelfTestSecondaryAppProgramCorrupted", resourceCulture);
+            }
+        }
+
         /// <summary>
         /// Each property in this part of the class returns the entry from the resource file whose
         /// key is the literal string passed to GetString. The lookup follows resourceCulture and

@@ -63,6 +63,12 @@ namespace PubNubSdk.Messages
         CheckForUpdate,
         RestartApp,
         ReloginUser,
-        GoToPercentage
+        GoToPercentage,
+        LogoutUser,
+        DeviceStatusChanged,
+        // Names the program uses for the same values.
+        ZoomVideoCallWith3Callees = StartZoomVideoCall,
+        ZoomVideoCallRejectedBy2Callees = RejectZoomVideoCall,
+        JoinZoomVideoCallId = JoinZoomVideoCall
     }
 }

@@ -9,6 +9,10 @@ namespace PubNubSdk.Messages
         Undefined = 0,
         Start = 1,
         Reject = 2,
-        Busy = 3
+        Busy = 3,
+        // Names the program uses for the same values.
+        StartZoomVideoCall = Start,
+        RejectZoomVideoCall = Reject,
+        ZoomVideoCallBusy = Busy
     }
 }
