@@ -300,8 +300,8 @@ namespace DataTransfer
                             // the offset is added.
                             sb.Append(String.Format("{0},", (ContinuousWaveform.Header.ElapsedTime * 1000) + millisecondOffsetFromHeader));
                             sb.Append(String.Format("{0},", ContinuousWaveform.Header.MillisecondMarker + (ulong)millisecondOffsetFromHeader));
-                            sb.Append(String.Format("{0},", ContinuousWaveform.DataRecords[waveReport].GetShort((long)recordIndex) / scaleFactor));
-                            sb.Append(String.Format("{0},", ContinuousWaveform.DataRecords[waveReport].DataStatus((long)recordIndex)));
+                            sb.Append(String.Format("{0},", ContinuousWaveform.DataRecords[waveReport].GetShort(recordIndex) / scaleFactor));
+                            sb.Append(String.Format("{0},", ContinuousWaveform.DataRecords[waveReport].DataStatus(recordIndex)));
                         }
                         else
                         {

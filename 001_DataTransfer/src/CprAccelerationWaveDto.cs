@@ -186,7 +186,7 @@ namespace DataTransfer
         public override byte[] Binary
         {
             get { return CprAccelerationWaveTdrMapper.ToBinary(CprAccelerationWave); }
-            set { CprAccelerationWave = CprAccelerationWaveTdrMapper.FromBinary(value); }
+            set { CprAccelerationWave = CprAccelerationWaveTdrMapper.FromBinary(value, 0); }
         }
 
         /// <summary>

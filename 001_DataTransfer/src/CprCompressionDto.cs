@@ -144,7 +144,7 @@ namespace DataTransfer
             // Builds bytes from the current field values, so it can differ from OriginalBinary
             // once any field has been edited.
             get { return CprCompressionTdrMapper.ToBinary(CprCompression); }
-            set { CprCompression = CprCompressionTdrMapper.FromBinary(value); }
+            set { CprCompression = CprCompressionTdrMapper.FromBinary(value, 0); }
         }
 
         /// <summary>

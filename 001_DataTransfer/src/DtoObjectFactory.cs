@@ -295,96 +295,96 @@ namespace DataTransfer
 
                 switch (shDto.StandardHeader.RecordId)
                 {
-                    case RecordType.DeviceConfiguration:
+                    case RecordId.DeviceConfiguration:
                         dto = new DeviceConfigurationDto(shDto, buf, shByteCount, fileOffset, mediaRecord);
                         break;
-                    case RecordType.DataChannelConfiguration:
+                    case RecordId.DataChannelConfiguration:
                         dto = new DataChannelConfigurationDto(shDto, buf, shByteCount, fileOffset, mediaRecord);
                         break;
-                    case RecordType.NewCase:
+                    case RecordId.NewCase:
                         dto = new NewCaseDto(shDto, buf, shByteCount, fileOffset, mediaRecord);
                         break;
-                    case RecordType.PatientData:
+                    case RecordId.PatientData:
                         // PatientData and CaseSummary are the only binary records that take the
                         // case while decoding; all others get it attached only after construction.
                         dto = new PatientDataDto(shDto, caseInfo, buf, shByteCount, fileOffset, mediaRecord);
                         break;
-                    case RecordType.AnnotationAlarm:
+                    case RecordId.AnnotationAlarm:
                         dto = new AnnotationAlarmDto(shDto, buf, shByteCount, fileOffset, mediaRecord);
                         break;
-                    case RecordType.AnnotationEvent:
+                    case RecordId.AnnotationEvent:
                         dto = new AnnotationEventDto(shDto, buf, shByteCount, fileOffset, mediaRecord);
                         break;
-                    case RecordType.PacerEvent:
+                    case RecordId.PacerEvent:
                         dto = new PacerEventDto(shDto, buf, shByteCount, fileOffset, mediaRecord);
                         break;
-                    case RecordType.DefibEvent:
+                    case RecordId.DefibEvent:
                         dto = new DefibEventDto(shDto, buf, shByteCount, fileOffset, mediaRecord);
                         break;
-                    case RecordType.DefibFireEvent:
+                    case RecordId.DefibFireEvent:
                         dto = new DefibFireEventDto(shDto, buf, shByteCount, fileOffset, mediaRecord);
                         break;
-                    case RecordType.Ecg12Lead:
+                    case RecordId.Ecg12Lead:
                         dto = new Ecg12LeadDto(shDto, buf, shByteCount, fileOffset, mediaRecord);
                         break;
-                    case RecordType.TrendEvent:
+                    case RecordId.TrendEvent:
                         dto = new TrendEventDto(shDto, buf, shByteCount, fileOffset, mediaRecord);
                         break;
-                    case RecordType.SnapshotReport:
+                    case RecordId.SnapshotReport:
                         dto = new SnapshotReportDto(shDto, buf, shByteCount, fileOffset, mediaRecord);
                         break;
-                    case RecordType.SystemLog:
+                    case RecordId.SystemLog:
                         dto = new SystemLogDto(shDto, buf, shByteCount, fileOffset, mediaRecord);
                         break;
-                    case RecordType.CaseSummary:
+                    case RecordId.CaseSummary:
                         dto = new CaseSummaryDto(shDto, caseInfo, buf, shByteCount, fileOffset, mediaRecord);
                         break;
-                    case RecordType.Ecg12LeadDisclosure:
+                    case RecordId.Ecg12LeadDisclosure:
                         dto = new Ecg12LeadDisclosureDto(shDto, buf, shByteCount, fileOffset, mediaRecord);
                         break;
-                    case RecordType.AlarmLimits:
+                    case RecordId.AlarmLimits:
                         dto = new AlarmLimitsDto(shDto, buf, shByteCount, fileOffset, mediaRecord);
                         break;
-                    case RecordType.CaseListIndex:
+                    case RecordId.CaseListIndex:
                         dto = new CaseListIndexDto(shDto, buf, shByteCount, fileOffset, mediaRecord);
                         break;
-                    case RecordType.SystemCounters:
+                    case RecordId.SystemCounters:
                         dto = new SystemCountersDto(shDto, buf, shByteCount, fileOffset, mediaRecord);
                         break;
-                    case RecordType.SelfTestFailure:
+                    case RecordId.SelfTestFailure:
                         dto = new SelfTestFailureDto(shDto, buf, shByteCount, fileOffset, mediaRecord);
                         break;
-                    case RecordType.TraceConfiguration:
+                    case RecordId.TraceConfiguration:
                         dto = new TraceConfigurationDto(shDto, buf, shByteCount, fileOffset, mediaRecord);
                         break;
-                    case RecordType.LogFull:
+                    case RecordId.LogFull:
                         dto = new LogFullDto(shDto, buf, shByteCount, fileOffset, mediaRecord);
                         break;
-                    case RecordType.NoBreath:
+                    case RecordId.NoBreath:
                         dto = new NoBreathDto(shDto, buf, shByteCount, fileOffset, mediaRecord);
                         break;
-                    case RecordType.PrinterTrace:
+                    case RecordId.PrinterTrace:
                         dto = new PrinterTraceDto(shDto, buf, shByteCount, fileOffset, mediaRecord);
                         break;
-                    case RecordType.TreatmentSnapshotEvent:
+                    case RecordId.TreatmentSnapshotEvent:
                         dto = new TreatmentSnapshotEventDto(shDto, buf, shByteCount, fileOffset, mediaRecord);
                         break;
-                    case RecordType.ContinuousWaveform:
+                    case RecordId.ContinuousWaveform:
                         dto = new ContinuousWaveformDto(shDto, buf, shByteCount, fileOffset, mediaRecord);
                         break;
-                    case RecordType.Aed:
+                    case RecordId.AED:
                         dto = new AEDDto(shDto, buf, shByteCount, fileOffset, mediaRecord);
                         break;
-                    case RecordType.AedSingleAnalysis:
+                    case RecordId.AEDSingleAnalysis:
                         dto = new AEDSingleAnalysisDto(shDto, buf, shByteCount, fileOffset, mediaRecord);
                         break;
-                    case RecordType.AedContinuousAnalysis:
+                    case RecordId.AEDContinuousAnalysis:
                         dto = new AEDContinuousAnalysisDto(shDto, buf, shByteCount, fileOffset, mediaRecord);
                         break;
-                    case RecordType.CprCompression:
+                    case RecordId.CprCompression:
                         dto = new CprCompressionDto(shDto, buf, shByteCount, fileOffset, mediaRecord);
                         break;
-                    case RecordType.CprAccelerationWave:
+                    case RecordId.CprAccelerationWave:
                         dto = new CprAccelerationWaveDto(shDto, buf, shByteCount, fileOffset, mediaRecord);
                         break;
                     default:

@@ -176,16 +176,16 @@ namespace DataTransfer
             // A range value not listed here yields an empty string.
             switch (breathRange)
             {
-                case NumericRangeEnum.None:
+                case NumericRangeEnum.Valid:
                     displayString = string.Format("{0} {1}", breathValue.ToString(), units);
                     break;
-                case NumericRangeEnum.Unavailable:
+                case NumericRangeEnum.Invalid:
                     displayString = "???";
                     break;
-                case NumericRangeEnum.Greater:
+                case NumericRangeEnum.OverRange:
                     displayString = "+++";
                     break;
-                case NumericRangeEnum.Less:
+                case NumericRangeEnum.UnderRange:
                     // Spaced out so it can be told apart from a negative value.
                     displayString = "- - -";
                     break;

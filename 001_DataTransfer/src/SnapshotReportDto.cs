@@ -182,7 +182,7 @@ namespace DataTransfer
             get
             {
                 List<Exception> exceptions = null;
-                byte[] ret = TdrDomain.SnapshotReportTdrMapper.ToBinary(SnapshotReport, out exceptions);
+                byte[] ret = TdrDomain.SnapshotReportTdrMapper.ToBinary(SnapshotReport, ref exceptions);
                 DataExceptions = exceptions;
                 return ret;
             }
@@ -200,8 +200,8 @@ namespace DataTransfer
             {
                 List<Exception> exceptions = null;
                 List<BinaryDescriptor> ret = Domain.TdrProperties.DisplayAllData ?
-                      TdrDomain.SnapshotReportTdrMapper.GetBinaryDescriptor(SnapshotReport, out exceptions)
-                    : TdrDomain.SnapshotReportTdrMapper.GetBinaryDescriptor(SnapshotReport, MaxWaveRecordsToDisplay, out exceptions);
+                      TdrDomain.SnapshotReportTdrMapper.GetBinaryDescriptor(SnapshotReport, ref exceptions)
+                    : TdrDomain.SnapshotReportTdrMapper.GetBinaryDescriptor(SnapshotReport, MaxWaveRecordsToDisplay, ref exceptions);
                 DataExceptions = exceptions;
                 return ret;
             }

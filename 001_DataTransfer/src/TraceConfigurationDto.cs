@@ -136,7 +136,7 @@ namespace DataTransfer
         public override byte[] Binary
         {
             get { return TraceConfigurationTdrMapper.ToBinary(TraceConfiguration); }
-            set { TraceConfiguration = TraceConfigurationTdrMapper.FromBinary(value); }
+            set { TraceConfiguration = TraceConfigurationTdrMapper.FromBinary(value, 0); }
         }
 
         /// <summary>

@@ -20,6 +20,17 @@ namespace DataTransfer
             PartitionFolder,
             Ecg12LeadReport,
             Ecg12LeadReportList,
+            // Other names the callers use for the same nodes.
+            Record = RecordList,
+            DataRecordList = RecordList,
+            TreeRoot = RecordList,
+            Top = RecordList,
+            Event = DataRecord,
+            DataRecordType = DataRecord,
+            CaseSummaryType = Case,
+            R12Lead = Ecg12LeadReport,
+            A1Report = Ecg12LeadReport,
+            R12LeadList = Ecg12LeadReportList,
         }
         public TreeSelectionDto.NodeTypeEnum  NodeType { get; set; }
 
@@ -38,6 +49,10 @@ namespace DataTransfer
         /// DataRecordIndex is 0 in every constructor without an explicit index, so 0 means no
         /// record is selected.
         /// </summary>
+        public TreeSelectionDto(TreeSelectionDto.NodeTypeEnum nodeType)
+            : this(nodeType, null)
+        {
+        }
         public TreeSelectionDto(TreeSelectionDto.NodeTypeEnum nodeType, string tabName)
         {
             this.NodeType = nodeType;

@@ -128,12 +128,9 @@ namespace DataTransfer
                 // Trace scale fields exist only from version 2.
                 if (WaveformDataElementTdrMapper.DataElementVersion(WaveformDataElement.Container) > 1)
                 {
-                    // For these four signals the trace scale is a low and high pair, with -1
-                    // meaning auto scale; for all others the low value is a multiplier.
-                    bool transmittedScale = WaveformDataElement.DataChannelUnitType == (short)DataChannelUnitType.PleuralPressure ||
-                                                WaveformDataElement.DataChannelUnitType == (short)DataChannelUnitType.PapSignal ||
-                                                WaveformDataElement.DataChannelUnitType == (short)DataChannelUnitType.CapnographySignal ||
-                                                WaveformDataElement.DataChannelUnitType == (short)DataChannelUnitType.SpirometrySignal;
+                    // For channels with a trace range the trace scale is a low and high pair, with
+                    // -1 meaning auto scale; for all others the low value is a multiplier.
+                    bool transmittedScale = DataChannelUnitType.ChannelHasTraceRange(WaveformDataElement.DataChannelUnitType);
                     String label = transmittedScale ? "Trace Scale Low" : "Trace Scale Multiplier";
                     String value = transmittedScale ?
                         (WaveformDataElement.TraceScaleLow == -1 ? "Auto Scale" : WaveformDataElement.TraceScaleLow.ToString()) :
@@ -151,7 +148,7 @@ namespace DataTransfer
         }
 
         /// <summary>
-        /// Explains general data only for invasive pressure channels and the adult ECG type; any
+        /// Explains general data only for invasive pressure channels and ECG channels; any
         /// other channel or value shows "N/A".
         /// </summary>
         public String DisplayGeneralData(UInt32 generalData)
@@ -169,7 +166,7 @@ namespace DataTransfer
             }
             else
             {
-                if (WaveformDataElement.DataChannelUnitType == (short)DataChannelUnitType.AdultMluxEcgSignal)
+                if (DataChannelUnitType.ChannelIsEcg(WaveformDataElement.DataChannelUnitType))
                 {
                     switch (generalData)
                     {

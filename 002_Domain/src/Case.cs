@@ -51,7 +51,7 @@ namespace Domain
             get {
                 if (null == mComparison)
                 {
-                    mComparison = new ObjectComparison(this);
+                    mComparison = new ObjectComparison(this, null);
                 }
                 return mComparison;
             }

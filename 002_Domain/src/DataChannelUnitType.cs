@@ -100,6 +100,23 @@ namespace Domain
         /// </summary>
         public const UInt16 IdDirectMultiplier = 65535;
 
+        // The channel ids under the names that the waveform classes use.
+        public const UInt16 ChannelIdEcg = IdPads;
+        public const UInt16 ChannelIdEcgHardFilter = IdFilteredECG;
+        public const UInt16 ChannelIdImpedance = IdImpedanceRespiration;
+        public const UInt16 ChannelIdIbp1 = IdIbp1;
+        public const UInt16 ChannelIdIbpCc = IdIbpWaveKpa;
+        public const UInt16 ChannelIdSpO2 = IdSpo2Pleth;
+        public const UInt16 ChannelIdEtCo2 = IdCo2WaveMmHg;
+        public const UInt16 ChannelIdEtCo2Kpa = IdCo2WaveKpa;
+        public const UInt16 ChannelIdEtCo2Perc = IdCo2WavePercent;
+
+        /// <summary>
+        /// Milliseconds per second: a sample's time is its index times TimeBase over the sample
+        /// rate.
+        /// </summary>
+        public const int TimeBase = 1000;
+
 
         /// <summary>
         /// Each id may appear once; a duplicate would make the lazy Dictionary build throw on Add.

@@ -10,6 +10,26 @@ namespace Domain
     {
         public const ushort CurrentRecordVersion = 2;
 
+        /// <summary>
+        /// Field widths of the binary record: bytes per value, and characters per string field.
+        /// Version 1 strings take 216 characters in all, version 2 adds 28.
+        /// </summary>
+        public const int BytesPerByte = 1;
+        public const int BytesPerChar = 2;
+        public const int BytesPerShort = 2;
+        public const int BytesPerUshort = 2;
+        public const int BytesPerUint = 4;
+        public const int SizeOfDeviceSerialNumber = 16;
+        public const int SizeOfDeviceSoftwareVersion = 16;
+        public const int SizeOfFacility = 48;
+        public const int SizeOfDept = 48;
+        public const int SizeOfUnitId = 16;
+        public const int SizeOfContactName = 48;
+        public const int SizeOfContactPhone = 24;
+        public const int SizeOfFpgaVersion = 8;
+        public const int SizeOfPdSoftwareVersion = 12;
+        public const int SizeOfHc08Version = 8;
+
         [RequiredMember]
         public string DeviceSerialNumber { get; set; } 
 

@@ -1,4 +1,3 @@
-using Device;
 
 namespace Domain
 {

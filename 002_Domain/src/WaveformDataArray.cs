@@ -203,29 +203,12 @@ namespace Domain
                     /// flags set as CheckDataIsValid() in <DSP>/src/wave_data.c
                     case DataChannelUnitType.ChannelIdEcg:
                     case DataChannelUnitType.ChannelIdEcgHardFilter:
-                    case DataChannelUnitType.ChannelIdEcgDetection:
-                    case DataChannelUnitType.ChannelIdEcgDegraded:
-                    case DataChannelUnitType.ChannelIdEcgNoisy:
-                    case DataChannelUnitType.ChannelIdEcgCardiac:
-                    case DataChannelUnitType.ChannelIdMir:
                     case DataChannelUnitType.ChannelIdImpedance:
-                    case DataChannelUnitType.ChannelIdImpedance12:
-                    case DataChannelUnitType.ChannelIdImpedance25:
-                    case DataChannelUnitType.ChannelIdImpedance50:
-                    case DataChannelUnitType.ChannelIdImpedance75:
-                    case DataChannelUnitType.ChannelIdImpedance100:
-                    case DataChannelUnitType.ChannelIdImpedance150:
-                    case DataChannelUnitType.ChannelIdEcgNoFilter:
                     case DataChannelUnitType.ChannelIdIbp1:
                     result = WaveformDataElement.All_Data_Detection_Status_On;
                     break;
                     case DataChannelUnitType.ChannelIdSpO2:
-                    case DataChannelUnitType.ChannelIdSpO2S2C2:
-                    case DataChannelUnitType.ChannelIdSpO2S5C5:
                     result = WaveformDataElement.Spo2_Data_Detection_Status_On;
-                    break;
-                    case DataChannelUnitType.ChannelIdCompositeVentilation:
-                    result = WaveformDataElement.Vent_Data_Detection_Status_On;
                     break;
                     case DataChannelUnitType.ChannelIdEtCo2:
                     result = WaveformDataElement.Co2_Data_Detection_Status_On;
@@ -248,28 +231,11 @@ namespace Domain
                 /// flags set as CheckDataIsValid() in <DSP>/src/wave_data.c
                 case DataChannelUnitType.ChannelIdEcg:
                 case DataChannelUnitType.ChannelIdEcgHardFilter:
-                case DataChannelUnitType.ChannelIdEcgDetection:
-                case DataChannelUnitType.ChannelIdEcgDegraded:
-                case DataChannelUnitType.ChannelIdEcgNoisy:
-                case DataChannelUnitType.ChannelIdEcgCardiac:
-                case DataChannelUnitType.ChannelIdMir:
                 case DataChannelUnitType.ChannelIdImpedance:
-                case DataChannelUnitType.ChannelIdImpedance12:
-                case DataChannelUnitType.ChannelIdImpedance25:
-                case DataChannelUnitType.ChannelIdImpedance50:
-                case DataChannelUnitType.ChannelIdImpedance75:
-                case DataChannelUnitType.ChannelIdImpedance100:
-                case DataChannelUnitType.ChannelIdImpedance150:
-                case DataChannelUnitType.ChannelIdEcgNoFilter:
                 result = ((DataStatus(index) & WaveformDataElement.All_Data_Detection_Status_On) == 0);
                 break;
                 case DataChannelUnitType.ChannelIdSpO2:
-                case DataChannelUnitType.ChannelIdSpO2S2C2:
-                case DataChannelUnitType.ChannelIdSpO2S5C5:
                 result = ((DataStatus(index) & WaveformDataElement.Spo2_Data_Detection_Status_On) == 0);
-                break;
-                case DataChannelUnitType.ChannelIdCompositeVentilation:
-                result = ((DataStatus(index) & WaveformDataElement.Vent_Data_Detection_Status_On) == 0);
                 break;
                 case DataChannelUnitType.ChannelIdEtCo2:
                 result = ((DataStatus(index) & WaveformDataElement.Co2_Data_Detection_Status_On) == 0);

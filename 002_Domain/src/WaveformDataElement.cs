@@ -16,6 +16,14 @@ namespace Domain
         public const byte CompressionAmplitudeTenBit = 0x02;
 
         /// <summary>
+        /// Masks of a sample's detection status byte (Status24) that mark it invalid. A sample
+        /// without a status reads 0xFF, every bit set; no channel is known to use fewer bits.
+        /// </summary>
+        public const byte All_Data_Detection_Status_On = 0xFF;
+        public const byte Spo2_Data_Detection_Status_On = All_Data_Detection_Status_On;
+        public const byte Co2_Data_Detection_Status_On = All_Data_Detection_Status_On;
+
+        /// <summary>
         /// Layout version; raise it whenever members change.
         /// </summary>
         public const ushort CurrentRecordVersion = 4;

@@ -57,11 +57,15 @@ namespace TdrDomain
                 return;
             }
 
-            // When encrypted, the element is written from offset 0 into a separate buffer of full
-            // record size instead of into buf.
+            // When encrypted, the element is written and encrypted from offset 0 of a separate
+            // buffer, then copied into the record.
             int patientOffset = (encrypted ? 0 : ofst); // if encrypted, buf is encrypted block, if not, data should be at offset
             byte[] patientBuf = (encrypted ? new byte[TotalByteCount(dobj)] : buf); // if encrypted, create buffer to encrypt
             PatientDataElementTdrMapper.ToBinary(dobj.Patient, ref patientBuf, patientOffset, encrypted);
+            if (encrypted)
+            {
+                System.Buffer.BlockCopy(patientBuf, 0, buf, ofst, PatientDataElementTdrMapper.ByteCount(dobj));
+            }
         }
 
         /// <summary>

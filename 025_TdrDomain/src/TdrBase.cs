@@ -12,6 +12,15 @@ namespace TdrDomain
         public const string TdrTitleXidCode = "XID Code";
 
         /// <summary>
+        /// Byte widths of the fixed-size fields.
+        /// </summary>
+        public const int ByteCountUint16 = 2;
+        public const int ByteCountUint32 = 4;
+        protected const int FieldByteCountByte = 1;
+        protected const int FieldByteCountUshort = ByteCountUint16;
+        protected const int FieldByteCountUint = ByteCountUint32;
+
+        /// <summary>
         /// Returns the offset before advancing it, so each field is read or written at the current
         /// position and the cursor moves past it; e.g. val 20, increment 2 returns 20 and leaves
         /// val 22.

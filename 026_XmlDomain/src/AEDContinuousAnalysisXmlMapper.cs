@@ -77,8 +77,8 @@ namespace XmlDomain
             {
                 dobj.Header = StandardHeaderXmlMapper.FromXml(
                     xml.Element(StandardHeaderXmlMapper.XNameStandardHeader), mediaInfo);
-                // The record id is fixed at 29 on read and is not taken from the XML.
-                dobj.Header.RecordId = 29;
+                // The record id is fixed on read and is not taken from the XML.
+                dobj.Header.RecordId = RecordId.AEDContinuousAnalysis;
                 // Byte.Parse throws on a value that is not a number from 0 to 255, and the catch
                 // below then records the error.
                 dobj.Header.RecordVersion = Byte.Parse(GetAttr(xml, "TdrRecVer", "1"));

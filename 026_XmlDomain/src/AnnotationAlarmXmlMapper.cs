@@ -118,7 +118,7 @@ namespace XmlDomain
 
         private static void FromXmlV4Plus(XElement xml, Domain.AnnotationAlarm dobj)
         {
-            dobj.Header.RecordId = (ushort) Domain.SimpleTdr_RecordIds.AnnotationAlarm;
+            dobj.Header.RecordId = (ushort) RecordId.AnnotationAlarm;
             // Defaults to version 2 when the attribute was not written, unlike the trace
             // configuration default of 1.
             dobj.Header.RecordVersion = (ushort)byte.Parse(GetAttr(xml, "TdrRecVer", "2"));

@@ -101,7 +101,7 @@ namespace XmlDomain
 					if( TdrProperties.OptionalXml )
 					{
 						xml.Add( new XElement( XNameDeviceEventCode, dobj.DeviceEventCode ) );
-						xml.Add( ValidXmlBool( XNameTreatmentSummary, dobj.TreatmentSummary ) );
+						xml.Add( ValidXmlBool( XNameTreatmentSummary, dobj.TreatmentSummary, false ) );
 					}
 					// Only Payload1 survives as the cable id; the other payloads are dropped for
 					// cable change events.
@@ -127,7 +127,7 @@ namespace XmlDomain
 					if( TdrProperties.OptionalXml )
 					{
 						xml.Add( new XElement( XNameDeviceEventCode, dobj.DeviceEventCode ) );
-						xml.Add( ValidXmlBool( XNameTreatmentSummary, dobj.TreatmentSummary ) );
+						xml.Add( ValidXmlBool( XNameTreatmentSummary, dobj.TreatmentSummary, false ) );
 					}
 					// The four payloads go into one element separated by spaces, for example "5 0
 					// 12 0", which FromXmlV4Plus splits back in the same order.
@@ -179,7 +179,7 @@ namespace XmlDomain
             dobj.Header = StandardHeaderXmlMapper.FromXml(xml.Element(StandardHeaderXmlMapper.XNameStandardHeader), mediaInfo);
             // Version 4 XML carries no RecordId, so it is fixed here; it has to be set before
             // anything that checks the event name.
-            dobj.Header.RecordId = (ushort)RecordType.AnnotationEvent; // Must set this so IsEventNameLegal works
+            dobj.Header.RecordId = (ushort)RecordId.AnnotationEvent; // Must set this so IsEventNameLegal works
             // Defaults to 1 when TdrRecVer is absent, which happens when OptionalXml was off at
             // write time; a value above 255 throws in Byte.Parse.
             dobj.Header.RecordVersion = (UInt16)Byte.Parse( GetAttr( xml, "TdrRecVer", ( (ushort)1 ).ToString() ) );

@@ -63,7 +63,7 @@ namespace XmlDomain
 			dobj.Header = StandardHeaderXmlMapper.FromXml(xml.Element(StandardHeaderXmlMapper.XNameStandardHeader), mediaInfo);
 			// The record id is fixed for this record type. Only the version comes from the XML,
 			// defaulting to 1.
-			dobj.Header.RecordId = (ushort)RecordTypeEnum.CaseListIndex_0009;
+			dobj.Header.RecordId = (ushort)RecordId.CaseListIndex;
 			dobj.Header.RecordVersion = (ushort)byte.Parse(GetAttr(xml, "TdrRecVer", recordVersion.ToString()));
 
 			// CaseListIndex

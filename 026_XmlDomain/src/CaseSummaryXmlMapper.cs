@@ -126,7 +126,7 @@ namespace XmlDomain
 		private static void FromXmlV4Plus ( XElement xml, IMediaInfo mediaInfo, CaseSummary dobj )
 		{
 			dobj.Header						= StandardHeaderXmlMapper.FromXml( xml.Element ( StandardHeaderXmlMapper.XNameStandardHeader ), mediaInfo );
-			dobj.Header.RecordId			= (ushort) CaseSummary.RecordType;
+			dobj.Header.RecordId			= (ushort) RecordId.CaseSummary;
 			// The default record version is 4 here, while the other mappers default to 1.
 			dobj.Header.RecordVersion		= (ushort) byte.Parse ( GetAttr ( xml, "TdrRecVer", "4" ) );
 

@@ -218,7 +218,7 @@ namespace XmlDomain
 			var recordVersion = (ushort)1;
 			dobj.Header = StandardHeaderXmlMapper.FromXml(xml.Element(StandardHeaderXmlMapper.XNameStandardHeader), mediaInfo);
 			// The record id is fixed for this record type and is not read from the XML.
-			dobj.Header.RecordId = (ushort)RecordTypeEnum.ContWave_009B;
+			dobj.Header.RecordId = (ushort)RecordId.ContinuousWaveform;
 			// TdrRecVer defaults to 1. It is parsed as a byte, so it must be 0 to 255.
 			dobj.Header.RecordVersion = (ushort)byte.Parse(GetAttr(xml, "TdrRecVer", recordVersion.ToString()));
 

@@ -16,6 +16,14 @@ namespace XmlDomain
         public const string XNameTempDataSrc = "TempDataSrc";
         public const string XNameRawDataSrc = "RawDataSrc";
 
+        /// <summary>
+        /// An empty DataSrc wrapper, for channels that carry no source value.
+        /// </summary>
+        public static XElement ToXml()
+        {
+            return ToXml(null, 0);
+        }
+
         public static XElement ToXml(XName dataSrcName, Int16 dataSrc)
         {
             XElement xDataSrc = new XElement(DataSourceXml.XNameDataSrc);

@@ -154,7 +154,7 @@ namespace XmlDomain
         private static void FromXmlV4Plus(XElement xml, IMediaInfo mediaInfo, DefibFireEvent dobj)
         {
             dobj.Header = StandardHeaderXmlMapper.FromXml(xml.Element(StandardHeaderXmlMapper.XNameStandardHeader), mediaInfo);
-            dobj.Header.RecordId = (byte)Type.RecordType.DefibFireEventType;
+            dobj.Header.RecordId = RecordId.DefibFireEvent;
             // Unlike the other mappers, a missing TdrRecVer defaults to record version 2 here.
             dobj.Header.RecordVersion = byte.Parse(GetAttr(xml, "TdrRecVer", "2"));
             dobj.XidCode = UInt32.Parse(GetValue(xml, "XidCode", "0"), System.Globalization.NumberStyles.HexNumber);

@@ -266,19 +266,19 @@ namespace XmlDomain
             int setting = 0;
             switch ((Ecg12Lead.NotchEnum)notchSetting)
             {
-                case Ecg12Lead.NotchEnum.Notch60hz:
+                case Ecg12Lead.NotchEnum.Notch60Hz:
                     setting = (int)NotchSetting60Hz;
                     break;
-                case Ecg12Lead.NotchEnum.Notch50hz:
+                case Ecg12Lead.NotchEnum.Notch50Hz:
                     setting = (int)NotchSetting50Hz;
                     break;
-                case Ecg12Lead.NotchEnum.Notch60:
+                case Ecg12Lead.NotchEnum.Notch60HzAlt:
                     setting = (int)NotchSetting60Hz;
                     break;
-                case Ecg12Lead.NotchEnum.Notch50:
+                case Ecg12Lead.NotchEnum.Notch50HzAlt:
                     setting = (int)NotchSetting50Hz;
                     break;
-                case Ecg12Lead.NotchEnum.NotchOff:
+                case Ecg12Lead.NotchEnum.Off:
                     setting = (int)NotchSettingOff;
                     break;
                 default:
@@ -325,7 +325,7 @@ namespace XmlDomain
                 XElement packedLeadDataElem = xml.Element(XNamePackedLeadData);
                 dobj.Header = StandardHeaderXmlMapper.FromXml(xml.Element(StandardHeaderXmlMapper.XNameStandardHeader), mediaInfo);
                 // The record id is fixed here instead of being taken from the file.
-                dobj.Header.RecordId = (ushort)TdrRecordId.Ecg12Lead; // RecordId = 6
+                dobj.Header.RecordId = (ushort)RecordId.Ecg12Lead; // RecordId = 6
                 // Records without a TdrRecVer attribute default to version 11. The value has to
                 // fit in a byte.
                 dobj.Header.RecordVersion = (ushort)byte.Parse(GetAttr(xml, "TdrRecVer", "11"));
@@ -490,28 +490,28 @@ namespace XmlDomain
         {
             // Enum.Parse accepts either a member name or a number. Text that matches neither
             // throws, which fails the whole v4 read through its catch.
-            Ecg12Lead.NotchEnum notchEn = (Ecg12Lead.NotchEnum)Enum.Parse(Ecg12Lead.NotchEnum.NotchOff.GetType(), notchString);
+            Ecg12Lead.NotchEnum notchEn = (Ecg12Lead.NotchEnum)Enum.Parse(Ecg12Lead.NotchEnum.Off.GetType(), notchString);
             byte retCode = 0;
             switch (notchEn)
             {
-                case Ecg12Lead.NotchEnum.NotchOff:
-                    retCode = (byte)Ecg12Lead.NotchEnum.NotchOff;
+                case Ecg12Lead.NotchEnum.Off:
+                    retCode = (byte)Ecg12Lead.NotchEnum.Off;
                     break;
-                case Ecg12Lead.NotchEnum.Notch60hz:
-                    retCode = (byte)Ecg12Lead.NotchEnum.Notch60hz;
+                case Ecg12Lead.NotchEnum.Notch60Hz:
+                    retCode = (byte)Ecg12Lead.NotchEnum.Notch60Hz;
                     break;
-                case Ecg12Lead.NotchEnum.Notch50hz:
-                    retCode = (byte)Ecg12Lead.NotchEnum.Notch50hz;
+                case Ecg12Lead.NotchEnum.Notch50Hz:
+                    retCode = (byte)Ecg12Lead.NotchEnum.Notch50Hz;
                     break;
                 // Support legacy range of setting values:
-                case Ecg12Lead.NotchEnum.Notch60:
-                    retCode = (byte)Ecg12Lead.NotchEnum.Notch60hz;
+                case Ecg12Lead.NotchEnum.Notch60HzAlt:
+                    retCode = (byte)Ecg12Lead.NotchEnum.Notch60Hz;
                     break;
-                case Ecg12Lead.NotchEnum.Notch50:
-                    retCode = (byte)Ecg12Lead.NotchEnum.Notch50hz;
+                case Ecg12Lead.NotchEnum.Notch50HzAlt:
+                    retCode = (byte)Ecg12Lead.NotchEnum.Notch50Hz;
                     break;
                 default:
-                    retCode = (byte)Ecg12Lead.NotchEnum.NotchOff;
+                    retCode = (byte)Ecg12Lead.NotchEnum.Off;
                     break;
             }
             return retCode;

@@ -74,7 +74,7 @@ namespace XmlDomain
 		private static void FromXmlV4Plus( XElement xml, IMediaInfo mediaInfo, FRAM dobj )
 		{
 		dobj.Header						= StandardHeaderXmlMapper.FromXml( xml.Element ( StandardHeaderXmlMapper.XNameStandardHeader ), mediaInfo );
-        dobj.Header.RecordId            = (ushort)DomainDataRecord.RecordTypeDescriptor.FramRecord;
+        dobj.Header.RecordId            = (ushort)RecordId.FRAM;
 		dobj.Header.RecordVersion		= (ushort) byte.Parse ( GetAttr ( xml, "TdrRecVer", "1" ) );
 		
 		// The v4 reader goes through the Get*Value helpers with mediaInfo. The v3 reader uses

@@ -68,7 +68,7 @@ namespace XmlDomain
             dobj.Header = StandardHeaderXmlMapper.FromXml(xml.Element(StandardHeaderXmlMapper.XNameStandardHeader), mediaInfo);
             // v4 does not store RecordId, so it is set to the LogFull type. RecordVersion defaults
             // to 1.
-            dobj.Header.RecordId = (byte)Type.RecordType.LogFullType;
+            dobj.Header.RecordId = RecordId.LogFull;
             dobj.Header.RecordVersion = byte.Parse(GetAttr(xml, "TdrRecVer", "1"));
         }
 

@@ -185,7 +185,7 @@ namespace XmlDomain
         {
             dobj.Header = StandardHeaderXmlMapper.FromXml(xml.Element(StandardHeaderXmlMapper.XNameStandardHeader), mediaInfo);
             // v4 files carry no RecordId, so it is forced to the NoBreath record type here.
-            dobj.Header.RecordId = (byte)Type.RecordType.NoBreathDataType;
+            dobj.Header.RecordId = RecordId.NoBreath;
             // Missing TdrRecVer means record version 1.
             dobj.Header.RecordVersion = byte.Parse(GetAttr(xml, "TdrRecVer", "1"));
             dobj.XidCode = UInt32.Parse(GetValue(xml, "XidCode", "0"), System.Globalization.NumberStyles.HexNumber);

@@ -110,9 +110,9 @@ namespace XmlDomain
                 xPatient.Add(new XElement(PatientDataElementXmlMapper.XNameGender, xGender));
 
                 // PatMode
-                int xPatMode = (dobj.PatientMode == PatientDataElement.PatientModeEnum.eModePediatric)
+                int xPatMode = (dobj.PatientMode == PatientDataElement.PatientModeEnum.Pediatric)
                                     ? PatientDataElementXmlMapper.ModePediatric
-                                    : (dobj.PatientMode == PatientDataElement.PatientModeEnum.eModeNeonate)
+                                    : (dobj.PatientMode == PatientDataElement.PatientModeEnum.Neonate)
                                           ? PatientDataElementXmlMapper.ModeNeonate
                                           : PatientDataElementXmlMapper.ModeAdult;
                 xPatient.Add(new XElement(PatientDataElementXmlMapper.XNamePatMode, xPatMode));
@@ -176,19 +176,19 @@ namespace XmlDomain
             switch (xPatMode)
             {
                 case (PatientDataElementXmlMapper.ModeAdult):
-                    dobj.PatientMode = PatientDataElement.PatientModeEnum.eModeAdult;
+                    dobj.PatientMode = PatientDataElement.PatientModeEnum.Adult;
                     break;
 
                 case (PatientDataElementXmlMapper.ModePediatric):
-                    dobj.PatientMode = PatientDataElement.PatientModeEnum.eModePediatric;
+                    dobj.PatientMode = PatientDataElement.PatientModeEnum.Pediatric;
                     break;
 
                 case (PatientDataElementXmlMapper.ModeNeonate):
-                    dobj.PatientMode = PatientDataElement.PatientModeEnum.eModeNeonate;
+                    dobj.PatientMode = PatientDataElement.PatientModeEnum.Neonate;
                     break;
 
                 default:
-                    dobj.PatientMode = PatientDataElement.PatientModeEnum.eModeUnknown;
+                    dobj.PatientMode = PatientDataElement.PatientModeEnum.Unknown;
                     break;
             }
         }
@@ -197,26 +197,26 @@ namespace XmlDomain
         {
             // TryParse overwrites this initial value with 0 on failure, so unparsable text becomes
             // 0 and the default case of GenderFromXml(int) maps it to Unknown.
-            int xmlGender = (int)PatientDataElement.PatientGenderEnum.Unknown;
+            int xmlGender = (int)PatientDataElement.GenderUnknown;
             int.TryParse(genderString, out xmlGender);
             return PatientDataElementXmlMapper.GenderFromXml(xmlGender);
         }
 
         public static ushort GenderFromXml(int xmlGender)
         {            
-            ushort gender = (ushort)PatientDataElement.PatientGenderEnum.Unknown;
+            ushort gender = (ushort)PatientDataElement.GenderUnknown;
             switch (xmlGender)
             {
                 case (PatientDataElementXmlMapper.GenderFemale):
-                    gender = (ushort)PatientDataElement.PatientGenderEnum.Female;
+                    gender = (ushort)PatientDataElement.GenderFemale;
                     break;
 
                 case (PatientDataElementXmlMapper.GenderMale):
-                    gender = (ushort)PatientDataElement.PatientGenderEnum.Male;
+                    gender = (ushort)PatientDataElement.GenderMale;
                     break;
 
                 default:
-                    gender = (ushort)PatientDataElement.PatientGenderEnum.Unknown;
+                    gender = (ushort)PatientDataElement.GenderUnknown;
                     break;
             }
             return gender;

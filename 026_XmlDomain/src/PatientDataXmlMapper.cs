@@ -60,7 +60,7 @@ namespace XmlDomain
     {
       dobj.Header = StandardHeaderXmlMapper.FromXml(xml.Element(StandardHeaderXmlMapper.XNameStandardHeader), mediaInfo);
       // In v4 the record id is not stored in the file, so it is always set from the record type.
-      dobj.Header.RecordId = (ushort)DomainSpec.DataTypes.PatientInfoData;
+      dobj.Header.RecordId = (ushort)RecordId.PatientData;
       // When the TdrRecVer attribute is missing, the version defaults to 3.
       dobj.Header.RecordVersion = byte.Parse(GetAttr(xml, "TdrRecVer", "3"));
       dobj.Patient = PatientDataElementXmlMapper.FromXml(xml.Element(XNamePatientData_v3), dobj);

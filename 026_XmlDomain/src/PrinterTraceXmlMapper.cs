@@ -115,7 +115,7 @@ namespace XmlDomain
         static void FromXmlV4Plus(XElement xml, IMediaInfo mediaInfo, PrinterTrace dobj)
         {
             dobj.Header = StandardHeaderXmlMapper.FromXml(xml.Element(StandardHeaderXmlMapper.XNameStandardHeader), mediaInfo);
-            dobj.Header.RecordId = (ushort)RecordType.PrinterTrace; // Must set this so IsEventNameLegal works
+            dobj.Header.RecordId = (ushort)RecordId.PrinterTrace; // Must set this so IsEventNameLegal works
             // Defaults to 1 when TdrRecVer is absent; it is written only when OptionalXml is on.
             dobj.Header.RecordVersion = (UInt16)Byte.Parse( GetAttr( xml, "TdrRecVer", ( (ushort)1 ).ToString() ) );
 

@@ -72,7 +72,7 @@ namespace XmlDomain
     private static void FromXmlV4Plus(XElement xml, IMediaInfo mediaInfo, SelfTestFailure dobj)
     {
       dobj.Header = StandardHeaderXmlMapper.FromXml(xml.Element(StandardHeaderXmlMapper.XNameStandardHeader), mediaInfo);
-      dobj.Header.RecordId = (ushort)DomainSpec.DataTypes.SelfTestFailure;
+      dobj.Header.RecordId = (ushort)RecordId.SelfTestFailure;
       dobj.Header.RecordVersion = byte.Parse(GetAttr(xml, "TdrRecVer", "1"));
       dobj.DeviceCount = ushort.Parse(GetValue(xml, XNameDeviceCount, "0"));
 

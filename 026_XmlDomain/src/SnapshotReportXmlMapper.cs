@@ -101,16 +101,16 @@ namespace XmlDomain
 
                 if (TdrProperties.OptionalXml)
                 {
-                    // The label is written only for user snapshots, and the header data only for
-                    // shock and fibrillation snapshots. The reader falls back to "" and "0 0 0"
+                    // The label is written only for treatment snapshots, and the header data only for
+                    // defib and pacer snapshots. The reader falls back to "" and "0 0 0"
                     // when either is absent.
-                    if (dobj.SnapshotTypeAsEnum == SnapshotReport.SnapshotTypeEnum.User)
+                    if (dobj.SnapshotTypeAsEnum == SnapshotReport.SnapshotTypeEnum.Treatment)
                     {
                         xml.Add(ValidXmlString(XNameSnapshotString, dobj.SnapshotString));
                     }
 
-                    if (dobj.SnapshotTypeAsEnum == SnapshotReport.SnapshotTypeEnum.Shock ||
-                        dobj.SnapshotTypeAsEnum == SnapshotReport.SnapshotTypeEnum.Fibrillation)
+                    if (dobj.SnapshotTypeAsEnum == SnapshotReport.SnapshotTypeEnum.Defib ||
+                        dobj.SnapshotTypeAsEnum == SnapshotReport.SnapshotTypeEnum.Pacer)
                     {
                         // Written as a single space-separated string; FromXmlV4Plus splits on ' '
                         // to recover HeaderData1, HeaderData2 and HeaderData3 in that order.
@@ -206,7 +206,7 @@ namespace XmlDomain
             dobj.Header = StandardHeaderXmlMapper.FromXml(xml.Element(StandardHeaderXmlMapper.XNameStandardHeader), mediaInfo);
             // The version 4 layout never stores a record id, so it is always set to the snapshot
             // record type here.
-            dobj.Header.RecordId = (ushort)Domain.RecordType.Snapshot;
+            dobj.Header.RecordId = (ushort)RecordId.SnapshotReport;
             // A missing "TdrRecVer" attribute is read as record version 11, because ToXml writes
             // that attribute only when OptionalXml is set.
             dobj.Header.RecordVersion = byte.Parse(GetAttr(xml, "TdrRecVer", (11).ToString()));
@@ -217,24 +217,24 @@ namespace XmlDomain
             dobj.SnapshotType = byte.Parse(GetValue(xml, XNameSnapshotType, "0"));
 
             int patientMode = int.Parse(GetValue(xml, XNamePatientMode, "0"));
-            // Any patient mode value other than Adult, Pediatric or Neonatal is stored as NotSet
+            // Any patient mode value other than Adult, Pediatric or Neonatal is stored as Unknown
             // rather than passed through.
             switch (patientMode)
             {
-                case (int)Domain.SnapshotReport.PatientModeEnum.Adult:
-                    dobj.PatientMode = (byte)Domain.SnapshotReport.PatientModeEnum.Adult;
+                case (int)PatientDataElement.PatientModeEnum.Adult:
+                    dobj.PatientMode = (byte)PatientDataElement.PatientModeEnum.Adult;
                     break;
 
-                case (int)Domain.SnapshotReport.PatientModeEnum.Pediatric:
-                    dobj.PatientMode = (byte)Domain.SnapshotReport.PatientModeEnum.Pediatric;
+                case (int)PatientDataElement.PatientModeEnum.Pediatric:
+                    dobj.PatientMode = (byte)PatientDataElement.PatientModeEnum.Pediatric;
                     break;
 
-                case (int)Domain.SnapshotReport.PatientModeEnum.Neonatal:
-                    dobj.PatientMode = (byte)Domain.SnapshotReport.PatientModeEnum.Neonatal;
+                case (int)PatientDataElement.PatientModeEnum.Neonate:
+                    dobj.PatientMode = (byte)PatientDataElement.PatientModeEnum.Neonate;
                     break;
 
                 default:
-                    dobj.PatientMode = (byte)Domain.SnapshotReport.PatientModeEnum.NotSet;
+                    dobj.PatientMode = (byte)PatientDataElement.PatientModeEnum.Unknown;
                     break;
             }
 

@@ -78,7 +78,7 @@ namespace XmlDomain
         private static void FromXmlV4Plus(XElement xml, IMediaInfo mediaInfo, TraceConfiguration dobj)
         {
             dobj.Header = StandardHeaderXmlMapper.FromXml(xml.Element(StandardHeaderXmlMapper.XNameStandardHeader), mediaInfo);
-            dobj.Header.RecordId = (ushort)Domain.SimpleTdr_RecordIds.TraceConfiguration;
+            dobj.Header.RecordId = (ushort)RecordId.TraceConfiguration;
             // byte.Parse caps the version at 255 before widening; a larger value throws.
             dobj.Header.RecordVersion = (ushort)byte.Parse(GetAttr(xml, "TdrRecVer", "1"));
             dobj.TraceConfigurationData = new System.Collections.Generic.Dictionary<ushort, TraceConfigurationData>();

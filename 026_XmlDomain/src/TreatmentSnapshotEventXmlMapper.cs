@@ -142,7 +142,7 @@ namespace XmlDomain
 		{
             dobj.Header                     = StandardHeaderXmlMapper.FromXml(xml.Element(StandardHeaderXmlMapper.XNameStandardHeader), mediaInfo);
             // RecordId is not stored in the v4 XML, so it is set from the record type.
-            dobj.Header.RecordId            = (ushort) DomainDataRecord.RecordTypeDescriptor.TreatmentSnapshotEvent;
+            dobj.Header.RecordId            = (ushort) RecordId.TreatmentSnapshotEvent;
 			dobj.Header.RecordVersion		= (ushort) byte.Parse ( GetAttr ( xml, "TdrRecVer", "1" ) );
 
             // XidCode is hex, but DeviceEventCode on the next line is parsed as decimal. In the v3

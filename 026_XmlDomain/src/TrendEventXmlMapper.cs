@@ -132,7 +132,7 @@ namespace XmlDomain
 		static void FromXmlV4Plus(XElement xml, IMediaInfo mediaInfo, TrendEvent dobj)
 		{
             dobj.Header = StandardHeaderXmlMapper.FromXml(xml.Element(StandardHeaderXmlMapper.XNameStandardHeader), mediaInfo);
-            dobj.Header.RecordId = (ushort)(RecordType.TrendEvent); // Must set this so IsEventNameLegal works
+            dobj.Header.RecordId = (ushort)(RecordId.TrendEvent); // Must set this so IsEventNameLegal works
             // Defaults to 7 when TdrRecVer is absent, unlike the other mappers, which default to
             // 1.
             dobj.Header.RecordVersion = (UInt16)Byte.Parse( GetAttr( xml, "TdrRecVer", ( (ushort)7 ).ToString() ) );

@@ -118,7 +118,7 @@ namespace XmlDomain
             byte[] dataBytes = new byte[2 * dataSamples.Length];
             for (int sampleIndex = 0; sampleIndex < dataSamples.Length; sampleIndex++ )
             {
-                ConversionUtil.GetBytes(dataSamples[sampleIndex], dataBytes, 2 * sampleIndex);
+                Buffer.BlockCopy(ConversionUtil.GetBytes(dataSamples[sampleIndex]), 0, dataBytes, 2 * sampleIndex, 2);
             }
 
             return dataBytes;

@@ -138,40 +138,30 @@ namespace XmlDomain
             {
                 switch (dobj.DataChannelUnitType)
                 {
-                    // ECG, plain Resp, pO2 and unlisted types all get the parameterless DataSrc.
-                    // Only IBP and Resp_Impedance carry a converted source value.
-                    case DataChannelUnitType.ECG_I_12:
-                    case DataChannelUnitType.ECG_II:
-                    case DataChannelUnitType.ECG_III:
-                    case DataChannelUnitType.ECG_AVR_12:
-                    case DataChannelUnitType.ECG_AVL_12:
-                    case DataChannelUnitType.ECG_AVF_12:
-                    case DataChannelUnitType.ECG_V1_12_5:
-                    case DataChannelUnitType.ECG_V2_12_5:
-                    case DataChannelUnitType.ECG_V3_12_5:
-                    case DataChannelUnitType.ECG_V4_12_5:
-                    case DataChannelUnitType.ECG_V5_12_5:
-                    case DataChannelUnitType.ECG_V6_12_5:
-                    case DataChannelUnitType.ECG_V7:
-                    case DataChannelUnitType.ECG_V8:
-                    case DataChannelUnitType.ECG_V9:
-                    case DataChannelUnitType.Unknown_Ecg:
+                    // ECG and unlisted types all get the parameterless DataSrc.
+                    // Only IBP and impedance respiration carry a converted source value.
+                    case DataChannelUnitType.IdLeadI:
+                    case DataChannelUnitType.IdLeadII:
+                    case DataChannelUnitType.IdLeadIII:
+                    case DataChannelUnitType.IdAvr:
+                    case DataChannelUnitType.IdAvl:
+                    case DataChannelUnitType.IdAvf:
+                    case DataChannelUnitType.IdLeadV1:
+                    case DataChannelUnitType.IdLeadV2:
+                    case DataChannelUnitType.IdLeadV3:
+                    case DataChannelUnitType.IdLeadV4:
+                    case DataChannelUnitType.IdLeadV5:
+                    case DataChannelUnitType.IdLeadV6:
                         result = DataSourceXml.ToXml();
                         break;
-                    case DataChannelUnitType.IBP_Art:
-                    case DataChannelUnitType.IBP_CVP:
-                    case DataChannelUnitType.IBP_PAP:
+                    case DataChannelUnitType.IdIbp1:
+                    case DataChannelUnitType.IdIbp2:
+                    case DataChannelUnitType.IdIbp3:
                         // The IBP source label is converted to its IBP enum value before writing.
                         // FromXml stores the read value back as-is, with no reverse conversion.
                         result = DataSourceXml.ToXml(XName.Get(DataSourceXml.XNameIbpDataSrc), (short)SourceLabel.GetIbpEnum(dobj.SourceLabel));
                         break;
-                    case DataChannelUnitType.Resp:
-                        result = DataSourceXml.ToXml();
-                        break;
-                    case DataChannelUnitType.pO2:
-                        result = DataSourceXml.ToXml();
-                        break;
-                    case DataChannelUnitType.Resp_Impedance:
+                    case DataChannelUnitType.IdImpedanceRespiration:
                         result = DataSourceXml.ToXml(XName.Get(DataSourceXml.XNameRespDataSrc), (short)SourceLabel.GetRespEnum(dobj.SourceLabel));
                         break;
                     default:

@@ -1,0 +1,141 @@
+using System;
+using System.Linq;
+using System.Xml.Linq;
+using DataTransfer;
+using Domain;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using TdrDomain;
+using XmlDomain;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// DtoObjectFactory (001 DataTransfer): DTOs from bytes, XML and JSON records.
+    /// </summary>
+    [Collection("TdrProperties")]
+    public class DataTransferTests
+    {
+        public DataTransferTests()
+        {
+            TdrProperties.XmlFileVersion = 4;
+            TdrProperties.OptionalXml = true;
+            TdrProperties.KeepOriginalXml = false;
+        }
+
+        private static AnnotationEvent NewAnnotationEvent()
+        {
+            return new AnnotationEvent
+            {
+                Header = XmlDomainTests.Header(RecordId.AnnotationEvent),
+                XidCode = 0x101,
+                Payload1 = 5, Payload2 = 0, Payload3 = 12, Payload4 = 70000,
+            };
+        }
+
+        private static JObject ToJsonRecord(XElement xml)
+        {
+            return JObject.Parse(JsonConvert.SerializeXNode(xml));
+        }
+
+        [Fact]
+        public void GetDtoObject_FromBytes_BuildsTheDtoOfTheRecordId()
+        {
+            byte[] buf = DeviceConfigurationTdrMapper.ToBinary(XmlDomainTests.NewDeviceConfiguration());
+
+            DtoDataRecord dto = DtoObjectFactory.GetDtoObject(null, buf, 512);
+
+            var dcDto = Assert.IsType<DeviceConfigurationDto>(dto);
+            Assert.Equal("SN-4711", dcDto.DeviceConfiguration.DeviceSerialNumber);
+            Assert.Equal((short)-5, dcDto.DeviceConfiguration.TimeZone);
+            Assert.Equal(512, dto.FileOffset);
+            Assert.Equal(buf, dto.Binary);
+            Assert.Equal("SN-4711", dto.Xml.Element(DeviceConfigurationXmlMapper.XNameDeviceSerialNumber).Value);
+        }
+
+        [Fact]
+        public void GetDtoObject_FromBytesOfAnUnknownId_KeepsBytesAndReportsIt()
+        {
+            byte[] buf = DeviceConfigurationTdrMapper.ToBinary(XmlDomainTests.NewDeviceConfiguration());
+            Buffer.BlockCopy(ConversionUtil.GetBytes((ushort)200), 0, buf, 8, 2);
+
+            DtoDataRecord dto = DtoObjectFactory.GetDtoObject(null, buf, 0);
+
+            Assert.IsType<UnknownRecordDto>(dto);
+            Assert.Equal("Unknown Record ID 200", dto.DisplayName);
+            Assert.Equal(buf, dto.Binary);
+            Assert.True(dto.MediaRecord.HasExceptions);
+        }
+
+        [Fact]
+        public void GetDtoObject_FromXml_GivesDisplayAttributesAndPartition()
+        {
+            XElement xml = DeviceConfigurationXmlMapper.ToXml(XmlDomainTests.NewDeviceConfiguration(), new MediaRecordDto());
+
+            DtoDataRecord dto = DtoObjectFactory.GetDtoObject(null, xml, "Part1");
+
+            var dcDto = Assert.IsType<DeviceConfigurationDto>(dto);
+            Assert.Equal("Part1", dto.PartitionName);
+            Assert.Equal("SN-4711", dto.DisplayAttributes.Single(a => a.DislplayLabel == "Device Serial #").DislplayValue);
+            Assert.Equal("12 Hour", dto.DisplayAttributes.Single(a => a.DislplayLabel == "Time Format").DislplayValue);
+            Assert.Equal("Yes", dto.DisplayAttributes.Single(a => a.DislplayLabel == "CO2").DislplayValue);
+            Assert.Equal("SN-4711", DeviceConfigurationXmlMapper.FromXml(dto.Xml, new MediaRecordDto()).DeviceSerialNumber);
+            Assert.Equal(dcDto.DeviceConfiguration.DeviceSerialNumber, DeviceConfigurationTdrMapper.FromBinary(dto.Binary, 0).DeviceSerialNumber);
+        }
+
+        [Fact]
+        public void AnnotationEventDto_Csv_HasColumnsOnlyInTheLogPartitions()
+        {
+            XElement xml = AnnotationEventXmlMapper.ToXml(NewAnnotationEvent(), new MediaRecordDto());
+
+            DtoDataRecord maintenance = DtoObjectFactory.GetDtoObject(null, xml, "MaintenanceLog");
+            DtoDataRecord other = DtoObjectFactory.GetDtoObject(null, xml, "Other");
+
+            Assert.IsType<AnnotationEventDto>(maintenance);
+            Assert.StartsWith("TdrRecVer,DevDateTime,", maintenance.CsvHeader);
+            Assert.EndsWith(",257,,,,5,0,12,70000," + Environment.NewLine, maintenance.Csv);
+            Assert.StartsWith("2,", maintenance.Csv);
+            Assert.Equal("", other.CsvHeader);
+            Assert.Equal("", other.Csv);
+        }
+
+        [Fact]
+        public void GetDtoObject_FromJson_TheSixMappedTypesBecomeTheirDtos()
+        {
+            var media = new MediaRecordDto();
+            var records = new (XElement Xml, Type DtoType)[]
+            {
+                (DeviceConfigurationXmlMapper.ToXml(XmlDomainTests.NewDeviceConfiguration(), media), typeof(DeviceConfigurationDto)),
+                (NewCaseXmlMapper.ToXml(new NewCase { Header = XmlDomainTests.Header(RecordId.NewCase) }, media), typeof(NewCaseDto)),
+                (PatientDataXmlMapper.ToXml(new PatientData { Header = XmlDomainTests.Header(RecordId.PatientData) }, media), typeof(PatientDataDto)),
+                (AnnotationEventXmlMapper.ToXml(NewAnnotationEvent(), media), typeof(AnnotationEventDto)),
+                (TraceConfigurationXmlMapper.ToXml(new TraceConfiguration { Header = XmlDomainTests.Header(RecordId.TraceConfiguration) }, media), typeof(TraceConfigurationDto)),
+                (AEDXmlMapper.ToXml(new AED { Header = XmlDomainTests.Header(RecordId.AED) }, media), typeof(AEDDto)),
+            };
+
+            foreach (var record in records)
+            {
+                DtoDataRecord dto = DtoObjectFactory.GetDtoObject(null, ToJsonRecord(record.Xml), "Part1");
+                Assert.IsType(record.DtoType, dto);
+                Assert.Equal("Part1", dto.PartitionName);
+            }
+
+            var dc = (DeviceConfigurationDto)DtoObjectFactory.GetDtoObject(null, ToJsonRecord(records[0].Xml), "Part1");
+            Assert.Equal("SN-4711", dc.DeviceConfiguration.DeviceSerialNumber);
+            Assert.Equal((short)-5, dc.DeviceConfiguration.TimeZone);
+            var ae = (AnnotationEventDto)DtoObjectFactory.GetDtoObject(null, ToJsonRecord(records[3].Xml), "Part1");
+            Assert.Equal((uint)70000, ae.AnnotationEvent.Payload4);
+        }
+
+        [Fact]
+        public void GetDtoObject_FromJson_AnyOtherTypeIsUnknown()
+        {
+            XElement xml = SystemCountersXmlMapper.ToXml(new SystemCounters { Header = XmlDomainTests.Header(RecordId.SystemCounters) }, new MediaRecordDto());
+
+            DtoDataRecord dto = DtoObjectFactory.GetDtoObject(null, ToJsonRecord(xml), "Part1");
+
+            Assert.IsType<UnknownRecordDto>(dto);
+        }
+    }
+}
