@@ -11,7 +11,7 @@ namespace Telranor.Utilities
     /// </summary>
     public static class Conversion
     {
-        public static int StringToInt(string text, int defaultValue)
+        public static int StringToInt(this string text, int defaultValue = 0)
         {
             int value;
             return int.TryParse(text?.Trim(), NumberStyles.Integer, CultureInfo.InvariantCulture, out value) ? value : defaultValue;
@@ -23,7 +23,7 @@ namespace Telranor.Utilities
             return int.TryParse(text?.Trim(), NumberStyles.Integer, CultureInfo.InvariantCulture, out value) ? value : (int?)null;
         }
 
-        public static double StringToDouble(string text, double defaultValue)
+        public static double StringToDouble(this string text, double defaultValue)
         {
             double value;
             return double.TryParse(text?.Trim(), NumberStyles.Float, CultureInfo.CurrentCulture, out value) ? value : defaultValue;

@@ -19,6 +19,26 @@ namespace Telranor.Utilities
             return Path.Combine(GetProgramFilesDirectory(), GENERAL_DEVICES_DIRECTORY_NAME);
         }
 
+        public static string GetGDAppDataPath()
+        {
+            return GetGdAppDataDirectory();
+        }
+        /// <summary>
+        /// The program's messenger folder: e-Net\Messenger under the shared application-data folder.
+        /// </summary>
+        public static string GetMessengerPath()
+        {
+            return Path.Combine(GetGdAppDataDirectory(), "e-Net", "Messenger");
+        }
+        public static string GetAttachmentsPath()
+        {
+            return Path.Combine(GetMessengerPath(), "Attachments");
+        }
+        public static string GetDownloadsPath()
+        {
+            return Path.Combine(GetMessengerPath(), "Downloads");
+        }
+
         public static string GetAppDataDirectory()
         {
             return Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);

@@ -211,7 +211,7 @@ namespace RALBEREN.EvmeFen.SDK
                         Patient.Middle = parseResults.MiddleName;
                     }
                     // Genders other than male or female leave the patient undefined.
-                    if (Patient.Gender == GenderType.Undefined)
+                    if (Patient.Gender == GenderType.Unknown)
                     {
                         switch (parseResults.Gender)
                         {

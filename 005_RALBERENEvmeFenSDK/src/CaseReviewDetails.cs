@@ -153,8 +153,13 @@ public class CaseReviewDetails : ICaseReviewDetails
 		{
 			throw new ArgumentNullException("doc");
 		}
-		// Unlike FromXml, this assumes FieldData exists in the document.
+		// FieldData and CWFData are created when the document has none yet.
 		XElement vizRecord = doc.Element("FieldData");
+		if (vizRecord == null)
+		{
+			vizRecord = new XElement("FieldData");
+			doc.Add(vizRecord);
+		}
 		XElement gcsElement = vizRecord.Element("CWFData");
 		if (gcsElement == null)
 		{

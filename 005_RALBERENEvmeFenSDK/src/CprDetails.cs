@@ -447,7 +447,7 @@ namespace RALBEREN.EvmeFen.SDK
 			zolLoaded = true;
 			VerifyPath.File(zolFilePath, ERR_ZOLFILENOTFOUND);
 			// The file is unpacked into the temp folder, and only its info XML is used here.
-			var zol = new ZolParser(zolFilePath, WorkPath:_tempFolder);
+			var zol = new ZolParser(zolFilePath, tempFolder:_tempFolder);
 			FromXml(XElement.Parse(zol.Info));
 		}
 
@@ -458,7 +458,7 @@ namespace RALBEREN.EvmeFen.SDK
 		public void Save(string zolFilePath)
 		{
 			VerifyPath.File(zolFilePath, ERR_ZOLFILENOTFOUND);
-			var zol  = new ZolParser(zolFilePath, WorkPath:_tempFolder);
+			var zol  = new ZolParser(zolFilePath, tempFolder:_tempFolder);
 			// Save reads the file's current info XML, rewrites only the CPR section inside it, and
 			// assigns the whole document back, so unrelated sections of the info are preserved.
 			var info = XElement.Parse(zol.Info);
@@ -685,7 +685,7 @@ namespace RALBEREN.EvmeFen.SDK
 				                              {
 					                              DataOrigin = v.v.userEntered == DATAORIGIN_USERENTERED
 						                              ? DataOrigin.UserEntered
-						                              : DataOrigin.Calculated,
+						                              : DataOrigin.Detected,
 					                              Elapsed = TimeSpan.FromSeconds(v.v.v.v.seconds) +
 					                              TimeSpan.FromMilliseconds(v.v.v.milliseconds),
 					                              Valid = v.valid != 0

@@ -100,7 +100,7 @@ namespace RALBEREN.EvmeFen.SDK
             else
             {
                 // Any other extension is rejected before the output file is opened.
-                throw new ApplicationException(Resources.FileNotSupporetd + event_data);
+                throw new ApplicationException(Resources.FileNotSupported + event_data);
             }
 
 
@@ -122,7 +122,7 @@ namespace RALBEREN.EvmeFen.SDK
                 //
                 // Approximately the number of vitals
                 //
-                progress_step += vitals.Count(q => q.Type == RALBEREN.EvmeFen.Parser.VitalType.VitalTwl);
+                progress_step += vitals.Count(q => q.Type == RALBEREN.EvmeFen.Parser.VitalType.Twl);
             }
 
             if (ExportProgress != null)
@@ -224,7 +224,7 @@ namespace RALBEREN.EvmeFen.SDK
 
                     // Only twelve-lead vitals are written. The cast below depends on this filter,
                     // and the loop count matches the steps added to progress_step.
-                    foreach (var vital in vitals.Where(q => q.Type == RALBEREN.EvmeFen.Parser.VitalType.VitalTwl))
+                    foreach (var vital in vitals.Where(q => q.Type == RALBEREN.EvmeFen.Parser.VitalType.Twl))
                     {
                         writer.WriteStartElement("defib_twelveleadecg");
 

@@ -48,6 +48,25 @@ namespace RALBEREN.EvmeFen.SDK
     }
 
     /// <summary>
+    /// Starts the receipt of incident and/or patient data from a EvmeFen Realtime server: the
+    /// receiver writes each file into TempFolder, and ReceiveComplete moves it into directory.
+    /// Returns false if the listen fails.
+    /// </summary>
+    public bool ReceiveStart(int port, int baud, string directory)
+    {
+      this.destinationFolder = RALBEREN.EvmeFen.Utils.VerifyPath.Directory(directory, "directory");
+      this.receiveFolder = this.tempFolder;
+      // The native receiver is created by its ProgId.
+      this.receiver = (SolveRel.EvmeFen.Interop.SELDEZAReceiver.IReceiver)Microsoft.VisualBasic.Interaction.CreateObject("SELDEZAReceiver.Receiver");
+      var events = (SolveRel.EvmeFen.Interop.SELDEZAReceiver._IReceiverEvents_Event)this.receiver;
+      events.StatusUpdate += this.OnNewReceiveStatus;
+      events.Error += this.OnNewReceiveError;
+      events.FatalError += this.OnNewReceiveError;
+      events.ReceiveComplete += this.OnReceiveComplete;
+      return this.receiver.ReceiveFile(port, baud, this.receiveFolder) != 0;
+    }
+
+    /// <summary>
     /// Stops the receipt of incident and/or patient data from a EvmeFen Realtime server.
     /// </summary>
     public void ReceiveStop()

@@ -151,6 +151,17 @@ namespace RALBEREN.EvmeFen.SDK
 			}
 		}
 
+		/// <summary>
+		/// Writes a copy of this case file, its trailing record included, to destPath, which the
+		/// caller then opens with a parser of its own.
+		/// </summary>
+		public void SwitchDatabase( string destPath )
+		{
+			VerifyPath.ParentDirectory( destPath, "destPath" );
+
+			CopyOldEvmeFenFile( destPath );
+		}
+
 		public string Info
 		{
 			get

@@ -1,6 +1,7 @@
 namespace RALBEREN.EvmeFen.Parser
 {
     using System.Collections.Generic;
+    using System.Linq;
 
     public static class ConversionConstants
     {
@@ -17,32 +18,44 @@ namespace RALBEREN.EvmeFen.Parser
         }
 
         /// <summary>
-        /// Each sample is passed through unchanged; no unit is converted.
+        /// Converts ETCO2 samples from mmHg to kPa, multiplying by 0.13322; samples already in kPa
+        /// come back as they are, and samples that are not ETCO2 samples are dropped.
         /// </summary>
         public static IEnumerable<IDataSample> Etco2MmhgToKpa(this IEnumerable<IDataSample> samples)
         {
-            foreach (var sample in samples)
+            foreach (var sample in samples.OfType<DataSampleEtco2>())
             {
-                var s = sample;
-                yield return s;
+                yield return sample.Units != Co2Units.Kpa
+                    ? new DataSampleEtco2(sample.Second, sample.Millisecond, sample.Value * MmhgToKpa, sample.Valid, Co2Units.Kpa, sample.BreathDetected)
+                    : sample;
             }
         }
 
+        /// <summary>
+        /// Converts ETCO2 samples from kPa to mmHg, multiplying by 7.50062; samples already in mmHg
+        /// come back as they are.
+        /// </summary>
         public static IEnumerable<IDataSample> Etco2KpaToMmhg(this IEnumerable<IDataSample> samples)
         {
-            foreach (var sample in samples)
+            foreach (var sample in samples.OfType<DataSampleEtco2>())
             {
-                var s = sample;
-                yield return s;
+                yield return sample.Units != Co2Units.Mmhg
+                    ? new DataSampleEtco2(sample.Second, sample.Millisecond, sample.Value * 7.50062, sample.Valid, Co2Units.Mmhg, sample.BreathDetected)
+                    : sample;
             }
         }
 
+        /// <summary>
+        /// Converts ETCO2 samples in mmHg to percent, multiplying by 0.13322; samples in other units
+        /// come back as they are.
+        /// </summary>
         public static IEnumerable<IDataSample> Etco2MmhgToPercent(this IEnumerable<IDataSample> samples)
         {
-            foreach (var sample in samples)
+            foreach (var sample in samples.OfType<DataSampleEtco2>())
             {
-                var s = sample;
-                yield return s;
+                yield return sample.Units == Co2Units.Mmhg
+                    ? new DataSampleEtco2(sample.Second, sample.Millisecond, sample.Value * MmhgToKpa, sample.Valid, Co2Units.Percent, sample.BreathDetected)
+                    : sample;
             }
         }
     }

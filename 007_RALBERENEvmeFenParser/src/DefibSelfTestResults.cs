@@ -194,11 +194,11 @@ namespace RALBEREN.EvmeFen.Parser
                 ElectrodeStates state = _record.ElectrodeState;
                 // The electrode condition is reported only when the state is OK, so a bad state
                 // hides any condition fault and the list never holds both.
-                if (state != ElectrodeStates.OK)
+                if (state != ElectrodeStates.Connected)
                     errors.Add(_record.ElectrodeStateLabel(state));
 
                 ElectrodeConditions condition = _record.ElectrodeCondition;
-                if ((state == ElectrodeStates.OK) && (condition != ElectrodeConditions.OK))
+                if ((state == ElectrodeStates.Connected) && (condition != ElectrodeConditions.Good))
                     errors.Add(_record.ElectrodeConditionLabel(condition));
 
                 return errors;

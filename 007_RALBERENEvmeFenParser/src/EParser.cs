@@ -4,11 +4,8 @@ using System.IO;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Xml.XPath;
-using RALBEREN.EvmeFen.Parser.Exception;
 using RALBEREN.EvmeFen.Resource;
 using RALBEREN.EvmeFen.Utils;
-using RALBEREN.EvmeFen.Utilities;
-using RALBEREN.EvmeFen.Utilities.Aud;
 
 namespace RALBEREN.EvmeFen.Parser
 {

@@ -105,7 +105,7 @@ namespace RALBEREN.EvmeFen.Parser
 
             // An Off setting also omits the range. Otherwise the low and high limits are inserted
             // after the enable state.
-            return Enable == AlarmEnable.Off
+            return Enable == AlarmEnable.Disabled
                 ? string.Format(RsManager.EventAlarmSettingsNoRange, channelName ?? EnumUtils.Description(Alarm),
                     EnumUtils.Description(Enable))
                 : string.Format(RsManager.EventAlarmSettingsWithRange, channelName ?? EnumUtils.Description(Alarm),

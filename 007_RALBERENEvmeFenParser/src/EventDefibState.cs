@@ -1,5 +1,4 @@
 using System.Runtime.InteropServices;
-using RALBEREN.EvmeFen.Parser.Exception;
 using RALBEREN.EvmeFen.Utils;
 
 using RsManager = RALBEREN.EvmeFen.Resource.Resources;

@@ -1,5 +1,4 @@
 using System.Runtime.InteropServices;
-using RALBEREN.EvmeFen.Parser.Exception;
 using RALBEREN.EvmeFen.Utils;
 
 using RsManager = RALBEREN.EvmeFen.Resource.Resources;
@@ -67,7 +66,7 @@ namespace RALBEREN.EvmeFen.Parser
             {
                 case ElectrodePlatform.XSeries:
                     //short or TCON, covered in XSeries
-                    electrodeDescription = Impedance == PatientImpedance.IndeterminedLowImpedance ? RsManager.ShortOrTestConnector : EnumUtils.Description(Impedance);
+                    electrodeDescription = Impedance == PatientImpedance.Short ? RsManager.ShortOrTestConnector : EnumUtils.Description(Impedance);
                     break;
                 case ElectrodePlatform.RSeries:
                 case ElectrodePlatform.AedPlus:

@@ -1,5 +1,4 @@
 using System.Runtime.InteropServices;
-using RALBEREN.EvmeFen.Parser.Interface;
 using RALBEREN.EvmeFen.Utils;
 
 namespace RALBEREN.EvmeFen.Parser

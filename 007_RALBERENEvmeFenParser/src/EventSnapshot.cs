@@ -1,5 +1,4 @@
 using System.Runtime.InteropServices;
-using RALBEREN.EvmeFen.Parser.Interface;
 using RALBEREN.EvmeFen.Resource;
 using RALBEREN.EvmeFen.Utils;
 

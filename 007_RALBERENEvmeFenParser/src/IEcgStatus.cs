@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
 
-using RALBEREN.EvmeFen.Interfaces;
 
 namespace RALBEREN.EvmeFen.Parser
 {

@@ -1,4 +1,3 @@
-using RALBEREN.EvmeFen.Interfaces;
 
 namespace RALBEREN.EvmeFen.Parser
 {

@@ -1,6 +1,5 @@
 using System;
 
-using RALBEREN.EvmeFen.Interfaces;
 
 namespace RALBEREN.EvmeFen.Parser
 {

@@ -99,5 +99,7 @@ namespace RALBEREN.EvmeFen.Parser
     /// Blood Pressure Port Three
     /// </summary>
     P3 = 17,
+
+    LACVP = 18,
   }
 }

@@ -137,5 +137,7 @@ namespace RALBEREN.EvmeFen.Parser
     /// Pacer Pad Antenna
     /// </summary>
     P3 = 25,
+
+    Standard12Lead = 26,
   }
 }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.InteropServices;
-using RALBEREN.EvmeFen.Utilities.Resources;
 
 namespace RALBEREN.EvmeFen.Parser
 {
@@ -10,6 +9,35 @@ namespace RALBEREN.EvmeFen.Parser
    [ComSourceInterfaces(typeof(IDefibParserEvents))]
    public class M2Parser : VersatileXParser
    {
+      // The M2 configuration's field names are in none of the files. Each holds its own name, as a
+      // hidden string is handed back undecoded, so no field of a real M2 recording matches.
+      private const string IdOfDataFileVersion = "IdOfDataFileVersion";
+      private const string IdOfDataFileRevision = "IdOfDataFileRevision";
+      private const string IdOfValidDataChannels = "IdOfValidDataChannels";
+      private const string IdOfSytemPeakRecordSize = "IdOfSytemPeakRecordSize";
+      private const string IdOfMinPriorToLastPeakRecordSize = "IdOfMinPriorToLastPeakRecordSize";
+      private const string IdOfUnitSerialNumber = "IdOfUnitSerialNumber";
+      private const string IdOfN5Size = "IdOfN5Size";
+      private const string IdOfHs3Size = "IdOfHs3Size";
+      private const string IdOfTwelveLSize = "IdOfTwelveLSize";
+      private const string IdOfFirmwareVersions = "IdOfFirmwareVersions";
+      private const string IdOfXSeriesChannelPostAnalysisEnableMap = "IdOfXSeriesChannelPostAnalysisEnableMap";
+      private const string SerialNumber = "SerialNumber";
+      private const string TripacCodeVersion = "TripacCodeVersion";
+      private const string AmcCodeVersion = "AmcCodeVersion";
+      private const string PracCodeVersion = "PracCodeVersion";
+      private const string Software = "Software";
+      private const string BoostCodeVersion = "BoostCodeVersion";
+      private const string VF2CodeVersion = "VF2CodeVersion";
+      private const string ControlApplicationBuildVersion = "ControlApplicationBuildVersion";
+      private const string BootApplicationBuildVersion = "BootApplicationBuildVersion";
+      private const string DefibInterfaceLibraryBuildVersion = "DefibInterfaceLibraryBuildVersion";
+      private const string Etco2ModuleFpgaVersion = "Etco2ModuleFpgaVersion";
+      private const string Etco2ModuleUco2Version = "Etco2ModuleUco2Version";
+      private const string Etco2ModuleUco3Version = "Etco2ModuleUco3Version";
+      private const string Id = "Id";
+      private const string Value = "Value";
+
       public M2Parser()
       {
          Model = DefibType.M2;

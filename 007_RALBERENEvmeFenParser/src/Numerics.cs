@@ -3,8 +3,6 @@ using System.Xml.Xsl;
 using RALBEREN.EvmeFen.License;
 using RALBEREN.EvmeFen.Utils;
 using System.Windows.Forms;
-using RALBEREN.EvmeFen.Utilities.PostProcessing.RSeries;
-using RALBEREN.EvmeFen.Utilities.PostProcessing.XSeries;
 
 namespace RALBEREN.EvmeFen.Parser
 {

@@ -32,7 +32,8 @@ namespace RALBEREN.EvmeFen.Parser
         NotIncidentData = 3,
         UnknownDefibrillator = 4,
         HeaderNotFound = 5,
-        ImageNotSplit = 6
+        ImageNotSplit = 6,
+        TooManyParsedIncidents = 7
     }
 
     [Serializable]
@@ -52,7 +53,8 @@ namespace RALBEREN.EvmeFen.Parser
         OneAndAHalf = 2,
         Two = 3,
         Three = 4,
-        Quarter = 5
+        Quarter = 5,
+        ECG_2mV_25mm_s = 6
     }
 
     [Serializable]
@@ -102,7 +104,9 @@ namespace RALBEREN.EvmeFen.Parser
         IbpMean = 19,
         SpOc = 20,
         PerfusionIndex = 21,
-        PlethVariabilityIndex = 22
+        PlethVariabilityIndex = 22,
+        EcgMode = 23,
+        Pneumo = 24
     }
 
     [Serializable]
@@ -159,6 +163,9 @@ namespace RALBEREN.EvmeFen.Parser
         Aed3 = 11,
         M2 = 12,
         AedG5 = 13,
+        // Models the case files name; no parser here reads them, and their numbers continue the list.
+        PrimeSync = 14,
+        PrimeSyncProto = 15,
     } 
 
     [Serializable]
@@ -179,7 +186,9 @@ namespace RALBEREN.EvmeFen.Parser
         NoCompression = 0,
         Manual = 1,
         AutoPulse = 2,
-        ResQPump = 3
+        ResQPump = 3,
+        Automatic = 4,
+        AhaCpr = 5
     }
 
     [Serializable]

@@ -200,6 +200,10 @@ namespace RALBEREN.EvmeFen.Parser
 
         public abstract void ParseInfo(string filePath, long dataStart, long dataLength, out IDefibConfig config, out string runNumber, out string lastName, out string firstName, ref ParseResults parseResults);
 
+        public abstract void ParseCase(string filePath, long dataStart, long dataLength, out IDefibConfig config, out string runNumber, out string lastName, out string firstName, out IEvent[] events, out IVital[] vitals);
+
+        public abstract void ParseWaveforms(string filePath, int dataStart, int dataLength, out IDefibConfig config, out IEcgData[] ecg, out string audioFile);
+
         #region IParser Members
 
         /// <summary>

@@ -31,6 +31,15 @@ namespace RALBEREN.EvmeFen.Parser
         }
 
         /// <summary>
+        /// Creates an instance of parser exception with the General code.
+        /// </summary>
+        /// <param name="message">The exception message.</param>
+        public ParserException(string message)
+            : this(message, ExceptionCode.General)
+        {
+        }
+
+        /// <summary>
         /// Fills in the exception object with an inner exception.
         /// </summary>
         /// <param name="message">The exception message.</param>

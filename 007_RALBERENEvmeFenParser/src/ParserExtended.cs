@@ -4,6 +4,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using RALBEREN.EvmeFen.Resource;
 using RALBEREN.EvmeFen.Utils;
 
 namespace RALBEREN.EvmeFen.Parser

@@ -107,10 +107,10 @@ namespace RALBEREN.EvmeFen.Parser
                             // reported as a blank card rather than as an unknown format.
                             if (-1 == BitConverter.ToInt64(firstBytes, 0))
                             {
-                                throw new ParserException(Resources.BlankCard, ExceptionCode.EmptyData);
+                                throw new ParserException(Resources.BlankCard, ExceptionCode.BlankCard);
                             }
 
-                            throw new ParserException(Resources.UnknownDataFormat, ExceptionCode.InvalidData);
+                            throw new ParserException(Resources.UnknownDataFormat, ExceptionCode.UnknownDataFormat);
                         }
 
                         // The model name is seven ASCII bytes at offsets 21 to 27, compared one
@@ -149,7 +149,7 @@ namespace RALBEREN.EvmeFen.Parser
                             {
                                 if (firstBytes[255] == 0xFF)
                                 {
-                                    throw new ParserException(Resources.BlankCard, ExceptionCode.EmptyData);
+                                    throw new ParserException(Resources.BlankCard, ExceptionCode.BlankCard);
                                 }
 
                                 throw new ParserException(Resources.NotIncidentData, ExceptionCode.NotIncidentData);
@@ -200,7 +200,7 @@ namespace RALBEREN.EvmeFen.Parser
                     var underlying = ComputeFileHashCode(imagePath, dataStart, false);
                     if (underlying == DefibType.Unknown)
                     {
-                        throw new ParserException(Resources.UnknownDefibrillator, ExceptionCode.UnkownDefibrillator);
+                        throw new ParserException(Resources.UnknownDefibrillator, ExceptionCode.UnknownDefibrillator);
                     }
 
                     result = underlying == DefibType.M2 ? (IDefibParser)new M2Parser() : new VersatileXParser();
@@ -223,7 +223,7 @@ namespace RALBEREN.EvmeFen.Parser
 
                     if (id == DefibType.Unknown)
                     {
-                        throw new ParserException(Resources.UnknownDefibrillator, ExceptionCode.UnkownDefibrillator);
+                        throw new ParserException(Resources.UnknownDefibrillator, ExceptionCode.UnknownDefibrillator);
                     }
 
                     switch (id)

@@ -74,5 +74,11 @@ namespace RALBEREN.EvmeFen.Parser
     /// Internal Failure
     /// </summary>
     InternalFailure = 12,
+
+    TooClose = 13,
+
+    TooDry = 14,
+
+    NearSpecification = 15,
   }
 }

@@ -55,7 +55,7 @@ namespace RALBEREN.EvmeFen.Parser
                     }
                     else
                     {
-                        throw new ParserException(Resources.ParseImageError, ExceptionCode.Unknown);
+                        throw new ParserException(Resources.ParseImageError, ExceptionCode.General);
                     }
 
                     long end = br.BaseStream.Length;
@@ -227,7 +227,7 @@ namespace RALBEREN.EvmeFen.Parser
                         }
                         else
                         {
-                            throw new ParserException(Resources.ParseInfoError, ExceptionCode.InvalidData);
+                            throw new ParserException(Resources.ParseInfoError, ExceptionCode.UnknownDataFormat);
                         }
 
                         // The first TIME_INFO seeds lastTime and runTime. The loop below then
@@ -370,7 +370,7 @@ namespace RALBEREN.EvmeFen.Parser
                         }
                         else
                         {
-                            throw new ParserException(Resources.ParseCaseError, ExceptionCode.InvalidData);
+                            throw new ParserException(Resources.ParseCaseError, ExceptionCode.UnknownDataFormat);
                         }
 
                         if (this.ReadTo(reader, ref analysisCount))
@@ -549,7 +549,7 @@ namespace RALBEREN.EvmeFen.Parser
                         }
                         else
                         {
-                            throw new ParserException(Resources.ParseWaveError, ExceptionCode.InvalidData);
+                            throw new ParserException(Resources.ParseWaveError, ExceptionCode.UnknownDataFormat);
                         }
 
                         if (this.ReadTo(reader, ref analysisCount))
@@ -787,12 +787,11 @@ namespace RALBEREN.EvmeFen.Parser
 
             const int size = 1024;
 
-            // The file name uses id bytes 1 and 2, joined as "a.b" and then parsed. Example: 3 and
-            // 7 give "3.7", and int.Parse on that throws under the usual number formats.
+            // The file name uses id bytes 1 and 2, joined as "a.b". Example: 3 and 7 give "3.7".
             string hw = string.Format("{0}.{1}", id[1], id[2]);
 
             DateTime timestamp = this.GetDateFromId(reader, id);
-            string simulator = string.Format("{0}_{1}.CRD", timestamp.ToString("yyyy.MM.dd_HH.mm.ss"), int.Parse(hw));
+            string simulator = string.Format("{0}_{1}.CRD", timestamp.ToString("yyyy.MM.dd_HH.mm.ss"), hw);
             string fileName = Path.Combine(directory, simulator);
 
             using (FileStream writer = File.Open(fileName, FileMode.Create, FileAccess.Write))
@@ -1020,7 +1019,7 @@ namespace RALBEREN.EvmeFen.Parser
                 // The 8-bit sample is scaled by 128 into the 16-bit range. Example: -3 becomes
                 // -384.
                 data.Add(
-                    new DataSampleEcg((int) (runTime/1000), (int) (runTime%1000), (short) (a2d*128), !preamp, chargeMode, false, false, PacerDetectionTypes.NoPacer, LeadType.MFE, GainSetting.One));
+                    new DataSampleEcg((int) (runTime/1000), (int) (runTime%1000), (short) (a2d*128), !preamp, chargeMode, false, false, PacerDetectionTypes.None, LeadType.MFE, GainSetting.One));
 
                 runTime += 4.1667;
             }

@@ -19,5 +19,7 @@ namespace RALBEREN.EvmeFen.Parser
     /// Units is kilo pascal
     /// </summary>
     Kpa = 1,
+
+    Inch = 2,
   }
 }

@@ -126,7 +126,7 @@ namespace RALBEREN.EvmeFen.Parser
 					}
 					else
 					{
-						throw new ParserException("Header block was not found.", ExceptionCode.INVALID_FILE_SIGNATURE);
+						throw new ParserException("Header block was not found.", ExceptionCode.HeaderNotFound);
 					}
 
 					var offset = binaryReader.BaseStream.Position;
@@ -651,7 +651,7 @@ namespace RALBEREN.EvmeFen.Parser
 					if (parseResults.FilteredEcg != null)
 					{
 						// Invalid filtered samples are stored as -1 and flagged invalid.
-						parseResults.FilteredEcg = Array.ConvertAll(ecg, ecg2 => new DataSampleEcg((int)(ecg2.ElapsedMilliseconds / 1000), (int)(ecg2.ElapsedMilliseconds % 1000), ecg2.FilteredValueValid ? (short)ecg2.FilteredValue : (short)-1, ecg2.FilteredValueValid, false, false, false, PacerDetectionTypes.None, LeadType.Unspecified, GainSetting.One)).Cast<IDataSample>().ToList();
+						parseResults.FilteredEcg = Array.ConvertAll(ecg, ecg2 => new DataSampleEcg((int)(ecg2.ElapsedMilliseconds / 1000), (int)(ecg2.ElapsedMilliseconds % 1000), ecg2.FilteredValueValid ? (short)ecg2.FilteredValue : (short)-1, ecg2.FilteredValueValid, false, false, false, PacerDetectionTypes.None, LeadType.Unknown, GainSetting.One)).Cast<IDataSample>().ToList();
 					}
 				}
 

@@ -108,7 +108,7 @@ namespace RALBEREN.EvmeFen.Parser
             sniffer.SourceFilePath = sourcePath;
             // Order matters here. FindFirstOf consumes the input up to whatever root it finds, so
             // this list and that search decide which section is read.
-            var roots = new List<string> { "logData", "configData", "EncoreSeries", "AccuVentParameters", "CapnoParameters" };
+            var roots = new List<string> { "logData", "configData", "EncoreSeries", "AccuVentParameters", "CapnoParameters", "Cases", "Hook", "Real" };
             sniffer.Root = sniffer.FindFirstOf(roots);
             return string.IsNullOrEmpty(sniffer.Root) ? null : sniffer;
 

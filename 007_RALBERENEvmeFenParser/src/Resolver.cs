@@ -25,7 +25,7 @@ namespace RALBEREN.EvmeFen.Parser
         {
             // Once the container is locked, which happens after the first resolve, overrides are
             // silently ignored. They must be made before any CreateInstance call.
-            if (!_container.IsLocked())
+            if (!_container.IsLocked)
             {
                 // Without this option, registering a service a second time throws. With it set,
                 // the last registration wins.

@@ -94,6 +94,22 @@ namespace RALBEREN.EvmeFen.Parser
         }
 
         /// <summary>
+        /// Adds an empty waveform of the given type, shown after those already added, and hands it
+        /// back for its samples. Amplitude and lead are not kept: a snapshot waveform holds neither.
+        /// </summary>
+        internal SnapshotWaveform AddWaveform(WaveformType waveformType, double amplitude, LeadType leadType)
+        {
+            if (_waveforms == null)
+            {
+                _waveforms = new Dictionary<WaveformType, ISnapshotWaveformData>();
+            }
+
+            var waveform = new SnapshotWaveform { DisplayOrder = _waveforms.Count, WaveformData = new List<IDataSample>() };
+            _waveforms[waveformType] = waveform;
+            return waveform;
+        }
+
+        /// <summary>
         /// Gets or sets the type of the snapshot.
         /// </summary>
         /// <value>The type of the snapshot.</value>

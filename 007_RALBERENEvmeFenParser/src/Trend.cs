@@ -593,7 +593,7 @@ namespace RALBEREN.EvmeFen.Parser
                 var unitFormat = Etco2Units == Co2Units.Mmhg ? string.Empty : "0.0";
                 if (Etco2Status != TrendValueStatus.Invalid)
                 {
-                    AddVitalSignStatus(builder, VitalType.ETCO2,
+                    AddVitalSignStatus(builder, VitalType.Etco2,
                         Etco2.ToString(unitFormat), Etco2Status, Etco2Units.Description());
                 }
 
@@ -602,7 +602,7 @@ namespace RALBEREN.EvmeFen.Parser
                     // FiCO2 gets its own format because its units are stored apart from EtCO2's
                     // and may differ.
                     var fIO2UnitFormat = Fico2Units == Co2Units.Mmhg ? string.Empty : "0.0";
-                    AddVitalSignStatus(builder, VitalType.FICO2,
+                    AddVitalSignStatus(builder, VitalType.Fico2,
                         Fico2.ToString(fIO2UnitFormat), Fico2Status, Fico2Units.Description());
                 }
 
@@ -626,28 +626,28 @@ namespace RALBEREN.EvmeFen.Parser
 
             if (SpCoInstalled == true && SpCoStatus != TrendValueStatus.Invalid)
             {
-                AddVitalSignStatus(builder, VitalType.SPCO,
+                AddVitalSignStatus(builder, VitalType.SpCo,
                     SpCo.ToString(System.Globalization.CultureInfo.InvariantCulture),
                     SpCoStatus, Resources.Spo2UnitsPercent);
             }
 
             if (SpMetInstalled == true && SpMetStatus != TrendValueStatus.Invalid)
             {
-                AddVitalSignStatus(builder, VitalType.SPMET,
+                AddVitalSignStatus(builder, VitalType.SpMet,
                     SpMet.ToString(System.Globalization.CultureInfo.InvariantCulture),
                     SpMetStatus, Resources.Spo2UnitsPercent);
             }
 
             if (SpHbInstalled == true && SpHbStatus != TrendValueStatus.Invalid)
             {
-                AddVitalSignStatus(builder, VitalType.SPHB,
+                AddVitalSignStatus(builder, VitalType.SpHb,
                     SpHb.ToString(System.Globalization.CultureInfo.InvariantCulture),
                     SpHbStatus, Resources.UnitsGdl);
             }
 
             if (SpOcInstalled == true && SpOcStatus != TrendValueStatus.Invalid)
             {
-                AddVitalSignStatus(builder, VitalType.SPOC,
+                AddVitalSignStatus(builder, VitalType.SpOc,
                     SpOc.ToString(System.Globalization.CultureInfo.InvariantCulture),
                     SpOcStatus, Resources.UnitsMldl);
             }
@@ -673,13 +673,13 @@ namespace RALBEREN.EvmeFen.Parser
                 // "98.6".
                 if (Temperature1Status != TrendValueStatus.Invalid)
                 {
-                    AddVitalSignStatus(builder, string.Format(Resources.TrendDescriptor, TemperatureChannel.Temp1.Description()),
+                    AddVitalSignStatus(builder, string.Format(Resources.TrendDescriptor, TemperatureChannel.One.Description()),
                         ValueStatusMessage(Temperature1Status, Temperature1.ToString("0.0"), TemperatureUnits.Description()));
                 }
 
                 if (Temperature2Status != TrendValueStatus.Invalid)
                 {
-                    AddVitalSignStatus(builder, string.Format(Resources.TrendDescriptor, TemperatureChannel.Temp2.Description()),
+                    AddVitalSignStatus(builder, string.Format(Resources.TrendDescriptor, TemperatureChannel.Two.Description()),
                          ValueStatusMessage(Temperature2Status, Temperature2.ToString("0.0"), TemperatureUnits.Description()));
                 }
 

@@ -4,7 +4,7 @@ using System.Linq;
 
 namespace RALBEREN.EvmeFen.Parser
 {
-    public static class TrendExtensions
+    public static partial class TrendExtensions
     {
         /// <summary>
         /// Downsamples the given data so that the time stamps of the returned
@@ -43,7 +43,7 @@ namespace RALBEREN.EvmeFen.Parser
         ///        seconds that hold NIBP data or are alarmed
         /// </summary>
         /// <returns>the thinned-out data, latest second first</returns>
-        public static IEnumerable<SecondData> Thin(this Trend trendData, int separation)
+        public static IEnumerable<SecondData> Thin(this Measurements trendData, int separation)
         {
             // Last and First throw on an empty trend, so there must be at least one second.
             int lastSecond = trendData.Last<SecondData>().Second;

@@ -8,7 +8,7 @@ namespace RALBEREN.EvmeFen.Parser
     /// <summary>
     /// Extensions to ITrend list interface.
     /// </summary>
-    public static class TrendExtensions
+    public static partial class TrendExtensions
     {
         /// <summary>
         /// Filter the periodic trends to a desired interval

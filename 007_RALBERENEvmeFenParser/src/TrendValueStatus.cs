@@ -27,5 +27,7 @@ namespace RALBEREN.EvmeFen.Parser
     /// Signifies a trended sample that has been captured from a monitoring source without issue
     /// </summary>
     Valid = 3,
+    Unknown = 4,
+    Installed = 5,
   }
 }

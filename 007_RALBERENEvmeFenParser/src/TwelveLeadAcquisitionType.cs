@@ -22,5 +22,6 @@ namespace RALBEREN.EvmeFen.Parser
     /// File contains 8 leads (8acquired and 4 derived) with no analysis data
     /// </summary>
     TwoByThree = 2,
+    AcquireEcg = 3,
   }
 }

@@ -57,39 +57,39 @@ namespace RALBEREN.EvmeFen.Parser
 
             // ECG leads and firmware respiration are stored as nanovolts per count. The scalars
             // below are counts per unit that the loop further down turns into multipliers.
-            internalData.ChannelScalarTypes[(int)ChannelType.EcgI] = ScalarType.NanovoltsPerStoredUnit;
-            internalData.ChannelScalarTypes[(int)ChannelType.EcgII] = ScalarType.NanovoltsPerStoredUnit;
-            internalData.ChannelScalarTypes[(int)ChannelType.EcgIII] = ScalarType.NanovoltsPerStoredUnit;
-            internalData.ChannelScalarTypes[(int)ChannelType.EcgAVL] = ScalarType.NanovoltsPerStoredUnit;
-            internalData.ChannelScalarTypes[(int)ChannelType.EcgAVR] = ScalarType.NanovoltsPerStoredUnit;
-            internalData.ChannelScalarTypes[(int)ChannelType.EcgAVF] = ScalarType.NanovoltsPerStoredUnit;
+            internalData.ChannelScalarTypes[(int)ChannelType.LeadI] = ScalarType.NanovoltsPerStoredUnit;
+            internalData.ChannelScalarTypes[(int)ChannelType.LeadIi] = ScalarType.NanovoltsPerStoredUnit;
+            internalData.ChannelScalarTypes[(int)ChannelType.LeadIii] = ScalarType.NanovoltsPerStoredUnit;
+            internalData.ChannelScalarTypes[(int)ChannelType.LeadAvl] = ScalarType.NanovoltsPerStoredUnit;
+            internalData.ChannelScalarTypes[(int)ChannelType.LeadAvr] = ScalarType.NanovoltsPerStoredUnit;
+            internalData.ChannelScalarTypes[(int)ChannelType.LeadAvf] = ScalarType.NanovoltsPerStoredUnit;
             internalData.ChannelScalarTypes[(int)ChannelType.EcgElectrode] = ScalarType.NanovoltsPerStoredUnit;
-            internalData.ChannelScalarTypes[(int)ChannelType.EcgV1] = ScalarType.NanovoltsPerStoredUnit;
-            internalData.ChannelScalarTypes[(int)ChannelType.EcgV2] = ScalarType.NanovoltsPerStoredUnit;
-            internalData.ChannelScalarTypes[(int)ChannelType.EcgV3] = ScalarType.NanovoltsPerStoredUnit;
-            internalData.ChannelScalarTypes[(int)ChannelType.EcgV4] = ScalarType.NanovoltsPerStoredUnit;
-            internalData.ChannelScalarTypes[(int)ChannelType.EcgV5] = ScalarType.NanovoltsPerStoredUnit;
-            internalData.ChannelScalarTypes[(int)ChannelType.EcgV6] = ScalarType.NanovoltsPerStoredUnit;
+            internalData.ChannelScalarTypes[(int)ChannelType.LeadV1] = ScalarType.NanovoltsPerStoredUnit;
+            internalData.ChannelScalarTypes[(int)ChannelType.LeadV2] = ScalarType.NanovoltsPerStoredUnit;
+            internalData.ChannelScalarTypes[(int)ChannelType.LeadV3] = ScalarType.NanovoltsPerStoredUnit;
+            internalData.ChannelScalarTypes[(int)ChannelType.LeadV4] = ScalarType.NanovoltsPerStoredUnit;
+            internalData.ChannelScalarTypes[(int)ChannelType.LeadV5] = ScalarType.NanovoltsPerStoredUnit;
+            internalData.ChannelScalarTypes[(int)ChannelType.LeadV6] = ScalarType.NanovoltsPerStoredUnit;
             internalData.ChannelScalarTypes[(int)ChannelType.EcgV7] = ScalarType.NanovoltsPerStoredUnit;
-            internalData.ChannelScalarTypes[(int)ChannelType.RespirationFirmware0x11] = ScalarType.NanovoltsPerStoredUnit;
+            internalData.ChannelScalarTypes[(int)ChannelType.ImpedanceRespiration] = ScalarType.NanovoltsPerStoredUnit;
 
-            internalData.ChannelScalars[(int)ChannelType.EcgI] = 2500;
-            internalData.ChannelScalars[(int)ChannelType.EcgII] = 2500;
-            internalData.ChannelScalars[(int)ChannelType.EcgIII] = 2500;
-            internalData.ChannelScalars[(int)ChannelType.EcgAVL] = 2500;
-            internalData.ChannelScalars[(int)ChannelType.EcgAVR] = 2500;
-            internalData.ChannelScalars[(int)ChannelType.EcgAVF] = 2500;
+            internalData.ChannelScalars[(int)ChannelType.LeadI] = 2500;
+            internalData.ChannelScalars[(int)ChannelType.LeadIi] = 2500;
+            internalData.ChannelScalars[(int)ChannelType.LeadIii] = 2500;
+            internalData.ChannelScalars[(int)ChannelType.LeadAvl] = 2500;
+            internalData.ChannelScalars[(int)ChannelType.LeadAvr] = 2500;
+            internalData.ChannelScalars[(int)ChannelType.LeadAvf] = 2500;
             internalData.ChannelScalars[(int)ChannelType.EcgElectrode] = 2500;
-            internalData.ChannelScalars[(int)ChannelType.EcgV1] = 2500;
-            internalData.ChannelScalars[(int)ChannelType.EcgV2] = 2500;
-            internalData.ChannelScalars[(int)ChannelType.EcgV3] = 2500;
-            internalData.ChannelScalars[(int)ChannelType.EcgV4] = 2500;
-            internalData.ChannelScalars[(int)ChannelType.EcgV5] = 2500;
-            internalData.ChannelScalars[(int)ChannelType.EcgV6] = 2500;
+            internalData.ChannelScalars[(int)ChannelType.LeadV1] = 2500;
+            internalData.ChannelScalars[(int)ChannelType.LeadV2] = 2500;
+            internalData.ChannelScalars[(int)ChannelType.LeadV3] = 2500;
+            internalData.ChannelScalars[(int)ChannelType.LeadV4] = 2500;
+            internalData.ChannelScalars[(int)ChannelType.LeadV5] = 2500;
+            internalData.ChannelScalars[(int)ChannelType.LeadV6] = 2500;
             internalData.ChannelScalars[(int)ChannelType.EcgV7] = 2500;
             // This channel keeps the simple multiplier type, so 10 is used directly as its factor.
             internalData.ChannelScalars[(int)ChannelType.CpcIcg] = 10;
-            internalData.ChannelScalars[(int)ChannelType.RespirationFirmware0x11] = 400;
+            internalData.ChannelScalars[(int)ChannelType.ImpedanceRespiration] = 400;
 
             internalData.ChannelScalars[(int)ChannelType.Spo2PlethWave] = 10;
             internalData.ChannelScalars[(int)ChannelType.Spo2RedWave] = 10;
@@ -515,7 +515,7 @@ namespace RALBEREN.EvmeFen.Parser
 
         internal virtual DateTime ParseDateTime(string value)
         {
-            return ConversionUtils.TryConvert<DateTime>(value);
+            return (DateTime)ConversionUtils.TryConvert<DateTime>(value);
         }
 
         internal virtual void ParseDeviceConfigurationElement(ReaderObject readerObject, ParseResults parseResults)

@@ -160,7 +160,7 @@ namespace RALBEREN.EvmeFen.Parser {
 
 			// The heart rate from the trend is copied only when analysis data exists. Patient data
 			// created later, from the block below, does not get it.
-			Trend inHrTrend = amu(reader.ValueObject(MyKeys.jzg), results, TrendOrigin.Vitals12Lead, (Guid?)null);
+			Trend inHrTrend = ProcessTrend(reader.ValueObject(MyKeys.jzg), results, TrendOrigin.TwelveLead, (Guid?)null);
 			if (patientData != null && inHrTrend != null) {
 				patientData.VitalHeartRate = inHrTrend.HeartRate;
 			}
@@ -562,7 +562,7 @@ namespace RALBEREN.EvmeFen.Parser {
 					ResponseFilterRangeHighHz = inHp
 				};
 
-				amu(results, inT12V);
+				AddVital(results, inT12V);
 			}
 
 			#region debug
@@ -591,21 +591,21 @@ namespace RALBEREN.EvmeFen.Parser {
 
 				switch (scalarType) {
 					case 1:
-					internalData.ChannelScalarTypes[channelId] = ScalarType.uV_per_LSB;
+					internalData.ChannelScalarTypes[channelId] = ScalarType.NanovoltsPerStoredUnit;
 					// This converts a per-microvolt value into a multiplier. Example: scalar 1000
 					// gives 1000. V per LSB uses the same formula.
 					internalData.SetChannelMultiplier(channelId, 1E6 / scalar);
 					break;
 					case 2:
-					internalData.ChannelScalarTypes[channelId] = ScalarType.LSB_per_uV;
+					internalData.ChannelScalarTypes[channelId] = ScalarType.SimpleMultiplier;
 					internalData.SetChannelMultiplier(channelId, scalar);
 					break;
 					case 3:
-					internalData.ChannelScalarTypes[channelId] = ScalarType.V_per_LSB;
+					internalData.ChannelScalarTypes[channelId] = ScalarType.MicroOhmsPerStoredUnit;
 					internalData.SetChannelMultiplier(channelId, 1E6 / scalar);
 					break;
 					default:
-					internalData.ChannelScalarTypes[channelId] = ScalarType.None;
+					internalData.ChannelScalarTypes[channelId] = ScalarType.Unknown;
 					internalData.SetChannelMultiplier(channelId, scalar);
 					break;
 				}

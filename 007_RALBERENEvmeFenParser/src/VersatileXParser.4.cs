@@ -4,8 +4,6 @@ using System.Runtime.InteropServices;
 using System.Xml.Linq;
 using Newtonsoft.Json;
 using SimpleInjector;
-using RALBEREN.EvmeFen.License.General;
-using RALBEREN.EvmeFen.License.Verification;
 using static i;
 
 // ReSharper disable PossibleLossOfFraction
@@ -19,8 +17,6 @@ namespace RALBEREN.EvmeFen.Parser
     /// <summary>
     /// Event processor for ICS X-Series devices
     /// </summary>
-    
-    [ComSourceInterfaces(typeof(IDefibParserEvents))]
     public partial class VersatileXParser : ParserExtended, IAnonymize, IDefibParser, IDefibParserExtended
     {
         #region Parsing
@@ -973,7 +969,7 @@ namespace RALBEREN.EvmeFen.Parser
                     {
                         // The per-lead zero status is stored so later readings can tell whether
                         // the channel has been zeroed.
-                        internalData.InvasiveBloodPressureZeroStatuses[(short)LeadType.Lead1] = ZeroStatus.Zeroed;
+                        internalData.InvasiveBloodPressureZeroStatuses[(short)LeadType.I] = ZeroStatus.Zeroed;
 
                         // The channel argument is zero-based (0, 1, 2 for leads 1 to 3), while the
                         // stored status is indexed by the LeadType value.
@@ -983,7 +979,7 @@ namespace RALBEREN.EvmeFen.Parser
 
                 case (int)XidCode.IBPZeroed2:
                     {
-                        internalData.InvasiveBloodPressureZeroStatuses[(short)LeadType.Lead2] = ZeroStatus.Zeroed;
+                        internalData.InvasiveBloodPressureZeroStatuses[(short)LeadType.II] = ZeroStatus.Zeroed;
                         
                         // Channel index 1 here corresponds to Lead2.
                         AddEvent(br, new EventIbpZero(br.Second, br.Millisecond, ZeroStatus.Zeroed, 1));
@@ -992,7 +988,7 @@ namespace RALBEREN.EvmeFen.Parser
 
                 case (int)XidCode.IBPZeroed3:
                     {
-                        internalData.InvasiveBloodPressureZeroStatuses[(short)LeadType.Lead3] = ZeroStatus.Zeroed;
+                        internalData.InvasiveBloodPressureZeroStatuses[(short)LeadType.III] = ZeroStatus.Zeroed;
                         
                         // Channel index 2 here corresponds to Lead3.
                         AddEvent(br, new EventIbpZero(br.Second, br.Millisecond, ZeroStatus.Zeroed, 2));
@@ -2537,25 +2533,25 @@ namespace RALBEREN.EvmeFen.Parser
                         // Ventilation codes are handed on to the AccuVent parser, keyed by the
                         // enum member name. Renaming a member changes the key that parser
                         // receives.
-                        accuVentParser.Parse(XidCode.AccuVentCableConnected.ToString(), re, br);
+                        AccuMonitorParser.Parse(XidCode.AccuVentCableConnected.ToString(), re, br);
                         break;
                     }
 
                 case (int)XidCode.AccuVentCableDisconnected:
                     {
-                        accuVentParser.Parse(XidCode.AccuVentCableDisconnected.ToString(), re, br);
+                        AccuMonitorParser.Parse(XidCode.AccuVentCableDisconnected.ToString(), re, br);
                         break;
                     }
 
                 case (int)XidCode.BvmBreathRateTargetSet:
                     {
-                        accuVentParser.Parse(XidCode.BvmBreathRateTargetSet.ToString(), re, br);
+                        AccuMonitorParser.Parse(XidCode.BvmBreathRateTargetSet.ToString(), re, br);
                         break;
                     }
 
                 case (int)XidCode.BvmVolumeTargetSet:
                     {
-                        accuVentParser.Parse(XidCode.BvmVolumeTargetSet.ToString(), re, br);
+                        AccuMonitorParser.Parse(XidCode.BvmVolumeTargetSet.ToString(), re, br);
                         break;
                     }
                 

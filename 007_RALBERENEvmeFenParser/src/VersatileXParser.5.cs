@@ -4,7 +4,6 @@ using System.Collections;
 using System.Linq;
 using Newtonsoft.Json;
 using System.Runtime.InteropServices;
-using RALBEREN.EvmeFen.SpeexLibrary;
 
 namespace RALBEREN.EvmeFen.Parser
 {
@@ -843,7 +842,7 @@ namespace RALBEREN.EvmeFen.Parser
                 DiagnosticsWrite( i.eg( -2013771811 ), key );
                 // Dictionary.Add throws ArgumentException if two entries in the array carry the
                 // same channel key, so each channel may appear at most once per trend.
-                internalDataList.Add( key, ProcessTrendInfo( tempInfo, results, VitalType.Temperature ) );
+                internalDataList.Add( key, ParseHighlightsTrendObject( tempInfo, results, VitalType.Temperature ) );
                 statusList.Add( key, TrendValueStatus.Unknown );
                 valueList.Add( key, 0.0 );
                 alarmList.Add( key, VitalAlarm.None );
@@ -859,17 +858,17 @@ namespace RALBEREN.EvmeFen.Parser
                 // including an unset one, is treated as Fahrenheit. TemperatureUnits is
                 // overwritten per channel, so the trend ends up with the unit of the last channel
                 // in keyList order.
-                if( internalDataList[key].GetUnitType() == 0x3 )
+                if( internalDataList[key].UnitsOfMeasure == 0x3 )
                 {
                     // Celsius
                     trend.TemperatureUnits = TemperatureUnit.Celcius;
-                    channelTypeMap[key] = ChannelType.CelsiusTemperatureProbe;
+                    channelTypeMap[key] = ChannelType.NumericTemperatureDegreesCelsius;
                 }
                 else
                 {
                     // Fahrenheit
                     trend.TemperatureUnits = TemperatureUnit.Fahrenheit;
-                    channelTypeMap[key] = ChannelType.FahrenheitTemperatureProbe;
+                    channelTypeMap[key] = ChannelType.NumericTemperatureDegreesFahrenheit;
                 }
 
                 TrendValueStatus status;
@@ -879,7 +878,7 @@ namespace RALBEREN.EvmeFen.Parser
                 // sub-kind 0, not the per-channel limits that ProcessAlarmInfo stores under
                 // sub-kinds 1 to 3. The multiplier falls back to 1.0 when the channel type has
                 // none recorded.
-                ProcessTrendStatus( internalDataList[key], (int)data.HighAlarmLimit( AlarmType.Temperature, 0 ), data.GetChannelMultiplier( (Int16)channelTypeMap[key], 1.0 ), out status, out value, out alarm );
+                ParseHighlightsTrend( internalDataList[key], (int)data.HighAlarmLimit( AlarmType.Temperature, 0 ), data.GetChannelMultiplier( (Int16)channelTypeMap[key], 1.0 ), out status, out value, out alarm );
                 statusList[key] = status;
                 valueList[key] = value;
                 alarmList[key] = alarm;
@@ -908,7 +907,7 @@ namespace RALBEREN.EvmeFen.Parser
             // Indexes alarmList by 1, 2 and 3 directly, so a temperature array missing any of
             // those channel keys throws KeyNotFoundException here. The event carries only channels
             // one and two as values, while the delta channel contributes just its alarm state.
-            ProcessVital( results, new VitalTemperature( results.Second, results.Millisecond, (float)trend.Temperature1, (float)trend.Temperature2, alarmList[1], alarmList[2], alarmList[3], trend.TemperatureUnits ) );
+            AddVital( results, new VitalTemperature( results.Second, results.Millisecond, (float)trend.Temperature1, (float)trend.Temperature2, alarmList[1], alarmList[2], alarmList[3], trend.TemperatureUnits ) );
         }
 
         #endregion

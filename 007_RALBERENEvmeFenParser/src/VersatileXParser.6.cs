@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml;
-using RALBEREN.EvmeFen.Utilities.ECG;
-using RALBEREN.EvmeFen.Utilities.PostProcessing.XSeries;
 
 namespace RALBEREN.EvmeFen.Parser
 {
@@ -130,7 +128,7 @@ namespace RALBEREN.EvmeFen.Parser
 
             // SpO2 is the parent channel. Its state is captured here so every optional
             // sub-measurement below can inherit it.
-            var dataChannelState = internalTrendData.State;
+            var dataChannelState = internalTrendData.CurrentChannelState;
             trend.Spo2Installed = dataChannelState == DataChannelState.On;
 
             TrendValueStatus valueStatus;
@@ -155,7 +153,7 @@ namespace RALBEREN.EvmeFen.Parser
                 // The sub-objects under the SpO2 object carry no state of their own. The SpO2
                 // state is copied in so that ParseHighlightsTrend does not treat them as Off.
                 var spCoInternalTrendData = ParseHighlightsTrendObject((ReaderObject)spo2Object.ValueObject(tag), parseResults, vitalType);
-                spCoInternalTrendData.State = dataChannelState;
+                spCoInternalTrendData.CurrentChannelState = dataChannelState;
 
                 ParseHighlightsTrend(spCoInternalTrendData, (int)internalData.HighAlarmLimit(alarmType), internalData.GetChannelMultiplier((short)ChannelType.NumericSpCo), out valueStatus, out reading, out alarm);
 
@@ -176,7 +174,7 @@ namespace RALBEREN.EvmeFen.Parser
                 DiagnosticsWrite(vitalType + " ", new object[] { });
 
                 var spMetInternalTrendData = ParseHighlightsTrendObject((ReaderObject)spo2Object.ValueObject(tag), parseResults, vitalType);
-                spMetInternalTrendData.State = dataChannelState;
+                spMetInternalTrendData.CurrentChannelState = dataChannelState;
 
                 ParseHighlightsTrend(spMetInternalTrendData, (int)internalData.HighAlarmLimit(alarmType), internalData.GetChannelMultiplier((short)ChannelType.NumericSpMet), out valueStatus, out reading, out alarm);
 
@@ -197,7 +195,7 @@ namespace RALBEREN.EvmeFen.Parser
                 DiagnosticsWrite(vitalType + " ", new object[] { });
 
                 var spHbInternalTrendData = ParseHighlightsTrendObject((ReaderObject)spo2Object.ValueObject(tag), parseResults, vitalType);
-                spHbInternalTrendData.State = dataChannelState;
+                spHbInternalTrendData.CurrentChannelState = dataChannelState;
 
                 ParseHighlightsTrend(spHbInternalTrendData, (int)internalData.HighAlarmLimit(alarmType), internalData.GetChannelMultiplier((short)ChannelType.NumericSpHb), out valueStatus, out reading, out alarm);
 
@@ -218,7 +216,7 @@ namespace RALBEREN.EvmeFen.Parser
                 DiagnosticsWrite(vitalType + " ", new object[] { });
 
                 var spOcInternalTrendData = ParseHighlightsTrendObject((ReaderObject)spo2Object.ValueObject(tag), parseResults, vitalType);
-                spOcInternalTrendData.State = dataChannelState;
+                spOcInternalTrendData.CurrentChannelState = dataChannelState;
 
                 ParseHighlightsTrend(spOcInternalTrendData, (int)internalData.HighAlarmLimit(alarmType), internalData.GetChannelMultiplier((short)ChannelType.NumericSpOc), out valueStatus, out reading, out alarm);
 
@@ -241,7 +239,7 @@ namespace RALBEREN.EvmeFen.Parser
                 // This local name repeats the SpCo block's name, but the value here is the
                 // perfusion index entry.
                 var spOcInternalTrendData = ParseHighlightsTrendObject((ReaderObject)spo2Object.ValueObject(tag), parseResults, vitalType);
-                spOcInternalTrendData.State = dataChannelState;
+                spOcInternalTrendData.CurrentChannelState = dataChannelState;
 
                 ParseHighlightsTrend(spOcInternalTrendData, (int)internalData.HighAlarmLimit(alarmType), internalData.GetChannelMultiplier((short)ChannelType.NumericPi), out valueStatus, out reading, out alarm);
 
@@ -262,7 +260,7 @@ namespace RALBEREN.EvmeFen.Parser
                 DiagnosticsWrite(vitalType + " ", new object[] { });
 
                 var spOcInternalTrendData = ParseHighlightsTrendObject((ReaderObject)spo2Object.ValueObject(tag), parseResults, vitalType);
-                spOcInternalTrendData.State = dataChannelState;
+                spOcInternalTrendData.CurrentChannelState = dataChannelState;
 
                 ParseHighlightsTrend(spOcInternalTrendData, (int)internalData.HighAlarmLimit(alarmType), internalData.GetChannelMultiplier((short)ChannelType.NumericPvi), out valueStatus, out reading, out alarm);
 
@@ -287,7 +285,7 @@ namespace RALBEREN.EvmeFen.Parser
 
                 // IBP counts as installed if any component of any channel is On. The flag is
                 // written only once after the loop, so an empty array leaves it false.
-                if (internalTrendData.Any(it => it.Value.State == DataChannelState.On))
+                if (internalTrendData.Any(it => it.Value.CurrentChannelState == DataChannelState.On))
                     instalbed = true;
 
                 ChannelType channelType;
@@ -352,7 +350,7 @@ namespace RALBEREN.EvmeFen.Parser
                 // starts Unzeroed and becomes Zeroed the first time any component is valid. It is
                 // never reset to Unzeroed here.
                 if (internalData.InvasiveBloodPressureZeroStatuses.ContainsKey(channel) == false)
-                    internalData.InvasiveBloodPressureZeroStatuses[channel] = ZeroStatus.Unzeroed;
+                    internalData.InvasiveBloodPressureZeroStatuses[channel] = ZeroStatus.NotZeroed;
 
                 if (systolicStatus != TrendValueStatus.Invalid || diastolicStatus != TrendValueStatus.Invalid || meanStatus != TrendValueStatus.Invalid)
                 {
@@ -427,7 +425,7 @@ namespace RALBEREN.EvmeFen.Parser
 
             // When every component is Off, nothing below runs. NibpInstalled and the NIBP values
             // keep whatever they held before.
-            if (internalTrendData.Any(it => it.Value.State == DataChannelState.On) == false)
+            if (internalTrendData.Any(it => it.Value.CurrentChannelState == DataChannelState.On) == false)
                 return;
 
             PressureComponent component = PressureComponent.Systolic;
@@ -498,7 +496,7 @@ namespace RALBEREN.EvmeFen.Parser
             var internalTrendData = ParseHighlightsTrendObject(fico2Object, parseResults, vitalType);
             // CapnoInstalled is shared by FiCO2 and EtCO2 and is only ever set to true here, never
             // cleared. Any state other than Off counts as installed.
-            if (internalTrendData.State != DataChannelState.Off)
+            if (internalTrendData.CurrentChannelState != DataChannelState.Off)
                 trend.CapnoInstalled = true;
 
             ChannelType channelType;
@@ -547,7 +545,7 @@ namespace RALBEREN.EvmeFen.Parser
             DiagnosticsWrite(vitalType + " ", new object[] { });
 
             var internalTrendData = ParseHighlightsTrendObject(etco2Object, parseResults, vitalType);
-            if (internalTrendData.State != DataChannelState.Off)
+            if (internalTrendData.CurrentChannelState != DataChannelState.Off)
                 trend.CapnoInstalled = true;
 
             ChannelType channelType;
@@ -594,7 +592,7 @@ namespace RALBEREN.EvmeFen.Parser
             reading = -1;
             vitalAlarm = VitalAlarm.None;
 
-            if (internalTrendData.State == DataChannelState.On && internalTrendData.DataStatus != DataStatus.Invalid && internalTrendData.Reading != -1)
+            if (internalTrendData.CurrentChannelState == DataChannelState.On && internalTrendData.CurrentDataStatus != DataStatus.Invalid && internalTrendData.Reading != -1)
             {
                 // Any non-zero alarm flag is read as an alarm. The direction comes only from the
                 // high limit: a reading above it is High, and anything at or below it is Low. For
@@ -605,7 +603,7 @@ namespace RALBEREN.EvmeFen.Parser
 
                 // The status is worked out from the raw, unscaled reading. Only a non-Invalid
                 // status lets the scaled value replace the -1 default.
-                valueStatus = MapReadingToValidity(internalTrendData.Reading, internalTrendData.DataStatus, vitalAlarm);
+                valueStatus = MapReadingToValidity(internalTrendData.Reading, internalTrendData.CurrentDataStatus, vitalAlarm);
                 if (valueStatus != TrendValueStatus.Invalid)
                     reading = (double)internalTrendData.Reading / multiplier;
             }
@@ -644,7 +642,7 @@ namespace RALBEREN.EvmeFen.Parser
                 return internalTrendData;
 
             if (readerObject.ContainsKey("state") == true)
-                internalTrendData.State = readerObject.Value<DataChannelState>("state");
+                internalTrendData.CurrentChannelState = readerObject.Value<DataChannelState>("state");
 
             if (readerObject.ContainsKey("source") == true)
                 internalTrendData.Source = readerObject.Value<int>("source");
@@ -652,7 +650,7 @@ namespace RALBEREN.EvmeFen.Parser
             var readingObject = readerObject.ValueObject("reading");
             if (null != readingObject)
             {
-                internalTrendData.DataStatus = readingObject.Value<DataStatus>("dataStatus");
+                internalTrendData.CurrentDataStatus = readingObject.Value<DataStatus>("dataStatus");
                 internalTrendData.Reading = readingObject.Value<int>("value");
 
                 // The "downloadTimestamp" object is dereferenced without a null check, so a
@@ -663,7 +661,7 @@ namespace RALBEREN.EvmeFen.Parser
                 internalTrendData.Alarm = readingObject.Value<int>("alarm");
             }
 
-            DiagnosticsAppendLine("State = {0}, Source = {1}, DataStatus = {2}, Alarm = {3}, Reading = {4}, Timestamp = {5}, Alarm = {6}", new object[] { internalTrendData.State, internalTrendData.Source, internalTrendData.DataStatus, internalTrendData.Alarm, internalTrendData.Reading, internalTrendData.Timestamp, internalTrendData.Alarm });
+            DiagnosticsAppendLine("State = {0}, Source = {1}, DataStatus = {2}, Alarm = {3}, Reading = {4}, Timestamp = {5}, Alarm = {6}", new object[] { internalTrendData.CurrentChannelState, internalTrendData.Source, internalTrendData.CurrentDataStatus, internalTrendData.Alarm, internalTrendData.Reading, internalTrendData.Timestamp, internalTrendData.Alarm });
             return internalTrendData;
         }
 
@@ -694,7 +692,7 @@ namespace RALBEREN.EvmeFen.Parser
             // source are overwritten, so that component ends up Invalid after
             // ParseHighlightsTrend.
             var internalTrendData = ParseHighlightsTrendObject(readerObject.ValueObject(tag), parseResults, vitalType);
-            internalTrendData.State = state;
+            internalTrendData.CurrentChannelState = state;
             internalTrendData.Source = source;
             result.Add(component, internalTrendData);
 
@@ -702,7 +700,7 @@ namespace RALBEREN.EvmeFen.Parser
             component = PressureComponent.Diastolic;
             DiagnosticsWrite("Pressure " + component.ToString() + " ", new object[] { });
             internalTrendData = ParseHighlightsTrendObject(readerObject.ValueObject(tag), parseResults, vitalType);
-            internalTrendData.State = state;
+            internalTrendData.CurrentChannelState = state;
             internalTrendData.Source = source;
             result.Add(component, internalTrendData);
 
@@ -710,7 +708,7 @@ namespace RALBEREN.EvmeFen.Parser
             component = PressureComponent.Mean;
             DiagnosticsWrite("Pressure " + component.ToString() + " ", new object[] { });
             internalTrendData = ParseHighlightsTrendObject(readerObject.ValueObject(tag), parseResults, vitalType);
-            internalTrendData.State = state;
+            internalTrendData.CurrentChannelState = state;
             internalTrendData.Source = source;
             result.Add(component, internalTrendData);
 
@@ -820,7 +818,7 @@ namespace RALBEREN.EvmeFen.Parser
                 // This assumes the InternalData entry exists under this key. A missing or wrongly
                 // typed entry gives a null here.
                 var internalData = parseResults.InternalData["PARSE_VULCAN_DATA"] as InternalData;
-                ParseHighlightsCompressions(compressionsObject, internalData.RawCprSamples, TimeSpan.FromMilliseconds(samplePeriod), parseResults.ElapsedTime, internalData.GetChannelMultiplier(channel));
+                ParseCprEvtElement(compressionsObject, internalData.RawCprSamples, TimeSpan.FromMilliseconds(samplePeriod), parseResults.ElapsedTime, internalData.GetChannelMultiplier(channel));
             }
         }
 

@@ -116,15 +116,15 @@ namespace RALBEREN.EvmeFen.Parser
 					return;
 				}
 
-				var waveformType = TranslateChannelIdToWaveformType(codedBaseECGLead);
-				if (waveformType.Equals(WaveformType.Invalid))
+				var waveformType = GetWaveFormType((short)codedBaseECGLead);
+				if (waveformType.Equals(WaveformType.Unknown))
 				{
 					RaiseLogInfoEvent($"{nameof(ProcessSnapshotTransmitWaveformElement)}::Unkown channel with ID {codedBaseECGLead}. Unable to process waveform sample.", LogLevel.Error);
 					return;
 				}
 
 				//Get the snapshot with id
-				var snapshot = GetSnapshot(snapshotId.Value, parseResults);
+				var snapshot = FindSnapshotByGuid(snapshotId.Value, parseResults);
 				if (snapshot == null)
 				{
 					RaiseLogInfoEvent($"{nameof(ProcessSnapshotTransmitWaveformElement)}::Unable to determine snapshot for id {snapshotId}.", LogLevel.Error);
@@ -326,9 +326,9 @@ namespace RALBEREN.EvmeFen.Parser
                         {
                             var data = rawImpSamples.ToArray();
                             var ventilation = new List<EvmeFen.Utilities.PostProcessing.Ventilation>();
-                            // XSeries.Filter is serialised on the amp lock, so concurrent parses
+                            // XSeries.Filter is serialised on the static Lock, so concurrent parses
                             // never run the filter at the same time.
-                            lock (amp)
+                            lock (Lock)
                             {
                                 try
                                 {
@@ -346,7 +346,7 @@ namespace RALBEREN.EvmeFen.Parser
                             }
                             // dataSamples here is the snapshot list created above, because this
                             // branch runs only when snapshotId has a value.
-                            dataSamples.AddRange(Array.ConvertAll(data, s => new DataSampleImpedance(s)));
+                            dataSamples.AddRange(Array.ConvertAll(data, s => (DataSampleImpedance)s));
                         }
                     }
 
@@ -359,7 +359,7 @@ namespace RALBEREN.EvmeFen.Parser
 
 					if (dataSamples != null)
 					{
-						ParseEtco2EvtElement(waveformDataObject, dataSamples, ventilations, sampleTime, elapsedTimeSpan, internalData.GetChannelMultiplier(codedBaseECGLead), Co2Units.MmhgVentilationDetection);
+						ParseEtco2EvtElement(waveformDataObject, dataSamples, ventilations, sampleTime, elapsedTimeSpan, internalData.GetChannelMultiplier(codedBaseECGLead), Co2Units.Mmhg);
 					}
 					
 					break;
@@ -371,7 +371,7 @@ namespace RALBEREN.EvmeFen.Parser
 
 					if (dataSamples != null)
 					{
-						ParseEtco2EvtElement(waveformDataObject, dataSamples, ventilations, sampleTime, elapsedTimeSpan, internalData.GetChannelMultiplier(codedBaseECGLead), Co2Units.KpaVentilationDetection);
+						ParseEtco2EvtElement(waveformDataObject, dataSamples, ventilations, sampleTime, elapsedTimeSpan, internalData.GetChannelMultiplier(codedBaseECGLead), Co2Units.Kpa);
 					}
 					
 					break;
@@ -516,7 +516,7 @@ namespace RALBEREN.EvmeFen.Parser
 
 				// Time is split into whole seconds plus the millisecond part. For example, an
 				// elapsed time of 12.345 s gives 12 and 345.
-				var dataSampleEcg = new DataSampleEcg((int) absoluteTimeSpan.TotalSeconds, absoluteTimeSpan.Milliseconds, sample, valid, externalOptioning, optioning, false, pacerDetection, leadType, GainSetting.Normal);
+				var dataSampleEcg = new DataSampleEcg((int) absoluteTimeSpan.TotalSeconds, absoluteTimeSpan.Milliseconds, sample, valid, externalOptioning, optioning, false, pacerDetection, leadType, GainSetting.One);
 				samples.Add(dataSampleEcg);
 				// Each sample advances by sampleTime, so sample n of the block is at the start
 				// time plus n times sampleTime.
@@ -585,7 +585,7 @@ namespace RALBEREN.EvmeFen.Parser
 		{
 			// The IBP label comes from the PHYSIO_INFO channel id, which is -1 when that element
 			// is absent, together with the 1-3 slot passed in by the case.
-			var ibpLabel = TranslateChannelIdToIbpLabel(channelId, label);
+			var ibpLabel = ParseHighlightsIbpLabel(channelId, label);
 
 			var milliVolts = j.ValueArray<int>("WAVEFORM").ToList();
 			var channelValue = j.ValueArray<int>("WAVEFORM_STATE").ToList();

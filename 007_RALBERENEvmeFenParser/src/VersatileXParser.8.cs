@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using RALBEREN.EvmeFen.LogUploading;
 using RALBEREN.EvmeFen.Utilities.PostProcessing;
 using RALBEREN.EvmeFen.Utils;
 
@@ -162,7 +161,7 @@ namespace RALBEREN.EvmeFen.Parser
 
             // The trend is keyed to this snapshot's Id, so the snapshot must be added first so the
             // trend can refer to it.
-            ParseNumericTrend(initialRhythmThresholdViolation,
+            ProcessTrend(initialRhythmThresholdViolation,
                 results,
                 TrendOrigin.Snapshot,
                 curSnapshot.Id);
@@ -184,7 +183,7 @@ namespace RALBEREN.EvmeFen.Parser
                     waveformDsf.Amplitude,
                     waveformDsf.LeadType);
 
-                iWave.Data.AddRange(waveformDsf.SamplesOrValues);
+                iWave.WaveformData.AddRange(waveformDsf.SamplesOrValues);
 
             });
         }
@@ -205,9 +204,9 @@ namespace RALBEREN.EvmeFen.Parser
             // none or more than one.
             results.Trends = new List<ITrend>();
 
-            ParseNumericTrend(rDataTrend.ValueObject("initialRhythmThresholdViolation"),
+            ProcessTrend(rDataTrend.ValueObject("initialRhythmThresholdViolation"),
                 results,
-                TrendOrigin.Main,
+                TrendOrigin.Periodic,
                 null);
 
             nData.AudioAlarmActive = rDataTrend.Value<bool>("AudioAlarmActive", false);
@@ -246,7 +245,7 @@ namespace RALBEREN.EvmeFen.Parser
             nData.RespXid = GetXidCode(rDataTrend.Value<int>("RespXid", true));
             nData.Ibp3Xid = GetXidCode(rDataTrend.Value<int>("Ibp3Xid", true));
 
-            // This relies on ParseNumericTrend having added exactly one trend since the list was
+            // This relies on ProcessTrend having added exactly one trend since the list was
             // reset above.
             nData.Trend = results.Trends.Single();
 

@@ -8,26 +8,10 @@ using System.Xml.Linq;
 using Newtonsoft.Json;
 using SimpleInjector;
 using RALBEREN.EvmeFen.License;
-using RALBEREN.EvmeFen.Parser.ExtensionMethods;
-using RALBEREN.EvmeFen.Parser.Factories;
 using RALBEREN.EvmeFen.Resource;
-using RALBEREN.EvmeFen.Resource.Extensions;
-using RALBEREN.EvmeFen.Utilities.Aud.Both;
-using RALBEREN.EvmeFen.Utilities.Aud.Both.Interfaces;
-using RALBEREN.EvmeFen.Utilities.Aud.Xml;
-using RALBEREN.EvmeFen.Utilities.Aud.Xml.Interfaces;
 using RALBEREN.EvmeFen.Utilities.PostProcessing;
-using RALBEREN.EvmeFen.Utilities.PostProcessing.ESeries;
-using RALBEREN.EvmeFen.Utilities.PostProcessing.Extensions;
-using RALBEREN.EvmeFen.Utilities.PostProcessing.Interfaces;
-using RALBEREN.EvmeFen.Utilities.PostProcessing.RSeries;
-using RALBEREN.EvmeFen.Utilities.PostProcessing.XSeries;
 using RALBEREN.EvmeFen.Utilities.Speex;
-using RALBEREN.EvmeFen.Utilities.Speex.Models;
 using RALBEREN.EvmeFen.Utils;
-using RALBEREN.EvmeFen.Utils.ExtensionMethods;
-using RALBEREN.EvmeFen.Utils.Models;
-using RALBEREN.EvmeFen.Utils.Models.KeyValueHolders;
 
 namespace RALBEREN.EvmeFen.Parser
 {
@@ -36,7 +20,6 @@ namespace RALBEREN.EvmeFen.Parser
     /// </summary>
     /// <remarks>This class could easily be a static class. We rejected static for the
     /// ability to use Dependency Injection and for future compatability</remarks>
-    [ComSourceInterfaces(typeof(IDefibParserEvents))]
     public partial class VersatileXParser : ParserExtended, IAnonymize, IDefibParser, IDefibParserExtended
     {
         #region Channel Data Types
@@ -296,7 +279,30 @@ namespace RALBEREN.EvmeFen.Parser
             /// <summary>
             /// Manually calculated Battery Capacity status in percent
             /// </summary>
-            BatteryCapacity = 300
+            BatteryCapacity = 300,
+
+            /// <summary>
+            /// The channels below are scaled by InitializeParseResults, but their ids are in none of
+            /// the files. They take ids above every known one, so no recorded channel is taken for
+            /// them.
+            /// </summary>
+            EcgElectrode = 1001,
+            EcgV7 = 1002,
+            CpcIcg = 1003,
+            Spo2PlethWave = 1004,
+            Spo2RedWave = 1005,
+            Spo2IrWave = 1006,
+            Spo2UnknownWave = 1007,
+            GreenSpectra = 1008,
+            Etco2Wave = 1009,
+            Etco2Wave0x14 = 1010,
+            Spo2Wave = 1011,
+            Spo2Wave0x14 = 1012,
+            PaedPressureWave = 1013,
+            PaedRawPressureWave = 1014,
+            PacpPressureWave = 1015,
+            PacpRawPressureWave = 1016,
+            ArterialPressureWave = 1017
         }
 
         /// <summary>
@@ -356,6 +362,12 @@ namespace RALBEREN.EvmeFen.Parser
             Invalid = 1,
 
             /// <summary>
+            /// Test data; its code is in none of the files, so no status read from a recording
+            /// is taken for it.
+            /// </summary>
+            Test = -1,
+
+            /// <summary>
             /// The sample value was below the analog to digital converter chip capacity
             /// </summary>
             UnderRange = 2,
@@ -401,6 +413,34 @@ namespace RALBEREN.EvmeFen.Parser
         /// </summary>
         private sealed class InternalTrendData
         {
+            /// <summary>
+            /// Source of the reading, as the record gives it.
+            /// </summary>
+            public int Source { get; set; }
+
+            /// <summary>
+            /// Raw reading; -1 marks no reading.
+            /// </summary>
+            public int Reading { get; set; }
+
+            /// <summary>
+            /// Seconds and milliseconds of the reading's download time.
+            /// </summary>
+            public int Timestamp { get; set; }
+
+            public int Milliseconds { get; set; }
+
+            /// <summary>
+            /// Non-zero when the reading is alarmed.
+            /// </summary>
+            public int Alarm { get; set; }
+
+            public int UnitsOfMeasure { get; set; }
+
+            public int DisplayFormat { get; set; }
+
+            public TrendValueStatus InstallStatus { get; set; }
+
             /// <summary>
             /// Gets or sets the current channel state
             /// </summary>
@@ -502,7 +542,7 @@ namespace RALBEREN.EvmeFen.Parser
         /// <summary>
         /// Maintains the actual data collected by this class
         /// </summary>
-        protected class InternalData
+        private protected class InternalData
         {
             /// <summary>
             /// Gets or sets a value indicating whether time should be used absolute

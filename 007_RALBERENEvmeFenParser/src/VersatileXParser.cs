@@ -8,9 +8,7 @@ using System.Text;
 using System.Threading;
 using System.Xml;
 using System.Xml.Linq;
-using RALBEREN.EvmeFen.Interfaces.Common;
 using RALBEREN.EvmeFen.Resource;
-using RALBEREN.EvmeFen.Test.Utilities.SmartData.RescueNet;
 using RALBEREN.EvmeFen.Utils;
 
 namespace RALBEREN.EvmeFen.Parser
@@ -107,7 +105,7 @@ namespace RALBEREN.EvmeFen.Parser
             VerifyPath.File(crdPath, "Source file");
             VerifyPath.Directory(directory, "Destination directory");
 
-            string inputType = VerifyPath.Extension(crdPath, new[] { ".Crd", ".tdp", ".tdpx" }, "Source file");
+            string inputType = VerifyPath.Extension(crdPath, new[] { ".crd", ".tdp", ".tdpx" }, "Source file");
             Cancelled = false;
             var results = new List<string>();
             List<string> TemporaryFiles = new List<string>();
@@ -120,7 +118,7 @@ namespace RALBEREN.EvmeFen.Parser
                 string inputFilePath;
                 switch (inputType)
                 {
-                    case ".Crd":
+                    case ".crd":
                         inputFilePath = crdPath;
                         break;
                     case ".tdpx":
@@ -207,7 +205,7 @@ namespace RALBEREN.EvmeFen.Parser
         {
             DiagnosticsWriteLine("Entered with filePath:{0}", filePath);
             VerifyPath.File(filePath, "Source file");
-            VerifyPath.Extension(filePath, new[] { ".Crd", ".tdp", ".tdpx", ".tdpx.zip" }, "Source file");
+            VerifyPath.Extension(filePath, new[] { ".crd", ".tdp", ".tdpx", ".tdpx.zip" }, "Source file");
             using (var reader = Reader.Create(filePath, false))
             {
                 // Only these two root names count as live-stream recordings. A Real_550 root is
@@ -221,7 +219,7 @@ namespace RALBEREN.EvmeFen.Parser
         {
             DiagnosticsWriteLine("Entered with filePath:{0}, dataStart:{1}, dataLength:{2}", filePath, dataStart, dataLength);
             VerifyPath.File(filePath, "Source file");
-            VerifyPath.Extension(filePath, new[] { ".Crd", ".tdp", ".tdpx.zip" }, "Source file");
+            VerifyPath.Extension(filePath, new[] { ".crd", ".tdp", ".tdpx.zip" }, "Source file");
             Cancelled = false;
             string file = filePath;
             var temporaryFiles = new List<string>();
@@ -392,7 +390,7 @@ namespace RALBEREN.EvmeFen.Parser
                 if (parseResults.Events != null)
                 {
                     //if there is no system event, add one in manual start
-                    if (!parseResults.Events.Any(x => SystemMode.ManualMode == Event.ParseSystemModeNewType(x.Code)))
+                    if (!parseResults.Events.Any(x => x is IEventSystemMode mode && mode.Mode == SystemMode.ManualMode))
                     {
                         // A manual system mode event at time 0 makes sure every result has at
                         // least one system mode event.
@@ -455,7 +453,7 @@ namespace RALBEREN.EvmeFen.Parser
 
                     if (Diagnostics)
                     {
-                        cprSamplesArray.ToList().ForEach(DiagnoCPRPlus1GMinus1G);
+                        cprSamplesArray.ToList().ForEach(WriteSampleDiagnostics);
                     }
 
                     if (parseResults.Cpr != null)
@@ -501,7 +499,7 @@ namespace RALBEREN.EvmeFen.Parser
 
                     if (Diagnostics)
                     {
-                        rawImpedanceSamplesArray.ToList().ForEach(DiagnoImpedancePlus);
+                        rawImpedanceSamplesArray.ToList().ForEach(WriteSampleDiagnostics);
                     }
 
                     parseResults.Impedance?.AddRange(Array.ConvertAll(rawImpedanceSamplesArray, item => (DataSampleImpedance)item));

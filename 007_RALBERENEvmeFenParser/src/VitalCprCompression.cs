@@ -1,9 +1,9 @@
 using System.Runtime.InteropServices;
-using Resource = RALBEREN.EvmeFen.Resource.Resources;
 using RALBEREN.EvmeFen.Utils;
 
 namespace RALBEREN.EvmeFen.Parser
 {
+    using Resource = RALBEREN.EvmeFen.Resource.Resources;
     /// <summary>
     /// This is one chest-compression sample. It never overrides Valid, so it is always valid and
     /// ToString never takes the invalid branch.

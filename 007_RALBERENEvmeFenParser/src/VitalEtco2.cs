@@ -1,8 +1,8 @@
 using System.Runtime.InteropServices;
-using Resource = RALBEREN.EvmeFen.Resource.Resources;
 using RALBEREN.EvmeFen.Utils;
 
 namespace RALBEREN.EvmeFen.Parser {
+    using Resource = RALBEREN.EvmeFen.Resource.Resources;
     /// <summary>
     /// This is an end-tidal CO2 reading. It keeps both the exact value and a truncated short copy.
     /// </summary>
@@ -130,7 +130,7 @@ namespace RALBEREN.EvmeFen.Parser {
             }
 
             // MmHg uses the regular format, and every other unit uses the fixed-point one.
-            string value = string.Format(Units == Co2Units.MmHg ? Resource.ValueRegular : Resource.ValueRegularFixed,
+            string value = string.Format(Units == Co2Units.Mmhg ? Resource.ValueRegular : Resource.ValueRegularFixed,
                                          Value);
 
             // Only High and Low add the alarm marker. Any other alarm value shows the plain

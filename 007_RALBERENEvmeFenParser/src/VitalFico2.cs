@@ -132,7 +132,7 @@ namespace RALBEREN.EvmeFen.Parser {
 
             // The displayed text uses the untruncated Value, so two readings that compare equal
             // can still display differently.
-            string value = string.Format(Units == Co2Units.MmHg ? Resources.ValueRegular : Resources.ValueRegularFixed,
+            string value = string.Format(Units == Co2Units.Mmhg ? Resources.ValueRegular : Resources.ValueRegularFixed,
                                          Value);
 
             // The alarm marker is added only for High or Low.

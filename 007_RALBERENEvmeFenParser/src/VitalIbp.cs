@@ -76,7 +76,7 @@ namespace RALBEREN.EvmeFen.Parser
             else
             {
                 var label = Label;
-                if (label == IbpLabel.CVP || label == IbpLabel.LACVP || label == IbpLabel.P2)
+                if (label == IbpLabel.Cvp || label == IbpLabel.LACVP || label == IbpLabel.P2)
                 {
                     return true;
                 }
@@ -185,7 +185,7 @@ namespace RALBEREN.EvmeFen.Parser
         {
             switch (units)
             {
-                case PressureUnits.MillimetersOfMercury:
+                case PressureUnits.Mmhg:
                     return value;
                 default:
                     return value != -1 ? value * 0.13322 : value;
@@ -200,7 +200,7 @@ namespace RALBEREN.EvmeFen.Parser
         {
             switch (units)
             {
-                case PressureUnits.MillimetersOfMercury:
+                case PressureUnits.Mmhg:
                     return (short)value;
                 default:
                     return value != -1 && value != 0 ? (short)(value * 7.506380423359856) : (short)value;
@@ -214,7 +214,7 @@ namespace RALBEREN.EvmeFen.Parser
                 return string.Format(Resources.VitalInvalid, GetLabelString(Label, Channel));
             }
             // mmHg values use the regular template, and other units use the fixed template.
-            var template = Units == PressureUnits.MillimetersOfMercury ? Resources.ValueRegular : Resources.ValueRegularFixed;
+            var template = Units == PressureUnits.Mmhg ? Resources.ValueRegular : Resources.ValueRegularFixed;
             var systolicValue = string.Format(template, SystolicInActualUnits);
             var diastolicValue = string.Format(template, DiastolicInActualUnits);
             var meanValue = string.Format(template, MeanInActualUnits);
@@ -246,7 +246,7 @@ namespace RALBEREN.EvmeFen.Parser
                     return string.Format(Resources.VitalPressureMeanOnly, GetLabelString(Label, Channel), meanValue, EnumUtils.Description(Units, null));
                 case IbpDisplayFormat.None:
                     var label = Label;
-                    if (label == IbpLabel.CVP || label == IbpLabel.LACVP || label == IbpLabel.P2)
+                    if (label == IbpLabel.Cvp || label == IbpLabel.LACVP || label == IbpLabel.P2)
                     {
                         return string.Format(Resources.VitalPressureMeanOnly, GetLabelString(Label, Channel), meanValue, EnumUtils.Description(Units, null));
                     }

@@ -147,7 +147,7 @@ namespace RALBEREN.EvmeFen.Parser
             }
             // The template follows the units, so non-mmHg values are formatted with the fixed
             // template.
-            var template = Units == PressureUnits.MillimetersOfMercury ? Resources.ValueRegular : Resources.ValueRegularFixed;
+            var template = Units == PressureUnits.Mmhg ? Resources.ValueRegular : Resources.ValueRegularFixed;
             var systolicValue = string.Format(template, SystolicInActualUnits);
             var diastolicValue = string.Format(template, DiastolicInActualUnits);
             var meanValue = string.Format(template, MeanInActualUnits);

@@ -26,6 +26,17 @@ namespace RALBEREN.EvmeFen.Parser
 {
     internal class XmlReader : Reader
     {
+        /// <summary>
+        /// Key of an element's text where the element also has attributes; no XML name starts
+        /// with '#', so it never meets an element's or attribute's own name.
+        /// </summary>
+        private const string ATTRIBUTE_VALUE_PROPERTY = "#text";
+
+        /// <summary>
+        /// Attributes are keyed by their bare names, as the JSON reader keys its values.
+        /// </summary>
+        private const string ATTRIBUTE_ATTR_PREFIX = "";
+
         #region Constructors
 
         /// <summary>

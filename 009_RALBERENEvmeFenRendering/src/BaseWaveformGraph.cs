@@ -566,6 +566,17 @@ namespace RALBEREN.EvmeFen.Rendering {
             }
         }
 
+        /// <summary>
+        /// Lines the top label up with the outer edge of the data view, as the first graph of a
+        /// stack has it, and shows the event texts that the plot holds.
+        /// </summary>
+        internal void AlignAndPlotEventMarkers() {
+            this.AlignTopLabelToDataViewOuter = true;
+            foreach (PlotAnnotationText annotation in this.GraphControl.Annotations.OfType<PlotAnnotationText>()) {
+                annotation.Visible = true;
+            }
+        }
+
         private void AddLimit(PlotLimitLineX x) {
             GraphControl.Limits.Add(x);
         }

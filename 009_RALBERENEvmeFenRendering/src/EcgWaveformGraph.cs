@@ -702,18 +702,18 @@ namespace RALBEREN.EvmeFen.Rendering
 
             if (this.isFilteredEcgPlotted)
             {
-                this.AppendToVitals(ref labelStringBuilder, EnumUtils.Description(Waveform.FilteredEcg));
+                AppendToVitals(ref labelStringBuilder, EnumUtils.Description(Waveform.FilteredEcg));
             }
 
             if (this.showVitals || this.ShowGainProperty)
             {
                 if (ecgData != null)
                 {
-                    if (ecgData.LeadType != LeadType.NA && !this.isFilteredEcgPlotted)
+                    if (ecgData.LeadType != LeadType.Unknown && !this.isFilteredEcgPlotted)
                     {
-                        this.AppendToVitals(ref labelStringBuilder, EnumUtils.Description(ecgData.LeadType));
+                        AppendToVitals(ref labelStringBuilder, EnumUtils.Description(ecgData.LeadType));
 
-                        this.AppendToVitals(ref labelStringBuilder, string.Format(Resources.EventGain, EnumUtils.Description(ecgData.Gain)));
+                        AppendToVitals(ref labelStringBuilder, string.Format(Resources.EventGain, EnumUtils.Description(ecgData.Gain)));
                     }
 
                     if (this.isFilteredEcgPlotted)
@@ -727,7 +727,7 @@ namespace RALBEREN.EvmeFen.Rendering
                 {
                     if (!this.isFilteredEcgPlotted)
                     {
-                        this.AppendToVitals(ref labelStringBuilder, EnumUtils.Description(Waveform.Ecg));
+                        AppendToVitals(ref labelStringBuilder, EnumUtils.Description(Waveform.Ecg));
                     }
                 }
             }
@@ -735,29 +735,29 @@ namespace RALBEREN.EvmeFen.Rendering
             {
                 if (!this.isFilteredEcgPlotted)
                 {
-                    this.AppendToVitals(ref labelStringBuilder, EnumUtils.Description(Waveform.Ecg));
+                    AppendToVitals(ref labelStringBuilder, EnumUtils.Description(Waveform.Ecg));
                 }
             }
 
             if (this.showVitals)
             {
-                this.AppendToVitals(ref labelStringBuilder, data.HeartRate);
-                this.AppendToVitals(ref labelStringBuilder, data.PaceRate);
-                this.AppendToVitals(ref labelStringBuilder, data.PaceCurrent);
-                this.AppendToVitals(ref labelStringBuilder, data.Spo2);
-                this.AppendToVitals(ref labelStringBuilder, data.SpCo);
-                this.AppendToVitals(ref labelStringBuilder, data.SpMet);
-                this.AppendToVitals(ref labelStringBuilder, data.SpHb);
-                this.AppendToVitals(ref labelStringBuilder, data.RespirationRate);
-                this.AppendToVitals(ref labelStringBuilder, data.Etco2);
-                this.AppendToVitals(ref labelStringBuilder, data.Fico2);
-                this.AppendToVitals(ref labelStringBuilder, data.Ibp1);
-                this.AppendToVitals(ref labelStringBuilder, data.Ibp2);
-                this.AppendToVitals(ref labelStringBuilder, data.Ibp3);
-                this.AppendToVitals(ref labelStringBuilder, data.Temperature);
-                this.AppendToVitals(ref labelStringBuilder, data.SpOc);
-                this.AppendToVitals(ref labelStringBuilder, data.PlethVariabilityIndex);
-                this.AppendToVitals(ref labelStringBuilder, data.PerfusionIndex);
+                AppendToVitals(ref labelStringBuilder, data.HeartRate);
+                AppendToVitals(ref labelStringBuilder, data.PaceRate);
+                AppendToVitals(ref labelStringBuilder, data.PaceCurrent);
+                AppendToVitals(ref labelStringBuilder, data.Spo2);
+                AppendToVitals(ref labelStringBuilder, data.SpCo);
+                AppendToVitals(ref labelStringBuilder, data.SpMet);
+                AppendToVitals(ref labelStringBuilder, data.SpHb);
+                AppendToVitals(ref labelStringBuilder, data.RespirationRate);
+                AppendToVitals(ref labelStringBuilder, data.Etco2);
+                AppendToVitals(ref labelStringBuilder, data.Fico2);
+                AppendToVitals(ref labelStringBuilder, data.Ibp1);
+                AppendToVitals(ref labelStringBuilder, data.Ibp2);
+                AppendToVitals(ref labelStringBuilder, data.Ibp3);
+                AppendToVitals(ref labelStringBuilder, data.Temperature);
+                AppendToVitals(ref labelStringBuilder, data.SpOc);
+                AppendToVitals(ref labelStringBuilder, data.PlethVariabilityIndex);
+                AppendToVitals(ref labelStringBuilder, data.PerfusionIndex);
             }
             this.plot1.Labels["VitalsLabel"].Text = this.AlignVitalsWithMarginOrNewline(labelStringBuilder);
 

@@ -25,7 +25,7 @@ namespace RALBEREN.EvmeFen.Rendering
         /// <summary>
         /// Gets the name of the report
         /// </summary>
-        public override string IsLandscape()
+        public override string GetReportDisplayName()
         {
             return Resources.ReportNameFullDisclosure;
         }
@@ -48,7 +48,7 @@ namespace RALBEREN.EvmeFen.Rendering
             if ((GetCase() != null) && (GetCase().DefibConfig != null))
             {
                 TimeSpan end = TimeSpan.FromSeconds(GetRangeEnd() ?? GetCase().DefibConfig.Length);
-                model = GetReportName() ?? EnumUtils.Description<DefibType>(GetCase().DefibConfig.Model, (CultureInfo)null);
+                model = GetReportName() ?? EnumUtils.Description(GetCase().DefibConfig.Model, (CultureInfo)null);
 
                 DateTime beginDate = (GetCase().DefibConfig.ReferenceDateTime ?? GetCase().DefibConfig.Recorded) + begin;
                 DateTime endDate = (GetCase().DefibConfig.ReferenceDateTime ?? GetCase().DefibConfig.Recorded) + end;

@@ -110,6 +110,6 @@ namespace RALBEREN.EvmeFen.Rendering
         /// <summary>
         /// Readable text for PatientGender, taken from EnumUtils.Description.
         /// </summary>
-        public string GenderDescription => EnumUtils.Description(this.PatientGender, null);
+        public string GenderDescription => RALBEREN.EvmeFen.Parser.EnumUtils.Description(this.PatientGender, null);
     }
 }

@@ -1,16 +1,18 @@
 using System;
 using System.IO;
 using System.Linq;
-using MigraDoc.DocumentObjectModel;
-using MigraDoc.DocumentObjectModel.Tables;
-using MigraDoc.Rendering;
+using MigraDocCore.DocumentObjectModel;
+using MigraDocCore.DocumentObjectModel.MigraDoc.DocumentObjectModel.Shapes;
+using MigraDocCore.DocumentObjectModel.Tables;
+using MigraDocCore.Rendering;
 using RALBEREN.EvmeFen.License;
 using RALBEREN.EvmeFen.Parser;
+using RALBEREN.EvmeFen.Rendering;
 using RALBEREN.EvmeFen.Resource;
 using RALBEREN.EvmeFen.SDK;
 using RALBEREN.EvmeFen.Utils;
-using Section = MigraDoc.DocumentObjectModel.Section;
-using Table = MigraDoc.DocumentObjectModel.Tables.Table;
+using Section = MigraDocCore.DocumentObjectModel.Section;
+using Table = MigraDocCore.DocumentObjectModel.Tables.Table;
 
 /// <summary>
 ///     This is the report when the admin exports the discloureds for the call to print/pdf.
@@ -22,22 +24,23 @@ internal sealed class HipaaDisclosureReport : ReportBuilderBase
     /// <summary>
     ///     This is the default border color.
     /// </summary>
-    private readonly Color m_HeaderBlue = Color.Parse("#0063B0");
+    // MigraDocCore's Color.Parse reads 0xAARRGGBB, not #RRGGBB.
+    private readonly Color m_HeaderBlue = Color.Parse("0xFF0063B0");
 
     /// <summary>
     ///     This is the brigher blue.
     /// </summary>
-    private readonly Color m_HeaderBlue2 = Color.Parse("#00B5E2");
+    private readonly Color m_HeaderBlue2 = Color.Parse("0xFF00B5E2");
 
     /// <summary>
     ///     This is the default header blue color.
     /// </summary>
-    private readonly Color m_HeaderBlue3 = Color.Parse("#003F75");
+    private readonly Color m_HeaderBlue3 = Color.Parse("0xFF003F75");
 
     /// <summary>
     ///     This is the lighter blue font color.
     /// </summary>
-    private readonly Color m_HeaderBlue4 = Color.Parse("#33CCFF");
+    private readonly Color m_HeaderBlue4 = Color.Parse("0xFF33CCFF");
 
     /// <summary>
     ///     The default header font that overrides the constructor.
@@ -262,7 +265,7 @@ internal sealed class HipaaDisclosureReport : ReportBuilderBase
     public override string GetSubject()
     {
         // Only null falls back to the case date line. An empty override is kept.
-        return m_FooterText ?? Resources.ReportIncidentLog_CaseDate + ": " + GetDate();
+        return m_FooterText ?? Resources.ReportIncidentLog_CaseDate + ": " + GetRecordedDate();
     }
 
     /// <summary>
@@ -369,7 +372,7 @@ internal sealed class HipaaDisclosureReport : ReportBuilderBase
     ///     Does the actual rendering of markup.
     /// </summary>
     /// <param name="document"></param>
-    protected override void BuildContent(MigraDoc.DocumentObjectModel.Document document)
+    protected override void BuildContent(MigraDocCore.DocumentObjectModel.Document document)
     {
         try
         {
@@ -475,16 +478,16 @@ internal sealed class HipaaDisclosureReport : ReportBuilderBase
     /// <returns></returns>
     private string GetPatientIdentifier()
     {
-        if (string.IsNullOrEmpty(GetHeaderNote()) && string.IsNullOrEmpty(GetLastName()))
+        if (string.IsNullOrEmpty(GetHeaderNote()) && string.IsNullOrEmpty(GetReportSuffix()))
         {
             // When both the header note and the last name are empty, the patient's Identifier is
             // used. If the Identifier is empty too, the result is an empty string.
-            return string.IsNullOrEmpty(GetPatient()?.Identifier) ? GetLastName() ?? string.Empty : GetPatient().Identifier;
+            return string.IsNullOrEmpty(GetPatient()?.Identifier) ? GetReportSuffix() ?? string.Empty : GetPatient().Identifier;
         }
 
         // Otherwise both are joined with a space, even when one is missing. For example, a note
         // "A" and no last name give "A ".
-        return (GetHeaderNote() ?? string.Empty) + " " + (GetLastName() ?? string.Empty);
+        return (GetHeaderNote() ?? string.Empty) + " " + (GetReportSuffix() ?? string.Empty);
     }
 
     /// <summary>
@@ -591,7 +594,7 @@ internal sealed class HipaaDisclosureReport : ReportBuilderBase
         return table;
     }
 
-    private void RenderHipaaNotHyperlinked(MigraDoc.DocumentObjectModel.Tables.Table table)
+    private void RenderHipaaNotHyperlinked(MigraDocCore.DocumentObjectModel.Tables.Table table)
     {
         var row = AddRow(table, m_HeaderBlue_BoldSmall2.Clone());
         row.Cells[0].AddParagraph(Resources.ReportHipaaDisclosure_NoData);
@@ -611,21 +614,23 @@ internal sealed class HipaaDisclosureReport : ReportBuilderBase
     /// <param name="height"></param>
     private void AddImage(Cell cell, string resource, string height)
     {
-        // The image is embedded as base64, so the stream is only needed here and is disposed right
+        // The image's bytes are read here, so the stream is only needed here and is disposed right
         // after.
         using (var logoStream = GetResourceStream(resource))
         {
-            var image = cell.AddImage(logoStream.ToBase64());
+            var bytes = new byte[logoStream.Length];
+            logoStream.Read(bytes, 0, bytes.Length);
+            var image = cell.AddImage(ImageSource.FromBinary(resource, () => bytes));
             // Height arrives as a string and is read as a MigraDoc unit string.
             image.Height = height;
             image.LockAspectRatio = true;
-            image.RelativeVertical = MigraDoc.DocumentObjectModel.Shapes.RelativeVertical.Line;
-            image.RelativeHorizontal = MigraDoc.DocumentObjectModel.Shapes.RelativeHorizontal.Margin;
-            image.Top = MigraDoc.DocumentObjectModel.Shapes.ShapePosition.Top;
+            image.RelativeVertical = MigraDocCore.DocumentObjectModel.Shapes.RelativeVertical.Line;
+            image.RelativeHorizontal = MigraDocCore.DocumentObjectModel.Shapes.RelativeHorizontal.Margin;
+            image.Top = MigraDocCore.DocumentObjectModel.Shapes.ShapePosition.Top;
             // Positioned at the right of its margin and placed through the text, so the image does
             // not push the cell text aside.
-            image.Left = MigraDoc.DocumentObjectModel.Shapes.ShapePosition.Right;
-            image.WrapFormat.Style = MigraDoc.DocumentObjectModel.Shapes.WrapStyle.Through;
+            image.Left = MigraDocCore.DocumentObjectModel.Shapes.ShapePosition.Right;
+            image.WrapFormat.Style = MigraDocCore.DocumentObjectModel.Shapes.WrapStyle.Through;
         }
     }
 

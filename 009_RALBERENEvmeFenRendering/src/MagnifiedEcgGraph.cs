@@ -967,10 +967,10 @@ namespace RALBEREN.EvmeFen.Rendering
 
         private static LeadType GetLeadName(IList<IDataSample> xIDataSampleList)
         {
-            // An empty or null list yields LeadType.None instead of reading index 0.
+            // An empty or null list yields LeadType.Unknown instead of reading index 0.
             if (xIDataSampleList == null || xIDataSampleList.Count == 0)
             {
-                return LeadType.None;
+                return LeadType.Unknown;
             }
 
             // The lead is read from the first sample. A sample that does not implement IEcgData

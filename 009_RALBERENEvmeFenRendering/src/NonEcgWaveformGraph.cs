@@ -160,7 +160,7 @@ namespace RALBEREN.EvmeFen.Rendering
 
 			// The licence check runs after Clear, so the graph is already empty if the check
 			// refuses the call.
-			License.RequireMinimumLicense(LicenseType.Pro);
+			RALBEREN.EvmeFen.License.License.RequireMinimumLicense(LicenseType.Pro);
             this.defibConfig = defibConfig;
 
             // The label is built from Title and Units as they stand before this plot; Second = 0
@@ -182,13 +182,13 @@ namespace RALBEREN.EvmeFen.Rendering
                     // unit not listed, the raw samples are plotted.
                     switch (defibConfig.Etco2)
                     {
-                        case Co2Units.mmHg: 
+                        case Co2Units.Mmhg: 
                             useSamples = ConversionConstants.Etco2MmhgToKpa(samples); 
                             break;
-                        case Co2Units.kPa:
+                        case Co2Units.Kpa:
                             useSamples = ConversionConstants.Etco2KpaToMmhg(samples); 
                             break;
-                        case Co2Units.Percentage:
+                        case Co2Units.Percent:
                             useSamples = ConversionConstants.Etco2MmhgToPercent(samples); 
                             break;
                     }
@@ -232,7 +232,7 @@ namespace RALBEREN.EvmeFen.Rendering
         {
              this.Clear();
 
-			License.RequireMinimumLicense(LicenseType.Pro);
+			RALBEREN.EvmeFen.License.License.RequireMinimumLicense(LicenseType.Pro);
             this.defibConfig = defibConfig;
 
             var text = Units != null

@@ -54,10 +54,10 @@ namespace RALBEREN.EvmeFen.Rendering
                 case Waveform.Ecg4:
                     switch (config.Model)
                     {
-                        case DefibType.R_Series:
-                        case DefibType.X_Series:
-                        case DefibType.E_Series:
-                        case DefibType.M_Series:
+                        case DefibType.RSeries:
+                        case DefibType.XSeries:
+                        case DefibType.ESeries:
+                        case DefibType.MSeries:
                             return SampleState.Bad;
 
                         default:

@@ -1,13 +1,14 @@
 using RALBEREN.EvmeFen.Utils;
-using MigraDoc.DocumentObjectModel;
-using MigraDoc.Rendering;
-using PdfSharp.Pdf;
+using MigraDocCore.DocumentObjectModel;
+using MigraDocCore.DocumentObjectModel.MigraDoc.DocumentObjectModel.Shapes;
+using MigraDocCore.Rendering;
+using PdfSharpCore.Pdf;
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
 using RALBEREN.EvmeFen.Resource;
-using Unit = MigraDoc.DocumentObjectModel.Unit;
+using Unit = MigraDocCore.DocumentObjectModel.Unit;
 
 namespace RALBEREN.EvmeFen.Rendering
 {
@@ -55,6 +56,8 @@ namespace RALBEREN.EvmeFen.Rendering
 
         private string preparedDate;
 
+        private string recordedDate;
+
         private bool compact;
 
         private string reportOwner;
@@ -70,6 +73,13 @@ namespace RALBEREN.EvmeFen.Rendering
         protected abstract void BuildContent(Document x);
 
         public abstract string[] FormatSummary(string x, string y);
+
+        static ReportBuilderBase()
+        {
+            // MigraDocCore reads images through this; PdfSharpCore ships the ImageSharp reader.
+            if (ImageSource.ImageSourceImpl == null)
+                ImageSource.ImageSourceImpl = new PdfSharpCore.Utils.ImageSharpImageSource<SixLabors.ImageSharp.PixelFormats.Rgba32>();
+        }
 
         protected ReportBuilderBase()
         {
@@ -178,11 +188,19 @@ namespace RALBEREN.EvmeFen.Rendering
             return true;
         }
 
+        /// <summary>
+        /// The name of this kind of report, as the title and the file name show it.
+        /// </summary>
+        public virtual string GetReportDisplayName()
+        {
+            return GetReportName();
+        }
+
         public virtual string GetReportTitle()
         {
             // An explicit title wins; otherwise the localized format gets the report name and the
-            // orientation flag.
-            return reportTitle ?? string.Format(Resources.ReportTitle, (object)GetReportName(), (object)IsLandscape());
+            // report's display name.
+            return reportTitle ?? string.Format(Resources.ReportTitle, (object)GetReportName(), (object)GetReportDisplayName());
         }
 
         public virtual void SetReportTitle(string x)
@@ -369,6 +387,19 @@ namespace RALBEREN.EvmeFen.Rendering
             preparedDate = x;
         }
 
+        /// <summary>
+        /// The date the source was recorded, as the caller gives it.
+        /// </summary>
+        public virtual string GetRecordedDate()
+        {
+            return recordedDate;
+        }
+
+        public virtual void SetRecordedDate(string x)
+        {
+            recordedDate = x;
+        }
+
         public bool HasCompact()
         {
             return compact;
@@ -443,7 +474,7 @@ namespace RALBEREN.EvmeFen.Rendering
             // The document has to exist before BuildContent runs, since subclasses fill it through
             // x and can also reach it through GetDocument().
             this.BuildContent(GetDocument());
-            PdfDocumentRenderer pdfDocumentRenderer = new PdfDocumentRenderer(true, PdfFontEmbedding.Default);
+            PdfDocumentRenderer pdfDocumentRenderer = new PdfDocumentRenderer(true);
             pdfDocumentRenderer.Document = GetDocument();
             pdfDocumentRenderer.RenderDocument();
             pdfDocumentRenderer.PdfDocument.Save(x);

@@ -3,8 +3,9 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
-using MigraDoc.DocumentObjectModel;
-using MigraDoc.DocumentObjectModel.Shapes;
+using MigraDocCore.DocumentObjectModel;
+using MigraDocCore.DocumentObjectModel.MigraDoc.DocumentObjectModel.Shapes;
+using MigraDocCore.DocumentObjectModel.Shapes;
 using RALBEREN.EvmeFen.Parser;
 using RALBEREN.EvmeFen.Resource;
 using RALBEREN.EvmeFen.Utils;
@@ -20,9 +21,9 @@ namespace RALBEREN.EvmeFen.Rendering
     {
         private static readonly TwelveLeadType[] Leads =
         {
-            TwelveLeadType.Lead1,
-            TwelveLeadType.Lead2,
-            TwelveLeadType.Lead3,
+            TwelveLeadType.I,
+            TwelveLeadType.II,
+            TwelveLeadType.III,
             TwelveLeadType.AVR,
             TwelveLeadType.AVL,
             TwelveLeadType.AVF,
@@ -56,10 +57,10 @@ namespace RALBEREN.EvmeFen.Rendering
         {
             var files = new List<string>();
 
-            foreach (var vital in GetVitals())
+            foreach (var vital in TwelveLeads)
             {
                 var images = new List<Bitmap>();
-                var atHospital = vital.PatientInfo == null ? GetDefaultRecordDate() : vital.PatientInfo.RecordDate;
+                var atHospital = vital.PatientInfo == null ? GetRecordedDate() : vital.PatientInfo.RecordDate;
                 var hospitalAndAt = !string.IsNullOrEmpty(GetReportOwner())
                     ? string.Format(Resources.TwelveLeadIdAtTime, GetReportOwner(), atHospital)
                     : atHospital;
@@ -161,7 +162,7 @@ namespace RALBEREN.EvmeFen.Rendering
                         file.Write(vital.TwelveLeadImage, 0, vital.TwelveLeadImage.Length);
                     }
                 }
-                var image = doc.LastSection.AddImage(tempFile);
+                var image = doc.LastSection.AddImage(ImageSource.FromFile(tempFile));
                 image.LockAspectRatio = true;
                 image.Width = GetContentWidth(doc.LastSection);
                 image.WrapFormat.Style = WrapStyle.TopBottom;

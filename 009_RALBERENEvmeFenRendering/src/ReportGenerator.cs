@@ -163,8 +163,8 @@ namespace RALBEREN.EvmeFen.Rendering
 					{
 						parser.ParseInfoProgress += ReportProgress;
 						var parseResults = new ParseResults { Vitals = new List<IVital>() };
-						((ParserExtended)parser).ParseInfo(incomingFileNameWithPath, partitionStart, partitionNumber, ref defibConfig,
-							ref runNumberFromFile, ref infoText1, ref infoText2, ref parseResults);
+						((ParserExtended)parser).ParseInfo(incomingFileNameWithPath, partitionStart, partitionNumber, out defibConfig,
+							out runNumberFromFile, out infoText1, out infoText2, ref parseResults);
 						parser.ParseInfoProgress -= ReportProgress;
 						fileDateTimeFromParsing = defibConfig.Date + " " + defibConfig.Time;
 						// The result of TryParse is ignored; on failure the out value becomes
@@ -219,28 +219,28 @@ namespace RALBEREN.EvmeFen.Rendering
 								var reportFullTwelveLeads = new ReportFullTwelveLeads();
 								// The filter holds positions among 12-leads only, not among all
 								// vitals; a null filter keeps all of them.
-								reportFullTwelveLeads.SetTwelveLeads(
+								reportFullTwelveLeads.TwelveLeads = (
 									parseResults.Vitals.OfType<IVitalTwl>()
 										.Select((twl, i) => new { Index = i, TwelveLead = twl })
 										.Where(item => twelveLeadIndexFilter == null || twelveLeadIndexFilter.Contains(item.Index))
 										.Select(item => item.TwelveLead));
-								reportFullTwelveLeads.SetUnfiltered(twelveLeadIndexFilter == null);
+								reportFullTwelveLeads.ShowStatusPages = (twelveLeadIndexFilter == null);
 								reportFullTwelveLeads.SetDefibConfig(defibConfig);
 								report = reportFullTwelveLeads;
 							}
 							else
 							{
 								var reportTwelveLeads = new TwelveLeadReport();
-								reportTwelveLeads.SetTwelveLeads(
+								reportTwelveLeads.TwelveLeads = (
 									parseResults.Vitals.OfType<IVitalTwl>()
 										.Select((twl, i) => new { Index = i, TwelveLead = twl })
 										.Where(item => twelveLeadIndexFilter == null || twelveLeadIndexFilter.Contains(item.Index))
 										.Select(item => item.TwelveLead));
 								reportTwelveLeads.ShowExtendedEcg(ShowExtendedEcg);
 								reportTwelveLeads.ExtendedEcgLead(ExtendedEcgLead);
-								reportTwelveLeads.SetUnfiltered(twelveLeadIndexFilter == null);
+								reportTwelveLeads.ShowStatusPages = (twelveLeadIndexFilter == null);
 								// Only trends recorded in realtime go into the 12-lead report.
-								reportTwelveLeads.SetTrends(parseResults.Trends == null ? null : parseResults.Trends.Where(trend => trend.TrendOrigin == TrendOrigin.RealTime));
+								reportTwelveLeads.Trends = (parseResults.Trends == null ? null : parseResults.Trends.Where(trend => trend.TrendOrigin == TrendOrigin.RealTime));
 								report = reportTwelveLeads;
 							}
 							break;
@@ -380,7 +380,7 @@ namespace RALBEREN.EvmeFen.Rendering
 				{
 					// Throws after parsing if any selected 12-lead has no Extended ECG; an empty
 					// set passes.
-					if (((ReportFullTwelveLeads)report).GetTwelveLeads().Any(x => x.ExtendedEcg == null))
+					if (((ReportFullTwelveLeads)report).TwelveLeads.Any(x => x.ExtendedEcg == null))
 						throw new NotSupportedException("This report does not support Extended ECG");
 				}
 
@@ -410,7 +410,7 @@ namespace RALBEREN.EvmeFen.Rendering
 			report.SetCompact(Monochrome);
 			report.SetReportCategory(PatientAge);
 			report.SetReportCode(PatientGender);
-			report.SetPatientName(PatientName);
+			report.SetReportSuffix(PatientName);
 			report.SetHeaderNote(PatientId);
 			report.SetReportOwner(ReportId);
 			report.SetReportPrefix(RunNumber);
@@ -425,9 +425,9 @@ namespace RALBEREN.EvmeFen.Rendering
 			DefibType defibModel = DefibType.Unknown, string serialNumber = "")
 		{
 			var report = new TwelveLeadReport();
-			report.SetTwelveLeads(twelveLeads);
-			report.SetReportSource(reportSource);
-			report.SetReportSourceText(EnumUtils.Description(reportSource));
+			report.TwelveLeads = (twelveLeads);
+			report.ReportSource = (reportSource);
+			report.RenderDeviceModel = (EnumUtils.Description(reportSource));
 			report.SetReportName(EnumUtils.Description(defibModel));
 			report.ShowExtendedEcg(ShowExtendedEcg);
 			report.ExtendedEcgLead(ExtendedEcgLead);
@@ -551,13 +551,13 @@ namespace RALBEREN.EvmeFen.Rendering
 						var reportFullTwelveLeads = new ReportFullTwelveLeads();
 						// The image path applies no index filter and, for full 12-leads, does not
 						// check for Extended ECG.
-						reportFullTwelveLeads.SetTwelveLeads(vitals.Where(x => x is IVitalTwl).Select(x => x as IVitalTwl));
+						reportFullTwelveLeads.TwelveLeads = (vitals.Where(x => x is IVitalTwl).Select(x => x as IVitalTwl));
 						report = reportFullTwelveLeads;
 					}
 					else
 					{
 						var reportTwelveLeads = new TwelveLeadReport();
-						reportTwelveLeads.SetTwelveLeads(vitals.Where(x => x is IVitalTwl).Select(x => x as IVitalTwl));
+						reportTwelveLeads.TwelveLeads = (vitals.Where(x => x is IVitalTwl).Select(x => x as IVitalTwl));
 						reportTwelveLeads.ShowExtendedEcg(ShowExtendedEcg);
 						reportTwelveLeads.ExtendedEcgLead(ExtendedEcgLead);
 						report = reportTwelveLeads;
@@ -629,6 +629,11 @@ namespace RALBEREN.EvmeFen.Rendering
 			return GenerateReport(ReportType.ReportVitalTrend, fileName, destinationFolder);
 		}
 
+		public string GenerateReportVitalTrend(string fileName, string destinationFolder, PdfAlgorithmType algorithm)
+		{
+			return GenerateReportVitalTrend(fileName, destinationFolder, (int)algorithm);
+		}
+
 		public string GenerateReportIncidentLog(string fileName, string destinationFolder)
 		{
 			return GenerateReport(ReportType.ReportIncidentLog, fileName, destinationFolder);
@@ -697,7 +702,7 @@ namespace RALBEREN.EvmeFen.Rendering
 				report.SetCompact(Monochrome);
 				report.SetReportCategory(PatientAge);
 				report.SetReportCode(PatientGender);
-				report.SetPatientName(PatientName);
+				report.SetReportSuffix(PatientName);
 				report.SetHeaderNote(PatientId);
 				report.SetReportOwner(ReportId);
 				report.SetReportPrefix(RunNumber);
@@ -744,7 +749,7 @@ namespace RALBEREN.EvmeFen.Rendering
 						CleanupForFilename(defibSerialNumber),
 						defibDateTimeString, // unified format because dates are family history
 						defibTimeString, // unified format so duplicates are more easily identified
-						CleanupForFilename(PatientId), CleanupForFilename(((ReportBuilderBase)report).IsLandscape()));
+						CleanupForFilename(PatientId), CleanupForFilename(((ReportBuilderBase)report).GetReportDisplayName()));
 				}
 				else
 				{
@@ -752,7 +757,7 @@ namespace RALBEREN.EvmeFen.Rendering
 						CleanupForFilename(defibSerialNumber),
 						defibDateTimeString, // unified format because dates are family history
 						defibTimeString, // unified format so duplicates are more easily identified
-						CleanupForFilename(((ReportBuilderBase)report).IsLandscape()));
+						CleanupForFilename(((ReportBuilderBase)report).GetReportDisplayName()));
 				}
 				// Progress at 50 of stage 3 before the move; finally reports 100 even on failure.
 				FinalProgress(50);
@@ -813,7 +818,7 @@ namespace RALBEREN.EvmeFen.Rendering
 				report.SetCompact(Monochrome);
 				report.SetReportCategory(PatientAge);
 				report.SetReportCode(PatientGender);
-				report.SetPatientName(PatientName);
+				report.SetReportSuffix(PatientName);
 				report.SetHeaderNote(PatientId);
 				report.SetReportOwner(ReportId);
 				report.SetReportPrefix(RunNumber);
@@ -835,7 +840,7 @@ namespace RALBEREN.EvmeFen.Rendering
 							// unified format because dates are family history
 							report.GetCase().DefibConfig.Recorded.ToString("HHmmss"),
 							// unified format so duplicates are more easily identified
-							CleanupForFilename(PatientId), CleanupForFilename(((ReportBuilderBase)report).IsLandscape()));
+							CleanupForFilename(PatientId), CleanupForFilename(((ReportBuilderBase)report).GetReportDisplayName()));
 				}
 				else
 				{
@@ -846,7 +851,7 @@ namespace RALBEREN.EvmeFen.Rendering
 							// unified format because dates are family history
 							report.GetCase().DefibConfig.Recorded.ToString("HHmmss"),
 							// unified format so duplicates are more easily identified
-							CleanupForFilename(((ReportBuilderBase)report).IsLandscape()));
+							CleanupForFilename(((ReportBuilderBase)report).GetReportDisplayName()));
 				}
 				// The image extension is added here, since FormatSummary takes a full file name.
 				var outgoingFileName = outgoingFileWithPath + WaveformReport.ImageFileExtension;
@@ -897,7 +902,7 @@ namespace RALBEREN.EvmeFen.Rendering
 				report.SetCompact(Monochrome);
 				report.SetReportCategory(PatientAge);
 				report.SetReportCode(PatientGender);
-				report.SetPatientName(PatientName);
+				report.SetReportSuffix(PatientName);
 				report.SetHeaderNote(PatientId);
 				report.SetReportOwner(ReportId);
 				report.SetReportPrefix(RunNumber);
@@ -946,7 +951,7 @@ namespace RALBEREN.EvmeFen.Rendering
 						CleanupForFilename(defibSerialNumber),
 						defibDateTimeString, // unified format because dates are family history
 						defibTimeString, // unified format so duplicates are more easily identified
-						CleanupForFilename(PatientId), CleanupForFilename(((ReportBuilderBase)report).IsLandscape()));
+						CleanupForFilename(PatientId), CleanupForFilename(((ReportBuilderBase)report).GetReportDisplayName()));
 				}
 				else
 				{
@@ -954,7 +959,7 @@ namespace RALBEREN.EvmeFen.Rendering
 						CleanupForFilename(defibSerialNumber),
 						defibDateTimeString, // unified format because dates are family history
 						defibTimeString, // unified format so duplicates are more easily identified
-						CleanupForFilename(((ReportBuilderBase)report).IsLandscape()));
+						CleanupForFilename(((ReportBuilderBase)report).GetReportDisplayName()));
 				}
 				FinalProgress(50);
 				return SafeFileOperations.SafeMove(imageFile, outgoingFileWithPath, destinationFolder);
@@ -991,7 +996,7 @@ namespace RALBEREN.EvmeFen.Rendering
 				report.SetCompact(Monochrome);
 				report.SetReportCategory(PatientAge);
 				report.SetReportCode(PatientGender);
-				report.SetPatientName(PatientName);
+				report.SetReportSuffix(PatientName);
 				report.SetHeaderNote(PatientId);
 				report.SetReportOwner(ReportId);
 				report.SetReportPrefix(RunNumber);
@@ -1012,7 +1017,7 @@ namespace RALBEREN.EvmeFen.Rendering
 							// unified format because dates are family history
 							report.GetCase().DefibConfig.Recorded.ToString("HHmmss"),
 							// unified format so duplicates are more easily identified
-							CleanupForFilename(PatientId), CleanupForFilename(((ReportBuilderBase)report).IsLandscape()));
+							CleanupForFilename(PatientId), CleanupForFilename(((ReportBuilderBase)report).GetReportDisplayName()));
 				}
 				else
 				{
@@ -1023,7 +1028,7 @@ namespace RALBEREN.EvmeFen.Rendering
 							// unified format because dates are family history
 							report.GetCase().DefibConfig.Recorded.ToString("HHmmss"),
 							// unified format so duplicates are more easily identified
-							CleanupForFilename(((ReportBuilderBase)report).IsLandscape()));
+							CleanupForFilename(((ReportBuilderBase)report).GetReportDisplayName()));
 				}
 				var outgoingFileName = outgoingFileWithPath + WaveformReport.ImageFileExtension;
 				report.AddProgress(Incremental);
@@ -1057,7 +1062,7 @@ namespace RALBEREN.EvmeFen.Rendering
 				report.SetCompact(Monochrome);
 				report.SetReportCategory(PatientAge);
 				report.SetReportCode(PatientGender);
-				report.SetPatientName(PatientName);
+				report.SetReportSuffix(PatientName);
 				report.SetHeaderNote(PatientId);
 				report.SetReportOwner(ReportId);
 				report.SetReportPrefix(RunNumber);
@@ -1095,7 +1100,7 @@ namespace RALBEREN.EvmeFen.Rendering
 						CleanupForFilename(defibSerialNumber),
 						defibDateTimeString, // unified format because dates are family history
 						defibTimeString, // unified format so duplicates are more easily identified
-						CleanupForFilename(PatientId), CleanupForFilename(((ReportBuilderBase)report).IsLandscape()));
+						CleanupForFilename(PatientId), CleanupForFilename(((ReportBuilderBase)report).GetReportDisplayName()));
 				}
 				else
 				{
@@ -1103,7 +1108,7 @@ namespace RALBEREN.EvmeFen.Rendering
 						CleanupForFilename(defibSerialNumber),
 						defibDateTimeString, // unified format because dates are family history
 						defibTimeString, // unified format so duplicates are more easily identified
-						CleanupForFilename(((ReportBuilderBase)report).IsLandscape()));
+						CleanupForFilename(((ReportBuilderBase)report).GetReportDisplayName()));
 				}
 				FinalProgress(50);
 				// only move file to real output location, same as other reports
@@ -1154,13 +1159,13 @@ namespace RALBEREN.EvmeFen.Rendering
 						extraMarkers, CleanupForFilename(PatientId));
 					break;
 				// Incident-log and HIPAA reports force this format, so their names end with the
-				// report's IsLandscape text instead of extra markers.
+				// report's display name instead of extra markers.
 				case ReportFileNameFormat.SerialNumber_Date_Time_ReportName:
 					outgoingFileWithPath = string.Format(@"{0} - {1}-{2}-{3} - {4}", DefibTypeShort(defibModel),
 						CleanupForFilename(defibSerialNumber),
 						fileModificationDatetime.ToString("ddMMMyyyy"), // unified format because dates are family history
 						fileModificationDatetime.ToString("HHmmss"), // unified format so duplicates are more easily identified
-						CleanupForFilename(report.IsLandscape()));
+						CleanupForFilename(report.GetReportDisplayName()));
 					break;
 				default:
 					outgoingFileWithPath = string.Format(@"{0} - {1}-{2}-{3} - {4}", DefibTypeShort(defibModel),
@@ -1174,12 +1179,13 @@ namespace RALBEREN.EvmeFen.Rendering
 			report.SetAuthor(author);
 			report.SetReportPrefix(runNumber);
 			report.SetRecordedDate(reportDatetimeAsString);
-			report.SetPatientName(patientName);
+			report.SetReportSuffix(patientName);
 			report.SetHeaderNote(patientId);
 			report.SetReportCategory(PatientAge);
 			report.SetReportCode(PatientGender);
 			report.SetReportOwner(ReportId);
 			report.SetReportName(EnumUtils.Description(defibModel));
+			(report as ReportTwelveLeadsBase)?.SetDeviceSerialNumber(defibSerialNumber);
 			report.SetCompact(Monochrome);
 			report.SetScale(TwelveLeadPaperSpeedMultiplier);
 			report.SetHeaderData(HeaderData);
@@ -1214,7 +1220,7 @@ namespace RALBEREN.EvmeFen.Rendering
 			switch (x)
 			{
 				case DefibType.LifeCoach2: return "LC2";
-				case DefibType.M_Series: return "MSR";
+				case DefibType.MSeries: return "MSR";
 				case DefibType.R_Series_ALS: return "RSA";
 				case DefibType.R_Series_AED: return "RSE";
 				case DefibType.X_Series_DVT: return "XSD";
@@ -1303,17 +1309,17 @@ namespace RALBEREN.EvmeFen.Rendering
 					if (reportType == ReportType.ReportFullTwelveLead)
 					{
 						var reportFullTwelveLeads = new ReportFullTwelveLeads();
-						reportFullTwelveLeads.SetTwelveLeads(twelveLeadRealtimes);
+						reportFullTwelveLeads.TwelveLeads = (twelveLeadRealtimes);
 						report = reportFullTwelveLeads;
 					}
 					else
 					{
 						var reportTwelveLeads = new TwelveLeadReport();
-						reportTwelveLeads.SetTwelveLeads(twelveLeadRealtimes);
+						reportTwelveLeads.TwelveLeads = (twelveLeadRealtimes);
 						reportTwelveLeads.ShowExtendedEcg(ShowExtendedEcg);
 						reportTwelveLeads.ExtendedEcgLead(ExtendedEcgLead);
 						// Unlike the case path, trendsRealtimes is not checked for null here.
-						reportTwelveLeads.SetTrends(trendsRealtimes.Where(trend => trend.TrendOrigin == TrendOrigin.RealTime));
+						reportTwelveLeads.Trends = (trendsRealtimes.Where(trend => trend.TrendOrigin == TrendOrigin.RealTime));
 						report = reportTwelveLeads;
 					}
 					break;

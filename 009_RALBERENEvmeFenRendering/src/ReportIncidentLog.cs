@@ -4,9 +4,10 @@ using System.Linq;
 using System.Collections.Generic;
 using System.Reflection;
 
-using MigraDoc.DocumentObjectModel;
-using MigraDoc.DocumentObjectModel.Shapes;
-using MigraDoc.DocumentObjectModel.Tables;
+using MigraDocCore.DocumentObjectModel;
+using MigraDocCore.DocumentObjectModel.MigraDoc.DocumentObjectModel.Shapes;
+using MigraDocCore.DocumentObjectModel.Shapes;
+using MigraDocCore.DocumentObjectModel.Tables;
 
 using RALBEREN.EvmeFen.Parser;
 using RALBEREN.EvmeFen.Resource;
@@ -64,7 +65,7 @@ namespace RALBEREN.EvmeFen.Rendering
         /// <summary>
         /// Gets the unique model name of the reporting object.
         /// </summary>
-        public override string GetModel()
+        public override string GetReportDisplayName()
         {
             return Resources.ReportNameIncidentLog;
         }
@@ -187,7 +188,7 @@ namespace RALBEREN.EvmeFen.Rendering
 
             // Both load paths must leave a case with a non-null DefibConfig, because the report
             // name is read from its model here.
-            SetReportName(RALBEREN.EvmeFen.Utils.EnumUtils.Description(GetCase().DefibConfig.Model, null));
+            SetReportName(RALBEREN.EvmeFen.Parser.EnumUtils.Description(GetCase().DefibConfig.Model, null));
         }
         private Stream GetResourceStream(string resourceName)
         {
@@ -201,7 +202,7 @@ namespace RALBEREN.EvmeFen.Rendering
         {
             // An explicit title set through SetReportTitle takes precedence over the built
             // name-and-model title.
-            return _defaultHeader ?? $"{GetReportName()} {GetModel()}";
+            return _defaultHeader ?? $"{GetReportName()} {GetReportDisplayName()}";
         }
         public override void SetReportTitle(string value)
         {
@@ -211,7 +212,7 @@ namespace RALBEREN.EvmeFen.Rendering
         {
             // An override set through SetSubjectOverride takes precedence over the built case-date
             // subtitle.
-            return _headerSubtitle ?? $"{Resources.ReportIncidentLog_CaseDate} {GetDate()}";
+            return _headerSubtitle ?? $"{Resources.ReportIncidentLog_CaseDate} {GetRecordedDate()}";
         }
         public override void SetSubjectOverride(string value)
         {
@@ -446,7 +447,7 @@ namespace RALBEREN.EvmeFen.Rendering
         /// </summary>
         private string GetPatientReference()
         {
-            if (string.IsNullOrEmpty(GetHeaderNote()) && string.IsNullOrEmpty(GetPatientIdentifier()))
+            if (string.IsNullOrEmpty(GetHeaderNote()) && string.IsNullOrEmpty(GetReportSuffix()))
             {
                 if (string.IsNullOrEmpty(GetCase().Patient.Identifier))
                     return GetCase().RunNumber ?? string.Empty;
@@ -454,7 +455,7 @@ namespace RALBEREN.EvmeFen.Rendering
                 return GetCase().Patient.Identifier;
             }
 
-            return (GetHeaderNote() ?? string.Empty) + " " + (GetPatientIdentifier() ?? string.Empty); 
+            return (GetHeaderNote() ?? string.Empty) + " " + (GetReportSuffix() ?? string.Empty); 
         }
         private Table GetPatientTable()
         {
@@ -532,7 +533,7 @@ namespace RALBEREN.EvmeFen.Rendering
             Set(table, Resources.ReportIncidentLog_CaseEndTime, (GetCase().DefibConfig.ReferenceDateTime ?? GetCase().DefibConfig.Recorded).AddSeconds(GetCase().DefibConfig.Length).ToString("HH:mm:ss"));
             Set(table, Resources.ReportIncidentLog_CaseDuration, GetDuration());
             // Only shock-delivered events are counted, so a case with no shocks shows 0.
-            Set(table, Resources.ReportIncidentLog_CaseShocksDelivered, GetCase().Events.Count(x => x.Type == EventType.EnumShockDelivered).ToString());
+            Set(table, Resources.ReportIncidentLog_CaseShocksDelivered, GetCase().Events.Count(x => x.Type == EventType.ShockDelivered).ToString());
 
             return table;
         }
@@ -570,7 +571,7 @@ namespace RALBEREN.EvmeFen.Rendering
             // the case start time.
             DateTime vitalTime = GetCase().DefibConfig.ReferenceDateTime ?? GetCase().DefibConfig.Recorded;
 
-            if (GetCase().Events != null && ArrayHelpers.dn<IEvent>(GetCase().Events))
+            if (GetCase().Events != null && ArrayHelpers.HasItems<IEvent>(GetCase().Events))
                 foreach (EvmeFen.Parser.IEvent x in GetCase().Events)
                 {
                     DateTime timestamp = vitalTime.Add(x.AsTimeSpan);
@@ -588,11 +589,13 @@ namespace RALBEREN.EvmeFen.Rendering
 
         private void Set(Cell cell, string path, string height)
         {
-            // The image is embedded as base64 from the assembly's resources, under the root
-            // namespace followed by the file name.
+            // The image is read from the assembly's resources, under the root namespace followed
+            // by the file name.
             using (Stream stream = GetResourceStream(path))
             {
-                Image image = cell.AddImage(stream.ToBase64());
+                var bytes = new byte[stream.Length];
+                stream.Read(bytes, 0, bytes.Length);
+                Image image = cell.AddImage(ImageSource.FromBinary(path, () => bytes));
                 image.Height = height;
                 // Only the height is set, and the width follows from the locked aspect ratio.
                 image.LockAspectRatio = true;

@@ -1,10 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using MigraDoc.DocumentObjectModel;
+using MigraDocCore.DocumentObjectModel;
 using RALBEREN.EvmeFen.Parser;
 using RALBEREN.EvmeFen.Utils;
-using MigraDoc.Rendering;
+using MigraDocCore.Rendering;
 using Resources = RALBEREN.EvmeFen.Resource.Resources;
 
 namespace RALBEREN.EvmeFen.Rendering
@@ -26,7 +26,7 @@ namespace RALBEREN.EvmeFen.Rendering
         /// Gets the name of the report.
         /// </summary>
         /// <returns>The name.</returns>
-        public override string IsLandscape()
+        public override string GetReportDisplayName()
         {
             return Resources.ReportNameEventSummary;
         }
@@ -182,7 +182,7 @@ namespace RALBEREN.EvmeFen.Rendering
 
             // The event type list always starts on a new page.
             GetDocument().LastSection.AddPageBreak();
-            MigraDoc.DocumentObjectModel.Paragraph p = GetDocument().LastSection.AddParagraph();
+            MigraDocCore.DocumentObjectModel.Paragraph p = GetDocument().LastSection.AddParagraph();
             p.Style = s.Name;
             if (UsesDefaultCulture())
             {

@@ -4,19 +4,19 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.Globalization;
 using System.Linq;
-using MigraDoc.DocumentObjectModel;
-using MigraDoc.DocumentObjectModel.Shapes;
-using MigraDoc.DocumentObjectModel.Tables;
-using MigraDoc.Rendering;
-using PdfSharp.Drawing;
+using MigraDocCore.DocumentObjectModel;
+using MigraDocCore.DocumentObjectModel.Shapes;
+using MigraDocCore.DocumentObjectModel.Tables;
+using MigraDocCore.Rendering;
+using PdfSharpCore.Drawing;
 using RALBEREN.EvmeFen.License;
 using RALBEREN.EvmeFen.Parser;
 using RALBEREN.EvmeFen.Resource;
 using RALBEREN.EvmeFen.Utils;
-using Color = MigraDoc.DocumentObjectModel.Color;
-using Font = MigraDoc.DocumentObjectModel.Font;
-using TabAlignment = MigraDoc.DocumentObjectModel.TabAlignment;
-using VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment;
+using Color = MigraDocCore.DocumentObjectModel.Color;
+using Font = MigraDocCore.DocumentObjectModel.Font;
+using TabAlignment = MigraDocCore.DocumentObjectModel.TabAlignment;
+using VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment;
 
 namespace RALBEREN.EvmeFen.Rendering
 {
@@ -42,7 +42,7 @@ namespace RALBEREN.EvmeFen.Rendering
       SetInterval( 0 );
     }
 
-    public override string IsLandscape => Resources.ReportNameTrend;
+    public override string GetReportDisplayName() => Resources.ReportNameTrend;
 
     public override string[] FormatSummary( string first, string second )
     {
@@ -166,7 +166,7 @@ namespace RALBEREN.EvmeFen.Rendering
       // Units come from the first sample that carries the value. First with a predicate throws if
       // no sample matches.
       Co2Units etco2Units = createEtco2 ? data.First( sd => sd.Etco2 != null ).Etco2.Units : Co2Units.Percent;
-      PressureUnits nibpUnits = createNibp ? data.First( sd => sd.Nibp != null ).Nibp.Units : PressureUnits.MmHg;
+      PressureUnits nibpUnits = createNibp ? data.First( sd => sd.Nibp != null ).Nibp.Units : PressureUnits.Mmhg;
 
       style = CreateHeaderAndStyle( document,
                                     section,
@@ -186,7 +186,7 @@ namespace RALBEREN.EvmeFen.Rendering
       int startSecond = GetStartSecond() ?? data.First().Second;
       int endSecond = GetEndSecond() ?? data.Last().Second;
 
-      foreach( SecondData result in data.FromInterval( GetInterval() ).Where( dam => dam.Second <= startSecond && dam.Second >= endSecond ) )
+      foreach( SecondData result in data.FromInterval( GetInterval() ).Where( dam => dam.Second >= startSecond && dam.Second <= endSecond ) )
       {
         int seconds = result.Second;
         Paragraph paragraph = section.AddParagraph();
@@ -841,7 +841,7 @@ namespace RALBEREN.EvmeFen.Rendering
 
       // Only the out-of-range low and out-of-range high alarms use the alarmed format. Every other
       // alarm value prints as a normal value.
-      var formatString = alarm == VitalAlarm.OutOfRangeLow ||  alarm == VitalAlarm.OutOfRangeHigh ? Resources.ReportTrendValueAlarmed : Resources.ReportTrendValue;
+      var formatString = alarm == VitalAlarm.Low ||  alarm == VitalAlarm.High ? Resources.ReportTrendValueAlarmed : Resources.ReportTrendValue;
       var artifactString = artifact ? Resources.ReportTrendArtifactIndicator : string.Empty;
 
       return string.Format( formatString, data, artifactString );
@@ -857,7 +857,7 @@ namespace RALBEREN.EvmeFen.Rendering
         return Resources.ReportTrendInvalidIndicator;
       }
 
-      var formatString = alarm == VitalAlarm.OutOfRangeLow ||  alarm == VitalAlarm.OutOfRangeHigh ? Resources.ReportTrendValueAlarmed : Resources.ReportTrendValue;
+      var formatString = alarm == VitalAlarm.Low ||  alarm == VitalAlarm.High ? Resources.ReportTrendValueAlarmed : Resources.ReportTrendValue;
       var artifactString = artifact ? Resources.ReportTrendArtifactIndicator : string.Empty;
 
       return string.Format( formatString, data.ToString( "F1" ), artifactString );

@@ -1,5 +1,5 @@
-using MigraDoc.DocumentObjectModel;
-using MigraDoc.DocumentObjectModel.Tables;
+using MigraDocCore.DocumentObjectModel;
+using MigraDocCore.DocumentObjectModel.Tables;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -28,6 +28,7 @@ namespace RALBEREN.EvmeFen.Rendering
         private string reportName;
         private TwelveLeadReportSource reportSource;
         private string deviceModelNumber;
+        private string deviceSerialNumber;
         private int columnCount;
         private int readingsWithMetadataFontSize = 10;
         private Reading[] printReadings = { Reading.Hr };
@@ -80,7 +81,7 @@ namespace RALBEREN.EvmeFen.Rendering
         /// <summary>
         /// Gets the name of this type of report for UI reference.
         /// </summary>
-        public override string IsLandscape()
+        public override string GetReportDisplayName()
         {
             return Resources.ReportNameTwelveLead;
         }
@@ -173,7 +174,7 @@ namespace RALBEREN.EvmeFen.Rendering
                     s.Append(' ');
                 }
 
-                s.Append(GetEventId());
+                s.Append(GetReportOwner());
 
                 return s.ToString();
             }
@@ -279,10 +280,10 @@ namespace RALBEREN.EvmeFen.Rendering
             // Device and multipoint sources take the report name. Every other source uses the
             // device model number, which may be null if RenderDeviceModel was never set.
             if (ReportSource == TwelveLeadReportSource.Device || ReportSource == TwelveLeadReportSource.MultiPoint)
-                return string.Format(Resources.ReportTitle, GetReportName(), IsLandscape());
+                return string.Format(Resources.ReportTitle, GetReportName(), GetReportDisplayName());
             else
             {
-                return string.Format(Resources.ReportTitle, RenderDeviceModel, IsLandscape());
+                return string.Format(Resources.ReportTitle, RenderDeviceModel, GetReportDisplayName());
             }
         }
 
@@ -305,6 +306,19 @@ namespace RALBEREN.EvmeFen.Rendering
             set { reportSource = value; }
         }
 
+
+        /// <summary>
+        /// Gets the serial number of the device that took the 12-leads.
+        /// </summary>
+        public string GetDeviceSerialNumber()
+        {
+            return deviceSerialNumber;
+        }
+
+        public void SetDeviceSerialNumber(string value)
+        {
+            deviceSerialNumber = value;
+        }
 
         /// <summary>
         /// Gets or sets the device model number.

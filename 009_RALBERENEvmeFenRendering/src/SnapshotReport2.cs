@@ -4,7 +4,8 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Globalization;
-using MigraDoc.DocumentObjectModel;
+using MigraDocCore.DocumentObjectModel;
+using MigraDocCore.DocumentObjectModel.MigraDoc.DocumentObjectModel.Shapes;
 using RALBEREN.EvmeFen.License;
 using RALBEREN.EvmeFen.Resource;
 using RALBEREN.EvmeFen.SDK;
@@ -212,7 +213,7 @@ namespace RALBEREN.EvmeFen.Rendering
                 string tempFileName = SafeFileOperations.GetTempFileNameWithExtension("png");
                 GetTempFiles().Add(tempFileName);
                 snapshot.Snapshot.Save(tempFileName);
-                var img = addedParagraph.AddImage(tempFileName);
+                var img = addedParagraph.AddImage(ImageSource.FromFile(tempFileName));
                 // Pixels divided by DPI gives the size in inches, the same unit as the content
                 // area; for example 1920 px at 96 DPI is 20 in.
                 float imgWidth = snapshot.Snapshot.Width/snapshot.Snapshot.HorizontalResolution;

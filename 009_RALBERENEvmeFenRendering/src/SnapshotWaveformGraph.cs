@@ -142,7 +142,7 @@ namespace RALBEREN.EvmeFen.Rendering
                     // first strip or from the last one skipped before it.
                     if (order == 0)
                     {
-                        var lt = PlotUtils.GetLeadType(waveform.Value.WaveformData);
+                        var lt = PlotUtils.FirstLeadType(waveform.Value.WaveformData);
                         leadType = lt.ToString();
                     }
 
@@ -198,7 +198,7 @@ namespace RALBEREN.EvmeFen.Rendering
 
                                 g.Plot(defibConfig, Waveform.Etco2, waveform.Value.WaveformData);
                                 // 100 when the unit is mmHg, 13.3 otherwise.
-                                g.YSpan = defibConfig.Etco2 == Co2Units.MmHg ? 100 : 13.3;
+                                g.YSpan = defibConfig.Etco2 == Co2Units.Mmhg ? 100 : 13.3;
                                 TableLayoutPanel.Controls.Add(g, 0, order = order + 1);
                                 break;
                             }
@@ -233,7 +233,7 @@ namespace RALBEREN.EvmeFen.Rendering
                                 g.Plot(defibConfig, Waveform.Ibp1, waveform.Value.WaveformData);
                                 // Units is not set in the initializer, so it is read only after
                                 // Plot. The span is 180 for mmHg and 24 otherwise.
-                                g.YSpan = (PressureUnits)g.Units == PressureUnits.MmHg ? 180 : 24;
+                                g.YSpan = (PressureUnits)g.Units == PressureUnits.Mmhg ? 180 : 24;
                                 TableLayoutPanel.Controls.Add(g, 0, order = order + 1);
                                 break;
                             }
@@ -248,7 +248,7 @@ namespace RALBEREN.EvmeFen.Rendering
                                 };
 
                                 g.Plot(defibConfig, Waveform.Ibp2, waveform.Value.WaveformData);
-                                g.YSpan = (PressureUnits)g.Units == PressureUnits.MmHg ? 180 : 24;
+                                g.YSpan = (PressureUnits)g.Units == PressureUnits.Mmhg ? 180 : 24;
                                 TableLayoutPanel.Controls.Add(g, 0, order = order + 1);
                                 break;
                             }
@@ -263,7 +263,7 @@ namespace RALBEREN.EvmeFen.Rendering
                                 };
 
                                 g.Plot(defibConfig, Waveform.Ibp3, waveform.Value.WaveformData);
-                                g.YSpan = (PressureUnits)g.Units == PressureUnits.MmHg ? 180 : 24;
+                                g.YSpan = (PressureUnits)g.Units == PressureUnits.Mmhg ? 180 : 24;
                                 TableLayoutPanel.Controls.Add(g, 0, order = order + 1);
                                 break;
                             }
@@ -398,7 +398,7 @@ namespace RALBEREN.EvmeFen.Rendering
             NonEcgWaveformGraph_3.BackColor = SystemColors.Control;
             NonEcgWaveformGraph_3.CenterlineColorMonochrome = Color.Gray;
             NonEcgWaveformGraph_3.CenterlineColorNormal = Color.CornflowerBlue;
-            NonEcgWaveformGraph_3.CprDepthUnits = DepthUnits.Cm;
+            NonEcgWaveformGraph_3.CprDepthUnits = DepthUnits.Centimeters;
             NonEcgWaveformGraph_3.DisplayMode = DisplayMode.Zoomed;
             NonEcgWaveformGraph_3.EventColorMonochrome = Color.Black;
             NonEcgWaveformGraph_3.EventColorNormal = Color.Blue;
@@ -429,7 +429,7 @@ namespace RALBEREN.EvmeFen.Rendering
             NonEcgWaveformGraph_2.BackColor = SystemColors.Control;
             NonEcgWaveformGraph_2.CenterlineColorMonochrome = Color.Gray;
             NonEcgWaveformGraph_2.CenterlineColorNormal = Color.CornflowerBlue;
-            NonEcgWaveformGraph_2.CprDepthUnits = DepthUnits.Cm;
+            NonEcgWaveformGraph_2.CprDepthUnits = DepthUnits.Centimeters;
             NonEcgWaveformGraph_2.DisplayMode = DisplayMode.Zoomed;
             NonEcgWaveformGraph_2.EventColorMonochrome = Color.Black;
             NonEcgWaveformGraph_2.EventColorNormal = Color.Blue;
@@ -462,7 +462,7 @@ namespace RALBEREN.EvmeFen.Rendering
             _ecgWaveformGraph1.BackColor = SystemColors.Control;
             _ecgWaveformGraph1.CenterlineColorMonochrome = Color.Gray;
             _ecgWaveformGraph1.CenterlineColorNormal = Color.CornflowerBlue;
-            _ecgWaveformGraph1.CprDepthUnits = DepthUnits.Cm;
+            _ecgWaveformGraph1.CprDepthUnits = DepthUnits.Centimeters;
             _ecgWaveformGraph1.DisplayMode = DisplayMode.SnapshotReport;
             _ecgWaveformGraph1.DualTrace = false;
             _ecgWaveformGraph1.EventColorMonochrome = Color.Black;
@@ -497,7 +497,7 @@ namespace RALBEREN.EvmeFen.Rendering
             NonEcgWaveformGraph_1.BackColor = SystemColors.Control;
             NonEcgWaveformGraph_1.CenterlineColorMonochrome = Color.Gray;
             NonEcgWaveformGraph_1.CenterlineColorNormal = Color.CornflowerBlue;
-            NonEcgWaveformGraph_1.CprDepthUnits = DepthUnits.Cm;
+            NonEcgWaveformGraph_1.CprDepthUnits = DepthUnits.Centimeters;
             NonEcgWaveformGraph_1.DisplayMode = DisplayMode.Zoomed;
             NonEcgWaveformGraph_1.EventColorMonochrome = Color.Black;
             NonEcgWaveformGraph_1.EventColorNormal = Color.Blue;

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using MigraDoc.DocumentObjectModel;
+using MigraDocCore.DocumentObjectModel;
 using RALBEREN.EvmeFen.Parser;
 using RALBEREN.EvmeFen.Resource;
 
@@ -40,7 +40,7 @@ namespace RALBEREN.EvmeFen.Rendering
         /// <summary>
         /// Gets the name of the report
         /// </summary>
-        public override string IsLandscape()
+        public override string GetReportDisplayName()
         {
             return Resources.ReportNameFullDisclosure;
         }

@@ -2,8 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
-using MigraDoc.DocumentObjectModel;
-using MigraDoc.DocumentObjectModel.Tables;
+using MigraDocCore.DocumentObjectModel;
+using MigraDocCore.DocumentObjectModel.Tables;
 using RALBEREN.EvmeFen.Parser;
 using RALBEREN.EvmeFen.Resource;
 using RALBEREN.EvmeFen.Utils;
@@ -14,26 +14,26 @@ internal sealed partial class TrendReportWriter : TrendReportBase {
     /// reading is at the top. The date and time header row comes first, then a units row, then the
     /// data rows. Each value sits under a centred tab stop, one stop for each column.
     /// </summary>
-    private void WriteTrendTable(MigraDoc.DocumentObjectModel.Document document, RALBEREN.EvmeFen.Parser.Measurements measurements) {
-        MigraDoc.DocumentObjectModel.Paragraph paragraph;
+    private void WriteTrendTable(MigraDocCore.DocumentObjectModel.Document document, RALBEREN.EvmeFen.Parser.Measurements measurements) {
+        MigraDocCore.DocumentObjectModel.Paragraph paragraph;
         RALBEREN.EvmeFen.Parser.SecondData sample;
         int columnCount, lastSecond;
-        MigraDoc.DocumentObjectModel.Section section = bq(ref document);
+        MigraDocCore.DocumentObjectModel.Section section = bq(ref document);
         bool hasSpo2 = measurements.ContainsSpo2;
         bool hasSpCo = measurements.ContainsSpCo;
         bool hasSpMet = measurements.ContainsSpMet;
         bool hasNibp = measurements.ContainsNibp;
-        MigraDoc.DocumentObjectModel.Style headerStyle;
+        MigraDocCore.DocumentObjectModel.Style headerStyle;
         int column, second;
         bool hasCo2 = measurements.ContainsEtco2 || measurements.ContainsRespirationRate;
-        MigraDoc.DocumentObjectModel.TabStop tabStop;
+        MigraDocCore.DocumentObjectModel.TabStop tabStop;
         bool anyRowWritten, writeRow;
-        MigraDoc.DocumentObjectModel.Style baseStyle = document.Styles.AddStyle(StringLookup.eg(-1698156063), StringLookup.eg(-1698153008));
+        MigraDocCore.DocumentObjectModel.Style baseStyle = document.Styles.AddStyle(StringLookup.eg(-1698156063), StringLookup.eg(-1698153008));
         baseStyle.Font.Size = 10;
         baseStyle.ParagraphFormat.ClearAll();
         headerStyle = document.Styles.AddStyle(StringLookup.eg(-1698156157), StringLookup.eg(-1698156063));
         headerStyle.Font.Bold = true;
-        MigraDoc.DocumentObjectModel.Style rowStyle = document.Styles.AddStyle(StringLookup.eg(-1698155910), StringLookup.eg(-1698156063));
+        MigraDocCore.DocumentObjectModel.Style rowStyle = document.Styles.AddStyle(StringLookup.eg(-1698155910), StringLookup.eg(-1698156063));
         // Date, time and heart rate are always present. Each optional vital adds its own columns,
         // and NIBP takes three of them (systolic, diastolic, mean). The header, units and data
         // rows must add tabs in this same order, or the values shift under the wrong heading.
@@ -61,9 +61,9 @@ internal sealed partial class TrendReportWriter : TrendReportBase {
         for (column = 0; column < columnCount; column++) {
             tabPosition = columnWidth * column + columnWidth / 2f;
             tabStop = headerStyle.ParagraphFormat.AddTabStop(tabPosition);
-            tabStop.Alignment = MigraDoc.DocumentObjectModel.TabAlignment.Center;
+            tabStop.Alignment = MigraDocCore.DocumentObjectModel.TabAlignment.Center;
             tabStop = rowStyle.ParagraphFormat.AddTabStop(tabPosition);
-            tabStop.Alignment = MigraDoc.DocumentObjectModel.TabAlignment.Center;
+            tabStop.Alignment = MigraDocCore.DocumentObjectModel.TabAlignment.Center;
         }
         paragraph = section.AddParagraph();
         paragraph.Style = headerStyle.Name;

@@ -3,7 +3,8 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Linq;
-using MigraDoc.DocumentObjectModel;
+using MigraDocCore.DocumentObjectModel;
+using MigraDocCore.DocumentObjectModel.MigraDoc.DocumentObjectModel.Shapes;
 using RALBEREN.EvmeFen.Parser;
 using RALBEREN.EvmeFen.Resource;
 using RALBEREN.EvmeFen.Utils;
@@ -59,7 +60,7 @@ namespace RALBEREN.EvmeFen.Rendering
                     EcgGraph.PaperSpeedMultiplier = GetScale();
                     EcgGraph.ShowLeadFaultLabel = tl.Version == null;
 
-                    string recorded = tl.PatientInfo == null ? GetRecordDate() : tl.PatientInfo.RecordDate;
+                    string recorded = tl.PatientInfo == null ? GetRecordedDate() : tl.PatientInfo.RecordDate;
                     string titleWithID = !String.IsNullOrEmpty(GetReportOwner()) ? System.String.Format(Resources.TwelveLeadIdAtTime, GetReportOwner(), recorded) : recorded;
 
                     EcgGraph.SetTrend(trend);
@@ -79,10 +80,10 @@ namespace RALBEREN.EvmeFen.Rendering
                 }
             }
 
-            MigraDoc.DocumentObjectModel.Shapes.Image image = document.LastSection.AddImage(tempFileName);
+            MigraDocCore.DocumentObjectModel.Shapes.Image image = document.LastSection.AddImage(ImageSource.FromFile(tempFileName));
             image.LockAspectRatio = true;
             image.Width = GetContentWidth(document.LastSection);
-            image.WrapFormat.Style = MigraDoc.DocumentObjectModel.Shapes.WrapStyle.TopBottom;
+            image.WrapFormat.Style = MigraDocCore.DocumentObjectModel.Shapes.WrapStyle.TopBottom;
         }
 
         /// <summary>
@@ -95,7 +96,7 @@ namespace RALBEREN.EvmeFen.Rendering
             var tiles = new List<string>();
             string tempFileName, recorded;
 
-            foreach (IVitalTwl tl in GetTwelveLeads())
+            foreach (IVitalTwl tl in TwelveLeads)
             {
                 tempFileName = SafeFileOperations.GetTempFileName();
 
@@ -105,7 +106,7 @@ namespace RALBEREN.EvmeFen.Rendering
                     EcgGraph.PaperSpeedMultiplier = GetScale();
                     EcgGraph.ShowLeadFaultLabel = tl.Version == null;
 
-                    recorded = tl.PatientInfo == null ? GetRecordDate() : tl.PatientInfo.RecordDate;
+                    recorded = tl.PatientInfo == null ? GetRecordedDate() : tl.PatientInfo.RecordDate;
                     string titleWithID = !String.IsNullOrEmpty(GetReportOwner()) ? System.String.Format(Resources.TwelveLeadIdAtTime, GetReportOwner(), recorded) : recorded;
 
                     EcgGraph.Plot(tl, titleWithID);
@@ -119,7 +120,7 @@ namespace RALBEREN.EvmeFen.Rendering
                 }
 
                 // Update the progress meter
-                this.ReportProgress((int)((100.0 * ++progress) / GetTwelveLeads().Count()));
+                this.ReportProgress((int)((100.0 * ++progress) / TwelveLeads.Count()));
             }
 
             return tiles.ToArray();

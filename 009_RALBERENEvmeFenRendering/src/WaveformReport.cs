@@ -2,7 +2,8 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using MigraDoc.DocumentObjectModel;
+using MigraDocCore.DocumentObjectModel;
+using MigraDocCore.DocumentObjectModel.MigraDoc.DocumentObjectModel.Shapes;
 using RALBEREN.EvmeFen.License;
 using RALBEREN.EvmeFen.Parser;
 using RALBEREN.EvmeFen.Resource;
@@ -17,6 +18,11 @@ namespace RALBEREN.EvmeFen.Rendering
     internal abstract class WaveformReport : ReportBuilderBase
     {
         #region Fields
+
+        /// <summary>
+        /// The extension of the strip images, which are saved as PNG.
+        /// </summary>
+        public const string ImageFileExtension = ".png";
 
         /// <summary>
         /// Holds the path given to SetSourcePath, and is stored only after LoadCase returns.
@@ -152,12 +158,12 @@ namespace RALBEREN.EvmeFen.Rendering
         /// Gets the <c>RunNumber</c> of the case.
         /// </summary>
         /// <returns>The run number.</returns>
-        public override string GetRunNumber()
+        public override string GetReportPrefix()
         {
             // A value set on the base takes precedence, and the case's run number is used only
             // when that value is null or empty.
-            if (!string.IsNullOrEmpty(base.GetRunNumber()))
-                return base.GetRunNumber();
+            if (!string.IsNullOrEmpty(base.GetReportPrefix()))
+                return base.GetReportPrefix();
             if (GetCase() == null)
                 return null;
             return GetCase().RunNumber;
@@ -196,10 +202,10 @@ namespace RALBEREN.EvmeFen.Rendering
         /// Gets the date time in string object format.
         /// </summary>
         /// <returns>The date time.</returns>
-        public override string GetDateTime()
+        public override string GetRecordedDate()
         {
-            if (!string.IsNullOrEmpty(base.GetDateTime()))
-                return base.GetDateTime();
+            if (!string.IsNullOrEmpty(base.GetRecordedDate()))
+                return base.GetRecordedDate();
             // Incident date and time take precedence over the device clock. If either part is
             // present both are joined with a CRLF, so a missing part shows as an empty line.
             if (GetCase() != null && GetCase().Incident != null && (!string.IsNullOrEmpty(GetCase().Incident.Date) || !string.IsNullOrEmpty(GetCase().Incident.Time)))
@@ -507,7 +513,7 @@ namespace RALBEREN.EvmeFen.Rendering
             foreach (var waveform in snapShots)
             {
                 GetTempFiles().Add(waveform);
-                GetDocument().LastSection.LastParagraph.AddImage(waveform);
+                GetDocument().LastSection.LastParagraph.AddImage(ImageSource.FromFile(waveform));
             }
 
             // Turn the replot necessity back on

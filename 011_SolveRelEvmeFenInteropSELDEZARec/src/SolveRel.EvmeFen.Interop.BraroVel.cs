@@ -67,7 +67,7 @@ namespace SolveRel.EvmeFen.Interop.SELDEZAReceiver {
 
     /// <summary>
     /// Dual interface, so the DispId values must match the native type library; ReceiveFile keeps
-    /// DispId 8 even though the numbering skips 5 to 7.
+    /// DispId 8 even though the numbering skips 6 and 7.
     /// </summary>
     [ComImport]
     [TypeLibType(TypeLibTypeFlags.FDual | TypeLibTypeFlags.FDispatchable)]
@@ -85,6 +85,11 @@ namespace SolveRel.EvmeFen.Interop.SELDEZAReceiver {
         [MethodImpl(MethodImplOptions.InternalCall)]
         [DispId(4)]
         void CancelTransfer();
+        /// <summary>
+        /// The name, in the receive directory, of the file that GetNextFile moved to.
+        /// </summary>
+        [DispId(5)]
+        string Filename { [MethodImpl(MethodImplOptions.InternalCall)] [return: MarshalAs(UnmanagedType.BStr)] get; }
         /// <summary>
         /// The directory string crosses as a BSTR, the COM string type.
         /// </summary>
@@ -122,6 +127,8 @@ namespace SolveRel.EvmeFen.Interop.SELDEZAReceiver {
         [MethodImpl(MethodImplOptions.InternalCall)]
         [DispId(4)]
         public virtual extern void CancelTransfer();
+        [DispId(5)]
+        public virtual extern string Filename { [MethodImpl(MethodImplOptions.InternalCall)] [return: MarshalAs(UnmanagedType.BStr)] get; }
         [MethodImpl(MethodImplOptions.InternalCall)]
         [DispId(8)]
         public virtual extern int ReceiveFile(

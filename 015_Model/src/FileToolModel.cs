@@ -443,9 +443,7 @@ namespace Model
             bool includeMaintenance, bool includeSystem, bool includeTrace)
         {
             mTransformFolder = folderName;
-            // A null is passed for the message callback, so transformMessageHandler is never wired
-            // here.
-            mXslProcessor = new XslProcessor(fileStartHandler, fileTransformedHandler, null, transformErrorHandler, transformCompleteHandler, transformExceptionHandler);
+            mXslProcessor = new XslProcessor(fileStartHandler, fileTransformedHandler, transformMessageHandler, transformErrorHandler, transformCompleteHandler, transformExceptionHandler);
             mXslProcessor.BatchFolder = folderName;
             mXslProcessor.BatchOutFolder = outputFolder;
             mXslProcessor.OutputExt = outputExtension;
@@ -470,7 +468,7 @@ namespace Model
             bool includeMaintenance, bool includeSystem, bool includeTrace)
         {
             mTransformFolder = folderName;
-            mXslProcessor = new XslProcessor(fileStartHandler, fileTransformedHandler, null, transformErrorHandler, transformCompleteHandler, transformExceptionHandler);
+            mXslProcessor = new XslProcessor(fileStartHandler, fileTransformedHandler, transformMessageHandler, transformErrorHandler, transformCompleteHandler, transformExceptionHandler);
             mXslProcessor.BatchFolder = folderName;
             mXslProcessor.OneFile = true;
             mXslProcessor.BatchOutFolder = System.IO.Path.GetDirectoryName(outputFile);

@@ -22,6 +22,8 @@ namespace Model
 
       private Dictionary<String, ObjectComparison> mTabComparisonList = new Dictionary<string, ObjectComparison>();
 
+      private static readonly String AudioFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "RALBEREN", "TDRViewer");
+
       #endregion
 
       /// <summary>
@@ -261,9 +263,9 @@ namespace Model
       /// </summary>
       public String CreateAudioFilePath(string UniqueCaseId)
       {
-          if ( !Directory.Exists("C:\\ProgramData\\RALBEREN\\TDRViewer") )
-              Directory.CreateDirectory("C:\\ProgramData\\RALBEREN\\TDRViewer");
-          return String.Format("{0}\\{1}.ogg", "C:\\ProgramData\\RALBEREN\\TDRViewer", UniqueCaseId);
+          if ( !Directory.Exists(AudioFolder) )
+              Directory.CreateDirectory(AudioFolder);
+          return Path.Combine(AudioFolder, UniqueCaseId + ".ogg");
       }
 
       /// <summary>
@@ -293,10 +295,10 @@ namespace Model
               {
                   audioBaseName = files[0];
               }
-              else if ( Directory.Exists("C:\\ProgramData\\RALBEREN\\TDRViewer") )
+              else if ( Directory.Exists(AudioFolder) )
               {
                   audioBaseName = String.Format("{0}.og?", mCaseList[caseListId].UniqueCaseId);
-                  files = Directory.GetFiles("C:\\ProgramData\\RALBEREN\\TDRViewer", audioBaseName);
+                  files = Directory.GetFiles(AudioFolder, audioBaseName);
                   if (files.Length > 0)
                   {
                           audioBaseName = files[0];
@@ -440,9 +442,9 @@ namespace Model
           TdrProperties.CurrentSourceType = TdrProperties.TdrSourceType.Xml;
           TdrProperties.KeepOriginalXml = true;
 
-          if (bm != null)
+          if (open12LeadConnectionEvent != null)
           {
-              bm();
+              open12LeadConnectionEvent();
           }
       }
 
@@ -575,17 +577,17 @@ namespace Model
 
       private void messageDelegate(String message, String title)
       {
-          if( ce != null )
+          if( displayErrorEvent != null )
           {
-              ce(new String[] { message, title });
+              displayErrorEvent(new String[] { message, title });
           }
       }
 
       private void readRecordDelegate(DtoDataRecord ddr)
       {
-          if (cd != null)
+          if (readRecordEvent != null)
           {
-              cd(ddr);
+              readRecordEvent(ddr);
           }
       }
 
@@ -676,9 +678,9 @@ namespace Model
               ModelHelper.ClientConnectionModel.DisconnectFromServer();
           }
 
-          if (br != null)
+          if (startFileOpenEvent != null)
           {
-              br(fileName);
+              startFileOpenEvent(fileName);
           }
 
           TdrProperties.ProcessingMode = TdrProperties.ProcessingModeEnum.NormalDataProcessing;
@@ -696,6 +698,7 @@ namespace Model
           }
           
           mCaseList = null;
+          mRecordNumber = 1;
           clearRecordLists();
 
           using (FileStream fs = new FileStream(mTdrFileName, FileMode.Open))
@@ -710,9 +713,9 @@ namespace Model
           // Listeners receive a copy of the records in record-number order.
           List<DtoDataRecord> initList = mDataRecordList.Values.ToList<DtoDataRecord>();
 
-          if( bp != null )
+          if( openTdrDataRecordEvent != null )
           {
-              bp( initList );
+              openTdrDataRecordEvent( initList );
           }
 
           return;
@@ -727,9 +730,9 @@ namespace Model
           }
 
           Int32 exceptionCount = 0;
-          if (br != null)
+          if (startFileOpenEvent != null)
           {
-              br(fileName);
+              startFileOpenEvent(fileName);
           }
 
           mTdrFileName = fileName;
@@ -754,9 +757,9 @@ namespace Model
                   }
                   catch(Exception ex)
                   {
-                      if( ce != null )
+                      if( displayErrorEvent != null )
                       {
-                          ce(new String[] { ex.Message, "File Read Error" });
+                          displayErrorEvent(new String[] { ex.Message, "File Read Error" });
                       }
                       else
                       {
@@ -774,9 +777,9 @@ namespace Model
                   mFileIsDataRecords = false;
 
                   // invoke events
-                  if( bo != null )
+                  if( openTdrFileEvent != null )
                   {
-                      bo(mCaseList.Values.ToList<CaseDto>() );
+                      openTdrFileEvent(mCaseList.Values.ToList<CaseDto>() );
                   }
               }
               else
@@ -787,9 +790,9 @@ namespace Model
                   }
                   catch(Exception ex)
                   {
-                      if( ce != null)
+                      if( displayErrorEvent != null)
                       {
-                          ce(new String[] { ex.Message, "File Read Error" });
+                          displayErrorEvent(new String[] { ex.Message, "File Read Error" });
                       }
                   }
                   finally
@@ -804,9 +807,9 @@ namespace Model
                   // invoke events
                   List<DtoDataRecord> initList = mDataRecordList.Values.ToList<DtoDataRecord>();
 
-                  if( bp != null )
+                  if( openTdrDataRecordEvent != null )
                   {
-                      bp( initList );
+                      openTdrDataRecordEvent( initList );
                   }
               }
 
@@ -815,9 +818,9 @@ namespace Model
               if (mFileDescriptor.HasPartitionCorruption)
               {
                   String corruptMsg = String.Format("Corruption has been found in the following partitions: {0}. This could be caused by a hardware failure. Check your device diagnostics. Displayed data may be incomplete.", mFileDescriptor.CorruptPartitionString);
-                  if (ce != null)
+                  if (displayErrorEvent != null)
                   {
-                      ce(new String[] { corruptMsg, "File Corruption Detected" });
+                      displayErrorEvent(new String[] { corruptMsg, "File Corruption Detected" });
                   }
               }
           }
@@ -871,9 +874,9 @@ namespace Model
               }
               else
               {
-                  if( ce != null )
+                  if( displayErrorEvent != null )
                   {
-                      ce(new String[] { "Invalid current case summary", "File Open Error" });
+                      displayErrorEvent(new String[] { "Invalid current case summary", "File Open Error" });
                   }
               }
           }
@@ -890,10 +893,10 @@ namespace Model
       {
           Int32 exceptionCount = 0;
 
-          // A first record with status Empty ends the read at once and returns zero, leaving the
+          // A first record with status EndOfData ends the read at once and returns zero, leaving the
           // record list as it was.
           MediaRecord mediaRcrd = media.ReadRecord();
-          bool mediaEmpty = (mediaRcrd.Status == MediaStatus.Empty);
+          bool mediaEmpty = (mediaRcrd.Status == MediaStatus.EndOfData);
           // This counter starts at 1 and is bumped before the limit check, so with MaxDataRecords
           // at 500 the limit trips on the 500th listed record and the message reports 499.
           uint recordCounter = 1;
@@ -930,9 +933,9 @@ namespace Model
 
                               dispRcrd.GetConfigurations();
 
-                              if (cd != null)
+                              if (readRecordEvent != null)
                               {
-                                          cd(dispRcrd);
+                                          readRecordEvent(dispRcrd);
                               }
 
                               // Throwing here is caught below, which attaches the exception to
@@ -942,9 +945,9 @@ namespace Model
                               if (recordCounter > TdrProperties.MaxDataRecords)
                               {
                                   String ex = String.Format("Maximum of {0} records were read in partion {1}. This may be caused by a Preamble pointer error. Modify the Max Record setting to read more records.", recordCounter - 1, dispRcrd.MediaRecord.Partition);
-                                  if (ce != null)
+                                  if (displayErrorEvent != null)
                                   {
-                                      ce(new String[] { ex, "Max Records Reached" });
+                                      displayErrorEvent(new String[] { ex, "Max Records Reached" });
                                   }
 
                                   throw new ApplicationException(ex);
@@ -967,7 +970,7 @@ namespace Model
                       if (mediaRcrd.Status != MediaStatus.MaxRecords)
                       {
                           mediaRcrd = media.ReadRecord();
-                          mediaEmpty = (mediaRcrd.Status == MediaStatus.Empty);
+                          mediaEmpty = (mediaRcrd.Status == MediaStatus.EndOfData);
                       }
                       else
                       {
@@ -1020,7 +1023,7 @@ namespace Model
                       try
                       { 
                           mediaRcrd = media.ReadRecord();
-                          mediaEmpty = (mediaRcrd.Status == MediaStatus.Empty);
+                          mediaEmpty = (mediaRcrd.Status == MediaStatus.EndOfData);
                       }
                       catch
                       {

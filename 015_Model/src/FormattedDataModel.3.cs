@@ -24,11 +24,11 @@ namespace Model
         /// </summary>
         public void SaveTdrFile(String fileName)
         {
-            if (bz != null)
+            if (startFileSaveEvent != null)
             {
-                bz(fileName);
+                startFileSaveEvent(fileName);
             }
-            // This check comes after the bz notification, so listeners are told a save started
+            // This check comes after the startFileSaveEvent notification, so listeners are told a save started
             // even when the mode is wrong and it then throws.
             if (TdrProperties.ProcessingMode != TdrProperties.ProcessingModeEnum.DataRecord)
             {
@@ -59,9 +59,9 @@ namespace Model
             bwf.Flush();
             fs.Close();
             bwf.Close();
-            if (bv != null)
+            if (saveTdrFileEvent != null)
             {
-                bv(fileName);
+                saveTdrFileEvent(fileName);
             }
         }
 
@@ -138,14 +138,14 @@ namespace Model
                 report12LeadDto.Ecg12LeadDto.CaseDto = caseDto;
 
                 string twelveLeadUid = report12LeadDto.Ecg12LeadDto.Ecg12Lead.TwelveLeadId;
-                // The first report with a given 12-lead ID wins, and only a new one raises the bn
+                // The first report with a given 12-lead ID wins, and only a new one raises the addXml12LeadReportEvent
                 // notification.
                 if (!m12LeadReportList.ContainsKey(twelveLeadUid))
                 {
                     m12LeadReportList.Add(twelveLeadUid, report12LeadDto);
-                    if (bn != null)
+                    if (addXml12LeadReportEvent != null)
                     {
-                        bn(report12LeadDto);
+                        addXml12LeadReportEvent(report12LeadDto);
                     }
                 }
                 else
@@ -175,9 +175,9 @@ namespace Model
                 Altova.AltovaXML.XSLT2 theEngine = null;
                 try
                 {
-                    if (cg != null)
+                    if (xslTransformEvent != null)
                     {
-                        cg("Using XSLT 2.0");
+                        xslTransformEvent("Using XSLT 2.0");
                     }
                     Altova.AltovaXML.ApplicationClass appClass = new Altova.AltovaXML.ApplicationClass();
                     theEngine = appClass.XSLT2;
@@ -198,9 +198,9 @@ namespace Model
             else
             {
 
-                if (cg != null)
+                if (xslTransformEvent != null)
                 {
-                    cg("Using XSLT 1.0");
+                    xslTransformEvent("Using XSLT 1.0");
                 }
                 // The file is created before the stylesheet loads, so a bad stylesheet still
                 // leaves an empty or truncated output file.
@@ -236,9 +236,9 @@ namespace Model
                 Altova.AltovaXML.XSLT2 theEngine = null;
                 try
                 {
-                    if (cg != null)
+                    if (xslTransformEvent != null)
                     {
-                        cg("Using XSLT 2.0");
+                        xslTransformEvent("Using XSLT 2.0");
                     }
                     Altova.AltovaXML.ApplicationClass appClass = new Altova.AltovaXML.ApplicationClass();
                     theEngine = appClass.XSLT2;
@@ -258,9 +258,9 @@ namespace Model
             else
             {
 
-                if (cg != null)
+                if (xslTransformEvent != null)
                 {
-                    cg("Using XSLT 1.0");
+                    xslTransformEvent("Using XSLT 1.0");
                 }
                 StringWriter sw = new StringWriter();
                 XPathDocument xPath = new XPathDocument(currentXml.CreateReader());
@@ -501,9 +501,9 @@ namespace Model
         public void SaveXmlFile(String fileName, bool includeMaintenance, bool includeSystem, bool includeTrace, bool originalXml)
         {
             bool filesCopied = false;
-            if (bz != null)
+            if (startFileSaveEvent != null)
             {
-                bz(fileName);
+                startFileSaveEvent(fileName);
             }
 
             switch (TdrProperties.ProcessingMode)
@@ -600,8 +600,8 @@ namespace Model
                                 {
                                     // Each case's audio file is copied next to the saved XML,
                                     // overwriting any file of the same name. filesCopied reports
-                                    // this to the bu listener.
-                                    String newAudio = string.Format("{0}\\{1}", Path.GetDirectoryName(fileName), Path.GetFileName(audioPath));
+                                    // this to the saveXmlFileEvent listener.
+                                    String newAudio = Path.Combine(Path.GetDirectoryName(fileName), Path.GetFileName(audioPath));
                                     File.Copy(audioPath, newAudio, true);
                                     filesCopied = true;
                                 }
@@ -710,9 +710,9 @@ namespace Model
                     }
                     break;
             }
-            if (bu != null)
+            if (saveXmlFileEvent != null)
             {
-                bu(new object[] { fileName, filesCopied });
+                saveXmlFileEvent(new object[] { fileName, filesCopied });
             }
         }
 
@@ -728,9 +728,9 @@ namespace Model
             TimeSpan zipTime;
             XElement segmentXml = null;
 
-            if (bz != null)
+            if (startFileSaveEvent != null)
             {
-                bz(fileName);
+                startFileSaveEvent(fileName);
             }
 
             if (TreeSelection.EventNodeKey == null)
@@ -808,7 +808,7 @@ namespace Model
                             "Convertion Stats");
 
 
-                        String zipName = Path.GetDirectoryName(fileName) + "\\" + Path.GetFileNameWithoutExtension(fileName) + ".xmz";
+                        String zipName = Path.Combine(Path.GetDirectoryName(fileName), Path.GetFileNameWithoutExtension(fileName) + ".xmz");
 
                         FileStream fsb = new FileStream(zipName, FileMode.Create);
                         mem.WriteTo(fsb);
@@ -816,9 +816,9 @@ namespace Model
                     }
                 }
             }
-            if (bu != null)
+            if (saveXmlFileEvent != null)
             {
-                bu(new object[] { fileName, false });
+                saveXmlFileEvent(new object[] { fileName, false });
             }
         }
 

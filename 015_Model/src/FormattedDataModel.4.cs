@@ -41,11 +41,11 @@ namespace Model
 
             // If we're already viewing an open file, set the file replay time the the last time on the old file
             //      (prior to opening the new file)
-            if (br != null)
+            if (startFileOpenEvent != null)
             {
                 // Raised before mXmlFileName is replaced, so subscribers still see the previous
                 // file's state while handling the switch.
-                br(fileName);
+                startFileOpenEvent(fileName);
             }
 
             mXmlFileName = fileName;
@@ -103,7 +103,7 @@ namespace Model
             //      read once more (this is the nature of this variable length XML file format).
 
             // Create a validating XML reader. Get the runtime directory from the assembly loaded.   
-            string schemaFile = "\\XmlSchema\\v" + TdrProperties.XmlFileVersion + "\\RALBERENRoot.xsd";
+            string schemaFile = Path.Combine("XmlSchema", "v" + TdrProperties.XmlFileVersion, "RALBERENRoot.xsd");
             // Settings come back without validation when ValidateXml is off or the schema file
             // cannot be added, so the load still proceeds unvalidated in those cases.
             XmlReaderSettings settings = getSchemaValidationSettings(schemaFile);
@@ -124,9 +124,9 @@ namespace Model
         {
             // If we're already viewing a transmission, set the file replay time the the last time on the old transmission
             //      (prior to opening the new transmission)
-            if (bs != null)
+            if (startDataXmitEvent != null)
             {
-                bs(new string[] { deviceName, xmitDisplay });
+                startDataXmitEvent(new string[] { deviceName, xmitDisplay });
             }
         }
 
@@ -189,7 +189,7 @@ namespace Model
             //      read once more (this is the nature of this variable length XML file format).
 
             // Create a validating XML reader. Get the runtime directory from the assembly loaded.            
-            string schemaFile = "\\XmlSchema\\v" + TdrProperties.XmlFileVersion + "\\RALBERENRoot.xsd";
+            string schemaFile = Path.Combine("XmlSchema", "v" + TdrProperties.XmlFileVersion, "RALBERENRoot.xsd");
             XmlReaderSettings settings = getSchemaValidationSettings(schemaFile);
 
             using (XmlReader nodeValidatingReader = XmlReader.Create(new StringReader(xml), settings))
@@ -226,12 +226,12 @@ namespace Model
                 {
                     // Add throws if the schema file is missing or unreadable; the catch turns that
                     // into a dialog and leaves validation off instead of failing the load.
-                    schemaSet.Add(null, TdrProperties.ApplicationExecutablePath + xmlSchemaFile);
+                    schemaSet.Add(null, Path.Combine(TdrProperties.ApplicationExecutablePath, xmlSchemaFile));
                     schemaAdded = true;
                 }
                 catch (Exception)
                 {
-                    ModelHelper.DisplayErrorDialog(String.Format("The TDR XML schema version {0} file could not be found at {1}. The XML will not be validated.", TdrProperties.XmlFileVersion, TdrProperties.ApplicationExecutablePath + xmlSchemaFile), "No XML Schema");
+                    ModelHelper.DisplayErrorDialog(String.Format("The TDR XML schema version {0} file could not be found at {1}. The XML will not be validated.", TdrProperties.XmlFileVersion, Path.Combine(TdrProperties.ApplicationExecutablePath, xmlSchemaFile)), "No XML Schema");
                 }
 
                 if (schemaAdded)
@@ -272,9 +272,9 @@ namespace Model
                         initialCaseListId = readXmlCase(nodeReader);
                     }
 
-                    if (fireEvents && bh != null)
+                    if (fireEvents && openXmlFileEvent != null)
                     {
-                        bh(mCaseList.Values.ToList());
+                        openXmlFileEvent(mCaseList.Values.ToList());
                     }
                     break;
 
@@ -297,9 +297,9 @@ namespace Model
                     // record from the previous load.
                     mTreeSelectionDto = new TreeSelectionDto(TreeSelectionDto.NodeTypeEnum.TreeRoot, null);
                     var dataRecordList = mDataRecordList.Values.ToList();
-                    if (fireEvents && bj != null)
+                    if (fireEvents && openXmlDataRecordEvent != null)
                     {
-                        bj(dataRecordList);
+                        openXmlDataRecordEvent(dataRecordList);
                     }
                     break;
 
@@ -318,9 +318,9 @@ namespace Model
                     }
 
                     var report12LeadList = m12LeadReportList.Values.ToList();
-                    if (fireEvents && bl != null)
+                    if (fireEvents && openXml12LeadReportEvent != null)
                     {
-                        bl(report12LeadList);
+                        openXml12LeadReportEvent(report12LeadList);
                     }
                     break;
             }
@@ -350,9 +350,9 @@ namespace Model
                         caseListId = readXmlCase(nodeReader);
                     }
 
-                    if (fireEvents && bi != null)
+                    if (fireEvents && addXmlCasesEvent != null)
                     {
-                        bi(mCaseList.Values.ToList());
+                        addXmlCasesEvent(mCaseList.Values.ToList());
                     }
                     break;
 
@@ -368,9 +368,9 @@ namespace Model
 
                     mTreeSelectionDto = new TreeSelectionDto(TreeSelectionDto.NodeTypeEnum.TreeRoot, null);
                     var dataRecordList = mDataRecordList.Values.ToList();
-                    if (fireEvents && bk != null)
+                    if (fireEvents && addXmlDataRecordsEvent != null)
                     {
-                        bk(dataRecordList);
+                        addXmlDataRecordsEvent(dataRecordList);
                     }
                     break;
 
@@ -383,9 +383,9 @@ namespace Model
                     // Assumes m12LeadReportList was created by an earlier 12-lead load; appending
                     // also throws on a repeated TwelveLeadId.
                     var report12LeadList = m12LeadReportList.Values.ToList();
-                    if (fireEvents && bl != null)
+                    if (fireEvents && openXml12LeadReportEvent != null)
                     {
-                        bl(report12LeadList);
+                        openXml12LeadReportEvent(report12LeadList);
                     }
                     break;
             }
@@ -418,16 +418,16 @@ namespace Model
             {
                 if (initialize)
                 {
-                    if (bh != null)
+                    if (openXmlFileEvent != null)
                     {
-                        bh(mCaseList.Values.ToList());
+                        openXmlFileEvent(mCaseList.Values.ToList());
                     }
                 }
                 else
                 {
-                    if (bi != null)
+                    if (addXmlCasesEvent != null)
                     {
-                        bi(mCaseList.Values.ToList());
+                        addXmlCasesEvent(mCaseList.Values.ToList());
                     }
                 }
             }
@@ -544,9 +544,9 @@ namespace Model
                 dataRecord.GetConfigurations();
                 dataRecord.MediaRecord.AddExceptions(getXmlExceptions());
                 
-                if (cd != null)
+                if (readRecordEvent != null)
                 {
-                    cd(dataRecord);
+                    readRecordEvent(dataRecord);
                 }
 
                 // Check for the opening tag of a new element and read until next element
@@ -895,7 +895,7 @@ namespace Model
             }
 
             // Create a validating XML reader. Get the runtime directory from the assembly loaded.
-            string schemaFile = "\\XmlSchema\\v" + TdrProperties.XmlFileVersion + "\\RALBERENRoot.xsd";
+            string schemaFile = Path.Combine("XmlSchema", "v" + TdrProperties.XmlFileVersion, "RALBERENRoot.xsd");
             XmlReaderSettings settings = getSchemaValidationSettings(schemaFile);
 
             // Check the TDR app version the XML file was written with. If not TDR 6 or higher, the TdrVersion attribute 
@@ -956,16 +956,16 @@ namespace Model
             {
                 textReader = new StreamReader(fileName);
                 mJsonFileName = fileName;
-                TdrProperties.CurrentSourceType = TdrProperties.TdrSourceType.X12Json;
+                TdrProperties.CurrentSourceType = TdrProperties.TdrSourceType.Json;
                 // The length comes from the file on disk and is used for the file descriptor.
                 parseJason(textReader, new FileInfo(fileName).Length);
 
                 // Close the input file
                 textReader.Close();
 
-                if (bh != null)
+                if (openXmlFileEvent != null)
                 {
-                    bh(mCaseList.Values.ToList());
+                    openXmlFileEvent(mCaseList.Values.ToList());
                 }
             }
             catch (Exception exception1)

@@ -133,8 +133,8 @@ namespace Model
         /// <param name="recordTypeId">Record id of the data type to output</param>
         public void SaveCsvFile(string fileName, byte recordTypeId)
         {
-            if (bz != null)
-                bz(fileName);
+            if (startFileSaveEvent != null)
+                startFileSaveEvent(fileName);
             mCsvFileName = fileName;
             // Every record of that type, across all cases, goes into one file.
             IEnumerable<DtoDataRecord> recordList = mDataRecordList.Values.Where(ddr => ddr.Header.RecordId == recordTypeId);
@@ -148,8 +148,8 @@ namespace Model
         /// <param name="partitionName">Name of the partition to output</param>
         public void SaveCsvFile(string fileName, string partitionName)
         {
-            if (bz != null)
-                bz(fileName);
+            if (startFileSaveEvent != null)
+                startFileSaveEvent(fileName);
             mCsvFileName = fileName;
             IEnumerable<DtoDataRecord> recordList = mDataRecordList.Values.Where(ddr => ddr.PartitionName == partitionName);
             WriteCsvFileFromList(recordList);
@@ -178,14 +178,14 @@ namespace Model
             fs.Flush();
             sw.Close();
             fs.Close();
-            if (bw != null)
-                bw(mCsvFileName);
+            if (saveCsvFileEvent != null)
+                saveCsvFileEvent(mCsvFileName);
         }
 
         public void SaveCsvGraphFile(string fileName)
         {
-            if (bz != null)
-                bz(fileName);
+            if (startFileSaveEvent != null)
+                startFileSaveEvent(fileName);
             mCsvFileName = fileName;
             FileStream fs = new FileStream(fileName, FileMode.Create);
             StreamWriter sw = new StreamWriter(fs);
@@ -205,8 +205,8 @@ namespace Model
             fs.Flush();
             sw.Close();
             fs.Close();
-            if (bw != null)
-                bw(fileName);
+            if (saveCsvFileEvent != null)
+                saveCsvFileEvent(fileName);
         }
 
         public void SaveBinaryRecord(string fileName)
@@ -234,8 +234,8 @@ namespace Model
             }
             fs.Flush();
             fs.Close();
-            if (bt != null)
-                bt(fileName);
+            if (saveAsBinaryEvent != null)
+                saveAsBinaryEvent(fileName);
         }
 
         /// <summary>
@@ -291,8 +291,8 @@ namespace Model
             StreamWriter swEsb = new StreamWriter(fsEsb);
             FileStream fsAd2 = new FileStream(fileName + ".ad2", FileMode.Create);
             StreamWriter swAd2 = new StreamWriter(fsAd2);
-            if (bz != null)
-                bz(String.Format("{0}.ecg and {0}.esb", fileName));
+            if (startFileSaveEvent != null)
+                startFileSaveEvent(String.Format("{0}.ecg and {0}.esb", fileName));
             // For each waveform record, output the contents to the .ecg and the .esb files
             foreach (DtoDataRecord dataRecord in beforeWaveforms)
             {
@@ -306,8 +306,8 @@ namespace Model
                 }
             }
 
-            if (bz != null)
-                bz(String.Format("{0}.ad2", fileName));
+            if (startFileSaveEvent != null)
+                startFileSaveEvent(String.Format("{0}.ad2", fileName));
             // For each single analysis record, output the analysis segments into the .ad2 file
             foreach (DtoDataRecord analysisRaw in singleAnalysisRecords)
             {
@@ -338,8 +338,8 @@ namespace Model
             fsAd2.Flush();
             swAd2.Close();
             fsAd2.Close();
-            if (bx != null)
-                bx(fileName);
+            if (saveAedAdvisoryEvent != null)
+                saveAedAdvisoryEvent(fileName);
         }
 
         /// <summary>
@@ -405,8 +405,8 @@ namespace Model
                         rc = tdpFile.ReadCases();
                     } catch(Exception ex)
                     {                     
-                        if (ce != null)
-                            ce(new string[]{ex.Message, "File Read Error"});
+                        if (displayErrorEvent != null)
+                            displayErrorEvent(new string[]{ex.Message, "File Read Error"});
                         else
                             throw ex;
                     }
@@ -419,27 +419,27 @@ namespace Model
                     try
                     {
                         ObjectComparison comparison = compareCurrentToTdpFile(tdpFile, reportFile);
-                        if (bq != null)
-                            bq(comparison);
+                        if (tdpComparisonEvent != null)
+                            tdpComparisonEvent(comparison);
                     } catch(Exception ex)
                     {
                         string exMsg = "Comparison error: " + ex.Message;
-                        if (ce != null)
-                            ce(new string[] { exMsg, "Comparision Error" });
+                        if (displayErrorEvent != null)
+                            displayErrorEvent(new string[] { exMsg, "Comparision Error" });
 
                     }
                 }
                 else
                 {
                     string exMsg = "Comparison to Data Record mode files is not currently supported";
-                    if (ce != null)
-                        ce(new string[] { exMsg, "Data Record Mode Not Supported" });
+                    if (displayErrorEvent != null)
+                        displayErrorEvent(new string[] { exMsg, "Data Record Mode Not Supported" });
                 }
                 if (mFileDescriptor.HasPartitionCorruption)
                 {
                     string exMsg = string.Format("Corruption has been found in the following partitions: {0}. This could be caused by a hardware failure. Check your device diagnostics. Displayed data may be incomplete.", mFileDescriptor.CorruptPartitionString);
-                    if (ce != null)
-                        ce(new string[] { exMsg, "File Corruption Detected" });
+                    if (displayErrorEvent != null)
+                        displayErrorEvent(new string[] { exMsg, "File Corruption Detected" });
                 }
             }
             else
@@ -455,7 +455,7 @@ namespace Model
        private ObjectComparison compareCurrentToTdpFile(TdpFile tdpFile, string reportFile)
        {
             ObjectComparison comparison = null;
-            // Selection types not listed leave the result null, and then nothing is sent to bq.
+            // Selection types not listed leave the result null, and then nothing is sent to tdpComparisonEvent.
             switch (TreeSelection.NodeType)
            {
                case TreeSelectionDto.NodeTypeEnum.DataRecord:

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using Domain;
 using DataSource;
 using DataTransfer;
-using Discovery;
 using Presenter;
 
 namespace Model

@@ -415,9 +415,9 @@ namespace Model
                 // only send event when changing files; event subscribers are interested in filename change only
                 if (this.CurrentCaseListId != oldCaseListId)
                 {
-                    if (ch != null)
+                    if (caseSelectionChangeEvent != null)
                     {
-                        ch(this.CurrentCaseListId);
+                        caseSelectionChangeEvent(this.CurrentCaseListId);
                     }
                 }
             }
@@ -483,9 +483,9 @@ namespace Model
         /// </summary>
         public void DisplayRawData(bool display)
         {
-            if (ca != null)
+            if (displayRawDataEvent != null)
             {
-                ca(display);
+                displayRawDataEvent(display);
             }
         }
 
@@ -494,9 +494,9 @@ namespace Model
         /// </summary>
         public void DisplayTreatmentSummary(bool display)
         {
-            if (cb != null)
+            if (displayTreatmentSummaryEvent != null)
             {
-                cb(display);
+                displayTreatmentSummaryEvent(display);
             }
         }
 
@@ -632,7 +632,7 @@ namespace Model
         /// </summary>
         public void RefreshDisplay()
         {
-            if (cc != null)
+            if (refreshDisplayEvent != null)
             {
                 // The list raised to the view depends on the processing mode; any other mode
                 // raises nothing.
@@ -641,19 +641,19 @@ namespace Model
                     case TdrProperties.ProcessingModeEnum.TDR:
                         if (mDataRecordList != null)
                         {
-                            cc(mDataRecordList.Values.ToList());
+                            refreshDisplayEvent(mDataRecordList.Values.ToList());
                         }
                         break;
                     case TdrProperties.ProcessingModeEnum.CASE:
                         if (mCaseList != null)
                         {
-                            cc(mCaseList.Values.ToList());
+                            refreshDisplayEvent(mCaseList.Values.ToList());
                         }
                         break;
                     case TdrProperties.ProcessingModeEnum.REPORT_12_LEAD:
                         if (m12LeadReportList != null)
                         {
-                            cc(m12LeadReportList.Values.ToList());
+                            refreshDisplayEvent(m12LeadReportList.Values.ToList());
                         }
                         break;
                 }
@@ -667,9 +667,9 @@ namespace Model
         /// <param name="searchText"></param>
         public void QuickSearch(string searchText)
         {
-            if (cf != null)
+            if (quickSearchEvent != null)
             {
-                cf(searchText);
+                quickSearchEvent(searchText);
             }
         }
 

@@ -8,13 +8,13 @@ internal sealed class CatalogClient : RALBEREN.EvmeFen.Transfer.WebServiceClient
     }
     private string GetCaseCatalogUrl(System.Net.WebHeaderCollection headers) {
         AddAuthorizationHeader(headers);
-        AddCompressionHeader(headers, RALBEREN.EvmeFen.Transfer.WebServiceClient.CompressionMethod.Deflate);
+        AddCompressionHeader(headers, RALBEREN.EvmeFen.Transfer.CompressionMethod.Deflate);
         AddAcceptHeader(headers, StringLookup.gc(-2137528423));
         return BuildUrl(StringLookup.gc(-2137526001), System.Array.Empty<object>());
     }
     private string GetCaseUrl(System.Net.WebHeaderCollection headers, System.Guid id) {
         AddAuthorizationHeader(headers);
-        AddCompressionHeader(headers, RALBEREN.EvmeFen.Transfer.WebServiceClient.CompressionMethod.Deflate);
+        AddCompressionHeader(headers, RALBEREN.EvmeFen.Transfer.CompressionMethod.Deflate);
         AddAcceptHeader(headers, StringLookup.gc(-2137528423));
         return BuildUrl(StringLookup.gc(-2137525998), new object[]{id.ToString(StringLookup.gc(-2137526046))});
     }
@@ -29,19 +29,19 @@ internal sealed class CatalogClient : RALBEREN.EvmeFen.Transfer.WebServiceClient
     }
     private string GetTwelveLeadCatalogUrl(System.Net.WebHeaderCollection headers) {
         AddAuthorizationHeader(headers);
-        AddCompressionHeader(headers, RALBEREN.EvmeFen.Transfer.WebServiceClient.CompressionMethod.Deflate);
+        AddCompressionHeader(headers, RALBEREN.EvmeFen.Transfer.CompressionMethod.Deflate);
         AddAcceptHeader(headers, StringLookup.gc(-2137528423));
         return BuildUrl(StringLookup.gc(-2137526022), System.Array.Empty<object>());
     }
     private string GetTwelveLeadUrl(System.Net.WebHeaderCollection headers, System.Guid id) {
         AddAuthorizationHeader(headers);
-        AddCompressionHeader(headers, RALBEREN.EvmeFen.Transfer.WebServiceClient.CompressionMethod.Deflate);
+        AddCompressionHeader(headers, RALBEREN.EvmeFen.Transfer.CompressionMethod.Deflate);
         AddAcceptHeader(headers, StringLookup.gc(-2137528423));
         return BuildUrl(StringLookup.gc(-2137526057), new object[]{id.ToString(StringLookup.gc(-2137526046))});
     }
     private string GetTrendCatalogUrl(System.Net.WebHeaderCollection headers) {
         AddAuthorizationHeader(headers);
-        AddCompressionHeader(headers, RALBEREN.EvmeFen.Transfer.WebServiceClient.CompressionMethod.Deflate);
+        AddCompressionHeader(headers, RALBEREN.EvmeFen.Transfer.CompressionMethod.Deflate);
         AddAcceptHeader(headers, StringLookup.gc(-2137528423));
         return BuildUrl(StringLookup.gc(-2137526111), System.Array.Empty<object>());
     }
@@ -51,20 +51,20 @@ internal sealed class CatalogClient : RALBEREN.EvmeFen.Transfer.WebServiceClient
     /// </summary>
     private string GetTrendUrl(System.Net.WebHeaderCollection headers, System.Guid id, bool upperCaseId) {
         AddAuthorizationHeader(headers);
-        AddCompressionHeader(headers, RALBEREN.EvmeFen.Transfer.WebServiceClient.CompressionMethod.Deflate);
+        AddCompressionHeader(headers, RALBEREN.EvmeFen.Transfer.CompressionMethod.Deflate);
         AddAcceptHeader(headers, StringLookup.gc(-2137528423));
         string idText = id.ToString(StringLookup.gc(-2137526046));
         return BuildUrl(StringLookup.gc(-2137526093), new object[]{upperCaseId ? idText.ToUpperInvariant() : idText.ToLowerInvariant()});
     }
     private string GetSnapshotCatalogUrl(System.Net.WebHeaderCollection headers) {
         AddAuthorizationHeader(headers);
-        AddCompressionHeader(headers, RALBEREN.EvmeFen.Transfer.WebServiceClient.CompressionMethod.Deflate);
+        AddCompressionHeader(headers, RALBEREN.EvmeFen.Transfer.CompressionMethod.Deflate);
         AddAcceptHeader(headers, StringLookup.gc(-2137528423));
         return BuildUrl(StringLookup.gc(-2137526142), System.Array.Empty<object>());
     }
     private string GetSnapshotUrl(System.Net.WebHeaderCollection headers, System.Guid id, bool upperCaseId) {
         AddAuthorizationHeader(headers);
-        AddCompressionHeader(headers, RALBEREN.EvmeFen.Transfer.WebServiceClient.CompressionMethod.Deflate);
+        AddCompressionHeader(headers, RALBEREN.EvmeFen.Transfer.CompressionMethod.Deflate);
         AddAcceptHeader(headers, StringLookup.gc(-2137528423));
         string idText = id.ToString(StringLookup.gc(-2137526046));
         return BuildUrl(StringLookup.gc(-2137526127), new object[]{upperCaseId ? idText.ToUpperInvariant() : idText.ToLowerInvariant()});

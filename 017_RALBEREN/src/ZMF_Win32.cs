@@ -151,18 +151,18 @@ internal static partial class WinsockNative
     /// </summary>
     [DllImport("WS2_32.dll", EntryPoint = "getsockopt", CallingConvention = CallingConvention.StdCall,
         SetLastError = true)]
-    internal static extern Int32 GetSocketOption(IntPtr s, Int32 level, bc optname,
+    internal static extern Int32 GetSocketOption(IntPtr s, Int32 level, IrdaOption optname,
         ref WsaNetworkInfo optval, ref Int32 optlen);
 
     [DllImport("WS2_32.dll", EntryPoint = "getsockopt", CallingConvention = CallingConvention.StdCall,
         SetLastError = true)]
-    internal static extern Int32 GetSocketOption(IntPtr s, Int32 level, bc optname,
+    internal static extern Int32 GetSocketOption(IntPtr s, Int32 level, IrdaOption optname,
         ref WsaProtocolList optval, ref Int32 optlen);
 
     [DllImport("WS2_32.dll", EntryPoint = "setsockopt", CallingConvention = CallingConvention.StdCall,
         SetLastError = true)]
     internal static extern Int32 SetSocketOption(IntPtr s, Int32 level,
-        bc optname, ref Int32 optval, Int32 optlen);
+        IrdaOption optname, ref Int32 optval, Int32 optlen);
 
     [DllImport("WS2_32.dll", EntryPoint = "connect", CallingConvention = CallingConvention.StdCall,
         SetLastError = true)]
@@ -215,9 +215,9 @@ internal static partial class WinsockNative
     internal struct WsaProtocolEntry
     {
         [MarshalAs(UnmanagedType.ByValArray, SizeConst = 4)]
-        public Byte[] Tag;
+        public Byte[] DeviceId;
         [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 22)]
-        public String Description;
+        public String ServiceId;
         public Byte MajorVersion;
         public Byte MinorVersion;
         public Byte Type;
@@ -238,7 +238,7 @@ internal static partial class WinsockNative
     }
     internal struct WsaCombinedInfo
     {
-        public Int32 Count;
+        public Int32 Value;
         public WsaLargeBuffer First;
         public WsaDataBuffer Second;
     }

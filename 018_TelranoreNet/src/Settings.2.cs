@@ -2,7 +2,7 @@ using Telranor.Utilities;
 using System.Collections.Generic;
 using System.Security.Policy;
 
-namespace Telranor.eNet
+namespace Telranor.eNet.Messenger
 {
     public class Settings
     {

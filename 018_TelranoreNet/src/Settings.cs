@@ -1,4 +1,3 @@
-using biz.dfch.CS.Commons.Text;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -6,17 +5,14 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Imaging;
-using AudioDeviceHandling;
-using Telranor.Xml;
 using Telranor.eNet.Messenger;
 using Telranor.eNet.Video.Settings;
 using Telranor.eNet.Video.Zoom;
 using Telranor.eNet.Telemetry;
 using Telranor.eNet.Dashboard;
-using RALBEREN.EvmeFen.Utils;
-using StringUtils = Telranor.Utilities.StringUtils;
 using Conversion = Telranor.Utilities.Conversion;
 using Paths = Telranor.Utilities.Paths;
+using Device = Telranor.eNet.Video.Zoom.Device;
 
 namespace Telranor.eNet
 {
@@ -854,9 +850,10 @@ namespace Telranor.eNet
 
         /// <summary>
         /// Static, so one decoded icon is shared by every Settings instance for the life of the
-        /// process.
+        /// process. Held as object, so that loading Settings needs no WPF assembly (the settings
+        /// are also read where WPF cannot run, as in the tests); only GetIcon touches WPF.
         /// </summary>
-        static BitmapFrame _iconBitmap = null;
+        static object _iconBitmap = null;
         public BitmapFrame GetIcon()
         {
             if (null == _iconBitmap)
@@ -874,7 +871,7 @@ namespace Telranor.eNet
                     _iconBitmap = icon.Frames[0];
                 }
             }
-            return _iconBitmap;
+            return (BitmapFrame)_iconBitmap;
         }
 
         string GetIconName()

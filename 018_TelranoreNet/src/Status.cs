@@ -108,6 +108,10 @@ namespace Telranor.eNet
             ErrorTimeIsInThePast,
             ErrorCheckingAlertsStatus,
             ErrorSettingAlertsStatus,
+            /// <summary>
+            /// StatusManager's name for Undefined: no status.
+            /// </summary>
+            None = Undefined,
         }
 
         /// <summary>

@@ -1720,7 +1720,7 @@ namespace Presenter
             if (dataRecord != null)
             {
                 bool hasWave = dataRecord.HasWaveData;
-                int fileOffset = dataRecord.FileOffset;
+                long fileOffset = dataRecord.FileOffset;
                 // The original XML button is shown only for case file, case list folder and single
                 // case sources.
                 view.OriginalXmlButtonVisible = TdrProperties.CurrentSourceType == TdrProperties.TdrSourceType.CaseFile ||
@@ -1947,7 +1947,7 @@ namespace Presenter
                 DateTime dateTime = TdrProperties.UseLocalTime ?
                     dto.NewCaseDto.NewCase.Header.LocalDateTime :
                     dto.NewCaseDto.NewCase.Header.UtcDateTime;
-                TimeZoneInfo zone = TdrProperties.UseLocalTime ?
+                TimeZoneEnum? zone = TdrProperties.UseLocalTime ?
                     model.FileTimeZone : null;
                 view.DisplayClinicalCase(dto);
             }
@@ -1958,7 +1958,7 @@ namespace Presenter
                 DateTime dateTime = TdrProperties.UseLocalTime ?
                     dto.DataRecord.Header.LocalDateTime :
                     dto.DataRecord.Header.UtcDateTime;
-                TimeZoneInfo zone = TdrProperties.UseLocalTime ?
+                TimeZoneEnum? zone = TdrProperties.UseLocalTime ?
                     model.FileTimeZone :  null;
                 // The 12-lead layout is used only for ECG records while in Ecg12Lead mode.
                 bool use12Lead = dtoInterface is Ecg12LeadDto && TdrProperties.ProcessingMode == TdrProperties.ProcessingModeEnum.Ecg12Lead;

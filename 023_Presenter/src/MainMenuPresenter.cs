@@ -175,13 +175,17 @@ namespace Presenter
 				// folder.
 				model.LastTdrFolder = fileName;
 				int errors = 0;
-				// The extension is compared in lower case. Anything other than .xml or .json,
-				// including no extension, goes to the TDP reader.
+				// The extension is compared in lower case. Single records (.tdr, .bin) go to the TDR
+				// reader; anything other than these, .xml or .json, including no extension, goes to
+				// the TDP reader.
 				switch (Path.GetExtension(fileName).ToLower())
 				{
 					case ".xml": errors = model.OpenXmlFile(fileName);
 						break;
 					case ".json": errors = model.OpenJsonFile(fileName);
+						break;
+					case ".tdr":
+					case ".bin": model.OpenTdrFile(fileName);
 						break;
 					case ".tdp": errors = model.OpenTdpFile(fileName);
 						break;

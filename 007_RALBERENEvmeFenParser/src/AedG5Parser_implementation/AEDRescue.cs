@@ -1,6 +1,5 @@
 using RALBEREN.EvmeFen.Resource;
 using RALBEREN.EvmeFen.Utils;
-using RALBEREN.EvmeFen.Utilities.PostProcessing.XSeries;
 
 
 namespace RALBEREN.EvmeFen.Parser.AedG5Parser_implementation

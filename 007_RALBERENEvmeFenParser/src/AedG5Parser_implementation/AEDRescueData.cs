@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using System.Xml;
 using RALBEREN.EvmeFen.Resource;
-using RALBEREN.EvmeFen.Interfaces;
-using RALBEREN.EvmeFen.Interfaces.XSeries;
 using RALBEREN.EvmeFen.Utils;
 
 namespace RALBEREN.EvmeFen.Parser.AedG5Parser_implementation

@@ -223,7 +223,7 @@ namespace RALBEREN.EvmeFen.Parser.AedG5Parser_implementation
         {
             XmlDocument Doc = new XmlDocument();
 
-            using (XmlReader reader = XmlReader.Create(new StringReader(Resources.ConfigV2)))
+            using (System.Xml.XmlReader reader = System.Xml.XmlReader.Create(new StringReader(Properties.Resources.ConfigV2)))
             {
                 Doc.Load(reader);
             }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using RALBEREN.EvmeFen.Interfaces;
 using RALBEREN.EvmeFen.Utils;
 
 

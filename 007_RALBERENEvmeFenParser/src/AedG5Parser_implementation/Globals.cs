@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using RALBEREN.EvmeFen.Parser.Data;
 using RALBEREN.EvmeFen.Utils;
 
 namespace RALBEREN.EvmeFen.Parser.AedG5Parser_implementation

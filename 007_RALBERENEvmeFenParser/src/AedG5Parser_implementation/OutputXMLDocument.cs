@@ -4,7 +4,6 @@ using System.Text;
 using System.Xml;
 using System.IO;
 using System.Linq;
-using RALBEREN.EvmeFen.Utilities.Aud;
 using RALBEREN.EvmeFen.Resource;
 
 namespace RALBEREN.EvmeFen.Parser.AedG5Parser_implementation
@@ -59,7 +58,7 @@ namespace RALBEREN.EvmeFen.Parser.AedG5Parser_implementation
             // holds the file open.
             using (System.IO.MemoryStream ms = AedIO.ReadFromAEDToMemory(xmlFile))
             {
-                using (XmlReader xread = XmlReader.Create(ms))
+                using (System.Xml.XmlReader xread = System.Xml.XmlReader.Create(ms))
                 {
                     this.Doc = new XmlDocument();
                     // load the specified xml data file

@@ -52,9 +52,9 @@ namespace RALBEREN.EvmeFen.Parser.AedG5Parser_implementation
             // fields.
             set {
                 _fields = new Dictionary<string, XMLField>();
-                foreach (XMLField field in value)
+                foreach (XMLField @field in value)
                 {
-                    _fields[field.Key] = field;
+                    _fields[@field.Key] = @field;
                 }
             } 
         }

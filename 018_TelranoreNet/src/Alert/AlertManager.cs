@@ -14,6 +14,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using Case = Telranor.eNet.Workflow.Database.Entities.Case;
+using Message = Telranor.eNet.Messenger.Message;
+using NotificationEvent = Telranor.eNet.Workflow.Database.Entities.NotificationEvent;
 
 namespace Telranor.eNet.Alert
 {

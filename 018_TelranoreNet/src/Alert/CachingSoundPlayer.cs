@@ -11,12 +11,12 @@ namespace Telranor.eNet.Alert
     /// </summary>
     public class CachingSoundPlayer : ISoundPlayer
     {
-        private readonly Dictionary<string, SoundPlayer> _soundPlayers;
+        private readonly Dictionary<string, System.Media.SoundPlayer> _soundPlayers;
         private readonly static Logger _logger = LogManager.GetCurrentClassLogger();
 
         public CachingSoundPlayer()
         {
-            _soundPlayers = new Dictionary<string, SoundPlayer>();
+            _soundPlayers = new Dictionary<string, System.Media.SoundPlayer>();
         }
 
         public void Play(string audioFilePath)
@@ -33,12 +33,12 @@ namespace Telranor.eNet.Alert
             }
         }
 
-        private SoundPlayer CreateOrGetCachedSoundPlayer(string audioFilePath)
+        private System.Media.SoundPlayer CreateOrGetCachedSoundPlayer(string audioFilePath)
         {
             if (!_soundPlayers.TryGetValue(audioFilePath, out var soundPlayer))
             {
                 _logger.Info($"Creating cached sound player for audio file: {audioFilePath}");
-                soundPlayer = new SoundPlayer(audioFilePath);
+                soundPlayer = new System.Media.SoundPlayer(audioFilePath);
                 _soundPlayers.Add(audioFilePath, soundPlayer);
             }
 

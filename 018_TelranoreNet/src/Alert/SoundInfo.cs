@@ -226,7 +226,7 @@ namespace Telranor.eNet.Alert
         #region Static functions
 
         /// <summary>
-        /// Returns null when that priority's alarm type is NoAlarm, so callers must handle null.
+        /// Returns null when that priority's alarm type is None, so callers must handle null.
         /// Silent alarms still get a SoundInfo, with IsVisibleOnly set.
         /// </summary>
         public static SoundInfo GetIncomingMessageAlertSoundInfo(Priorities priority)
@@ -236,7 +236,7 @@ namespace Telranor.eNet.Alert
             switch (priority)
             {
                 case Priorities.Low:
-                    if (Globals.Settings.Alarm.LowPriorityAlarmType == AlarmTypes.NoAlarm)
+                    if (Globals.Settings.Alarm.LowPriorityAlarmType == AlarmTypes.None)
                     {
                         return null;
                     }
@@ -249,7 +249,7 @@ namespace Telranor.eNet.Alert
                 case Priorities.Medium:
                 // Any priority not listed uses the medium settings.
                 default:
-                    if (Globals.Settings.Alarm.MediumPriorityAlarmType == AlarmTypes.NoAlarm)
+                    if (Globals.Settings.Alarm.MediumPriorityAlarmType == AlarmTypes.None)
                     {
                         return null;
                     }
@@ -260,7 +260,7 @@ namespace Telranor.eNet.Alert
                     break;
 
                 case Priorities.High:
-                    if (Globals.Settings.Alarm.HighPriorityAlarmType == AlarmTypes.NoAlarm)
+                    if (Globals.Settings.Alarm.HighPriorityAlarmType == AlarmTypes.None)
                     {
                         return null;
                     }
@@ -308,7 +308,7 @@ namespace Telranor.eNet.Alert
 
         public static SoundInfo GetAmbulanceSoundInfo()
         {
-            if (Globals.Settings.Alarm.AmbulanceArrivedAlarmType == AlarmTypes.NoAlarm)
+            if (Globals.Settings.Alarm.AmbulanceArrivedAlarmType == AlarmTypes.None)
             {
                 return null;
             }
@@ -327,7 +327,7 @@ namespace Telranor.eNet.Alert
 
         public static SoundInfo GetIncomingCaseSoundInfo(string audioFileName)
         {
-            if (Globals.Settings.Alarm.IncomingCaseAlarmType == AlarmTypes.NoAlarm)
+            if (Globals.Settings.Alarm.IncomingCaseAlarmType == AlarmTypes.None)
             {
                 return null;
             }
@@ -345,7 +345,7 @@ namespace Telranor.eNet.Alert
 
         public static SoundInfo GetCaseNotificationSoundInfo(string audioFileName)
         {
-            if (Globals.Settings.Alarm.CaseNotificationAlarmType == AlarmTypes.NoAlarm)
+            if (Globals.Settings.Alarm.CaseNotificationAlarmType == AlarmTypes.None)
             {
                 return null;
             }

@@ -4,7 +4,7 @@ namespace Telranor.eNet.Authorization
 	{
 		public static readonly Account Null = new NullAccount();
 
-		public Messenger.User User { get; set; }
+		public Windows.User User { get; set; }
 		public Messenger.Device Device { get; set; }
 		public Messenger.Devices.LiveStreamingSettings LiveStreamingSettings { get; set; }
 
@@ -19,7 +19,7 @@ namespace Telranor.eNet.Authorization
 		/// </summary>
 		public Account()
 		{
-			User = Messenger.User.Null;
+			User = Windows.User.Null;
 			Device = Messenger.Device.Null;
 			LiveStreamingSettings = Messenger.Devices.LiveStreamingSettings.Null;
 		}

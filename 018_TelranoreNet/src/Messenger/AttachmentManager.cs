@@ -846,7 +846,7 @@ namespace Telranor.eNet.Messenger
             _rejectedAttachmentPrompt.Text += GetAttachmentErrorText(attachment);
         }
 
-        private string GetAttachmentErrorText(eNet.Workflow.Controls.Attachment attachment)
+        private string GetAttachmentErrorText(Attachment attachment)
         {
 
             string fileName = System.IO.Path.GetFileName(attachment.GetPath());

@@ -115,6 +115,36 @@ namespace Telranor.eNet.Messenger
       }
     }
 
+    private FolderMonitorRoutingMode _routingMode = FolderMonitorRoutingMode.AutoForward;
+    public FolderMonitorRoutingMode RoutingMode
+    {
+      get => _routingMode;
+      set
+      {
+        if (_routingMode != value)
+        {
+          _routingMode = value;
+          NotifyPropertyChanged("RoutingMode");
+          IsDirty = true;
+        }
+      }
+    }
+
+    private string _startArguments = "";
+    public string StartArguments
+    {
+      get => _startArguments;
+      set
+      {
+        if (_startArguments != value)
+        {
+          _startArguments = value;
+          NotifyPropertyChanged("StartArguments");
+          IsDirty = true;
+        }
+      }
+    }
+
     private readonly FileWatcher _fileWatcher;
 
     public FolderMonitor()

@@ -1,4 +1,3 @@
-using Telranor.Logger;
 using Telranor.Utilities;
 using NLog;
 using NLog.Fluent;
@@ -73,6 +72,10 @@ namespace Telranor.eNet.Messenger
                 folderMonitor.IgnoredExtensions = _xmlSettings.GetSiblingSetting("folder_monitors/folder_monitor/ignored_extensions", i, folderMonitor.IgnoredExtensions);
                 folderMonitor.QuickMessageTitle = _xmlSettings.GetSiblingSetting("folder_monitors/folder_monitor/quick_message_title", i, folderMonitor.QuickMessageTitle);
                 folderMonitor.CaseTemplateGuid = _xmlSettings.GetSiblingSetting("folder_monitors/folder_monitor/case_template_guid", i, folderMonitor.CaseTemplateGuid);
+                FolderMonitorRoutingMode routingMode;
+                if (Enum.TryParse(_xmlSettings.GetSiblingSetting("folder_monitors/folder_monitor/routing_mode", i, folderMonitor.RoutingMode.ToString()), out routingMode))
+                    folderMonitor.RoutingMode = routingMode;
+                folderMonitor.StartArguments = _xmlSettings.GetSiblingSetting("folder_monitors/folder_monitor/start_arguments", i, folderMonitor.StartArguments);
 
                 _folderMonitors.Add(folderMonitor);
             }
@@ -97,6 +100,8 @@ namespace Telranor.eNet.Messenger
                 _xmlSettings.SetSiblingSetting("folder_monitors/folder_monitor", "ignored_extensions", count, fm.IgnoredExtensions);
                 _xmlSettings.SetSiblingSetting("folder_monitors/folder_monitor", "quick_message_title", count, fm.QuickMessageTitle);
                 _xmlSettings.SetSiblingSetting("folder_monitors/folder_monitor", "case_template_guid", count, fm.CaseTemplateGuid);
+                _xmlSettings.SetSiblingSetting("folder_monitors/folder_monitor", "routing_mode", count, fm.RoutingMode.ToString());
+                _xmlSettings.SetSiblingSetting("folder_monitors/folder_monitor", "start_arguments", count, fm.StartArguments);
                 ++count;
 
             }

@@ -1,5 +1,4 @@
 using VelnoTor.Config;
-using VelnoTor.EnterpriseService;
 using Telranor.eNet.Messenger.Forwarding;
 using System.Collections.Generic;
 

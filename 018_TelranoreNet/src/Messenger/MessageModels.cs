@@ -1,4 +1,3 @@
-using Telranor.eNet.EvmeFen.Messenger;
 using System;
 using System.ComponentModel;
 

@@ -4,10 +4,7 @@ using VelnoTor;
 using VelnoTor.Config;
 using Telranor.eNet.Authorization;
 using Telranor.eNet.Common;
-using Telranor.eNet.Common.UI;
-using Telranor.eNet.MessageQue;
 using Telranor.eNet.Messenger.Forwarding;
-using Telranor.eNet.Messenger.Parser;
 using Telranor.eNet.SignalR;
 using Telranor.eNet.Tracking;
 using NLog;
@@ -1183,7 +1180,7 @@ namespace Telranor.eNet.Messenger
 			await _messageListControl.TrackingService.StartSendingTracking(messageTrackingInfo);
 			return true;
 		}
-		public async Task SendQuickMessage(QuickMessage quickMessage)
+		public async Task SendQuickMessage(VelnoTor.Config.QuickMessage quickMessage)
 		{
 			MessageInfo messageInfo = new MessageInfo(quickMessage, DeviceService);
 			await _messageListControl.ShowCreateMessageWindow(messageInfo);
@@ -1207,7 +1204,7 @@ namespace Telranor.eNet.Messenger
 			ProcessSendQueAfterDelay(5);
 			StartCheckingForNewMessages();
 			StartGettingMessageStatus();
-			_forwardingManager.StartMonitoringFolder();
+			_forwardingManager.StartMonitoringFolder(_serverSettingsService.GetEffectiveFolderMonitors());
 			_forwardingManager.DeleteOldForwardingFiles();
 		}
 	}

@@ -5,8 +5,6 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using Telranor.eNet.Authorization;
 using Telranor.eNet.SignalR;
-using Telranor.eNet.Devices;
-using Telranor.eNet.Facilities;
 using Telranor.eNet.Messenger.Forwarding;
 using Telranor.eNet.Tracking;
 

@@ -8,6 +8,7 @@ namespace Telranor.eNet.Messenger
     using Telranor.eNet.SignalR;
     using Telranor.eNet.SignalRLocationTracking;
     using Telranor.eNet.Tracking;
+    using Telranor.eNet.Windows;
     using Telranor.Utilities;
     using VelnoTor;
     using VelnoTor.Authentication;

@@ -1,4 +1,3 @@
-using Telranor.Logger;
 using NLog;
 using NLog.Fluent;
 using System;

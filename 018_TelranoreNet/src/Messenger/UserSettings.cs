@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using Telranor.Utilities;
+using Telranor.eNet.Windows;
 
 namespace Telranor.eNet.Messenger
 {

@@ -1,10 +1,6 @@
 using System;
 using Delimon.Win32.IO;
-using Telranor.eNet.Model;
-using Telranor.Logging.Loggers;
 using Telranor.Utilities;
-using Telranor.UpdateManager;
-using Telranor.UpdateManager.Repositories;
 using NLog;
 using Path = Delimon.Win32.IO.Path;
 
@@ -54,10 +50,10 @@ namespace Telranor.eNet.Update
             // Only these two results add a status entry; every other result is only logged above.
             switch (e.Result)
             {
-                case UpdateCheckResult.NoNewUpdates:
+                case UpdateCheckResult.NoUpdate:
                     Globals.StatusManager.AddStatus(Status.Ids.NoNewUpdatesFound);
                     break;
-                case UpdateCheckResult.NewUpdateFound:
+                case UpdateCheckResult.NewUpdate:
                     Globals.StatusManager.AddStatus(Status.Ids.NewUpdateFound);
                     break;
                 default:

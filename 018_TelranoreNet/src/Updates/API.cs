@@ -1,11 +1,9 @@
 using System.IO;
 using System.Threading.Tasks;
 using System.Windows.Threading;
-using Telranor.eNet.MidaTraService;
 using Telranor.Utilities;
 using NLog;
 using PubNubSdk;
-using RALBEREN.Web;
 
 namespace Telranor.eNet.Updates
 {

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Telranor.Utilities.Time;
+using static Telranor.Utilities.Time;
 
 namespace Telranor.eNet.Workflow;
 

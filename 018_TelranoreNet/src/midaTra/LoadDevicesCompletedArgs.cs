@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-namespace Telranor.eNet.midaTra {
+namespace Telranor.eNet.Video.Zoom {
     /// <summary>
     /// Holds device lists split into speakers, microphones and video.
     /// </summary>

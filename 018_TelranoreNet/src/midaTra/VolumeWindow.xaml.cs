@@ -5,16 +5,17 @@ using System.Windows.Controls;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 
+using Telranor.eNet.Video.Services;
 using Telranor.eNet.Windows;
 
-namespace Telranor.eNet.midaTra
+namespace Telranor.eNet.Video
 {
     public partial class VolumeWindow : PopupBaseWindow, INotifyPropertyChanged
     {
         /// <summary>
         /// Speaker volume and mute go through this service; the window only mirrors them.
         /// </summary>
-        IVideoContainerService _videoContainerService;
+        IVideoService _videoContainerService;
 
         public event PropertyChangedEventHandler PropertyChanged;
 
@@ -48,7 +49,7 @@ namespace Telranor.eNet.midaTra
         
         bool _sliderIsBeingSetProgrammatically;
 
-        public VolumeWindow(IVideoContainerService videoContainerService)
+        public VolumeWindow(IVideoService videoContainerService)
         {
             _videoContainerService = videoContainerService;
             

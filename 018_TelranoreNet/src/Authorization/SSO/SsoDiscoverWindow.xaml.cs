@@ -6,7 +6,6 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media;
-using Telranor.eNet.Common.Helpers;
 using Telranor.eNet.Messenger;
 using Telranor.Utilities;
 using Brushes = System.Windows.Media.Brushes;

@@ -19,7 +19,7 @@ namespace DirectX.Capture
     /// IUnknown-based interop interface bound by its IID. Methods map to vtable slots in
     /// declaration order, so the order must not change.
     /// </summary>
-    [Guid("45086030-F7E4-486a-B504-826BB5792A3B"), InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
+    [ComImport, Guid("45086030-F7E4-486a-B504-826BB5792A3B"), InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
     public interface IConfigAsfWriter
     {
         /// <summary>
@@ -61,7 +61,7 @@ namespace DirectX.Capture
     //Profile
    
 
-    [Guid("96406BDB-2B2B-11D3-B36B-00C04F6108FF"), InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
+    [ComImport, Guid("96406BDB-2B2B-11D3-B36B-00C04F6108FF"), InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
     public interface IWMProfile
     {
         [PreserveSig]
@@ -122,7 +122,7 @@ namespace DirectX.Capture
         int CreateNewMutualExclusion(out IWMMutualExclusion ppME);
     };
 
-    [Guid("07E72D33-D94E-4BE7-8843-60AE5FF7E5F5"), InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
+    [ComImport, Guid("07E72D33-D94E-4BE7-8843-60AE5FF7E5F5"), InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
     public interface IWMProfile2 : IWMProfile
     {
         /// <summary>
@@ -188,7 +188,7 @@ namespace DirectX.Capture
         int GetProfileID(out Guid pguidID);
     }
 
-    [Guid("D16679F2-6CA0-472D-8D31-2F5D55AEE155"), InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
+    [ComImport, Guid("D16679F2-6CA0-472D-8D31-2F5D55AEE155"), InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
     public interface IWMProfileManager
     {
         /// <summary>
@@ -219,7 +219,7 @@ namespace DirectX.Capture
 
     //MutualExclusion
     
-    [Guid("96406BDE-2B2B-11D3-B36B-00C04F6108FF"), InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
+    [ComImport, Guid("96406BDE-2B2B-11D3-B36B-00C04F6108FF"), InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
     public interface IWMMutualExclusion : IWMStreamList
     {
         /// <summary>

@@ -13,7 +13,8 @@ namespace Telranor.eNet.Messenger.Forwarding {
             Undefined,
             Message,
             Case,
-            ActionButton
+            ActionButton,
+            QuickMessage
         }
 
         public enum DocumentTypes {

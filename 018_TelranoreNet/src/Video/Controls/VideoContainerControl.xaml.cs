@@ -1143,7 +1143,7 @@ namespace Telranor.eNet.Video.Controls
             (localVideoControl as VideoControl)?.ShowMeetingVideo(true);
         }
 
-        public void ApplySettingsWithoutRestart(ChangedSettings changedSettings)
+        public void ApplySettingsWithoutRestart(Settings.ChangedSettings changedSettings)
         {
             _videoService?.ApplySettingsWithoutRestart(changedSettings);
         }

@@ -1,4 +1,3 @@
-using Telranor.eNet.Common.Utilities;
 using Telranor.eNet.Video.Ptz;
 using Telranor.eNet.Video.Services;
 using Telranor.eNet.Video.Windows;

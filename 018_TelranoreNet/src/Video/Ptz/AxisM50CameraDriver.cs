@@ -2,7 +2,6 @@ using System;
 using System.Net;
 using System.Net.Http;
 using System.Threading.Tasks;
-using Telranor.eNet.Globals;
 using NLog;
 
 namespace Telranor.eNet.Video.Ptz

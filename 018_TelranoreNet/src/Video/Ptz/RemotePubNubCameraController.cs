@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Telranor.eNet.Globals;
 using PubNubSdk;
 
 namespace Telranor.eNet.Video.Ptz

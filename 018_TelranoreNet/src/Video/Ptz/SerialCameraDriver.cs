@@ -5,7 +5,7 @@ using NLog;
 using System.Windows.Threading;
 using static Telranor.eNet.Video.Settings.PtzSettings;
 using CameraModels = Telranor.eNet.Video.Settings.PtzSettings.CameraModels;
-using Axis = Telranor.eNet.Video.Shared.Axis;
+using Axis = Telranor.eNet.Video.Ptz.Shared.Axis;
 
 namespace Telranor.eNet.Video.Ptz
 {

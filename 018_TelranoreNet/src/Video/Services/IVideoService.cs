@@ -1,8 +1,6 @@
 using VelnoTor.Config;
-using VelnoTor.Streaming;
 using Telranor.eNet.Alert;
 using Telranor.eNet.Authorization;
-using Telranor.eNet.Video.Configuration;
 using Telranor.eNet.Video.Contacts;
 using Telranor.eNet.Video.Controls;
 using Telranor.eNet.Video.History;
@@ -35,7 +33,7 @@ namespace Telranor.eNet.Video.Services
         /// isClosing defaults to false, so callers that omit it get the non-closing path.
         /// </summary>
         void Uninitialize(bool isClosing = false);
-        void ApplySettingsWithoutRestart(ChangedSettings changedSettings);
+        void ApplySettingsWithoutRestart(Settings.ChangedSettings changedSettings);
         void ShowContactsMenu(Window owner, Point position, ContactMenuMode mode,
             List<int> selectedDeviceIds = null, string caseClientId = null);
         /// <summary>

@@ -1,6 +1,5 @@
 namespace Telranor.eNet.Video.Services;
 
-using Action;
 using Alert;
 using Authorization;
 using Common;
@@ -10,7 +9,6 @@ using VelnoTor.Config;
 using History;
 using Microsoft.Win32;
 using NLog;
-using Popups;
 using Ptz;
 using Settings;
 using System;
@@ -1126,7 +1124,7 @@ public class VideoService : IVideoService
         return PlaySound(path, loop);
     }
 
-    private readonly SoundPlayer _soundPlayer = new();
+    private readonly System.Media.SoundPlayer _soundPlayer = new();
 
     private bool PlaySound(string path, bool loop)
     {

@@ -9,9 +9,7 @@ using System;
 using Telranor.eNet.Workflow.Service.Dtos;
 using Telranor.eNet.Video.Controls;
 using DALVOBEX;
-using Telranor.eNet.Video.Configuration;
 using VelnoTor.Config;
-using VelnoTor.Streaming;
 
 namespace Telranor.eNet.Video.Zoom
 {
@@ -55,7 +53,7 @@ namespace Telranor.eNet.Video.Zoom
         /// <summary>
         /// Overloaded with and without ChangedSettings. Both overloads return bool.
         /// </summary>
-        bool InitializeZoomSettings(ChangedSettings changedSettings);
+        bool InitializeZoomSettings(Settings.ChangedSettings changedSettings);
         bool InitializeZoomSettings();
         /// <summary>
         /// isClosing defaults to false when omitted.

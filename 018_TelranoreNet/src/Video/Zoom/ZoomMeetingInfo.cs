@@ -5,14 +5,20 @@ using Telranor.eNet.Video.Contacts;
 
 namespace Telranor.eNet.Video.Zoom
 {
-    public class ZoomMeetingInfo
+    public class Meeting
     {
+        private static readonly NLog.Logger _logger = NLog.LogManager.GetCurrentClassLogger();
+
+
         public ZoomParticipant LocalParticipant { get; private set; } = new ZoomParticipant();
         public List<ZoomParticipant> RemoteParticipants { get; private set; } = new List<ZoomParticipant>();
         public string Id { get; private set; }
         public History.CallDirection Direction { get; private set; }
         public string Password { get; private set; }
         public ZoomMeetingStatus Status { get; private set; }
+        public string CaseClientId { get; private set; }
+        public bool IsHost { get; private set; }
+        public bool IsOneTimeLinkZoom { get; private set; }
 
         public OutgoingCall Outgoing { get; private set; } = new OutgoingCall();
         public IncomingCall Incoming { get; private set; } = new IncomingCall();
@@ -21,7 +27,7 @@ namespace Telranor.eNet.Video.Zoom
         /// Status is always stored. Other fields are replaced only when InMeeting, so other states
         /// keep the previous meeting's data. Always returns true.
         /// </summary>
-        public bool Update(string meetingId, ZoomParticipant localParticipant, List<ZoomParticipant> remoteParticipants, History.CallDirection callDirection, string password, ZoomMeetingStatus status)
+        public bool Update(string meetingId, ZoomParticipant localParticipant, List<ZoomParticipant> remoteParticipants, History.CallDirection callDirection, string password, ZoomMeetingStatus status, string caseClientId)
         {
             Status = status;
 
@@ -32,6 +38,7 @@ namespace Telranor.eNet.Video.Zoom
                 RemoteParticipants = remoteParticipants;
                 Direction = callDirection;
                 Password = password;
+                CaseClientId = caseClientId;
                 // Only numeric ids are saved; "8512345678" is stored as a ulong. A non-numeric id
                 // leaves the last saved value unchanged.
                 if (ulong.TryParse(meetingId, out var id))
@@ -45,6 +52,30 @@ namespace Telranor.eNet.Video.Zoom
             }
 
             return true;
+        }
+
+        /// <summary>
+        /// Sets what a meeting that this side starts as host will be, before the SDK reports it.
+        /// </summary>
+        public void SetStartContext(string meetingId, ZoomParticipant localParticipant, History.CallDirection callDirection, string password, string caseClientId)
+        {
+            Id = meetingId;
+            LocalParticipant = localParticipant;
+            RemoteParticipants = new List<ZoomParticipant>();
+            Direction = callDirection;
+            Password = password;
+            CaseClientId = caseClientId;
+        }
+
+        public void SetIsHost(bool isHost, string reason)
+        {
+            _logger.Info($"Meeting.IsHost {IsHost} -> {isHost}: {reason}");
+            IsHost = isHost;
+        }
+
+        public void SetIsOneTimeLinkZoom(bool isOneTimeLinkZoom)
+        {
+            IsOneTimeLinkZoom = isOneTimeLinkZoom;
         }
 
         public bool IsInMeeting(Contact contact)

@@ -1492,7 +1492,7 @@ namespace Telranor.eNet.Video.Zoom
         /// Runs on the caller's thread, not on the task pump. Devices are re-applied only when the
         /// audio or video device changed.
         /// </summary>
-        public bool InitializeZoomSettings(ChangedSettings changedSettings)
+        public bool InitializeZoomSettings(Settings.ChangedSettings changedSettings)
         {
             if (!IsConnectedToZoomServer)
             {

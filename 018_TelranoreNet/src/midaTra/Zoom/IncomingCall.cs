@@ -1,7 +1,7 @@
 using VelnoTor.Zoom;
 using PubNubSdk.Messages;
 
-namespace Telranor.eNet.midaTra.Zoom
+namespace Telranor.eNet.Video.Zoom
 {
     public class IncomingCall
     {
@@ -9,6 +9,7 @@ namespace Telranor.eNet.midaTra.Zoom
         public string MeetingId { get; private set; }
         public string NotificationText { get; private set; }
         public string MeetingPassword { get; private set; }
+        public bool IsAudioCall { get; private set; }
 
         /// <summary>
         /// The password is set only for start or join video-call messages. Any other message leaves
@@ -19,6 +20,7 @@ namespace Telranor.eNet.midaTra.Zoom
             MeetingId = message?.MeetingId;
             Caller = new ZoomParticipant { DeviceId = message?.FromDeviceId };
             NotificationText = message?.NotificationText;
+            IsAudioCall = message?.IsAudioCall ?? false;
 
             var viMessage = message as StartZoomVideoCallMessage;
             if (viMessage != null)

@@ -5,12 +5,14 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
+using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Threading;
 using DALVOBEX;
+using Telranor.eNet.Video.Settings;
 using ZoomToken = VelnoTor.Zoom.ZoomToken;
 
-namespace Telranor.eNet.midaTra.Zoom
+namespace Telranor.eNet.Video.Zoom
 {
     public class IxvoFen
     {
@@ -23,6 +25,8 @@ namespace Telranor.eNet.midaTra.Zoom
         public Action MeetingEnded;
 
         public Action MeetingStarted;
+
+        public Action MeetingConnecting;
 
         public Action<ZoomUser> UserJoined;
 
@@ -42,7 +46,7 @@ namespace Telranor.eNet.midaTra.Zoom
 
         private AudioSettings.Mode _audioMode;
 
-        private readonly Settings _settings;
+        private readonly Telranor.eNet.Settings _settings;
 
         private bool _isSpeakerMuted;
 
@@ -98,8 +102,15 @@ namespace Telranor.eNet.midaTra.Zoom
 
         public Action<bool> MicrophoneDeviceExist;
 
-        public IxvoFen()
+        public Action<bool> MuteLocalVideoCompleted;
+
+        private readonly Messenger.DeviceService _deviceService;
+
+        public bool IsInitialized => _isZoomInstanceInitialized;
+
+        public IxvoFen(Messenger.DeviceService deviceService)
         {
+            _deviceService = deviceService;
             _settings = Globals.Settings;
             _micDevices = new List<Device>();
             _speakerDevices = new List<Device>();
@@ -219,7 +230,7 @@ namespace Telranor.eNet.midaTra.Zoom
             return false;
         }
 
-        public bool Authenticate(string appKey, string appSecret)
+        public async Task<bool> Authenticate(string appKey, string appSecret)
         {
             // Already authenticated: report the current state again, since no new
             // onAuthenticationReturn will arrive.
@@ -338,6 +349,47 @@ namespace Telranor.eNet.midaTra.Zoom
             return false;
         }
 
+        /// <summary>
+        /// Starts an existing meeting as its host with the host's ZAK token (a one-time-link
+        /// meeting), rather than a meeting created for this device.
+        /// </summary>
+        public bool StartMeetingAsHost(string meetingNumber, string zak, string userName, int deviceId)
+        {
+            if (!_isCustomizedUserInterface)
+            {
+                LegacyCustomizeUI();
+            }
+            else
+            {
+                CustomizeUI();
+            }
+
+            StartParam startParam = new() {
+                userType = SDKUserType.SDK_UT_WITHOUT_LOGIN,
+                withoutloginStart = new StartParam4WithoutLogin()
+                {
+                    meetingNumber = ulong.Parse(meetingNumber),
+                    userZAK = zak,
+                    userName = userName + EncodeDeviceIdIntoZoomUserName(deviceId),
+                    isDirectShareDesktop = false,
+                    zoomuserType = ZoomUserType.ZoomUserType_APIUSER
+                }
+            };
+
+            _leftSingleParticipantUserMeetingByHimSelfOrWithSingleUser = false;
+            SDKError error = CIxvoFeneDotNetWrap.Instance.GetMeetingServiceWrap().Start(startParam);
+            if (error == SDKError.SDKERR_SUCCESS)
+            {
+                _logger.Info($"Success starting meeting #{meetingNumber} as host");
+                return true;
+            }
+
+            _logger.Error($"Error starting meeting #{meetingNumber} as host: {error}");
+            if (StatusChanged != null)
+                _uiDispatcher.BeginInvoke(StatusChanged, ZoomStatus.ErrorStartingMeeting);
+            return false;
+        }
+
         public bool CallSipDevice(string sipAddress, string deviceName)
         {
             H323Device device = new ()
@@ -402,11 +454,11 @@ namespace Telranor.eNet.midaTra.Zoom
             return false;
         }
 
-        public bool LeaveZoomMeeting()
+        public LeaveZoomMeetingStatus LeaveZoomMeeting()
         {
             if (!IsInMeeting())
             {
-                return false;
+                return LeaveZoomMeetingStatus.Error;
             }
             LogCurrentMeetingParticipants();
             // User id 0 is treated throughout as the local user. If it returns null, .Value on the
@@ -416,12 +468,12 @@ namespace Telranor.eNet.midaTra.Zoom
             // in it.
             if (isMeetingHost && IsSingleParticipantUserHostedMeetingByHimSelfOrWithSingleUser(false))
             {
-                return EndMeeting();
+                return EndMeeting() ? LeaveZoomMeetingStatus.End : LeaveZoomMeetingStatus.Error;
             }
             // Recorded before leaving so MeetingEndedOrFailed, which runs on the later status
             // callback, knows to broadcast SdkEndMeeting.
             _leftSingleParticipantUserMeetingByHimSelfOrWithSingleUser = IsSingleParticipantUserMeetingByHimSelfOrWithSingleUser(false);
-            return LeaveMeeting();
+            return LeaveMeeting() ? LeaveZoomMeetingStatus.Left : LeaveZoomMeetingStatus.Error;
         }
 
         private bool MakeOtherParticipantHost()
@@ -1307,6 +1359,8 @@ namespace Telranor.eNet.midaTra.Zoom
                 return false;
             }
 
+            if (MuteLocalVideoCompleted != null)
+                _uiDispatcher.BeginInvoke(MuteLocalVideoCompleted, mute);
             return true;
         }
 
@@ -1425,6 +1479,11 @@ namespace Telranor.eNet.midaTra.Zoom
                 {
                     case MeetingStatus.MEETING_STATUS_IDLE:
                         MeetingEndedOrFailed();
+                        break;
+
+                    case MeetingStatus.MEETING_STATUS_CONNECTING:
+                        if (MeetingConnecting != null)
+                            _uiDispatcher.BeginInvoke(MeetingConnecting);
                         break;
 
                     case MeetingStatus.MEETING_STATUS_INMEETING:
@@ -2009,7 +2068,7 @@ namespace Telranor.eNet.midaTra.Zoom
                 {
                     // Mode picks which stored device names apply; the first device whose name
                     // matches exactly wins.
-                    if (_audioMode == AudioSettings.Mode.SpeakerPhone)
+                    if (_audioMode == AudioSettings.Mode.Speakerphone)
                     {
                         if (micDevice.Name == _settings.Audio.SpeakerPhoneMicName)
                         {
@@ -2030,7 +2089,7 @@ namespace Telranor.eNet.midaTra.Zoom
                 Device selectedSpeakerDevice = null;
                 foreach (var speakerDevice in _speakerDevices)
                 {
-                    if (_audioMode == AudioSettings.Mode.SpeakerPhone)
+                    if (_audioMode == AudioSettings.Mode.Speakerphone)
                     {
                         if (speakerDevice.Name == _settings.Audio.SpeakerphoneSpeakerName)
                         {
@@ -2494,7 +2553,7 @@ namespace Telranor.eNet.midaTra.Zoom
                 _uiDispatcher.BeginInvoke(OnRecordingVideo, VideoRecordingType.None);
         }
 
-        private bool IsMeetingHost()
+        public bool IsMeetingHost()
         {
             if (!IsInMeeting())
             {

@@ -1,7 +1,7 @@
 using VelnoTor.Zoom;
 using System.Collections.Generic;
 
-namespace Telranor.eNet.midaTra.Zoom
+namespace Telranor.eNet.Video.Zoom
 {
     public class OutgoingCall
     {

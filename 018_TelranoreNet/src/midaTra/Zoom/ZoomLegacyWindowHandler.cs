@@ -1,4 +1,3 @@
-using eNetUI.WPF;
 using Telranor.Utilities;
 using NLog;
 using System;
@@ -10,7 +9,7 @@ using System.Windows.Interop;
 using System.Windows.Media;
 using System.Windows.Threading;
 
-namespace Telranor.eNet.midaTra.Zoom
+namespace Telranor.eNet.Video.Zoom
 {
     /// <summary>
     /// Re-parents the Zoom meeting window into the host panel's native window, strips its frame and

@@ -1,6 +1,6 @@
 using VelnoTor.Zoom;
 
-namespace Telranor.eNet.midaTra.Zoom
+namespace Telranor.eNet.Video.Zoom
 {
     /// <summary>
     /// Adds a display name, a flag for a declined meeting and the Zoom user id to the callee from

@@ -1,11 +1,7 @@
 using System;
 using System.Net.NetworkInformation;
 using System.Runtime.InteropServices;
-using RALBEREN.EvmeFen.Framework;
-using RALBEREN.EvmeFen.License.Interface;
 using RALBEREN.EvmeFen.Resource;
-using RALBEREN.EvmeFen.Settings.Application;
-using RALBEREN.EvmeFen.Transfer.Settings;
 using RALBEREN.EvmeFen.Utils.Log;
 
 namespace RALBEREN.EvmeFen.Transfer

@@ -2,8 +2,6 @@ namespace RALBEREN.EvmeFen.Transfer
 {
     #region Using Directives
 
-    using InTheHand.Net.Sockets;
-
     using System;
     using System.IO;
     using System.Threading;

@@ -39,7 +39,7 @@ namespace RALBEREN.EvmeFen.Transfer
                             string description)
         {
             this.ex = ex;
-            this.response = new ZdrResponse(ZdrResponse.Responses.Error, responseError);
+            this.response = new ZdrResponse(ZdrResponse.Responses.ERR, responseError);
             this.socket = socket;
             this.socketError = socketError;
             this.description = description;

@@ -125,12 +125,12 @@ namespace RALBEREN.EvmeFen.Transfer
         // this is raised whenever we receive a new file
         public event NewFileHandler NewFileReceived;
 
-        private void OnNewFileReceived(RealtimeInfo info, string RealtimeInfoFilesDirectory, string FileDownloadDestinationHost)
+        private void OnNewFileReceived(RealtimeInfo info, string userName, string password)
         {
             DunServerLogger.NewFileReceived(info);
             if (NewFileReceived != null)
             {
-                NewFileReceived(info, RealtimeInfoFilesDirectory, FileDownloadDestinationHost);
+                NewFileReceived(info, userName, password);
             }
             else
             {

@@ -376,7 +376,7 @@ namespace RALBEREN.EvmeFen.Transfer
                 throw new ApplicationException(Resources.InfraredCommunicationFailureNoCode);
 
             // Check the response and throw an error with the code
-            if (headerValues[1].StartsWith(Resources.OK))
+            if (headerValues[1].StartsWith(Resources.Ok))
                 throw new ApplicationException(String.Format(Resources.InfraredCommunicationFailure, headerValues[1]));
 
             // Return the values removing the first value which is the command itself

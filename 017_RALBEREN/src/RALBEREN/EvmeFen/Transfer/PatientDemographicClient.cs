@@ -115,7 +115,7 @@ namespace RALBEREN.EvmeFen.Transfer
             WriteCredentialsToHeader(lanHeaders);
             WriteAcceptedCompressionMethodsToHeader(lanHeaders, CompressionMethod.Deflate);
 
-            communicationClient.SetHeaders(lanHeaders, HttpVerb.GET);
+            communicationClient.SetHeaders(lanHeaders, HttpVerb.PUT);
 
             var jsonAsString = (patientDemographicInfo as PatientDemographicInfo).ToJsonString();
             var returnHeaders = new WebHeaderCollection();

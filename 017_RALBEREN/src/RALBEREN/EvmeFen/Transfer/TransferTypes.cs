@@ -55,7 +55,9 @@ namespace RALBEREN.EvmeFen.Transfer
         XVitalTrendService = 10,
         XSnapshotService = 11,
         XAllServices = 12,
-        XAudioService = 13
+        XAudioService = 13,
+        General = XAllServices,
+        HemoSphereMonitor = XAllServices
     }
 
     [Serializable]
@@ -235,6 +237,10 @@ namespace RALBEREN.EvmeFen.Transfer
         XTrend = 4,
         XSnapshot = 5,
         XStreaming = 6,
-        XAudio = 7
+        XAudio = 7,
+        Case = XCase,
+        CaseData = XCase,
+        TwelveLead = XTwelveLead,
+        Report = XTwelveLead
     }
 }

@@ -94,7 +94,7 @@ namespace RALBEREN.EvmeFen.Transfer
 								using (var tempFileStream = File.OpenWrite(tempFile))
 								{
 									// Write to temporary file and then move for atomic operation
-									XSeriesAudioInjector.InjectAudioIntoJsonFullDisclosureReport(foundFilename, correspondingJsonReport, tempFileStream);
+									XSeriesAudioInjector.InjectAudioIntoJsonFullDisclosureReport(correspondingJsonReport, foundFilename, tempFileStream);
 									// Closing here flushes the merged output before the move below
 									// reads the file.
 									tempFileStream.Close();  // don't want to wait until garbage collector collects the object

@@ -37,6 +37,16 @@ namespace RALBEREN.EvmeFen.Transfer
       public const byte DistributionList = (byte)'D';
     }
 
+    /// <summary>
+    /// The destination type byte of a header, as ClientHandler reads it.
+    /// </summary>
+    public enum ReceiverAttributes : byte
+    {
+      Email = DestinationTypes.Email,
+      Fax = DestinationTypes.Fax,
+      List = DestinationTypes.DistributionList
+    }
+
     protected string myFileName = string.Empty;
     protected string myCustomerId = string.Empty;
     protected string myPassword = string.Empty;

@@ -20,6 +20,11 @@ namespace RALBEREN.EvmeFen.Transfer
         myMajor = major;
         myMinor = minor;
       }
+
+      public bool IsEqual(byte major, byte minor)
+      {
+        return myMajor == major && myMinor == minor;
+      }
     }
 
     /// <summary>

@@ -22,7 +22,12 @@ namespace RALBEREN.EvmeFen.Transfer
         HDR_OK,
         HDR_FAIL,
         RECV_OK,
-        RECV_FAIL
+        RECV_FAIL,
+        ERR,
+        OK,
+        HDRD,
+        CH,
+        PNG
     }
     public enum ErrorCodes : byte
     {
