@@ -847,7 +847,7 @@ namespace Presenter
                 // looked up in the model, and nothing is added when none is found.
                 switch (snapshotDto.SnapshotReport.SnapshotTypeAsEnum)
                 {
-                    case SnapshotReport.SnapshotTypeEnum.UnexpectedShutdown:
+                    case SnapshotReport.SnapshotTypeEnum.Alarm:
                         var alarmDto = model.GetRelatedAlarm(snapshotDto);
                         if (alarmDto != null)
                         {
@@ -857,7 +857,7 @@ namespace Presenter
                         }
                         break;
 
-                    case SnapshotReport.SnapshotTypeEnum.DefibrillationComplete:
+                    case SnapshotReport.SnapshotTypeEnum.Defib:
                         var defibDto = model.GetRelatedDefib(snapshotDto);
                         if (defibDto != null)
                         {
