@@ -23,7 +23,7 @@ namespace Tests
         }
 
         /// <summary>
-        /// A 12-lead whose every lead is flat, with a 1.6 mV spike each 100 samples unless spikes is
+        /// A 12-lead whose every lead is flat, with a 0.8 mV spike each 100 samples unless spikes is
         /// false; leadsOff marks the samples of the given lead as off from the given sample on.
         /// </summary>
         private static IVitalTwl MakeTwelveLead(int samples, bool spikes = true, TwelveLeadType? leadsOff = null, int offFrom = int.MaxValue)
@@ -36,7 +36,7 @@ namespace Tests
                 set.Leads = Enumerable.Range(0, 12).Select(lead =>
                 {
                     var sample = (IVitalTwlEcgDataSample)NewParserObject("VitalTwlEcgDataSample");
-                    sample.EcgSample = (sbyte)(spikes && i % 100 == 50 ? 127 : 0);
+                    sample.EcgSample = (sbyte)(spikes && i % 100 == 50 ? 64 : 0);
                     sample.LeadsOff = leadsOff.HasValue && (int)leadsOff.Value == lead && i >= offFrom;
                     return sample;
                 }).ToArray();
@@ -47,12 +47,12 @@ namespace Tests
             return twl;
         }
 
-        private static int DarkPixels(Bitmap image, int fromX, int toX)
+        private static int DarkPixels(Bitmap image, int fromX, int toX, int fromY = 0, int toY = int.MaxValue)
         {
             var count = 0;
             for (var x = fromX; x < toX; x++)
             {
-                for (var y = 0; y < image.Height; y++)
+                for (var y = Math.Max(fromY, 0); y < Math.Min(toY, image.Height); y++)
                 {
                     var c = image.GetPixel(x, y);
                     if (c.R < 80 && c.G < 80 && c.B < 80)
@@ -83,7 +83,7 @@ namespace Tests
                 {
                     Assert.Equal(graph.Width, image.Width);
                     Assert.Equal(graph.Height, image.Height);
-                    // The 25 spikes of 1.6 mV each draw two tall strokes over the flat trace; five
+                    // The 25 spikes of 0.8 mV each draw two tall strokes over the flat trace; five
                     // seconds of samples fill about half of the strip, its last quarter holds
                     // only the grid.
                     Assert.True(DarkPixels(image, 0, image.Width) > flat + 25 * 2 * 20);

@@ -124,6 +124,46 @@ namespace Tests
             Assert.True(File.Exists(Path.Combine(dir, ForwardingManager.QUARANTINE_DIRECTORY_NAME, "forwarding_info_3.xml")));
         }
 
+        /// <summary>
+        /// The watcher of the forwarding directory and of the folder monitors, with its handler
+        /// called in place instead of on the WPF dispatcher.
+        /// </summary>
+        private class DirectFileWatcher : FileWatcher
+        {
+            public DirectFileWatcher(string searchPattern) : base(searchPattern) { }
+
+            protected override Task DispatchDetectedFileAsync(OnDetectedFileHandler handler, string path)
+            {
+                handler(path);
+                return Task.CompletedTask;
+            }
+        }
+
+        [Fact]
+        public void FileWatcherReportsEachFinishedFileOnceAndDeletesIgnoredExtensions()
+        {
+            string dir = NewTempDirectory();
+            string existing = Path.Combine(dir, "waiting.pdf");
+            string ignored = Path.Combine(dir, "spool.tmp");
+            File.WriteAllText(existing, "%PDF-1.4 waiting");
+            File.WriteAllText(ignored, "spool");
+
+            var detected = new List<string>();
+            var watcher = new DirectFileWatcher("*.*") { IgnoreAndDeleteExtensions = "tmp;log" };
+            watcher.OnDetectedFile += path => { lock (detected) detected.Add(Path.GetFileName(path)); };
+
+            Assert.False(watcher.Start(Path.Combine(dir, "missing")));
+            Assert.True(watcher.Start(dir, ExistingFilesAction.Detect));
+            File.WriteAllText(Path.Combine(dir, "new.pdf"), "%PDF-1.4 new");
+            WaitUntil(() => { lock (detected) return detected.Count >= 2; }, 250);
+            Thread.Sleep(1500);
+            watcher.Stop();
+
+            Assert.Equal(new[] { "new.pdf", "waiting.pdf" }, detected.OrderBy(n => n));
+            Assert.False(File.Exists(ignored));
+            Assert.True(File.Exists(existing));
+        }
+
         [Fact]
         public void QuickMessageSettingsKeepEveryPresetFieldAndTheirOrder()
         {
@@ -201,9 +241,9 @@ namespace Tests
             }
         }
 
-        private static void WaitUntil(Func<bool> condition)
+        private static void WaitUntil(Func<bool> condition, int tries = 100)
         {
-            for (int i = 0; i < 100 && !condition(); i++)
+            for (int i = 0; i < tries && !condition(); i++)
                 Thread.Sleep(20);
         }
 

@@ -38,7 +38,7 @@ namespace Telranor.Utilities
             return DateTime.TryParse(text, CultureInfo.InvariantCulture, DateTimeStyles.None, out value) ? value : DateTime.MinValue;
         }
 
-        public static string ListToString<T>(IEnumerable<T> values, string separator)
+        public static string ListToString<T>(this IEnumerable<T> values, string separator)
         {
             return values == null ? "" : string.Join(separator, values);
         }
@@ -47,7 +47,7 @@ namespace Telranor.Utilities
         /// Splits on the separator ("|" when none is given); empty text gives an empty list.
         /// Empty items are kept, so the positions of the items stay as they were written.
         /// </summary>
-        public static List<string> StringToList(string text, string separator = "|")
+        public static List<string> StringToList(this string text, string separator = "|")
         {
             return StringToList(text, new[] { separator }, false);
         }

@@ -219,28 +219,28 @@ namespace RALBEREN.EvmeFen.Rendering
 								var reportFullTwelveLeads = new ReportFullTwelveLeads();
 								// The filter holds positions among 12-leads only, not among all
 								// vitals; a null filter keeps all of them.
-								reportFullTwelveLeads.TwelveLeads = (
+								reportFullTwelveLeads.TwelveLeads =
 									parseResults.Vitals.OfType<IVitalTwl>()
 										.Select((twl, i) => new { Index = i, TwelveLead = twl })
 										.Where(item => twelveLeadIndexFilter == null || twelveLeadIndexFilter.Contains(item.Index))
-										.Select(item => item.TwelveLead));
-								reportFullTwelveLeads.ShowStatusPages = (twelveLeadIndexFilter == null);
+										.Select(item => item.TwelveLead);
+								reportFullTwelveLeads.ShowStatusPages = twelveLeadIndexFilter == null;
 								reportFullTwelveLeads.SetDefibConfig(defibConfig);
 								report = reportFullTwelveLeads;
 							}
 							else
 							{
 								var reportTwelveLeads = new TwelveLeadReport();
-								reportTwelveLeads.TwelveLeads = (
+								reportTwelveLeads.TwelveLeads =
 									parseResults.Vitals.OfType<IVitalTwl>()
 										.Select((twl, i) => new { Index = i, TwelveLead = twl })
 										.Where(item => twelveLeadIndexFilter == null || twelveLeadIndexFilter.Contains(item.Index))
-										.Select(item => item.TwelveLead));
+										.Select(item => item.TwelveLead);
 								reportTwelveLeads.ShowExtendedEcg(ShowExtendedEcg);
 								reportTwelveLeads.ExtendedEcgLead(ExtendedEcgLead);
-								reportTwelveLeads.ShowStatusPages = (twelveLeadIndexFilter == null);
+								reportTwelveLeads.ShowStatusPages = twelveLeadIndexFilter == null;
 								// Only trends recorded in realtime go into the 12-lead report.
-								reportTwelveLeads.Trends = (parseResults.Trends == null ? null : parseResults.Trends.Where(trend => trend.TrendOrigin == TrendOrigin.RealTime));
+								reportTwelveLeads.Trends = parseResults.Trends == null ? null : parseResults.Trends.Where(trend => trend.TrendOrigin == TrendOrigin.RealTime);
 								report = reportTwelveLeads;
 							}
 							break;
@@ -425,9 +425,9 @@ namespace RALBEREN.EvmeFen.Rendering
 			DefibType defibModel = DefibType.Unknown, string serialNumber = "")
 		{
 			var report = new TwelveLeadReport();
-			report.TwelveLeads = (twelveLeads);
-			report.ReportSource = (reportSource);
-			report.RenderDeviceModel = (EnumUtils.Description(reportSource));
+			report.TwelveLeads = twelveLeads;
+			report.ReportSource = reportSource;
+			report.RenderDeviceModel = EnumUtils.Description(reportSource);
 			report.SetReportName(EnumUtils.Description(defibModel));
 			report.ShowExtendedEcg(ShowExtendedEcg);
 			report.ExtendedEcgLead(ExtendedEcgLead);
@@ -551,13 +551,13 @@ namespace RALBEREN.EvmeFen.Rendering
 						var reportFullTwelveLeads = new ReportFullTwelveLeads();
 						// The image path applies no index filter and, for full 12-leads, does not
 						// check for Extended ECG.
-						reportFullTwelveLeads.TwelveLeads = (vitals.Where(x => x is IVitalTwl).Select(x => x as IVitalTwl));
+						reportFullTwelveLeads.TwelveLeads = vitals.Where(x => x is IVitalTwl).Select(x => x as IVitalTwl);
 						report = reportFullTwelveLeads;
 					}
 					else
 					{
 						var reportTwelveLeads = new TwelveLeadReport();
-						reportTwelveLeads.TwelveLeads = (vitals.Where(x => x is IVitalTwl).Select(x => x as IVitalTwl));
+						reportTwelveLeads.TwelveLeads = vitals.Where(x => x is IVitalTwl).Select(x => x as IVitalTwl);
 						reportTwelveLeads.ShowExtendedEcg(ShowExtendedEcg);
 						reportTwelveLeads.ExtendedEcgLead(ExtendedEcgLead);
 						report = reportTwelveLeads;
@@ -1309,17 +1309,17 @@ namespace RALBEREN.EvmeFen.Rendering
 					if (reportType == ReportType.ReportFullTwelveLead)
 					{
 						var reportFullTwelveLeads = new ReportFullTwelveLeads();
-						reportFullTwelveLeads.TwelveLeads = (twelveLeadRealtimes);
+						reportFullTwelveLeads.TwelveLeads = twelveLeadRealtimes;
 						report = reportFullTwelveLeads;
 					}
 					else
 					{
 						var reportTwelveLeads = new TwelveLeadReport();
-						reportTwelveLeads.TwelveLeads = (twelveLeadRealtimes);
+						reportTwelveLeads.TwelveLeads = twelveLeadRealtimes;
 						reportTwelveLeads.ShowExtendedEcg(ShowExtendedEcg);
 						reportTwelveLeads.ExtendedEcgLead(ExtendedEcgLead);
 						// Unlike the case path, trendsRealtimes is not checked for null here.
-						reportTwelveLeads.Trends = (trendsRealtimes.Where(trend => trend.TrendOrigin == TrendOrigin.RealTime));
+						reportTwelveLeads.Trends = trendsRealtimes.Where(trend => trend.TrendOrigin == TrendOrigin.RealTime);
 						report = reportTwelveLeads;
 					}
 					break;

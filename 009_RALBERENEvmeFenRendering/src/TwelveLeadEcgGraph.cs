@@ -70,7 +70,7 @@ namespace RALBEREN.EvmeFen.Rendering
         }
 
         /// <summary>
-        /// The trend taken with the 12-lead; its heart rate is shown after the title.
+        /// The trend taken with the 12-lead; its heart rate, where valid, is shown after the title.
         /// </summary>
         public void SetTrend(ITrend value)
         {
@@ -91,7 +91,9 @@ namespace RALBEREN.EvmeFen.Rendering
             {
                 channel.Clear();
                 plot.Annotations.Clear();
-                titleLabel.Text = trend == null ? title : title + "   HR " + trend.HeartRate;
+                titleLabel.Text = trend == null || trend.HeartRateStatus != TrendValueStatus.Valid
+                    ? title
+                    : title + "   " + trend.HeartRate + " " + Resources.UnitsBpm;
 
                 var rows = Leads.Select(lead => new { Lead = lead, Data = twl.Ecg }).ToList();
                 if (ShowExtendedEcg && twl.ExtendedEcg != null)
@@ -141,7 +143,7 @@ namespace RALBEREN.EvmeFen.Rendering
                                     YAxisName = yAxis.Name,
                                     Text = Resources.TwelveLeadEcgGraphLeadFaultLabel,
                                     X = time.ToOADate(),
-                                    Y = offset
+                                    Y = offset + 0.4
                                 });
                                 faultLabelAdded = true;
                             }

@@ -42,6 +42,10 @@ namespace Telranor.eNet
         public bool LogOutWhenSwitchingWindowsUsers { get; set; }
         public bool SwitchScreenOnNewCase { get; set; } = true;
         public bool UploadZippedLogFilesAsTxt { get; set; }
+        /// <summary>
+        /// Where UploadService posts the zipped logs, settings and databases.
+        /// </summary>
+        public string UploadUrl { get; set; } = "https://uploads-host.example/logs";
         public bool IsRemoteAlarmSpeakerEnabled { get; set; }
         public bool IsRemoteAlarmRelayEnabled { get; set; }
         public bool IsAlertAudioBatchingEnabled { get; set; }
@@ -62,6 +66,17 @@ namespace Telranor.eNet
 
         public bool EnableAiDemoMode { get; set; }
         public string AiModel { get; set; } = "us.anthropic.claude-haiku-4-5-20251001-v1:0";
+        /// <summary>
+        /// The models that the settings window offers for AiModel.
+        /// </summary>
+        public static readonly List<string> SupportedAiModels = new List<string>
+        {
+            "us.anthropic.claude-haiku-4-5-20251001-v1:0",
+            "us.anthropic.claude-3-5-haiku-20241022-v1:0",
+            "anthropic.claude-3-haiku-20240307-v1:0",
+            "anthropic.claude-3-sonnet-20240229-v1:0",
+            "us.anthropic.claude-3-5-sonnet-20241022-v2:0"
+        };
         public int AiMaxResponseTokenCount { get; set; } = 4096;
         public double AiTemperature { get; set; } = 0;
         public double AiTopp { get; set; } = 1;

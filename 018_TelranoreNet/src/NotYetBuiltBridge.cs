@@ -17,9 +17,14 @@ namespace Telranor.eNet
         private static StatusManager _statusManager;
 
         internal static Settings Settings { get => _settings; set => _settings = value; }
+        internal static PasswordManager PasswordManager { get => _passwordManager; set => _passwordManager = value; }
+        private static PasswordManager _passwordManager;
 
         internal static Messenger.GroupSettings GroupSettings { get => _groupSettings; set => _groupSettings = value; }
         private static Messenger.GroupSettings _groupSettings;
+
+        internal static Messenger.UserSettings UserSettings { get => _userSettings; set => _userSettings = value; }
+        private static Messenger.UserSettings _userSettings;
 
         internal static Messenger.QuickMessageSettings QuickMessageSettings { get => _quickMessageSettings; set => _quickMessageSettings = value; }
         private static Messenger.QuickMessageSettings _quickMessageSettings;
@@ -50,12 +55,31 @@ namespace Telranor.eNet
 
 namespace Telranor.eNet.Tracking
 {
+    // Copy of members of Tracking/Trip.cs.
+    public class Trip
+    {
+        public string Guid { get; set; }
+        public Messenger.Priorities Priority { get; set; }
+        public string AmbulanceDisplayName { get; set; } = "";
+        public bool IsArrived { get; private set; }
+        public System.DateTime? ArrivalTime { get; set; }
+    }
+
     // Copy of members of Tracking/TrackingControl.xaml.cs.
     public partial class TrackingControl
     {
         public static double USA_LATITUDE = 37.5445773208558;
         public static double USA_LONGITUDE = -95.7568359375;
         public static double USA_ZOOM = 5;
+    }
+}
+
+namespace Telranor.eNet.Tracking.Mapbox
+{
+    // Copy of a member of Tracking/Mapbox/MapboxInterfaces.cs.
+    public interface ICredentialService
+    {
+        System.Threading.Tasks.Task<SdkCredentials> GetCredentials();
     }
 }
 
@@ -87,5 +111,21 @@ namespace Telranor.eNet.Messenger
         Secondary,
         Localhost,
         Local
+    }
+}
+
+namespace Telranor.eNet.Workflow.Controls
+{
+    // Copy of a member of Workflow/Controls/Helper.cs.
+    public static class Helper
+    {
+        public static T Get<T>(string resourceName) where T : class
+        {
+            if (System.Windows.Application.Current == null)
+            {
+                return default(T);
+            }
+            return System.Windows.Application.Current.TryFindResource(resourceName) as T;
+        }
     }
 }

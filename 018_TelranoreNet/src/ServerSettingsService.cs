@@ -246,7 +246,7 @@ namespace Telranor.eNet
         public Action SettingsChanged { get; set; }
         public Action SettingsLoaded { get; set; }
 
-        public async Task LoadSettings(int? deviceId, int? facilityId, int? organizationId)
+        public async Task LoadSettings(int? deviceId, int? facilityId = null, int? organizationId = null)
         {
             GetSettingsResponse getSettingsResponse = await _midatraService.GetSettings(new GetSettingsRequest() {  DeviceId = deviceId, FacilityId = facilityId, OrganizationId = organizationId, IncludeSource = true});
             // A null response falls back to the disk cache from the last successful save. Only
@@ -496,7 +496,7 @@ namespace Telranor.eNet
             return MonitorType.None;
         }
 
-        private const string SERVER_SETTINGS_DIRECTORY_PATH = @"C:\ProgramData\Contoso Medical\e-Net\Settings";
+        private static readonly string SERVER_SETTINGS_DIRECTORY_PATH = Path.Combine(Paths.GetGdAppDataDirectory(), "e-Net", "Settings");
 
         /// <summary>
         /// Failures are logged and swallowed, so a cache write error never fails a settings load.

@@ -195,6 +195,7 @@ namespace Telranor.eNet
             General.LogOutWhenSwitchingWindowsUsers = bool.Parse(_xmlSettings.GetSetting("general/log_out_when_switching_windows_users", General.LogOutWhenSwitchingWindowsUsers.ToString()));
             General.SwitchScreenOnNewCase = bool.Parse(_xmlSettings.GetSetting("general/switch_screen_on_new_case", General.SwitchScreenOnNewCase.ToString()));
             General.UploadZippedLogFilesAsTxt = bool.Parse(_xmlSettings.GetSetting("general/upload_zipped_log_files_as_txt", General.UploadZippedLogFilesAsTxt.ToString()));
+            General.UploadUrl = _xmlSettings.GetSetting("general/upload_url", General.UploadUrl);
             General.IsRemoteAlarmSpeakerEnabled = bool.Parse(_xmlSettings.GetSetting("general/remote_alarm_speaker_enabled", General.IsRemoteAlarmSpeakerEnabled.ToString()));
             General.IsRemoteAlarmRelayEnabled = bool.Parse(_xmlSettings.GetSetting("general/remote_alarm_relay_enabled", General.IsRemoteAlarmRelayEnabled.ToString()));
             General.IsAlertAudioBatchingEnabled = bool.Parse(_xmlSettings.GetSetting("general/alert_audio_batching_enabled", General.IsAlertAudioBatchingEnabled.ToString()));
@@ -548,6 +549,7 @@ namespace Telranor.eNet
             _xmlSettings.SetSetting("general/log_out_when_switching_windows_users", General.LogOutWhenSwitchingWindowsUsers.ToString());
             _xmlSettings.SetSetting("general/switch_screen_on_new_case", General.SwitchScreenOnNewCase.ToString());
             _xmlSettings.SetSetting("general/upload_zipped_log_files_as_txt", General.UploadZippedLogFilesAsTxt.ToString());
+            _xmlSettings.SetSetting("general/upload_url", General.UploadUrl);
             _xmlSettings.SetSetting("general/remote_alarm_speaker_enabled", General.IsRemoteAlarmSpeakerEnabled.ToString());
             _xmlSettings.SetSetting("general/remote_alarm_relay_enabled", General.IsRemoteAlarmRelayEnabled.ToString());
             _xmlSettings.SetSetting("general/alert_audio_batching_enabled", General.IsAlertAudioBatchingEnabled.ToString());

@@ -1,4 +1,5 @@
 using Telranor.eNet.Messenger;
+using Telranor.eNet.Windows;
 using Telranor.eNet.Properties;
 using Telranor.eNet.Telemetry.Lifenet;
 using Telranor.eNet.Video.Settings;
@@ -73,17 +74,17 @@ namespace Telranor.eNet
         {
             // Runs on every close, whether from Cancel, Save or the title bar, so the tab choice
             // is kept even when settings are discarded.
-            Settings.Default.MainSettingsTabIndex = _mainSettingsTabControl.SelectedIndex;
-            Settings.Default.GeneralSettingsTabIndex = _generalSettingsTabControl.SelectedIndex;
-            Settings.Default.VideoCallSettingsTabIndex = _videoSettingsTabControl.SelectedIndex;
-            Settings.Default.MessengerSettingsTabIndex = _messengerSettingsTabControl.SelectedIndex;
-            Settings.Default.TelemetrySettingsTabIndex = _telemetrySettingsTabControl.SelectedIndex;
-            Settings.Default.TrackingSettingsTabIndex = _trackingSettingsTabControl.SelectedIndex;
-            Settings.Default.WorkflowSettingsTabIndex = _workflowSettingsTabControl.SelectedIndex;
+            Properties.Settings.Default.MainSettingsTabIndex = _mainSettingsTabControl.SelectedIndex;
+            Properties.Settings.Default.GeneralSettingsTabIndex = _generalSettingsTabControl.SelectedIndex;
+            Properties.Settings.Default.VideoCallSettingsTabIndex = _videoSettingsTabControl.SelectedIndex;
+            Properties.Settings.Default.MessengerSettingsTabIndex = _messengerSettingsTabControl.SelectedIndex;
+            Properties.Settings.Default.TelemetrySettingsTabIndex = _telemetrySettingsTabControl.SelectedIndex;
+            Properties.Settings.Default.TrackingSettingsTabIndex = _trackingSettingsTabControl.SelectedIndex;
+            Properties.Settings.Default.WorkflowSettingsTabIndex = _workflowSettingsTabControl.SelectedIndex;
 
             // Only these user-scoped tab indices are persisted here; the edited settings are
             // stored by SaveSettings.
-            Settings.Default.Save();
+            Properties.Settings.Default.Save();
         }
 
         private void Window_Closed(object sender, EventArgs e)
@@ -93,13 +94,13 @@ namespace Telranor.eNet
 
         private void LoadLastSelectedTab()
         {
-            _mainSettingsTabControl.SelectedIndex = Settings.Default.MainSettingsTabIndex;
-            _generalSettingsTabControl.SelectedIndex = Settings.Default.GeneralSettingsTabIndex;
-            _videoSettingsTabControl.SelectedIndex = Settings.Default.VideoCallSettingsTabIndex;
-            _messengerSettingsTabControl.SelectedIndex = Settings.Default.MessengerSettingsTabIndex;
-            _telemetrySettingsTabControl.SelectedIndex = Settings.Default.TelemetrySettingsTabIndex;
-            _trackingSettingsTabControl.SelectedIndex = Settings.Default.TrackingSettingsTabIndex;
-            _workflowSettingsTabControl.SelectedIndex = Settings.Default.WorkflowSettingsTabIndex;
+            _mainSettingsTabControl.SelectedIndex = Properties.Settings.Default.MainSettingsTabIndex;
+            _generalSettingsTabControl.SelectedIndex = Properties.Settings.Default.GeneralSettingsTabIndex;
+            _videoSettingsTabControl.SelectedIndex = Properties.Settings.Default.VideoCallSettingsTabIndex;
+            _messengerSettingsTabControl.SelectedIndex = Properties.Settings.Default.MessengerSettingsTabIndex;
+            _telemetrySettingsTabControl.SelectedIndex = Properties.Settings.Default.TelemetrySettingsTabIndex;
+            _trackingSettingsTabControl.SelectedIndex = Properties.Settings.Default.TrackingSettingsTabIndex;
+            _workflowSettingsTabControl.SelectedIndex = Properties.Settings.Default.WorkflowSettingsTabIndex;
         }
 
         private void _cancelButton_Click(object sender, RoutedEventArgs e)

@@ -6,16 +6,11 @@ using System.Timers;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using VelnoTor.ServiceSdk;
-using Telranor.eNet.ConfirmationDialog;
 using Telranor.eNet.Messenger;
-using Telranor.eNet.Utilities;
-using Telranor.eNet.Video.Dtmf;
 using Telranor.eNet.Video.Settings;
 using Telranor.eNet.Video.Zoom;
 using Telranor.Utilities;
 using Microsoft.Win32;
-using NAudio.CoreAudioApi;
 using Xceed.Wpf.Toolkit;
 
 namespace Telranor.eNet
@@ -286,7 +281,7 @@ namespace Telranor.eNet
             _ringTonePathTextBox.Text = Globals.Settings.Audio.RingToneWavPath;
             _enableXpCompatibilityAudioModeCheckBox.IsChecked = Globals.Settings.Audio.EnableXpCompatibilityAudioMode;
 
-            if (Globals.Settings.Audio.DefaultAudioMode == GeneralSettings.AudioModes.Speakerphone)
+            if (Globals.Settings.Audio.DefaultAudioMode == AudioSettings.Mode.Speakerphone)
             {
                 _speakerphoneRadioButton.IsChecked = true;
             }

@@ -594,13 +594,13 @@ namespace Telranor.eNet
             Globals.Settings.Tracking.TidySnapGpsClusters = _tidySnapGpsClustersCheckBox.IsChecked ?? false;
 
             Globals.Settings.Workflow.EnableSettingTemplates = _enableSettingTemplatesCheckBox.IsChecked ?? false;
-            Globals.Settings.Workflow.TemplateGuids = _templateGuidsTextBox.Text.StringToList();
+            Globals.Settings.Workflow.TemplateGuids = _templateGuidsTextBox.Text.StringToList(",");
             Globals.Settings.Workflow.CaseDeleteThreshold = _caseDeleteThresholdTextBox.Text.StringToInt();
             Globals.Settings.Workflow.CaseDeleteThresholdUnit = Time.NameToUnit(_caseDeleteThresholdUnitsComboBox.Text);
             Globals.Settings.Workflow.DisplayDebugInfoInWindowTitleBar = _displayDebugInfoInTitleBarCheckBox.IsChecked ?? false;
             Globals.Settings.Workflow.MakeAllCaseControlsVisible = _makeAllCaseControlsVisibleCheckBox.IsChecked ?? false;
             Globals.Settings.Workflow.EnablePreviewTemplate = _enablePreviewTemplateCheckBox.IsChecked ?? false;
-            Globals.Settings.Workflow.PreviewTemplateRoles = _previewTemplateRolesTextBox.Text.StringToList();
+            Globals.Settings.Workflow.PreviewTemplateRoles = _previewTemplateRolesTextBox.Text.StringToList(",");
             Globals.Settings.Workflow.SuppressNotificationsToLinkedAlarmDevices = _suppressNotificationsToLinkedAlarmDevicesCheckBox.IsChecked ?? false;
 
             if (Globals.Settings.Workflow.UseMidatraProxySettings != (_workflowMidatraProxyRadioButton.IsChecked ?? false))
@@ -669,7 +669,7 @@ namespace Telranor.eNet
             if (string.Compare(Globals.Settings.Dashboard.RemoteDeviceIds.ListToString(","), _dashboardRemoteDeviceIdsTextBox.Text, StringComparison.InvariantCultureIgnoreCase) != 0)
             {
                 reinitializeRequired = true;
-                Globals.Settings.Dashboard.RemoteDeviceIds = _dashboardRemoteDeviceIdsTextBox.Text.StringToList();
+                Globals.Settings.Dashboard.RemoteDeviceIds = _dashboardRemoteDeviceIdsTextBox.Text.StringToList(",");
             }
             // The main settings are saved last, after the folder monitor, group, user, quick
             // message and quick text stores.

@@ -9,6 +9,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 
 using Telranor.eNet.Messenger;
+using Telranor.eNet.Windows;
 
 namespace Telranor.eNet
 {

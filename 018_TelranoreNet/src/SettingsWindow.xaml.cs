@@ -7,28 +7,13 @@ using System.Net.Security;
 using Telranor.eNet.Messenger;
 using Telranor.eNet.Video;
 using Telranor.eNet.Video.Settings;
-using Telranor.eNet.Zoom;
-using Telranor.eNet.Task;
 using Telranor.eNet.Workflow;
-using Telranor.eNet.Workflow.DataStore;
-using Telranor.eNet.Telemetry.Corsium;
-using Telranor.eNet.License;
 using NLog;
-using Telranor.eNet.Telemetry.Core;
 using Telranor.eNet.Telemetry.Lifenet;
-using Telranor.eNet.Telemetry.Core.Ralberen;
 using System.Windows.Interop;
-using Telranor.eNet.Helpers;
 using Microsoft.Win32;
 using System.Security.Cryptography.X509Certificates;
-using Telranor.eNet.Device.Ndi;
-using Telranor.eNet.Location;
-using Telranor.eNet.Rtp;
-using Telranor.eNet.Settings;
-using Telranor.eNet.Helpers.Ai;
-using Telranor.eNet.Drawing;
 using System.IO.Compression;
-using Telranor.eNet.SignalR;
 
 namespace Telranor.eNet
 {

@@ -1,4 +1,5 @@
 using Telranor.eNet.Messenger;
+using Telranor.eNet.Windows;
 using Telranor.Utilities;
 using Telranor.Wpf;
 using System.Windows;

@@ -15,6 +15,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Case = Telranor.eNet.Workflow.Database.Entities.Case;
+using Device = PubNubSdk.Device;
 using Message = Telranor.eNet.Messenger.Message;
 using NotificationEvent = Telranor.eNet.Workflow.Database.Entities.NotificationEvent;
 

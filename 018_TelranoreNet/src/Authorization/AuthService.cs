@@ -1,6 +1,7 @@
 using Telranor.eNet.Authorization.MFA;
 using Telranor.eNet.Common;
 using Telranor.eNet.Messenger;
+using Telranor.eNet.Windows;
 using Telranor.eNet.Messenger.Devices;
 using Telranor.eNet.Tracking;
 using NLog;
@@ -411,7 +412,7 @@ namespace Telranor.eNet.Authorization
                 _ssoCallbackProcessing = false;
                 // Any pending logout must finish before deciding on cookies and opening the web
                 // view.
-                await _loginWindowManager.WaitForLogoutCompletionAsync();
+                await _loginWindowManager.WaitForLogoutCompletionAsync(5000);
                 // Cookies are cleared only when an SSO user is currently logged in, so the web
                 // view does not reuse that user's session.
                 if (LoggedInStandardOrParentAccount.IsLoggedIn && LoggedInStandardOrParentAccount.User.IsSso)
@@ -465,7 +466,7 @@ namespace Telranor.eNet.Authorization
                 _loginWindowManager.ShowSsoError(error, AccountBeingLoggedIn);
                 // Exact, case-sensitive code match. The User is turned back into a non-SSO user,
                 // so the next login of this User skips SSO discovery.
-                if (string.Equals(errorCode, "account_not_found", StringComparison.Ordinal) && AccountBeingLoggedIn.User != global::Telranor.eNet.Messenger.User.Null)
+                if (string.Equals(errorCode, "account_not_found", StringComparison.Ordinal) && AccountBeingLoggedIn.User != User.Null)
                 {
                     AccountBeingLoggedIn.User.IsSso = false;
                     AccountBeingLoggedIn.User.SsoEmail = null;

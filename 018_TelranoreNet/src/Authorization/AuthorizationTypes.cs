@@ -41,7 +41,10 @@ namespace Telranor.eNet.Authorization
         ErrorConnectingToJalnoDex,
         AuthenticationWasCancelled,
         DynamicError,
-        ErrorLoggingInWithOrganization
+        ErrorLoggingInWithOrganization,
+        // The names that AuthService gives the two outcomes of a failed server login.
+        InvalidLoginCredentialsResponse = ErrorLoggingIn,
+        ServerErrorMessageResponse = DynamicError
     }
 
     public enum StatusColor

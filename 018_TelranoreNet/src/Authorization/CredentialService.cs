@@ -2,6 +2,7 @@ using System;
 using System.Threading.Tasks;
 using VelnoTor;
 using Telranor.eNet.Messenger;
+using Telranor.eNet.Windows;
 using Telranor.Utilities;
 using PubNubSdk;
 // ReSharper disable RedundantUsingDirective
@@ -39,10 +40,10 @@ namespace Telranor.eNet.Authorization
         {
             if (message.UpdatePubNubCredentials)
             {
-                Device device = _authService.LoggedInStandardOrParentAccount.Device;
+                Messenger.Device device = _authService.LoggedInStandardOrParentAccount.Device;
                 // Without a logged-in device there is no identity to reconnect with, so the old
                 // keys stay in use.
-                if (device == Device.Null)
+                if (device == Messenger.Device.Null)
                 {
                     return;
                 }

@@ -1,6 +1,7 @@
 using System.Threading.Tasks;
 using VelnoTor;
 using Telranor.eNet.Messenger;
+using Telranor.eNet.Windows;
 using Telranor.Utilities;
 using PubNubSdk;
 // ReSharper disable RedundantUsingDirective

@@ -1,6 +1,7 @@
 using System;
 using System.Threading.Tasks;
 using Telranor.eNet.Messenger;
+using Telranor.eNet.Windows;
 
 namespace Telranor.eNet.Authorization
 {
@@ -33,6 +34,8 @@ namespace Telranor.eNet.Authorization
         Action<string> SsoDiscoverUrlRequested { get; set; }
         Action<string> SsoAuthorizationCompleted { get; set; }
         Action SsoAuthorizationCanceled { get; set; }
+        Action<string> NoRolePromptSuppressed { get; set; }
+        void ShowNoRolePrompt(string username);
         void ShowSsoDiscoverWindow(string userEmail = "");
         void ShowSsoWebViewWindow(string url);
         void LogoutSsoWebViewWindow(string logoutUrl);

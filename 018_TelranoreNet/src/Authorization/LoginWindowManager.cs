@@ -3,6 +3,7 @@ using System.ComponentModel;
 using System.Threading.Tasks;
 using System.Windows;
 using Telranor.eNet.Messenger;
+using Telranor.eNet.Windows;
 
 namespace Telranor.eNet.Authorization
 {
@@ -207,7 +208,7 @@ namespace Telranor.eNet.Authorization
                 : Visibility.Visible;
             // When parent is logging in for the child, to avoid confusion let's just not show the child
             var isParent = account.Device.LoginType == Messenger.LoginType.Parent ||
-                account.Device.LoginType == Messenger.LoginType.NotSet && account.User.IsParent;
+                account.Device.LoginType == Messenger.LoginType.Undefined && account.User.IsParent;
             if (isParent)
             {
                 _isDeviceAccountLoggedIn = loginStatus == LoginStatus.LoggedIn;

@@ -140,7 +140,7 @@ namespace Telranor.eNet.Dashboard
                     .ObserveOnDispatcher()
                     .Subscribe(path => ImportDashboardWithRetries(path));
 
-                fileWatcher.StartWatchingWithRetries(allowMultipleAttempts: true);
+                fileWatcher.StartWatchingWithRetries(detectExistingFiles: true);
             }
         }
 

@@ -5,6 +5,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using VelnoTor;
+using Config = VelnoTor.Config;
 using Telranor.eNet.Windows;
 
 namespace Telranor.eNet.HomeScreen

@@ -21,6 +21,7 @@ using Polly;
 using PubNubSdk;
 using PubNubSdk.Messages;
 using Telranor.eNet.Video.Services;
+using Config = VelnoTor.Config.Config;
 
 namespace Telranor.eNet.HomeScreen
 {
@@ -42,10 +43,10 @@ namespace Telranor.eNet.HomeScreen
         /// </summary>
         public List<FormTemplate> LocalFormTemplates { get; private set; } = new List<FormTemplate>();
         private CancellationTokenSource _getConfigCancellationTokenSource;
-        private const string DEFAULT_DIRECTORY_PATH = @"C:\ProgramData\BraneZa\e-Net\Settings\Home Screen";
+        private static readonly string DEFAULT_DIRECTORY_PATH = Path.Combine(Paths.GetGdAppDataDirectory(), "e-Net", "Settings", "Home Screen");
         private const string CONFIG_FILE_NAME = "Config.json";
         private const string IMAGE_DIRECTORY_NAME = "Images";
-        private const string DEFAULT_FORM_DIRECTORY_PATH = @"C:\ProgramData\BraneZa\e-Net\Forms\Templates";
+        private static readonly string DEFAULT_FORM_DIRECTORY_PATH = Path.Combine(Paths.GetGdAppDataDirectory(), "e-Net", "Forms", "Templates");
 
         public HomeScreenService(
             HomeScreenControl homeScreenControl,
@@ -175,18 +176,18 @@ namespace Telranor.eNet.HomeScreen
 
         private string GetServerSuffix()
         {
-            // LocalHost and LocalIP share one directory. Default and any unlisted type use no
+            // Localhost and Local share one directory. Production and any unlisted type use no
             // suffix.
             switch (_midatraService.ServerType)
             {
-                case ServerType.Development:
+                case VelnoTor.ServerType.Development:
                     return " - Development";
-                case ServerType.Staging:
+                case VelnoTor.ServerType.Staging:
                     return " - Staging";
-                case ServerType.Default:
+                case VelnoTor.ServerType.Production:
                     return "";
-                case ServerType.LocalHost:
-                case ServerType.LocalIP:
+                case VelnoTor.ServerType.Localhost:
+                case VelnoTor.ServerType.Local:
                     return " - Local";
                 default:
                     return "";

@@ -124,6 +124,7 @@ namespace Telranor.eNet.Messenger
         public int? ArrivedRadiusInFeet { get; set; } = 500;
         public bool IsSipEnabled { get; set; } = true;
         public List<CaseRole> CaseRoles { get; set; } = new List<CaseRole>();
+        public bool CaseRolesLoaded { get; set; }
         public List<Child> Children { get; set; } = new List<Child>();
 
         /// <summary>

@@ -215,39 +215,39 @@ namespace Telranor.eNet.Messenger
 
         void LoadUserSettings()
         {
-            _readMessageWindowSize.Width = Settings.Default.ReadMessageWindowWidth;
-            _readMessageWindowSize.Height = Settings.Default.ReadMessageWindowHeight;
-            _isReadMessageWindowMaximized = Settings.Default.ReadMessageWindowMaximized;
+            _readMessageWindowSize.Width = Properties.Settings.Default.ReadMessageWindowWidth;
+            _readMessageWindowSize.Height = Properties.Settings.Default.ReadMessageWindowHeight;
+            _isReadMessageWindowMaximized = Properties.Settings.Default.ReadMessageWindowMaximized;
 
-            _createMessageWindowSize.Width = Settings.Default.CreateMessageWindowWidth;
+            _createMessageWindowSize.Width = Properties.Settings.Default.CreateMessageWindowWidth;
             // A stored width of exactly 800 is loaded as 900. That is also the width the window
             // falls back to when the stored value is under 100. Any other stored width loads
             // unchanged.
             if (_createMessageWindowSize.Width == 800)
                 _createMessageWindowSize.Width = 900;
-            _createMessageWindowSize.Height = Settings.Default.CreateMessageWindowHeight;
-            _isCreateMessageWindowMaximized = Settings.Default.CreateMessageWindowMaximized;
+            _createMessageWindowSize.Height = Properties.Settings.Default.CreateMessageWindowHeight;
+            _isCreateMessageWindowMaximized = Properties.Settings.Default.CreateMessageWindowMaximized;
 
             // Star units make the saved fractions act as shares of the width these six columns
             // split between them. Status, Priority, Attachments and Direction keep their XAML
             // widths.
-            _toFromColumn.Width = new DataGridLength(Settings.Default.ToFromColumnWidth, DataGridLengthUnitType.Star);
-            _subjectColumn.Width = new DataGridLength(Settings.Default.SubjectColumnWidth, DataGridLengthUnitType.Star);
-            _sentColumn.Width = new DataGridLength(Settings.Default.SentColumnWidth, DataGridLengthUnitType.Star);
-            _receivedColumn.Width = new DataGridLength(Settings.Default.ReceivedColumnWidth, DataGridLengthUnitType.Star);
-            _openedColumn.Width = new DataGridLength(Settings.Default.OpenedColumnWidth, DataGridLengthUnitType.Star);
-            _acknowledgedColumn.Width = new DataGridLength(Settings.Default.AcknowledgedColumnWidth, DataGridLengthUnitType.Star);
+            _toFromColumn.Width = new DataGridLength(Properties.Settings.Default.ToFromColumnWidth, DataGridLengthUnitType.Star);
+            _subjectColumn.Width = new DataGridLength(Properties.Settings.Default.SubjectColumnWidth, DataGridLengthUnitType.Star);
+            _sentColumn.Width = new DataGridLength(Properties.Settings.Default.SentColumnWidth, DataGridLengthUnitType.Star);
+            _receivedColumn.Width = new DataGridLength(Properties.Settings.Default.ReceivedColumnWidth, DataGridLengthUnitType.Star);
+            _openedColumn.Width = new DataGridLength(Properties.Settings.Default.OpenedColumnWidth, DataGridLengthUnitType.Star);
+            _acknowledgedColumn.Width = new DataGridLength(Properties.Settings.Default.AcknowledgedColumnWidth, DataGridLengthUnitType.Star);
         }
 
         void SaveUserSettings()
         {
-            Settings.Default.ReadMessageWindowWidth = _readMessageWindowSize.Width;
-            Settings.Default.ReadMessageWindowHeight = _readMessageWindowSize.Height;
-            Settings.Default.ReadMessageWindowMaximized = _isReadMessageWindowMaximized;
+            Properties.Settings.Default.ReadMessageWindowWidth = _readMessageWindowSize.Width;
+            Properties.Settings.Default.ReadMessageWindowHeight = _readMessageWindowSize.Height;
+            Properties.Settings.Default.ReadMessageWindowMaximized = _isReadMessageWindowMaximized;
 
-            Settings.Default.CreateMessageWindowWidth = _createMessageWindowSize.Width;
-            Settings.Default.CreateMessageWindowHeight = _createMessageWindowSize.Height;
-            Settings.Default.CreateMessageWindowMaximized = _isCreateMessageWindowMaximized;
+            Properties.Settings.Default.CreateMessageWindowWidth = _createMessageWindowSize.Width;
+            Properties.Settings.Default.CreateMessageWindowHeight = _createMessageWindowSize.Height;
+            Properties.Settings.Default.CreateMessageWindowMaximized = _isCreateMessageWindowMaximized;
 
             // Column widths are saved as fractions of the six measured columns' total, and loading
             // turns them back into star widths, so the proportions survive a window resize.
@@ -255,14 +255,14 @@ namespace Telranor.eNet.Messenger
             // saved as 0.2, 0.4, 0.1, 0.1, 0.1 and 0.1.
             double totalWidth = _toFromColumn.ActualWidth + _subjectColumn.ActualWidth + _sentColumn.ActualWidth + _receivedColumn.ActualWidth + _openedColumn.ActualWidth + _acknowledgedColumn.ActualWidth;
 
-            Settings.Default.ToFromColumnWidth = _toFromColumn.ActualWidth / totalWidth;
-            Settings.Default.SubjectColumnWidth = _subjectColumn.ActualWidth / totalWidth;
-            Settings.Default.SentColumnWidth = _sentColumn.ActualWidth / totalWidth;
-            Settings.Default.ReceivedColumnWidth = _receivedColumn.ActualWidth / totalWidth;
-            Settings.Default.OpenedColumnWidth = _openedColumn.ActualWidth / totalWidth;
-            Settings.Default.AcknowledgedColumnWidth = _acknowledgedColumn.ActualWidth / totalWidth;
+            Properties.Settings.Default.ToFromColumnWidth = _toFromColumn.ActualWidth / totalWidth;
+            Properties.Settings.Default.SubjectColumnWidth = _subjectColumn.ActualWidth / totalWidth;
+            Properties.Settings.Default.SentColumnWidth = _sentColumn.ActualWidth / totalWidth;
+            Properties.Settings.Default.ReceivedColumnWidth = _receivedColumn.ActualWidth / totalWidth;
+            Properties.Settings.Default.OpenedColumnWidth = _openedColumn.ActualWidth / totalWidth;
+            Properties.Settings.Default.AcknowledgedColumnWidth = _acknowledgedColumn.ActualWidth / totalWidth;
 
-            Settings.Default.Save();
+            Properties.Settings.Default.Save();
         }
         #endregion
 

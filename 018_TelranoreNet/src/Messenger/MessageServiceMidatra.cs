@@ -843,10 +843,10 @@ namespace Telranor.eNet.Messenger
         {
             if (!string.IsNullOrEmpty(refreshToken))
             {
-                if (!string.Equals(Settings.Default.RefreshToken, refreshToken, StringComparison.Ordinal))
+                if (!string.Equals(Properties.Settings.Default.RefreshToken, refreshToken, StringComparison.Ordinal))
                 {
-                    Settings.Default.RefreshToken = refreshToken;
-                    Settings.Default.Save();
+                    Properties.Settings.Default.RefreshToken = refreshToken;
+                    Properties.Settings.Default.Save();
                 }
             }
         }
@@ -857,9 +857,9 @@ namespace Telranor.eNet.Messenger
         /// </summary>
         private void LoadSavedRefreshToken()
         {
-            if (string.IsNullOrEmpty(_midatraService.GetRefreshToken) && !string.IsNullOrEmpty(Settings.Default.RefreshToken))
+            if (string.IsNullOrEmpty(_midatraService.GetRefreshToken) && !string.IsNullOrEmpty(Properties.Settings.Default.RefreshToken))
             {
-                _midatraService.LoadSavedRefreshTokenFromClient(Settings.Default.RefreshToken, "");
+                _midatraService.LoadSavedRefreshTokenFromClient(Properties.Settings.Default.RefreshToken, "");
             }
         }
 
@@ -1387,7 +1387,8 @@ namespace Telranor.eNet.Messenger
             return new Facility()
             {
                 Id = device.FacilityId,
-                Name = device.FacilityName
+                Name = device.FacilityName,
+                OrganizationId = device.OrganizationId
             };
         }
 

@@ -158,7 +158,7 @@ namespace Telranor.eNet.Uploads
                     username = Environment.MachineName;
                 }
 
-                var client = new RestClient(new RestClientOptions { BaseUrl = new Uri("https://uploads-host.example/logs") });
+                var client = new RestClient(new RestClientOptions { BaseUrl = new Uri(Globals.Settings.General.UploadUrl) });
                 var request = new RestRequest($"upload_android.php?filename={filename}&device=Desktop&product=e-Bridge&username={username}&token=UPLOAD_TOKEN_PLACEHOLDER", Method.Post);
                 request.AddHeader("Content-Type", "application/x-www-form-urlencoded");
 

@@ -51,6 +51,7 @@ namespace Telranor.eNet.Windows
         public string AccessToken { get; set; }
         public string RefreshToken { get; set; }
         public bool ClearTokenOnLogout { get; set; }
+        public bool NoRolePromptSuppressed { get; set; }
 
         /// <summary>
         /// One asterisk per character; a null password gives an empty string.

@@ -1,10 +1,4 @@
-using Telranor.eNet.Billing;
-using Telranor.eNet.Global;
-using Telranor.eNet.HealthService;
-using Telranor.eNet.Reporting;
 using Telranor.eNet.Video.Services;
-using Telranor.eNet.Workflow.Chat;
-using Telranor.eNet.Workflow.Config;
 using Telranor.eNet.Workflow.Controls;
 using Telranor.eNet.Workflow.Controls.Metrics;
 using Telranor.eNet.Workflow.Database;
@@ -12,7 +6,6 @@ using Telranor.eNet.Workflow.Database.Entities;
 using Telranor.eNet.Workflow.Entities;
 using Telranor.eNet.Workflow.Service;
 using Telranor.eNet.Workflow.Service.Dtos;
-using Telranor.eNet.Workflow.Utility;
 using NLog;
 using System;
 using System.Collections.Concurrent;
@@ -22,8 +15,6 @@ using System.Windows.Controls;
 using System.Windows.Threading;
 using UploadState = Telranor.eNet.Workflow.Database.Entities.UploadState;
 using Case = Telranor.eNet.Workflow.Database.Entities.Case;
-using Telranor.eNet.DeviceInformation;
-using Telranor.eNet.Web;
 
 namespace Telranor.eNet.Workflow
 {

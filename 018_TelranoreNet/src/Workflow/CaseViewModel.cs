@@ -1,4 +1,3 @@
-using Telranor.eNet.Workflow.Annotations;
 using Telranor.eNet.Workflow.CaseNaming;
 using Telranor.eNet.Workflow.Database.Entities;
 using Telranor.eNet.Workflow.Enums;

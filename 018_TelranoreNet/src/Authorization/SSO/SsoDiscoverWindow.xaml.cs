@@ -7,6 +7,7 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media;
 using Telranor.eNet.Messenger;
+using Telranor.eNet.Windows;
 using Telranor.Utilities;
 using Brushes = System.Windows.Media.Brushes;
 

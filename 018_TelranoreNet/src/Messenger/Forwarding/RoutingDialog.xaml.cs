@@ -168,8 +168,8 @@ namespace Telranor.eNet.Messenger.Forwarding
         // Restores the saved window size and saves it again when the dialog closes.
         private void RestoreWindowSizeAndHookSave()
         {
-            var width = Settings.Default.AttachDialogWindowWidth;
-            var height = Settings.Default.AttachDialogWindowHeight;
+            var width = Properties.Settings.Default.AttachDialogWindowWidth;
+            var height = Properties.Settings.Default.AttachDialogWindowHeight;
             // A saved size below 100, including an unset 0, is ignored and the XAML default of
             // 520×420 kept. A width of 80 keeps 520; a width of 600 is applied. MinWidth and
             // MinHeight still apply.
@@ -179,9 +179,9 @@ namespace Telranor.eNet.Messenger.Forwarding
             Closed += (sender, e) =>
             {
                 // Saved on every close, Cancel included.
-                Settings.Default.AttachDialogWindowWidth = Width;
-                Settings.Default.AttachDialogWindowHeight = Height;
-                Settings.Default.Save();
+                Properties.Settings.Default.AttachDialogWindowWidth = Width;
+                Properties.Settings.Default.AttachDialogWindowHeight = Height;
+                Properties.Settings.Default.Save();
             };
         }
 

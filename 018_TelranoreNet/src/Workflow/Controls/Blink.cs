@@ -1,9 +1,6 @@
-using Telranor.eNet.Workflow.CaseBuilding.Args;
-using Telranor.TempLog;
 using System.Windows.Media;
 using Telranor.eNet.Workflow.Service;
 using Newtonsoft.Json.Linq;
-using Telranor.Api.Graphql.Models;
 
 namespace Telranor.eNet.Workflow.Controls
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
-using Telranor.TempLog;
 using Newtonsoft.Json.Linq;
 
 namespace Telranor.eNet.Workflow.Controls

@@ -1,5 +1,4 @@
 using Telranor.eNet.Messenger;
-using Telranor.eNet.Services;
 using Telranor.eNet.Workflow.Controls.Devices;
 using Telranor.eNet.Workflow.Controls.Expressions;
 using Telranor.eNet.Workflow.Service;

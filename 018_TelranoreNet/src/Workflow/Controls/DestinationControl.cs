@@ -8,7 +8,6 @@ using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Interactivity;
 using Telranor.eNet.GD_WPF;
-using Telranor.eNet.GD_WPF.Helpers;
 using Telranor.eNet.Messenger;
 using Telranor.eNet.Workflow.Controls.Devices;
 using Telranor.eNet.Workflow.Controls.Expressions;

@@ -1,9 +1,7 @@
 using System.Linq;
 using System.Windows.Controls;
 using System.Windows.Input;
-using Telranor.Api.Graphql.Models;
 using Telranor.Wpf;
-using Brireto.Utilities.Models;
 using Newtonsoft.Json.Linq;
 using Telranor.eNet.Workflow.Controls.Expressions;
 using System.Windows;

@@ -1,10 +1,8 @@
 using Telranor.eNet.GD_WPF;
-using Telranor.eNet.GD_WPF.Helpers;
 using Telranor.eNet.Workflow.Controls.Expressions;
 using Telranor.eNet.Workflow.Controls.Helpers;
 using Telranor.eNet.Workflow.Database.Entities;
 using Telranor.eNet.Workflow.Enums;
-using Telranor.eNet.Workflow.Expressions;
 using Telranor.eNet.Workflow.Service;
 using Newtonsoft.Json.Linq;
 using System.Collections.Generic;

@@ -1,20 +1,15 @@
-using Telranor.eNet.Global;
 using Telranor.eNet.Workflow.Acknowledge;
-using Telranor.eNet.Workflow.Chat;
 using Telranor.eNet.Workflow.CaseNaming;
 using Telranor.eNet.Workflow.Controls.Expressions;
 using Telranor.eNet.Workflow.Controls.Metrics;
 using Telranor.eNet.Workflow.Database.Entities;
 using Telranor.eNet.Workflow.Entities;
 using Telranor.eNet.Workflow.Service;
-using Telranor.eNet.Workflow.Utility;
-using Telranor.eNet.Global.Accelerometer;
 using NLog;
 using System.Windows;
 using System.Windows.Controls;
 using Telranor.eNet.Authorization;
 using Telranor.eNet.Video.Services;
-using Telranor.eNet.Web;
 
 namespace Telranor.eNet.Workflow.Controls
 {

@@ -8,7 +8,6 @@ using Telranor.eNet.Workflow.Controls.Metrics;
 using Telranor.eNet.Workflow.Controls.Team;
 using Telranor.eNet.Workflow.Database.Entities;
 using Telranor.eNet.Workflow.Enums;
-using Telranor.eNet.Workflow.Helper;
 using Telranor.eNet.Workflow.Service;
 using Newtonsoft.Json.Linq;
 using System;

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
-using Telranor.eNet.Workflow.Controls.Container;
 using Telranor.eNet.Workflow.Service;
 using Newtonsoft.Json.Linq;
 

@@ -2,7 +2,6 @@ using Telranor.eNet.Authorization;
 using Telranor.eNet.Messenger;
 using Telranor.eNet.Messenger.Devices;
 using Telranor.eNet.PatientDataImport;
-using Telranor.eNet.Shared.ExceptionExtensions;
 using Telranor.eNet.Telemetry.Lifenet;
 using Telranor.eNet.Telemetry.Zentevik;
 using Telranor.eNet.Telemetry.Ralberen;
@@ -14,7 +13,6 @@ using Telranor.eNet.Workflow.Controls.Acknowledge;
 using Telranor.eNet.Workflow.Controls.CaseSummary;
 using Telranor.eNet.Workflow.Controls.Chat;
 using Telranor.eNet.Workflow.Controls.Epcr;
-using Telranor.eNet.Workflow.Controls.Epcr.Configs;
 using Telranor.eNet.Workflow.Controls.EditBox;
 using Telranor.eNet.Workflow.Controls.Event;
 using Telranor.eNet.Workflow.Controls.StartArguments;
@@ -33,7 +31,6 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
-using Telranor.eNet.SettingsTranslationService;
 using Telranor.Utilities;
 
 namespace Telranor.eNet.Workflow.Controls

@@ -1,6 +1,4 @@
 using System;
-using Telranor.eNet.Workflow.CaseBuilding.Args;
-using Telranor.TempLog;
 using Newtonsoft.Json.Linq;
 
 namespace Telranor.eNet.Workflow.Controls

@@ -1,15 +1,11 @@
 using System;
 using System.Globalization;
 using System.Linq;
-using Telranor.eNet.Workflow.CaseBuilding.Args;
-using Telranor.TempLog;
 using Newtonsoft.Json.Linq;
 using static Telranor.eNet.Workflow.Controls.DateOfBirth.Age;
-using Telranor.Api.Graphql.Models;
 using Telranor.Utilities;
 using NLog;
 using System.Net.Http;
-using Telranor.eNet.Workflow.Service.SatelliteRequests;
 using Telranor.eNet.Workflow.Service;
 using System.Windows.Controls;
 

@@ -1,5 +1,4 @@
 using Telranor.eNet.Dashboard.ViewModels;
-using Telranor.eNet.UI.ViewModels;
 using Telranor.eNet.Workflow.Database.Entities;
 using Telranor.eNet.Workflow.Enums;
 using System;

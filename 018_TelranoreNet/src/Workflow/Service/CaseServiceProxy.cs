@@ -1,8 +1,6 @@
 using Telranor.eNet.Authorization;
 using Telranor.eNet.Workflow.Database.Entities;
-using Telranor.eNet.Workflow.Database.Enums;
 using Telranor.eNet.Workflow.Service.Dtos;
-using Telranor.Helpers.Extensions;
 using Telranor.Utilities;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;

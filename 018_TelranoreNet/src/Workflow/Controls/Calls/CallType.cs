@@ -1,17 +1,11 @@
 using Telranor.eNet.Authorization;
-using Telranor.eNet.Main;
-using Telranor.eNet.Workflow.Chat;
-using Telranor.eNet.Workflow.Controls.CaseTemplate;
 using Telranor.eNet.Workflow.Controls.Devices;
 using Telranor.eNet.Workflow.Controls.Expressions;
-using Telranor.eNet.Workflow.Controls.Fields;
 using Telranor.eNet.Workflow.Controls.Metrics;
 using Telranor.eNet.Workflow.Controls.Team;
 using Telranor.eNet.Workflow.Entities;
-using Telranor.eNet.Workflow.Entities.Summary;
 using Telranor.eNet.Workflow.Service;
 using Telranor.eNet.Workflow.Service.Dtos;
-using Telranor.eNet.Workflow.Utility;
 using Microsoft.Win32;
 using Newtonsoft.Json;
 using System.Security.Cryptography;

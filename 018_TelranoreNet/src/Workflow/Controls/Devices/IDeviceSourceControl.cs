@@ -1,4 +1,3 @@
-using Telranor.eNet.Global;
 using Telranor.eNet.Workflow.Service;
 using Telranor.eNet.Workflow.Service.Dtos;
 using Microsoft.AspNet.SignalR.Client;

@@ -1,13 +1,6 @@
-using Telranor.eNet.Workflow.Controls.Alerts;
-using Telranor.eNet.Workflow.Controls.Consciousness;
 using Telranor.eNet.Workflow.Controls.DateOfBirth;
-using Telranor.eNet.Workflow.Controls.Gender;
-using Telranor.eNet.Workflow.Controls.Medications;
-using Telranor.eNet.Workflow.Controls.Vitals;
 using Telranor.eNet.Workflow.Database.Entities;
 using Telranor.eNet.Workflow.Enums;
-using Telranor.eNet.Workflow.Extensions;
-using Telranor.eNet.Workflow.Utilities;
 using VelnoTor.Epcr;
 using NLog;
 using System;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using Telranor.eNet.Entity;
 using Telranor.eNet.Workflow.Database.Entities;
 using Telranor.eNet.Workflow.Service;
 

@@ -6,8 +6,6 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Media;
 using Telranor.eNet.Workflow.Controls.Helpers;
-using Telranor.eNet.Workflow.Controls.ProcessEventsControl;
-using Telranor.eNet.Workflow.Controls.RadioButtonGroupControl;
 using Telranor.eNet.Workflow.Database.Entities;
 using Telranor.eNet.Workflow.Service;
 using Telranor.Wpf;

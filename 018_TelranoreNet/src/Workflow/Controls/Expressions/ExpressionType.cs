@@ -1,5 +1,4 @@
 using Telranor.eNet.Authorization;
-using Telranor.eNet.Global;
 using Telranor.eNet.Workflow.Controls.Calls;
 using Telranor.eNet.Workflow.Controls.Devices;
 using Telranor.eNet.Workflow.Database.Entities;

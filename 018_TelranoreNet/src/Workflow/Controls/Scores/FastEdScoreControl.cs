@@ -1,5 +1,4 @@
 using Telranor.eNet.Workflow.Enums;
-using Telranor.eNet.Workflow.Resources;
 using Telranor.eNet.Workflow.Service;
 using Newtonsoft.Json.Linq;
 using System.Collections.Generic;
