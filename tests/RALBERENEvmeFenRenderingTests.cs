@@ -24,9 +24,9 @@ namespace Tests
 
         /// <summary>
         /// A 12-lead whose every lead is flat, with a 0.8 mV spike each 100 samples unless spikes is
-        /// false; leadsOff marks the samples of the given lead as off from the given sample on.
+        /// false.
         /// </summary>
-        private static IVitalTwl MakeTwelveLead(int samples, bool spikes = true, TwelveLeadType? leadsOff = null, int offFrom = int.MaxValue)
+        private static IVitalTwl MakeTwelveLead(int samples, bool spikes = true)
         {
             var twl = (IVitalTwl)NewParserObject("VitalTwl", 0, 0, false, TwelveLeadPrintFormat.Standard, false, false);
             var data = (IVitalTwlEcgData)NewParserObject("VitalTwlEcgData");
@@ -37,7 +37,6 @@ namespace Tests
                 {
                     var sample = (IVitalTwlEcgDataSample)NewParserObject("VitalTwlEcgDataSample");
                     sample.EcgSample = (sbyte)(spikes && i % 100 == 50 ? 64 : 0);
-                    sample.LeadsOff = leadsOff.HasValue && (int)leadsOff.Value == lead && i >= offFrom;
                     return sample;
                 }).ToArray();
                 return set;
@@ -47,12 +46,12 @@ namespace Tests
             return twl;
         }
 
-        private static int DarkPixels(Bitmap image, int fromX, int toX, int fromY = 0, int toY = int.MaxValue)
+        private static int DarkPixels(Bitmap image, int fromX, int toX)
         {
             var count = 0;
             for (var x = fromX; x < toX; x++)
             {
-                for (var y = Math.Max(fromY, 0); y < Math.Min(toY, image.Height); y++)
+                for (var y = 0; y < image.Height; y++)
                 {
                     var c = image.GetPixel(x, y);
                     if (c.R < 80 && c.G < 80 && c.B < 80)
@@ -62,6 +61,27 @@ namespace Tests
                 }
             }
             return count;
+        }
+
+        // --- The licence check ---
+
+        [Fact]
+        public void Reports_RefuseToLoadACaseWithoutALicence()
+        {
+            var path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid() + ".cdc");
+            System.IO.File.WriteAllText(path, string.Empty);
+            try
+            {
+                var report = new HipaaDisclosureReport();
+                var refusal = Assert.ThrowsAny<Exception>(() => report.SetSourcePath(path));
+                Assert.Equal(RALBEREN.EvmeFen.Resource.Resources.LicenseNotValid, refusal.Message);
+                // The refused path is not taken.
+                Assert.Null(report.GetSourcePath());
+            }
+            finally
+            {
+                System.IO.File.Delete(path);
+            }
         }
 
         // --- Job 2: the graph controls draw their data to a bitmap ---

@@ -3,12 +3,9 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using Moq;
-using Newtonsoft.Json.Linq;
 using PubNubSdk;
 using PubNubSdk.Messages;
 using Telranor.eNet;
@@ -23,46 +20,19 @@ using Telranor.Utilities;
 using VelnoTor;
 using Xunit;
 using Device = Telranor.eNet.Messenger.Device;
-using Settings = Telranor.eNet.Settings;
 using ITimer = Telranor.eNet.Common.ITimer;
-using ServerType = VelnoTor.ServerType;
 
 namespace Tests
 {
     /// <summary>
-    /// Accounts and server settings of the program (018): sign-in through AuthService, MFA and SSO
-    /// callbacks, the SDK credentials, the server settings, updates and uploads. The server is a
-    /// listener on this machine (ServerType.Localhost is http://localhost:63803).
+    /// Accounts of the program (018): sign-in through AuthService, the MFA and SSO steps, the
+    /// Cognito timeout, the SDK credentials (over a stand-in server client), updates, the settings
+    /// password and the dashboard's card cache. What reads Globals (its main window field) touches WPF at run time,
+    /// which Mono lacks: ServerSettingsService.LoadSettings, UploadService, the SSO callback with a
+    /// token, the logins completed by the server's device; they are checked by building.
     /// </summary>
-    [Collection("eNet settings file")]
     public class TelranoreNetAccountsTests
     {
-        private static string SettingsDirectory => Path.Combine(Paths.GetGdAppDataDirectory(), "e-Net", "Settings");
-
-        /// <summary>
-        /// Runs the test with the machine's settings files of these names moved aside, and puts
-        /// them back afterwards.
-        /// </summary>
-        private static void WithOwnSettingsFiles(Action test, params string[] fileNames)
-        {
-            Directory.CreateDirectory(SettingsDirectory);
-            var files = fileNames.Select(f => Path.Combine(SettingsDirectory, f)).ToList();
-            var kept = files.ToDictionary(f => f, f => File.Exists(f) ? File.ReadAllBytes(f) : null);
-            try
-            {
-                foreach (var f in files) File.Delete(f);
-                test();
-            }
-            finally
-            {
-                foreach (var f in files)
-                {
-                    File.Delete(f);
-                    if (kept[f] != null) File.WriteAllBytes(f, kept[f]);
-                }
-            }
-        }
-
         private static Mock<ILoginWindowManager> LoginWindowManager()
         {
             var manager = new Mock<ILoginWindowManager>();
@@ -259,102 +229,41 @@ namespace Tests
 
         #endregion
 
-        #region Server
-
-        /// <summary>
-        /// The server, stood up on this machine: replies per path and records every request body.
-        /// </summary>
-        private sealed class FakeServer : IDisposable
-        {
-            private readonly HttpListener _listener = new HttpListener();
-            private readonly Dictionary<string, Func<string, (HttpStatusCode, string)>> _routes = new Dictionary<string, Func<string, (HttpStatusCode, string)>>();
-            public readonly List<(string Path, string Query, byte[] Body)> Requests = new List<(string, string, byte[])>();
-
-            public FakeServer(string prefix)
-            {
-                _listener.Prefixes.Add(prefix);
-                _listener.Start();
-                new Thread(Serve) { IsBackground = true }.Start();
-            }
-
-            public void Json(string path, object json) => _routes[path] = _ => (HttpStatusCode.OK, JToken.FromObject(json).ToString());
-            public void Status(string path, HttpStatusCode status) => _routes[path] = _ => (status, "");
-
-            public List<(string Path, string Query, byte[] Body)> To(string path)
-            {
-                lock (Requests) return Requests.Where(r => r.Path == path).ToList();
-            }
-
-            private void Serve()
-            {
-                while (_listener.IsListening)
-                {
-                    HttpListenerContext context;
-                    try { context = _listener.GetContext(); }
-                    catch (Exception) { return; }
-                    var body = new MemoryStream();
-                    context.Request.InputStream.CopyTo(body);
-                    string path = context.Request.Url.AbsolutePath;
-                    lock (Requests) Requests.Add((path, context.Request.Url.Query, body.ToArray()));
-                    var (status, text) = _routes.TryGetValue(path, out var route) ? route(Encoding.UTF8.GetString(body.ToArray())) : (HttpStatusCode.NotFound, "");
-                    byte[] reply = Encoding.UTF8.GetBytes(text);
-                    context.Response.StatusCode = (int)status;
-                    context.Response.ContentType = "application/json";
-                    context.Response.ContentLength64 = reply.Length;
-                    context.Response.OutputStream.Write(reply, 0, reply.Length);
-                    context.Response.Close();
-                }
-            }
-
-            public void Dispose()
-            {
-                _listener.Stop();
-                _listener.Close();
-            }
-        }
-
-        private const string GetSettingsPath = "/api/settings/v1/get-settings";
-
-        private static object SettingsReply(params (string Name, string Value)[] settings) => new { settings = settings.Select(s => new { name = s.Name, value = s.Value }) };
+        #region Credentials
 
         [Fact]
         public void CredentialServicesSignInOnceAndCacheTheKeys()
         {
-            using (var server = new FakeServer("http://localhost:63803/"))
+            var midatra = new Mock<IMidatraService>();
+            midatra.Setup(m => m.Authenticate("nurse", "pw", "", true)).ReturnsAsync(true)
+                   .Callback(() => midatra.Setup(m => m.AuthenticateResponse).Returns(new VelnoTor.Authentication.AuthenticateResponse { DeviceId = 7 }));
+            midatra.Setup(m => m.GetSdkCredentials()).ReturnsAsync(new VelnoTor.Credentials.SdkCredentials
             {
-                server.Json("/api/v3/authenticate", new { token = "t", refreshToken = "r", loginType = 1, mfaType = 0, deviceId = 7 });
-                server.Json("/api/settings/v2/sdk-credentials", new
-                {
-                    pubNub = new { sdkPublishKey = "pub", sdkSubscribeKey = "sub", sdkSecret = "sec", isNewKeySet = true, isV1Fcm = false },
-                    mapBox = new { accessToken = "map" }
-                });
+                PubNub = new VelnoTor.Credentials.PubNubCredentials { SdkPublishKey = "pub", SdkSubscribeKey = "sub", SdkSecret = "sec", IsNewKeySet = true },
+                MapBox = new VelnoTor.Credentials.MapBoxCredentials { AccessToken = "map" }
+            });
+            var auth = new AuthService(new Mock<ITimer>().Object, LoginWindowManager().Object);
+            var service = new CredentialService(midatra.Object, auth);
 
-                var auth = new AuthService(new Mock<ITimer>().Object, LoginWindowManager().Object);
-                var service = new CredentialService(new MidatraService(ServerType.Localhost), auth);
-                // Nobody logged in: no credentials and no request.
-                Assert.Null(((PubNubSdk.ICredentialService)service).GetCredentials().Result);
-                Assert.Empty(server.Requests);
+            // Nobody logged in: no credentials and no sign-in.
+            Assert.Null(((PubNubSdk.ICredentialService)service).GetCredentials().Result);
+            midatra.Verify(m => m.Authenticate(It.IsAny<string>(), It.IsAny<string>(), It.IsAny<string>(), It.IsAny<bool>()), Times.Never());
 
-                auth.StandardAccount = new Account { User = new User { Username = "nurse", Password = "pw" }, Device = NewDevice(7, LoginType.Standard) };
-                PubNubSdk.SdkCredentials pubNubKeys = ((PubNubSdk.ICredentialService)service).GetCredentials().Result;
-                Assert.Equal("pub", pubNubKeys.SdkPublishKey);
-                Assert.Equal("sub", pubNubKeys.SdkSubscribeKey);
-                Assert.Equal("sec", pubNubKeys.SdkSecret);
-                Assert.True(pubNubKeys.IsNewKeySet);
-                var signIn = JToken.Parse(Encoding.UTF8.GetString(server.To("/api/v3/authenticate").Single().Body));
-                Assert.Equal("nurse", (string)signIn["username"]);
-                Assert.Equal("pw", (string)signIn["password"]);
+            auth.StandardAccount = new Account { User = new User { Username = "nurse", Password = "pw" }, Device = NewDevice(7, LoginType.Standard) };
+            PubNubSdk.SdkCredentials pubNubKeys = ((PubNubSdk.ICredentialService)service).GetCredentials().Result;
+            Assert.Equal("pub", pubNubKeys.SdkPublishKey);
+            Assert.Equal("sub", pubNubKeys.SdkSubscribeKey);
+            Assert.Equal("sec", pubNubKeys.SdkSecret);
+            Assert.True(pubNubKeys.IsNewKeySet);
 
-                // The map gets the access token of the same, cached, credentials.
-                var mapKeys = ((Telranor.eNet.Tracking.Mapbox.ICredentialService)service).GetCredentials().Result;
-                Assert.Equal("map", mapKeys.AccessToken);
-                Assert.Single(server.To("/api/v3/authenticate"));
-                Assert.Single(server.To("/api/settings/v2/sdk-credentials"));
-                service.Reset();
-                ((PubNubSdk.ICredentialService)service).GetCredentials().Wait();
-                Assert.Equal(2, server.To("/api/settings/v2/sdk-credentials").Count);
-                Assert.Single(server.To("/api/v3/authenticate"));
-            }
+            // The map gets the access token of the same, cached, credentials; after Reset they are
+            // fetched again on the session that already stands.
+            Assert.Equal("map", ((Telranor.eNet.Tracking.Mapbox.ICredentialService)service).GetCredentials().Result.AccessToken);
+            midatra.Verify(m => m.GetSdkCredentials(), Times.Once());
+            service.Reset();
+            ((PubNubSdk.ICredentialService)service).GetCredentials().Wait();
+            midatra.Verify(m => m.GetSdkCredentials(), Times.Exactly(2));
+            midatra.Verify(m => m.Authenticate("nurse", "pw", "", true), Times.Once());
         }
 
         #endregion
@@ -383,44 +292,42 @@ namespace Tests
         [Fact]
         public void UpdateServiceRunsTheUpdaterAndMapsItsExitCode()
         {
-            WithOwnSettingsFiles(() =>
+            try
             {
-                try
-                {
-                    var serverSettings = new ServerSettingsService(new MidatraService(), null, null);
-                    var pubNub = new Mock<IPubNubService>();
-                    pubNub.SetupAllProperties();
-                    var updates = new UpdateService(pubNub.Object, serverSettings);
+                var serverSettings = new ServerSettingsService(new MidatraService(), null, null);
+                var pubNub = new Mock<IPubNubService>();
+                pubNub.SetupAllProperties();
+                var updates = new UpdateService(pubNub.Object, serverSettings);
 
-                    // No URL anywhere: the updater is not run.
-                    Assert.Equal(ReturnCode.ErrorGettingUpdateFileUrl, updates.CheckForUpdates(new UpdateOptions()).Result);
+                // No URL anywhere: the updater is not run.
+                Assert.Equal(ReturnCode.ErrorGettingUpdateFileUrl, updates.CheckForUpdates(new UpdateOptions()).Result);
 
-                    // Missing updater.
-                    File.Delete(UpdaterPath);
-                    Assert.Equal(ReturnCode.ErrorStartingProcess, updates.CheckForUpdates(new UpdateOptions { UpdateFileUrl = "http://127.0.0.1/u.txt" }).Result);
+                // Missing updater.
+                File.Delete(UpdaterPath);
+                Assert.Equal(ReturnCode.ErrorStartingProcess, updates.CheckForUpdates(new UpdateOptions { UpdateFileUrl = "http://127.0.0.1/u.txt" }).Result);
 
-                    // A quiet check that finds updates checks again with the updater's window.
-                    string calls = MakeStandInUpdater(0, 0);
-                    Assert.Equal(ReturnCode.UpdatesAvailable, updates.CheckForUpdates(new UpdateOptions { UpdateFileUrl = "http://127.0.0.1/u\"pd.txt" }).Result);
-                    Assert.Equal(new[] { "/justcheck -url http://127.0.0.1/upd.txt", "/checknow -url http://127.0.0.1/upd.txt" }, File.ReadAllLines(calls));
+                // A quiet check that finds updates checks again with the updater's window.
+                string calls = MakeStandInUpdater(0, 0);
+                Assert.Equal(ReturnCode.UpdatesAvailable, updates.CheckForUpdates(new UpdateOptions { UpdateFileUrl = "http://127.0.0.1/u\"pd.txt" }).Result);
+                Assert.Equal(new[] { "/justcheck -url http://127.0.0.1/upd.txt", "/checknow -url http://127.0.0.1/upd.txt" }, File.ReadAllLines(calls));
 
-                    // Any other exit code is handed back as it is.
-                    calls = MakeStandInUpdater(17);
-                    Assert.Equal((ReturnCode)17, updates.CheckForUpdates(new UpdateOptions { UpdateFileUrl = "http://127.0.0.1/u.txt" }).Result);
-                    Assert.Single(File.ReadAllLines(calls));
+                // Any other exit code is handed back as it is.
+                calls = MakeStandInUpdater(17);
+                Assert.Equal((ReturnCode)17, updates.CheckForUpdates(new UpdateOptions { UpdateFileUrl = "http://127.0.0.1/u.txt" }).Result);
+                Assert.Single(File.ReadAllLines(calls));
 
-                    // The PubNub message forces a silent update from the URL it carries.
-                    calls = MakeStandInUpdater(0);
-                    pubNub.Object.ReceivedCheckForUpdateMessage(new CheckForUpdateMessage { UpdateFileUrl = "http://127.0.0.1/f.txt", ForceUpdate = true });
-                    for (int i = 0; i < 100 && !File.Exists(calls); i++) Thread.Sleep(50);
-                    Thread.Sleep(200);
-                    Assert.Equal(new[] { "/silentall -nofreqcheck -showaitdlg -url http://127.0.0.1/f.txt" }, File.ReadAllLines(calls));
-                }
-                finally
-                {
-                    File.Delete(UpdaterPath);
-                }
-            }, "ServerSettings.json");
+                // The PubNub message forces a silent update from the URL it carries.
+                calls = MakeStandInUpdater(0);
+                pubNub.Object.ReceivedCheckForUpdateMessage(new CheckForUpdateMessage { UpdateFileUrl = "http://127.0.0.1/f.txt", ForceUpdate = true });
+                for (int i = 0; i < 100 && !File.Exists(calls); i++) Thread.Sleep(50);
+                Thread.Sleep(200);
+                Assert.Equal(new[] { "/silentall -nofreqcheck -showaitdlg -url http://127.0.0.1/f.txt" }, File.ReadAllLines(calls));
+            }
+            finally
+            {
+                File.Delete(UpdaterPath);
+                File.Delete(Path.Combine(Path.GetDirectoryName(UpdaterPath), "calls.txt"));
+            }
         }
 
         #endregion

@@ -261,7 +261,7 @@ namespace RALBEREN.EvmeFen.Rendering
         /// <summary>
         /// Empties every graph.
         /// </summary>
-        public new void Clear()
+        public void Clear()
         {
             plotted.Clear();
             ForEachGraph(x => x.Clear());

@@ -1,5 +1,4 @@
 // Written for this build: the interface was missing; Tiles implements it.
-using System;
 using System.Collections.Generic;
 
 namespace RALBEREN.EvmeFen.Rendering
@@ -9,10 +8,5 @@ namespace RALBEREN.EvmeFen.Rendering
     /// </summary>
     public interface ITiles : IList<ITile>
     {
-        TimeSpan TileSpan { get; set; }
-
-        string SourceFile { get; set; }
-
-        ITile Generate(double second);
     }
 }

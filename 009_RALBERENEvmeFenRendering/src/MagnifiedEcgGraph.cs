@@ -846,10 +846,19 @@ namespace RALBEREN.EvmeFen.Rendering
                     var type = waveform.Key;
                     switch (type)
                     {
-                        case WaveformType.Ecg1:
-                        case WaveformType.Ecg2:
-                        case WaveformType.Ecg3:
-                        case WaveformType.Ecg4:
+                        case WaveformType.TwelveLead_Lead_Pads:
+                        case WaveformType.TwelveLead_Lead_I:
+                        case WaveformType.TwelveLead_Lead_II:
+                        case WaveformType.TwelveLead_Lead_III:
+                        case WaveformType.TwelveLead_Lead_aVR:
+                        case WaveformType.TwelveLead_Lead_aVL:
+                        case WaveformType.TwelveLead_Lead_aVF:
+                        case WaveformType.TwelveLead_Lead_V1:
+                        case WaveformType.TwelveLead_Lead_V2:
+                        case WaveformType.TwelveLead_Lead_V3:
+                        case WaveformType.TwelveLead_Lead_V4:
+                        case WaveformType.TwelveLead_Lead_V5:
+                        case WaveformType.TwelveLead_Lead_V6:
                             StringBuilder stringBuilderLabel = new StringBuilder();
 
                             string labelName = string.Empty;

@@ -239,8 +239,9 @@ namespace RALBEREN.EvmeFen.Rendering
 								reportTwelveLeads.ShowExtendedEcg(ShowExtendedEcg);
 								reportTwelveLeads.ExtendedEcgLead(ExtendedEcgLead);
 								reportTwelveLeads.ShowStatusPages = twelveLeadIndexFilter == null;
-								// Only trends recorded in realtime go into the 12-lead report.
-								reportTwelveLeads.Trends = parseResults.Trends == null ? null : parseResults.Trends.Where(trend => trend.TrendOrigin == TrendOrigin.RealTime);
+								// Only the trends taken with a 12-lead go into the 12-lead report, which pairs
+								// them with the 12-leads by position.
+								reportTwelveLeads.Trends = parseResults.Trends == null ? null : parseResults.Trends.Where(trend => trend.TrendOrigin == TrendOrigin.TwelveLead);
 								report = reportTwelveLeads;
 							}
 							break;
@@ -1319,7 +1320,7 @@ namespace RALBEREN.EvmeFen.Rendering
 						reportTwelveLeads.ShowExtendedEcg(ShowExtendedEcg);
 						reportTwelveLeads.ExtendedEcgLead(ExtendedEcgLead);
 						// Unlike the case path, trendsRealtimes is not checked for null here.
-						reportTwelveLeads.Trends = trendsRealtimes.Where(trend => trend.TrendOrigin == TrendOrigin.RealTime);
+						reportTwelveLeads.Trends = trendsRealtimes.Where(trend => trend.TrendOrigin == TrendOrigin.TwelveLead);
 						report = reportTwelveLeads;
 					}
 					break;
@@ -1327,7 +1328,7 @@ namespace RALBEREN.EvmeFen.Rendering
 				case ReportType.ReportVitalTrend:
 					var trendsReport = new ReportTrends();
 					// Realtime vital trends keep every trend origin, while the 12-lead report
-					// keeps only RealTime trends.
+					// keeps only the trends taken with a 12-lead.
 					trendsReport.SetTrends(trendsRealtimes);
 					trendsReport.SetInterval(_reportId);
 					report = trendsReport;

@@ -783,9 +783,9 @@ namespace RALBEREN.EvmeFen.Rendering
       {
         case TrendValueStatus.Invalid:
           return Resources.ReportTrendInvalidIndicator;
-        // ParametersOff is formatted the same way as an alarmed value.
-        case TrendValueStatus.Alarmed:
-        case TrendValueStatus.ParametersOff:
+        // A value past its low or its high alarm limit is formatted as alarmed.
+        case TrendValueStatus.AlarmLow:
+        case TrendValueStatus.AlarmHigh:
           return string.Format( Resources.ReportTrendValueAlarmed,
                                 data,
                                 artifact
@@ -812,8 +812,8 @@ namespace RALBEREN.EvmeFen.Rendering
       {
         case TrendValueStatus.Invalid:
           return Resources.ReportTrendInvalidIndicator;
-        case TrendValueStatus.Alarmed:
-        case TrendValueStatus.ParametersOff:
+        case TrendValueStatus.AlarmLow:
+        case TrendValueStatus.AlarmHigh:
           return string.Format( Resources.ReportTrendValueAlarmed,
                                 data.ToString( "F1" ),
                                 artifact

@@ -148,19 +148,19 @@ namespace RALBEREN.EvmeFen.Rendering
 
                     switch (type)
                     {
-                        case WaveformType.Ii:
-                        case WaveformType.I:
-                        case WaveformType.II:
-                        case WaveformType.III:
-                        case WaveformType.Iavr:
-                        case WaveformType.Iavl:
-                        case WaveformType.Iaxf:
-                        case WaveformType.V1:
-                        case WaveformType.V2:
-                        case WaveformType.V3:
-                        case WaveformType.V4:
-                        case WaveformType.V5:
-                        case WaveformType.V6:
+                        case WaveformType.TwelveLead_Lead_Pads:
+                        case WaveformType.TwelveLead_Lead_I:
+                        case WaveformType.TwelveLead_Lead_II:
+                        case WaveformType.TwelveLead_Lead_III:
+                        case WaveformType.TwelveLead_Lead_aVR:
+                        case WaveformType.TwelveLead_Lead_aVL:
+                        case WaveformType.TwelveLead_Lead_aVF:
+                        case WaveformType.TwelveLead_Lead_V1:
+                        case WaveformType.TwelveLead_Lead_V2:
+                        case WaveformType.TwelveLead_Lead_V3:
+                        case WaveformType.TwelveLead_Lead_V4:
+                        case WaveformType.TwelveLead_Lead_V5:
+                        case WaveformType.TwelveLead_Lead_V6:
                             {
                                 var g = new EcgWaveformGraph
                                 {
@@ -185,7 +185,7 @@ namespace RALBEREN.EvmeFen.Rendering
                                 break;
                             }
 
-                        case WaveformType.Etco2:
+                        case WaveformType.CO2:
                             {
                                 var g = new NonEcgWaveformGraph
                                 {
@@ -203,7 +203,7 @@ namespace RALBEREN.EvmeFen.Rendering
                                 break;
                             }
 
-                        case WaveformType.Spo2:
+                        case WaveformType.SpO2:
                             {
                                 var g = new NonEcgWaveformGraph
                                 {
@@ -220,8 +220,8 @@ namespace RALBEREN.EvmeFen.Rendering
                                 break;
                             }
 
-                        case WaveformType.PArt:
-                        case WaveformType.PVen:
+                        case WaveformType.IBP:
+                        case WaveformType.IBP1:
                             {
                                 var g = new NonEcgWaveformGraph
                                 {
@@ -238,7 +238,7 @@ namespace RALBEREN.EvmeFen.Rendering
                                 break;
                             }
 
-                        case WaveformType.Art1:
+                        case WaveformType.IBP2:
                             {
                                 var g = new NonEcgWaveformGraph
                                 {
@@ -253,7 +253,7 @@ namespace RALBEREN.EvmeFen.Rendering
                                 break;
                             }
 
-                        case WaveformType.Art2:
+                        case WaveformType.IBP3:
                             {
                                 var g = new NonEcgWaveformGraph
                                 {

@@ -74,15 +74,6 @@ namespace Telranor.eNet.Tracking
     }
 }
 
-namespace Telranor.eNet.Tracking.Mapbox
-{
-    // Copy of a member of Tracking/Mapbox/MapboxInterfaces.cs.
-    public interface ICredentialService
-    {
-        System.Threading.Tasks.Task<SdkCredentials> GetCredentials();
-    }
-}
-
 namespace Telranor.eNet.Messenger
 {
     // Copies of enums of Messenger/MessengerTypes.cs.
@@ -111,21 +102,5 @@ namespace Telranor.eNet.Messenger
         Secondary,
         Localhost,
         Local
-    }
-}
-
-namespace Telranor.eNet.Workflow.Controls
-{
-    // Copy of a member of Workflow/Controls/Helper.cs.
-    public static class Helper
-    {
-        public static T Get<T>(string resourceName) where T : class
-        {
-            if (System.Windows.Application.Current == null)
-            {
-                return default(T);
-            }
-            return System.Windows.Application.Current.TryFindResource(resourceName) as T;
-        }
     }
 }

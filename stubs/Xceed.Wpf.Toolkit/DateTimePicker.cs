@@ -26,9 +26,11 @@ namespace Xceed.Wpf.Toolkit
     {
         public static readonly DependencyProperty ValueProperty = DependencyProperty.Register(
             nameof(Value), typeof(DateTime?), typeof(DateTimePicker),
-            new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, (d, e) => ((DateTimePicker)d).ShowValue()));
+            new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, (d, e) => ((DateTimePicker)d).OnValueChanged(e)));
 
         private bool _isShowing;
+
+        public event RoutedPropertyChangedEventHandler<object> ValueChanged;
 
         public DateTimePicker()
         {
@@ -52,6 +54,12 @@ namespace Xceed.Wpf.Toolkit
         public string FormatString { get; set; }
         public DateTimeFormat TimeFormat { get; set; } = DateTimeFormat.ShortTime;
         public string TimeFormatString { get; set; }
+
+        private void OnValueChanged(DependencyPropertyChangedEventArgs e)
+        {
+            ShowValue();
+            ValueChanged?.Invoke(this, new RoutedPropertyChangedEventArgs<object>(e.OldValue, e.NewValue));
+        }
 
         private void ShowValue()
         {

@@ -1,6 +1,5 @@
 using System;
 using System.ComponentModel;
-using Telranor.eNet.Common.Wpf.Extensions;
 using Telranor.eNet.Windows;
 using NLog;
 using System.Diagnostics;

@@ -29,5 +29,6 @@ namespace Telranor.eNet.PatientDataImport
     public interface IPatientDataMapper
     {
         Task<List<FieldMapping>> CreateFieldMappings(ExtractedData extractedData, List<TargetField> targetFields);
+        Task<string> GenerateNarrative(Dictionary<string, string> keyValuePairs);
     }
 }

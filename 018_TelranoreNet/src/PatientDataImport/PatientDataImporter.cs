@@ -19,13 +19,13 @@ namespace Telranor.eNet.PatientDataImport
 
         private readonly IDocumentDataExtractor _documentExtractor;
         private readonly IAudioDataExtractor _audioExtractor;
-        private readonly PatientDataMapper _dataMapper;
+        private readonly IPatientDataMapper _dataMapper;
         private readonly HashSet<string> _audioExtensions;
 
         public PatientDataImporter(
             IDocumentDataExtractor documentExtractor,
             IAudioDataExtractor audioExtractor,
-            PatientDataMapper dataMapper)
+            IPatientDataMapper dataMapper)
         {
             _documentExtractor = documentExtractor;
             _audioExtractor = audioExtractor;
@@ -108,7 +108,7 @@ namespace Telranor.eNet.PatientDataImport
         private async Task<ExtractedData> ExtractFromDocumentFile(string filePath)
         {
             _logger.Info($"Processing document file: {filePath}");
-            return await _documentExtractor.Extract(filePath);
+            return await _documentExtractor.Extract(filePath, null);
         }
 
         private async Task MapAndApplyData(ExtractedData extractedData, List<Control> controls)

@@ -259,8 +259,9 @@ namespace Telranor.eNet.SignalRLocationTracking
         }
 
         /// <summary>
-        /// A message is only renumbered if it already carries a "MessageId" key. The first such
-        /// message gets "0", the next "1", and so on. Messages without the key are sent unchanged.
+        /// A message without a "MessageId" key is given one: the first such message gets "0", the
+        /// next "1", and so on. An id that the message factory set is kept, so that a retried
+        /// message goes out under the same id.
         /// </summary>
         public void SendMessage(Dictionary<string, string> message)
         {
@@ -268,7 +269,7 @@ namespace Telranor.eNet.SignalRLocationTracking
             
             string messageId;
 
-            if (message.TryGetValue("MessageId", out messageId))
+            if (!message.TryGetValue("MessageId", out messageId))
             {
                 message["MessageId"] = (this._messageIdCounter++).ToString();
             }

@@ -24,6 +24,11 @@ namespace Telranor.eNet.Tracking
 
         public string MapProvider { get; set; } = "BingMap";
 
+        /// <summary>
+        /// The address of the map service (directions and map matching).
+        /// </summary>
+        public string MapServiceUrl { get; set; } = "https://api.mapbox.com";
+
         public bool EnableAutoZoom { get; set; } = true;
         public double ManualZoomLatitude { get; set; } = TrackingControl.USA_LATITUDE;
         public double ManualZoomLongitude { get; set; } = TrackingControl.USA_LONGITUDE;

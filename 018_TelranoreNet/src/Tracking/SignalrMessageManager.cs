@@ -133,6 +133,7 @@ namespace Telranor.eNet.Tracking
                 return;
             }
             _logger.Log(LogLevel.Info, $"Sending the next SignalR message from que.");
+            IsBusySending = true;
             _messageBeingSent = MessageQue.Dequeue();
             SendAttempts = 0;
             AttemptSendingMessage(_messageBeingSent);

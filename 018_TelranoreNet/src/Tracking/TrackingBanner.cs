@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using Telranor.eNet.Touch;
 using PubNubSdk.Messages;
 
 namespace Telranor.eNet.Tracking

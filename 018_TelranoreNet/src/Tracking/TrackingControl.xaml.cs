@@ -11,7 +11,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using Telranor.eNet.Authorization;
 using Telranor.eNet.Dashboard;
-using Telranor.eNet.Helpers;
 using Telranor.eNet.Tracking.Mapbox;
 using Telranor.eNet.Windows;
 using GMap.NET;

@@ -16,6 +16,7 @@ using PubNubSdk;
 using PubNubSdk.Messages;
 using LogLevel = NLog.LogLevel;
 using Device = Telranor.eNet.Messenger.Device;
+using ITimer = Telranor.eNet.Common.ITimer;
 using Message = Telranor.eNet.Messenger.Message;
 
 namespace Telranor.eNet.Tracking

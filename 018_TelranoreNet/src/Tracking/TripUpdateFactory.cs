@@ -9,6 +9,7 @@ using Telranor.eNet.Tracking.Gps;
 using Telranor.eNet.Workflow.Database.Entities;
 using NLog;
 using PubNubSdk.Messages;
+using Message = Telranor.eNet.Messenger.Message;
 
 namespace Telranor.eNet.Tracking
 {

@@ -6,6 +6,7 @@ using System.Windows.Media;
 using Telranor.eNet.Alert;
 using Telranor.eNet.Workflow.Controls;
 using Xceed.Wpf.Toolkit;
+using Orientation = System.Windows.Controls.Orientation;
 
 namespace Telranor.eNet.Workflow
 {

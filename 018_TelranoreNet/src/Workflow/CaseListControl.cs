@@ -1,4 +1,3 @@
-using Telranor.eNet.Video.Services;
 using Telranor.eNet.Workflow.Controls;
 using Telranor.eNet.Workflow.Controls.Metrics;
 using Telranor.eNet.Workflow.Database;

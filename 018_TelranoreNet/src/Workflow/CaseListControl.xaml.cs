@@ -28,6 +28,10 @@ using Telranor.eNet.Workflow.Service;
 using Telranor.eNet.Workflow.Service.Dtos;
 using Telranor.Utilities;
 using NLog;
+using Case = Telranor.eNet.Workflow.Database.Entities.Case;
+using CaseEvent = Telranor.eNet.Workflow.Database.Entities.CaseEvent;
+using NotificationEvent = Telranor.eNet.Workflow.Database.Entities.NotificationEvent;
+using Template = Telranor.eNet.Workflow.Database.Entities.Template;
 
 namespace Telranor.eNet.Workflow
 {
@@ -150,7 +154,7 @@ namespace Telranor.eNet.Workflow
             }
 
             // start the service
-            await _caseService.OnSignedIn(_messageListControl.MessageService.DeviceService, _messageListControl.MessageService.AttachmentManager);
+            await _caseService.OnSignedIn(_messageListControl?.MessageService?.DeviceService, _messageListControl?.MessageService?.AttachmentManager);
         }
 
         /// <summary>
@@ -212,7 +216,7 @@ namespace Telranor.eNet.Workflow
             _isCaseWindowMaximized = Properties.Settings.Default.CaseWindowMaximized;
 
             _chatWindowSize.Width = Properties.Settings.Default.ChatWindowWidth;
-            _chatWindowSize.Height = Properties.Settings.Default.ChatWindowWidth;
+            _chatWindowSize.Height = Properties.Settings.Default.ChatWindowHeight;
             _isChatWindowMaximized = Properties.Settings.Default.ChatWindowMaximized;
         }
 
@@ -229,7 +233,7 @@ namespace Telranor.eNet.Workflow
             Properties.Settings.Default.CaseWindowMaximized = _isCaseWindowMaximized;
 
             Properties.Settings.Default.ChatWindowWidth = _chatWindowSize.Width;
-            Properties.Settings.Default.ChatWindowWidth = _chatWindowSize.Height;
+            Properties.Settings.Default.ChatWindowHeight = _chatWindowSize.Height;
             Properties.Settings.Default.ChatWindowMaximized = _isChatWindowMaximized;
             
             Properties.Settings.Default.Save();

@@ -24,6 +24,14 @@ using System.Windows.Threading;
 using Case = Telranor.eNet.Workflow.Database.Entities.Case;
 using CaseEvent = Telranor.eNet.Workflow.Database.Entities.CaseEvent;
 using Template = Telranor.eNet.Workflow.Database.Entities.Template;
+using AttachmentEvent = Telranor.eNet.Workflow.Database.Entities.AttachmentEvent;
+using CaseInfo = Telranor.eNet.Workflow.Service.Dtos.CaseInfo;
+using NotificationEvent = Telranor.eNet.Workflow.Database.Entities.NotificationEvent;
+using TrackingEvent = Telranor.eNet.Workflow.Database.Entities.TrackingEvent;
+using CaseStatusEvent = Telranor.eNet.Workflow.Database.Entities.CaseStatusEvent;
+using CaseTypeEvent = Telranor.eNet.Workflow.Database.Entities.CaseTypeEvent;
+using CustomEvent = Telranor.eNet.Workflow.Database.Entities.CustomEvent;
+using FieldValueEvent = Telranor.eNet.Workflow.Database.Entities.FieldValueEvent;
 
 namespace Telranor.eNet.Workflow
 {
@@ -543,7 +551,7 @@ namespace Telranor.eNet.Workflow
             // ID.
             if (serverCaseId <= 0) return;
 
-            var caseWindow = _caseListControl.GetCaseWindowByCaseId(serverCaseId, usingServerId: true);
+            var caseWindow = _caseListControl.GetCaseWindowByCaseId(serverCaseId, isServerCaseId: true);
             if (caseWindow == null) return;
 
             await RefreshOneTimeLinkGuestsAsync(serverCaseId, caseWindow);
@@ -683,13 +691,13 @@ namespace Telranor.eNet.Workflow
         {
             // Without a known device, the creator names are empty strings. The direction depends
             // only on whether this device created the case.
-            var device = _deviceService.GetDeviceById(caseDto.CreatedByDeviceId);
+            var device = _deviceService?.GetDeviceById(caseDto.CreatedByDeviceId);
             var caseEntity = _mapper.Map<Case>(caseDto);
             caseEntity.TemplateId = templateId;
             caseEntity.CreatedByDisplayName = device?.Alias ?? "";
             caseEntity.CreatedByFacilityName = device?.Facility.Name ?? "";
             caseEntity.CreatedByOrganizationName = device?.OrganizationName ?? "";
-            caseEntity.Direction = caseDto.CreatedByDeviceId == _authService.LoggedInStandardOrParentAccount.Device.Id ? CaseDirection.Outbound : CaseDirection.Inbound;
+            caseEntity.Direction = caseDto.CreatedByDeviceId == _authService.LoggedInStandardOrParentAccount.Device.Id ? CaseDirection.Outgoing : CaseDirection.Incoming;
             caseEntity.LocalOwnerUsername = _authService.LoggedInStandardOrParentAccount.User.Username;
             // This starts at the creation time. Event handling then advances it to the newest
             // event.

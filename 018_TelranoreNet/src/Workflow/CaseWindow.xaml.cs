@@ -255,4 +255,12 @@ public partial class CaseWindow : Window
             Close();
         }));
     }
+
+    /// <summary>
+    /// The working area of the screen that the window's top-left corner is on.
+    /// </summary>
+    private SystemSize GetCurrentScreenWorkingAreaSize()
+    {
+        return Dpi.GetWorkingAreaRectangle(new System.Drawing.Point((int)Left, (int)Top)).Size;
+    }
 }

@@ -6,6 +6,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
+using Orientation = System.Windows.Controls.Orientation;
 
 namespace Telranor.eNet.Workflow {
   public class EnableAlertPopup : Window {

@@ -6,6 +6,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Threading.Tasks;
 using RALBEREN.EvmeFen.License;
+using License = RALBEREN.EvmeFen.License.License;
 using RALBEREN.EvmeFen.Rendering;
 using RALBEREN.EvmeFen.Transfer;
 

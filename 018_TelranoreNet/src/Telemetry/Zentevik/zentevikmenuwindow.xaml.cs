@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Threading;
 using VelnoTor.Zentevik;
-using Telranor.eNet.Zentevik;
 using Telranor.eNet.Windows;
 
 namespace Telranor.eNet.Telemetry.Zentevik

@@ -32,12 +32,20 @@ public class MapService : IMapService
     private const string URL_ENCODED_SEMICOLON = "%3B";
 
     public MapService(ICredentialService credentialService)
+        : this(credentialService, Globals.Settings.Tracking.MapServiceUrl)
+    {
+    }
+
+    /// <summary>
+    /// baseUrl is the map service's address (the setting Tracking.MapServiceUrl).
+    /// </summary>
+    public MapService(ICredentialService credentialService, string baseUrl)
     {
         _credentialService = credentialService;
         _restClient = new(
             new RestClientOptions
             {
-                BaseUrl = new Uri("https://api.mapbox.com")
+                BaseUrl = new Uri(baseUrl)
             });
 
         // Exactly one retry, only for UnauthorizedAccessException; fresh credentials are fetched

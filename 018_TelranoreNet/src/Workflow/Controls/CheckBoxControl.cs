@@ -96,7 +96,7 @@ namespace Telranor.eNet.Workflow.Controls
         {
             if (IsChecked)
             {
-                await CreateSetFieldEventIfRequiredAsync(isDefaultSetEvent: true, isDefaultCheckBoxEvent: false);
+                await CreateSetFieldEventIfRequiredAsync(true, false);
             }
         }
 
@@ -111,7 +111,7 @@ namespace Telranor.eNet.Workflow.Controls
         /// </summary>
         private async Task RaiseClickEventsAsync(bool isArgumentSet = false)
         {
-            if (await CreateSetFieldEventIfRequiredAsync(wasValueChanged: false, isArgumentSet: isArgumentSet))
+            if (await CreateSetFieldEventIfRequiredAsync(false, isArgumentSet))
             {
                 await CreateCheckBoxGroupSetFieldEvent();
 

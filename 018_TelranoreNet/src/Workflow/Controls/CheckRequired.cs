@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using Newtonsoft.Json.Linq;
+using Telranor.eNet.Workflow.Service;
 
 namespace Telranor.eNet.Workflow.Controls
 {

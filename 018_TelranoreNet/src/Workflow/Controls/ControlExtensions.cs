@@ -1,4 +1,5 @@
 using System.Windows;
+using System.Windows.Media;
 
 namespace Telranor.eNet.Workflow.Controls
 {
@@ -44,6 +45,24 @@ namespace Telranor.eNet.Workflow.Controls
             margin.Top = y;
 
             element.Margin = margin;
+        }
+
+        /// <summary>
+        /// The first element of type T below the element in the visual tree, depth first; null
+        /// when there is none.
+        /// </summary>
+        public static T FindVisualChild<T>(this DependencyObject element) where T : DependencyObject
+        {
+            for (int i = 0; i < VisualTreeHelper.GetChildrenCount(element); i++)
+            {
+                var child = VisualTreeHelper.GetChild(element, i);
+                var found = child as T ?? child.FindVisualChild<T>();
+                if (found != null)
+                {
+                    return found;
+                }
+            }
+            return null;
         }
     }
 }

@@ -47,7 +47,7 @@ namespace Telranor.eNet.Workflow.Controls
         Case Case { get; }
         AuthService AuthService { get; }
         CaseService CaseService { get; }
-        Acknowledge.AcknowledgeService AcknowledgeService { get; }
+        Workflow.Acknowledge.AcknowledgeService AcknowledgeService { get; }
         string GetCheckBoxGroupValue(string checkBoxGroupName);
         string GetDisplayNameByDeviceId(int deviceId);
         /// <summary>

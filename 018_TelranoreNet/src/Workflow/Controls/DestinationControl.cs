@@ -13,7 +13,6 @@ using Telranor.eNet.Workflow.Controls.Devices;
 using Telranor.eNet.Workflow.Controls.Expressions;
 using Telranor.eNet.Workflow.Service;
 using Newtonsoft.Json.Linq;
-using Consts = Telranor.eNet.Workflow.Service.Consts;
 
 namespace Telranor.eNet.Workflow.Controls
 {

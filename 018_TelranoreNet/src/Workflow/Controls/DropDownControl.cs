@@ -94,7 +94,7 @@ namespace Telranor.eNet.Workflow.Controls
             Required?.ApplyTo(this);
             // OnChanged and item OnChecked events are queued only when a set-field event was
             // created.
-            if (await CreateSetFieldEventIfRequiredAsync(isCalledFromDefaultEvents: false, isArgumentSet))
+            if (await CreateSetFieldEventIfRequiredAsync(false, isArgumentSet))
             {
                 await _templateControl.AddEventsAsync(OnChanged?.ToCaseEvents(Name));
                 await _templateControl.AddEventsAsync(GetSelectedItem()?.OnChecked?.ToCaseEvents(Name));

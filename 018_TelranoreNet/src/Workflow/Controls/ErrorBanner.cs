@@ -38,11 +38,11 @@ namespace Telranor.eNet.Workflow.Controls
                 Margin = new Thickness(10),
                 FontWeight = FontWeights.Bold,
             };
-            DockPanel.SetDock(_errorTextBlock, Dock.Left);
+            DockPanel.SetDock(_errorTextBlock, System.Windows.Controls.Dock.Left);
 
             _retryButton = Helper.CreateButton("Retry", @"refresh_gray_64x64.png", "CaseButtonStyle");
             _retryButton.Background = Helper.Get<Brush>("RedBrush");
-            DockPanel.SetDock(_retryButton, Dock.Right);
+            DockPanel.SetDock(_retryButton, System.Windows.Controls.Dock.Right);
             _retryButton.Click += (sender, args) =>
             {
                 // This does not refresh the banner. Its visibility changes only through Update,

@@ -138,7 +138,7 @@ namespace Telranor.eNet.Workflow.Controls
 
         private UIElement CreateHeader()
         {
-            _wrapPanel = new WrapPanel {Orientation = Orientation.Horizontal};
+            _wrapPanel = new WrapPanel {Orientation = System.Windows.Controls.Orientation.Horizontal};
 
             _textBlock = new TextBlock
             {
@@ -190,7 +190,7 @@ namespace Telranor.eNet.Workflow.Controls
                     {
                         innerControl.Margin = new Thickness(2);
                     }
-                    DockPanel.SetDock(innerControl, Dock.Top);
+                    DockPanel.SetDock(innerControl, System.Windows.Controls.Dock.Top);
                     panel.Children.Add(innerControl);
                 }
             }

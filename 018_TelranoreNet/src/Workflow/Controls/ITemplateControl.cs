@@ -9,7 +9,6 @@ using NLog;
 using System.Windows;
 using System.Windows.Controls;
 using Telranor.eNet.Authorization;
-using Telranor.eNet.Video.Services;
 
 namespace Telranor.eNet.Workflow.Controls
 {

@@ -61,7 +61,7 @@ namespace Telranor.eNet.Workflow.Controls
                 Margin = new Thickness(10, 0, 0, 0),
                 FontWeight = FontWeights.Bold,
             };
-            DockPanel.SetDock(_caseStateTextBlock, Dock.Left);
+            DockPanel.SetDock(_caseStateTextBlock, System.Windows.Controls.Dock.Left);
 
             // This call must come after both the panel and the state text block exist, since it
             // sets both. It replaces the initial OrangeBrush with Open's GreenBrush.
@@ -77,17 +77,17 @@ namespace Telranor.eNet.Workflow.Controls
 
             UpdateCaseName();
 
-            DockPanel.SetDock(_caseNameTextBlock, Dock.Left);
+            DockPanel.SetDock(_caseNameTextBlock, System.Windows.Controls.Dock.Left);
 
             _muteCaseButton = Helper.CreateButton("", @"alarm_gray_64x64.png", "CaseButtonStyle");
             _muteCaseButton.IsTabStop = false;
             _muteCaseButton.ToolTip = "Mute - disable alarms for this case";
-            DockPanel.SetDock(_muteCaseButton, Dock.Right);
+            DockPanel.SetDock(_muteCaseButton, System.Windows.Controls.Dock.Right);
             _muteCaseButton.Click += async (sender, e) => { await UploadCaseMuteStatus(true); };
 
             _unmuteCaseButton = Helper.CreateButton("", @"alarm_crossed_red_64x64.png", "CaseButtonStyle");
             _unmuteCaseButton.ToolTip = "Unmute - enable alarms for this case";
-            DockPanel.SetDock(_unmuteCaseButton, Dock.Right);
+            DockPanel.SetDock(_unmuteCaseButton, System.Windows.Controls.Dock.Right);
             _unmuteCaseButton.Click += async (sender, e) => { await UploadCaseMuteStatus(false); };
 
             SetCaseMuteStatus(_templateControl.Case.IsMuted);
@@ -98,7 +98,7 @@ namespace Telranor.eNet.Workflow.Controls
             // Link buttons start Hidden rather than Collapsed, so they keep their layout space.
             // They are shown only once the case has a ServerId above zero.
             _copyCaseLinkButton.Visibility = Visibility.Hidden;
-            DockPanel.SetDock(_copyCaseLinkButton, Dock.Right);
+            DockPanel.SetDock(_copyCaseLinkButton, System.Windows.Controls.Dock.Right);
             _copyCaseLinkButton.Click += async (sender, e) => { await CopyCaseLink(); };
 
             _revokeCaseLinkButton = Helper.CreateButton("Revoke Case Link", EFontAwesomeIcon.Solid_CircleXmark, null, "CaseButtonStyle");
@@ -106,7 +106,7 @@ namespace Telranor.eNet.Workflow.Controls
             _revokeCaseLinkButton.ToolTip = "Disconnect all guests currently viewing this case via a secure link";
             _revokeCaseLinkButton.Background = Helper.Get<Brush>("RedBrush") ?? Brushes.Red;
             _revokeCaseLinkButton.Visibility = Visibility.Hidden;
-            DockPanel.SetDock(_revokeCaseLinkButton, Dock.Right);
+            DockPanel.SetDock(_revokeCaseLinkButton, System.Windows.Controls.Dock.Right);
             _revokeCaseLinkButton.Click += async (sender, e) => { await RevokeCaseLink(); };
 
             // Show link buttons immediately if case already has a server ID, or when the case is eventually uploaded

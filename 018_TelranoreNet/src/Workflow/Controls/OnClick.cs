@@ -88,7 +88,7 @@ namespace Telranor.eNet.Workflow.Controls
             }
             var onClick = new OnClick(templateControl)
             {
-                Conditions = onClickToken.ParseArray("conditions", Condition.FromJson, templateControl, withCaseNull: false),
+                Conditions = onClickToken.ParseArray("conditions", Condition.FromJson, templateControl),
                 CreateEvent = CreateEvent.FromJson(onClickToken, templateControl),
                 CreateEvents = onClickToken.ParseArray("createEvents", CreateEvent.FromJsonArray, templateControl),
                 SendNotification = SendNotification.FromJson(onClickToken, templateControl),
@@ -293,7 +293,7 @@ namespace Telranor.eNet.Workflow.Controls
 
         private void CopyToWindowsClipboard(string text)
         {
-            bool success = Helper.Helper.CopyToClipboardWithRetry(text);
+            bool success = Helper.CopyToClipboardWithRetry(text);
 
             if (success)
             {

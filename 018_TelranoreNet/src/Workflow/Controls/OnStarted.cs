@@ -31,7 +31,7 @@ namespace Telranor.eNet.Workflow.Controls
 
             return new OnStarted(templateControl)
             {
-                Conditions = onStartedToken.ParseArray("conditions", Condition.FromJson, templateControl, withCaseNull: false),
+                Conditions = onStartedToken.ParseArray("conditions", Condition.FromJson, templateControl),
                 CreateEvent = CreateEvent.FromJson(onStartedToken, templateControl),
                 StartMetrics = StartMetrics.FromJson(onStartedToken)
             };

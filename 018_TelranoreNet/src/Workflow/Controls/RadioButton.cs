@@ -66,7 +66,7 @@ namespace Telranor.eNet.Workflow.Controls
                 Content = Text,
                 Name = Name,
                 IsChecked = InitialIsChecked,
-                Style = Helper.Helper.Get<Style>("DefaultRadioButtonStyle"),
+                Style = Helper.Get<Style>("DefaultRadioButtonStyle"),
                 Background = null // Must be null so radio button inherits background from container
             };
 

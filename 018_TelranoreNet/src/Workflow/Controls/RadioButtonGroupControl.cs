@@ -31,7 +31,7 @@ namespace Telranor.eNet.Workflow.Controls
         {
             return new RadioButtonGroupControl(controlToken, templateControl)
             {
-                RadioButtons = controlToken.ParseArray("radioButtons", RadioButton.FromJson, templateControl, withCaseNull: false),
+                RadioButtons = controlToken.ParseArray("radioButtons", RadioButton.FromJson, templateControl),
                 ReadOnlyInfo = ReadOnlyInfo.FromJson(controlToken, templateControl),
                 OnChanged = Telranor.eNet.Workflow.Controls.OnChanged.FromJson(controlToken, templateControl)
             };
@@ -43,7 +43,7 @@ namespace Telranor.eNet.Workflow.Controls
         {
             radioButtonGroupWrapPanel = new WrapPanel()
             {
-                Orientation = Orientation.Horizontal
+                Orientation = System.Windows.Controls.Orientation.Horizontal
             };
 
             foreach (RadioButton radioButton in RadioButtons)

@@ -32,6 +32,11 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
 using Telranor.Utilities;
+using Case = Telranor.eNet.Workflow.Database.Entities.Case;
+using CaseEvent = Telranor.eNet.Workflow.Database.Entities.CaseEvent;
+using CustomEvent = Telranor.eNet.Workflow.Database.Entities.CustomEvent;
+using Template = Telranor.eNet.Workflow.Database.Entities.Template;
+using Device = Telranor.eNet.Messenger.Device;
 
 namespace Telranor.eNet.Workflow.Controls
 {
@@ -721,7 +726,7 @@ namespace Telranor.eNet.Workflow.Controls
             InfoBanner = new InfoBanner(this);
             var bannerView = InfoBanner.CreateView();
             bannerView.Margin = new Thickness(0, 0, 0, 2);
-            DockPanel.SetDock(bannerView, Dock.Top);
+            DockPanel.SetDock(bannerView, System.Windows.Controls.Dock.Top);
             templateDockPanel.Children.Add(bannerView);
         }
 
@@ -732,7 +737,7 @@ namespace Telranor.eNet.Workflow.Controls
             toastBannerView.Margin = new Thickness(0, 0, 0, 2);
             // The toast banner starts collapsed and docks at the bottom, below the screen.
             toastBannerView.Visibility = Visibility.Collapsed;
-            DockPanel.SetDock(toastBannerView, Dock.Bottom);
+            DockPanel.SetDock(toastBannerView, System.Windows.Controls.Dock.Bottom);
             templateDockPanel.Children.Add(toastBannerView);
         }
 
@@ -741,6 +746,31 @@ namespace Telranor.eNet.Workflow.Controls
             ToastInfoBanner.SetCopiedToClipboardMessage(caseSummaryName);
         }
         
+        /// <summary>
+        /// Tells the user, over the case window, why printing cannot go on.
+        /// </summary>
+        public void PrintPromptWindow(string text)
+        {
+            var prompt = new Telranor.eNet.Windows.PromptWindow
+            {
+                Owner = CaseWindow,
+                Title = "Printing",
+                MinWidth = 400,
+                Text = text,
+                ShowOkButton = true
+            };
+            prompt.OkButtonClicked += (sender, args) => prompt.Close();
+            prompt.ShowDialog();
+        }
+
+        /// <summary>
+        /// A text block of the printed page in the named style.
+        /// </summary>
+        public TextBlock TextBlock(string text, string styleName)
+        {
+            return new TextBlock { Text = text, Style = Helper.Get<Style>(styleName), TextWrapping = TextWrapping.Wrap };
+        }
+
         public void ShowSuccessToast(string text)
         {
             ToastInfoBanner.ShowSuccessAndAutoHide(text);
@@ -789,7 +819,7 @@ namespace Telranor.eNet.Workflow.Controls
             _bannerView = ErrorBanner.CreateView();
             _bannerView.Visibility = Visibility.Collapsed;
             _bannerView.Margin = new Thickness(0, 0, 0, 2);
-            DockPanel.SetDock(_bannerView, Dock.Top);
+            DockPanel.SetDock(_bannerView, System.Windows.Controls.Dock.Top);
             templateDockPanel.Children.Add(_bannerView);
             ErrorBanner.Update();
         }

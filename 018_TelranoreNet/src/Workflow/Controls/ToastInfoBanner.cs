@@ -35,7 +35,7 @@ namespace Telranor.eNet.Workflow.Controls
                 Visibility = Visibility.Visible
             };
             
-            DockPanel.SetDock(_toastMessageBlock, Dock.Left);
+            DockPanel.SetDock(_toastMessageBlock, System.Windows.Controls.Dock.Left);
             _bannerDockPanel.Children.Add(_toastMessageBlock);
 
             return _bannerDockPanel;

@@ -5,8 +5,6 @@ using NLog;
 using Telranor.eNet.Workflow.Database.Entities;
 using Telranor.eNet.Workflow.Enums;
 using Telranor.eNet.Authorization;
-using PubNubMessaging.Core;
-using Telranor.eNet.Video.Services;
 
 namespace Telranor.eNet.Workflow.Controls
 {

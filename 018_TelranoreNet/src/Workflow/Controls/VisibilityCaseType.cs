@@ -1,5 +1,6 @@
 using System;
 using Newtonsoft.Json.Linq;
+using Telranor.eNet.Workflow.Service;
 
 namespace Telranor.eNet.Workflow.Controls
 {

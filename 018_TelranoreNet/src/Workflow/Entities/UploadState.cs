@@ -1,4 +1,4 @@
-namespace Telranor.eNet.Workflow.Entities
+namespace Telranor.eNet.Workflow.Database.Entities
 {
     // Do not change these values as they are used as primary keys in the WFA and WFS databases.
     public enum UploadState

@@ -2,6 +2,7 @@ using Telranor.eNet.Authorization;
 using Telranor.eNet.Workflow.Database.Entities;
 using Telranor.eNet.Workflow.Service.Dtos;
 using Telranor.Utilities;
+using Telranor.Helpers.Extensions;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
 using NLog;
@@ -15,9 +16,13 @@ using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Threading.Tasks;
+using Case = Telranor.eNet.Workflow.Service.Dtos.Case;
+using CaseEvent = Telranor.eNet.Workflow.Service.Dtos.CaseEvent;
 using ContentType = RestSharp.ContentType;
 using File = System.IO.File;
 using Path = System.IO.Path;
+using Template = Telranor.eNet.Workflow.Service.Dtos.Template;
+using AttachmentEvent = Telranor.eNet.Workflow.Database.Entities.AttachmentEvent;
 
 namespace Telranor.eNet.Workflow.Service
 {

@@ -104,13 +104,10 @@ namespace Telranor.eNet.Video.Zoom
 
         public Action<bool> MuteLocalVideoCompleted;
 
-        private readonly Messenger.DeviceService _deviceService;
-
         public bool IsInitialized => _isZoomInstanceInitialized;
 
         public IxvoFen(Messenger.DeviceService deviceService)
         {
-            _deviceService = deviceService;
             _settings = Globals.Settings;
             _micDevices = new List<Device>();
             _speakerDevices = new List<Device>();

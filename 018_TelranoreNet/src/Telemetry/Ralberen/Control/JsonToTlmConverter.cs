@@ -500,7 +500,7 @@ namespace Telranor.eNet.Telemetry.Ralberen.Control
 			try
 			{
 				IParserFactory factory = new ParserFactory();
-				ITrendParser parser = factory.CreateParser(sourceJsonPath);
+				IDefibParser parser = factory.CreateParser(sourceJsonPath);
 
 				parser.ParseRealTime(sourceJsonPath, out trends, out vitalTwl);
 			}
@@ -798,15 +798,15 @@ namespace Telranor.eNet.Telemetry.Ralberen.Control
             // value, while the field is still flagged received.
             switch (twl.PatientInfo.Gender)
             {
-                case TwelveLeadGender.FEMALE:
+                case TwelveLeadGender.Female:
                     _tlmFileFskData.m_nSex = (byte)RALBEREN_SEX.RALBEREN_SEX_FEMALE;
                     break;
 
-                case TwelveLeadGender.MALE:
+                case TwelveLeadGender.Male:
                     _tlmFileFskData.m_nSex = (byte)RALBEREN_SEX.RALBEREN_SEX_MALE;
                     break;
             }
-            if (twl.PatientData.HeartRateStatus == HeartRateStatus.Normal)
+            if (twl.PatientData.HeartRateStatus == HeartRateStatus.Valid)
             {
                 _tlmFileFskData.m_bFieldRecieved[(Int32)FSK_FIELD_IDS.TWLD_FSKID_HEART_RATE] = (byte)FSK_FIELD_RESULT.FIELD_RECEIVED;
             }
@@ -922,11 +922,11 @@ namespace Telranor.eNet.Telemetry.Ralberen.Control
             _tlmFileFskData.m_bFieldRecieved[(Int32)FSK_FIELD_IDS.TWLD_FSKID_P_DURATION] = (byte)FSK_FIELD_RESULT.FIELD_EMPTY;
             _tlmFileFskData.m_nPDuration = (ushort)twl.PatientData.PDuration;
 
-            // Only the LOW_IMPEDANCE status counts as a usable reading here; every other status
+            // Only the Valid status counts as a usable reading here; every other status
             // writes "N/A". Only the first five of the 15 vital slots are filled, and
             // m_nVitalsCount and the vital flags keep their cleared values.
-            if(trend.NibpDiastolicStatus == TrendValueStatus.LOW_IMPEDANCE &&
-               trend.NibpSystolicStatus == TrendValueStatus.LOW_IMPEDANCE)
+            if(trend.NibpDiastolicStatus == TrendValueStatus.Valid &&
+               trend.NibpSystolicStatus == TrendValueStatus.Valid)
             {
                 // For example, this writes "NIBP: 120 / 80 mmHg". Longer text is cut to fit the
                 // 45-character field.
@@ -937,7 +937,7 @@ namespace Telranor.eNet.Telemetry.Ralberen.Control
                 _tlmFileFskData.m_szVitals[0].Vital = "NIBP: N/A";
             }
 
-            if (trend.NibpMeanStatus == TrendValueStatus.LOW_IMPEDANCE)
+            if (trend.NibpMeanStatus == TrendValueStatus.Valid)
             {
                 _tlmFileFskData.m_szVitals[1].Vital = string.Format("NIBP Mean: {0} mmHg", trend.NibpMean);
             }
@@ -946,14 +946,14 @@ namespace Telranor.eNet.Telemetry.Ralberen.Control
                 _tlmFileFskData.m_szVitals[1].Vital = "NIBP Mean: N/A";
             }
 
-            if(trend.Etco2Status == TrendValueStatus.LOW_IMPEDANCE)
+            if(trend.Etco2Status == TrendValueStatus.Valid)
             {
                 // A unit other than these three leaves slot 2 unset, not "N/A".
-                if(trend.Etco2Units == Co2Units.KPA)
+                if(trend.Etco2Units == Co2Units.Kpa)
                     _tlmFileFskData.m_szVitals[2].Vital = string.Format("EtCO2: {0} Kpa", trend.Etco2);
-                else if(trend.Etco2Units == Co2Units.MMHG)
+                else if(trend.Etco2Units == Co2Units.Mmhg)
                     _tlmFileFskData.m_szVitals[2].Vital = string.Format("EtCO2: {0} mmHg", trend.Etco2);
-                else if(trend.Etco2Units == Co2Units.PERCENT)
+                else if(trend.Etco2Units == Co2Units.Percent)
                     _tlmFileFskData.m_szVitals[2].Vital = string.Format("EtCO2: {0} %", trend.Etco2);
             }
             else
@@ -961,7 +961,7 @@ namespace Telranor.eNet.Telemetry.Ralberen.Control
                 _tlmFileFskData.m_szVitals[2].Vital = "EtCO2: N/A";
             }
 
-            if(trend.Spo2Status == TrendValueStatus.LOW_IMPEDANCE)
+            if(trend.Spo2Status == TrendValueStatus.Valid)
             {
                 _tlmFileFskData.m_szVitals[3].Vital = string.Format("SpO2: {0} %", trend.Spo2);
             }
@@ -970,7 +970,7 @@ namespace Telranor.eNet.Telemetry.Ralberen.Control
                 _tlmFileFskData.m_szVitals[3].Vital = "SpO2: N/A";
             }
 
-            if(trend.RespirationRateStatus == TrendValueStatus.LOW_IMPEDANCE)
+            if(trend.RespirationRateStatus == TrendValueStatus.Valid)
             {
                 _tlmFileFskData.m_szVitals[4].Vital = string.Format("RR/BR: {0} bpm", trend.RespirationRate);
             }
@@ -1101,13 +1101,13 @@ namespace Telranor.eNet.Telemetry.Ralberen.Control
                     return TwelveLeadType.III;
 
                 case MONITOR_LEAD.MONITOR_LEAD_AVL:
-                    return TwelveLeadType.aVL;
+                    return TwelveLeadType.AVL;
 
                 case MONITOR_LEAD.MONITOR_LEAD_AVR:
-                    return TwelveLeadType.aVR;
+                    return TwelveLeadType.AVR;
 
                 case MONITOR_LEAD.MONITOR_LEAD_AVF:
-                    return TwelveLeadType.aVF;
+                    return TwelveLeadType.AVF;
 
                 case MONITOR_LEAD.MONITOR_LEAD_V1:
                     return TwelveLeadType.V1;

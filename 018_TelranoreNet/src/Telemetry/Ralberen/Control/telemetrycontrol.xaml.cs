@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using System.Windows.Media.Animation;
 using Delimon.Win32.IO;
 using Telranor.eNet.Messenger;
-using Telranor.eNet.Utilities;
 using Telranor.eNet.Video.Contacts;
 using Telranor.Utilities;
 using File = Delimon.Win32.IO.File;

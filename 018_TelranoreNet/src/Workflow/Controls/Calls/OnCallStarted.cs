@@ -4,6 +4,7 @@ using Telranor.eNet.Workflow.Controls.Event;
 using Telranor.eNet.Workflow.Database.Entities;
 using Telranor.eNet.Workflow.Service;
 using Telranor.eNet.Workflow.Service.Dtos;
+using CaseEvent = Telranor.eNet.Workflow.Database.Entities.CaseEvent;
 
 namespace Telranor.eNet.Workflow.Controls.Calls
 {

@@ -12,6 +12,9 @@ using Telranor.eNet.Workflow.Service;
 using Telranor.eNet.Workflow.Service.Dtos;
 using Telranor.Utilities;
 using Newtonsoft.Json.Linq;
+using CaseEvent = Telranor.eNet.Workflow.Database.Entities.CaseEvent;
+using VideoCallEvent = Telranor.eNet.Workflow.Database.Entities.VideoCallEvent;
+using VideoCallEventDestination = Telranor.eNet.Workflow.Database.Entities.VideoCallEventDestination;
 
 namespace Telranor.eNet.Workflow.Controls.Calls
 {
@@ -355,7 +358,7 @@ namespace Telranor.eNet.Workflow.Controls.Calls
             List<int> destinationDeviceIds = Destination.ToDeviceIds(callInfo.Destinations);
             if (callInfo.ShowContactsMenu)
             {
-                ContactMenuMode mode = (isAudioCall) ? ContactMenuMode.Phone : ContactMenuMode.Video;
+                ContactMenuMode mode = (isAudioCall) ? ContactMenuMode.SingleAudioCall : ContactMenuMode.SingleVideoCall;
                 // Any configured destination switches the menu to conference mode, whatever audio
                 // or video was picked.
                 if (callInfo.Destinations.Count > 0)

@@ -34,7 +34,7 @@ namespace Telranor.eNet.Workflow.Controls.EditBox
 				Margin = new Thickness(5, 0, 0, 0),
 			};
 
-			var panel = new StackPanel { Orientation = Orientation.Horizontal };
+			var panel = new StackPanel { Orientation = System.Windows.Controls.Orientation.Horizontal };
 			panel.Children.Add(editControl);
 			panel.Children.Add(label);
 

@@ -44,7 +44,7 @@ namespace Telranor.eNet.Workflow.Controls.Event
 			if (!_templateControl.IsCreatorOrAdmin(creatorDeviceId))
 				_button.Visibility = Visibility.Hidden;
 
-			DockPanel.SetDock(_button, Dock.Right);
+			DockPanel.SetDock(_button, System.Windows.Controls.Dock.Right);
 			_button.Click += (sender, args) => {
 				ShowConfirmationPrompt(_eventText);
 			};

@@ -231,7 +231,7 @@ namespace Telranor.eNet.Workflow.Controls.Event
                 TextWrapping = TextWrapping.Wrap,
                 MinWidth = 100
             };
-            DockPanel.SetDock(titleTextBlock, Dock.Left);
+            DockPanel.SetDock(titleTextBlock, System.Windows.Controls.Dock.Left);
 
             dockPanel.Children.Add(_deleteControl.CreateView(creatorDeviceId));
             dockPanel.Children.Add(titleTextBlock);
@@ -318,7 +318,7 @@ namespace Telranor.eNet.Workflow.Controls.Event
                 }
 
                 view.Margin = new Thickness(2);
-                DockPanel.SetDock(view, Dock.Top);
+                DockPanel.SetDock(view, System.Windows.Controls.Dock.Top);
                 _expanderContentDockPanel.Children.Add(view);
             }
             // Overrides the constructor value. It stays false only for a remote entry with a
@@ -485,7 +485,7 @@ namespace Telranor.eNet.Workflow.Controls.Event
                     else
                     result.Add(eb.OnChanged.SendNotification);
                 }
-                if (c is RadioButtonGroupControl.RadioButtonGroupControl rb)
+                if (c is RadioButtonGroupControl rb)
                 {
                     if (rb.OnChanged?.SendNotifications != null)
                         result.AddRange(rb.OnChanged.SendNotifications);

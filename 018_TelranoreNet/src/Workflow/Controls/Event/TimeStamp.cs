@@ -33,7 +33,7 @@ namespace Telranor.eNet.Workflow.Controls.Event
 				Style = Helper.Get<Style>("CaseButtonStyle"),
 				FontSize = 14
 			};
-			DockPanel.SetDock(_button, Dock.Right);
+			DockPanel.SetDock(_button, System.Windows.Controls.Dock.Right);
 
 			// For other users the button only shows the time; clicking it does nothing.
 			if (_templateControl.IsCreatorOrAdmin(creatorDeviceId))
@@ -77,7 +77,7 @@ namespace Telranor.eNet.Workflow.Controls.Event
 			// The picker works in local time. With no value it starts at the current local time.
 			var datePicker = new DateTimePicker { Value = timeStamp.HasValue ? timeStamp.Value.ToLocalTime() : DateTime.Now, Style = Helper.Get<Style>("DefaultDateTimePickerStyle"), Width = 400 };
 
-			var buttons = new StackPanel { Orientation = Orientation.Horizontal };
+			var buttons = new StackPanel { Orientation = System.Windows.Controls.Orientation.Horizontal };
 			var okButton = Helper.CreateButton("Update", "check_gray_64x64.png", "CaseButtonStyle");
 			okButton.Width = 200;
 			okButton.Click += (sender, args) => {

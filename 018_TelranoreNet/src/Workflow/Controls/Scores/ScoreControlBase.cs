@@ -19,7 +19,7 @@ namespace Telranor.eNet.Workflow.Controls.Scores
     /// </summary>
     public abstract class ScoreControlBase : SingleValueControl
     {
-        private List<List<RadioButton>> _buttonMatrix;
+        private List<List<System.Windows.Controls.RadioButton>> _buttonMatrix;
         private PromptWindow _helpDialog;
         private StackPanel rowStackPanel = new StackPanel();
         private TextBox _totalScoreTextBox;
@@ -36,7 +36,7 @@ namespace Telranor.eNet.Workflow.Controls.Scores
         {
             // Each call rebuilds the rows and drops earlier buttons, so a value set before this
             // call is not carried over.
-            _buttonMatrix = new List<List<RadioButton>>();
+            _buttonMatrix = new List<List<System.Windows.Controls.RadioButton>>();
             rowStackPanel = new StackPanel();
 
             foreach (var rowInfo in GetRowInfos())
@@ -143,10 +143,10 @@ namespace Telranor.eNet.Workflow.Controls.Scores
 
         private StackPanel CreateButtonRow(ScoreRowInfo row)
         {
-            var buttons = new List<RadioButton>();
+            var buttons = new List<System.Windows.Controls.RadioButton>();
             var buttonStackPanel = new StackPanel
             {
-                Orientation = Orientation.Horizontal,
+                Orientation = System.Windows.Controls.Orientation.Horizontal,
             };
 
             foreach (var score in row.Scores)
@@ -161,9 +161,9 @@ namespace Telranor.eNet.Workflow.Controls.Scores
             return buttonStackPanel;
         }
 
-        private RadioButton CreateButton(string text, int scoreValue)
+        private System.Windows.Controls.RadioButton CreateButton(string text, int scoreValue)
         {
-            var button = new RadioButton
+            var button = new System.Windows.Controls.RadioButton
             {
                 Content = text,
                 Tag = scoreValue,
@@ -187,9 +187,9 @@ namespace Telranor.eNet.Workflow.Controls.Scores
         /// </summary>
         public override void Enable(bool enable)
         {
-            foreach (List<RadioButton> buttonGrouping in _buttonMatrix)
+            foreach (List<System.Windows.Controls.RadioButton> buttonGrouping in _buttonMatrix)
             {
-                foreach (RadioButton button in buttonGrouping)
+                foreach (System.Windows.Controls.RadioButton button in buttonGrouping)
                 {
                     button.IsEnabled = enable;
                 }

@@ -266,7 +266,7 @@ namespace Telranor.eNet.Workflow.Controls.Team
                 Margin = new Thickness(5, 0, 0, 0)
             };
 
-            var stackPanel = new StackPanel { Orientation = Orientation.Horizontal };
+            var stackPanel = new StackPanel { Orientation = System.Windows.Controls.Orientation.Horizontal };
 
             stackPanel.Children.Add(chatBadge);
             stackPanel.Children.Add(label);
@@ -555,7 +555,7 @@ namespace Telranor.eNet.Workflow.Controls.Team
             StoreTeamMemberProperties();
 
             TeamMembers.Clear();
-            foreach (var value in values.StringsToIntegers())
+            foreach (var value in Conversion.StringsToIntegers(values))
             {
                 var device = _templateControl.GetDeviceById(value);
                 if (device != null)
