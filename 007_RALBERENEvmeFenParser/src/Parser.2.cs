@@ -166,6 +166,21 @@ namespace RALBEREN.EvmeFen.Parser
         // Models the case files name; no parser here reads them, and their numbers continue the list.
         PrimeSync = 14,
         PrimeSyncProto = 15,
+        // Models the reports name; no parser here reads them, and their numbers continue the list.
+        LifeCoach2 = 16,
+        R_Series_ALS = 17,
+        R_Series_AED = 18,
+        X_Series_DVT = 19,
+        X_Series_EMV = 20,
+        TCH2 = 21,
+        Propaq = 22,
+        Evo = 23,
+        Evo360 = 24,
+        PowerPro = 25,
+        LifeCoach = 26,
+        DfAed = 27,
+        DfAutoPulse = 28,
+        Thermogel10 = 29,
     } 
 
     [Serializable]
@@ -702,7 +717,11 @@ namespace RALBEREN.EvmeFen.Parser
         BvmVolumeTargetSet = 119,
         AnalysisContinuousDisabled = 120,
         AnalysisContinuousEnabled = 121,
-        AnalysisNoResult = 122
+        AnalysisNoResult = 122,
+        // Events that the renderers write into an event list themselves; no parser here reads them.
+        SamplingStopped = 123,
+        SamplingResumed = 124,
+        UpdatedPaperSpeed = 125
     }
 
     [Serializable]

@@ -18,7 +18,27 @@ namespace RALBEREN.EvmeFen.Parser
         void Log(string text, LogLevel log_level);
     }
 
-    public interface IDefibParser
+    /// <summary>
+    /// The real time (trend and 12-lead) part of a parser; every IDefibParser is one.
+    /// </summary>
+    public interface ITrendParser
+    {
+        #region Data Parser Events
+
+        event Utils.Progress ParseRealTimeProgress;
+
+        /// <summary>
+        /// Parses the real time data.
+        /// </summary>
+        /// <param name="filePath">The file path.</param>
+        /// <param name="trends">The trends.</param>
+        /// <param name="twelveLeads">The twelve leads.</param>
+        void ParseRealTime(string filePath, out ITrend[] trends, out IVitalTwl[] twelveLeads);
+
+        #endregion
+    }
+
+    public interface IDefibParser : ITrendParser
     {
         DefibType Model { get; }
 
@@ -143,20 +163,6 @@ namespace RALBEREN.EvmeFen.Parser
         /// <param name="audioFile">The audio file.</param>
         void ParseWaveforms(string filePath, int dataStart, int dataLength, out IDefibConfig config,
                             out IEcgData[] ecg, out string audioFile);
-
-        #endregion
-
-        #region Data Parser Events
-
-        event Utils.Progress ParseRealTimeProgress;
-
-        /// <summary>
-        /// Parses the real time data.
-        /// </summary>
-        /// <param name="filePath">The file path.</param>
-        /// <param name="trends">The trends.</param>
-        /// <param name="twelveLeads">The twelve leads.</param>
-        void ParseRealTime(string filePath, out ITrend[] trends, out IVitalTwl[] twelveLeads);
 
         #endregion
 

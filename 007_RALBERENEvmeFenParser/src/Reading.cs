@@ -87,5 +87,10 @@ namespace RALBEREN.EvmeFen.Parser
     /// T wave peak amplitude
     /// </summary>
     Tpa,
+
+    /// <summary>
+    /// Heart rate
+    /// </summary>
+    Hr,
   }
 }

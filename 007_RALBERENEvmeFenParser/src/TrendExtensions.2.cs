@@ -1,11 +1,41 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using RALBEREN.EvmeFen.Utils;
 
 namespace RALBEREN.EvmeFen.Parser
 {
     public static partial class TrendExtensions
     {
+        /// <summary>
+        /// Filter the periodic trends to a desired interval: latest first, at least the given
+        /// number of seconds apart. Zero or a negative value returns every trend in reverse order,
+        /// including non-periodic ones.
+        /// </summary>
+        /// <param name="trends">List of trends</param>
+        /// <param name="interval">Desired interval in seconds.</param>
+        /// <returns>Filtered list of trends.</returns>
+        public static IEnumerable<ITrend> FromInterval(this IEnumerable<ITrend> trends, int interval)
+        {
+            if (interval > 0)
+            {
+                return trends.Where(t => t.TrendOrigin == TrendOrigin.Periodic).ToStableSortedEnumerable().Reverse().Backoff(interval);
+            }
+            return trends.Reverse();
+        }
+
+        /// <summary>
+        /// Filter the per-second measurements to a desired interval, as Thin does, earliest
+        /// second first.
+        /// </summary>
+        /// <param name="measurements">The per-second measurements.</param>
+        /// <param name="interval">Desired interval in seconds.</param>
+        /// <returns>Enumerable SecondData list.</returns>
+        public static IEnumerable<SecondData> FromInterval(this Measurements measurements, int interval)
+        {
+            return measurements.Thin(interval).Reverse();
+        }
+
         /// <summary>
         /// Downsamples the given data so that the time stamps of the returned
         /// elements are at least the given number of seconds apart
