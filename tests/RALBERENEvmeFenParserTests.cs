@@ -308,5 +308,52 @@ namespace Tests
             Assert.Equal("full_20200501_100000.json", Path.GetFileName(segment));
             Assert.Contains("case-1", File.ReadAllText(segment));
         }
+        // --- FromInterval, which the trend report reads its rows through ---
+
+        private static object NewParserObject(string type, params object[] args)
+        {
+            var t = typeof(IDefibParser).Assembly.GetType("RALBEREN.EvmeFen.Parser." + type, true);
+            return Activator.CreateInstance(t, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic, null, args, null);
+        }
+
+        private static void SetProperty(object target, string name, object value)
+        {
+            target.GetType().GetProperty(name).SetValue(target, value);
+        }
+
+        [Fact]
+        public void FromInterval_ThinsTheSecondsAndThePeriodicTrends()
+        {
+            var config = (IDefibConfig)NewParserObject("DefibConfig");
+            SetProperty(config, "Length", 120);
+            var vitals = new IVital[]
+            {
+                (IVital)NewParserObject("VitalHeartRate", 10, 0, (short)80, VitalAlarm.None, HeartRateSource.Unspecified),
+                (IVital)NewParserObject("VitalHeartRate", 95, 0, (short)120, VitalAlarm.High, HeartRateSource.Unspecified),
+            };
+            var measurements = new Measurements(config, null, vitals);
+
+            // A positive interval counts back from the last second; rows come earliest first and
+            // carry the latest reading.
+            var thinned = measurements.FromInterval(30).ToList();
+            Assert.Equal(new[] { 0, 30, 60, 90, 120 }, thinned.Select(d => d.Second));
+            Assert.Equal(80, thinned[3].HeartRate.Rate);
+            Assert.Equal(120, thinned[4].HeartRate.Rate);
+            // Zero keeps every minute and each alarmed second.
+            Assert.Equal(new[] { 0, 60, 95, 120 }, measurements.FromInterval(0).Select(d => d.Second));
+
+            var start = new DateTime(2024, 1, 2, 10, 0, 0);
+            var trends = new[] { 0, 10, 15, 20, 30 }.Select(s =>
+            {
+                var trend = NewParserObject("Trend");
+                SetProperty(trend, "TimeStamp", start.AddSeconds(s));
+                SetProperty(trend, "TrendOrigin", s == 15 ? TrendOrigin.Nibp : TrendOrigin.Periodic);
+                return (ITrend)trend;
+            }).ToList();
+            // Periodic trends only, latest first, at least the interval apart.
+            Assert.Equal(new[] { 30, 10 }, trends.FromInterval(15).Select(t => (int)(t.TimeStamp - start).TotalSeconds));
+            // Zero keeps every trend, in reverse order.
+            Assert.Equal(new[] { 30, 20, 15, 10, 0 }, trends.FromInterval(0).Select(t => (int)(t.TimeStamp - start).TotalSeconds));
+        }
     }
 }

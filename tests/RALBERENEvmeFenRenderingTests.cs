@@ -1,7 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
+using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.Serialization;
 using RALBEREN.EvmeFen.Parser;
 using RALBEREN.EvmeFen.Rendering;
 using Xunit;
@@ -63,6 +66,86 @@ namespace Tests
             return count;
         }
 
+        private static void Set(object target, string name, object value)
+        {
+            var flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+            for (var t = target.GetType(); t != null; t = t.BaseType)
+            {
+                var property = t.GetProperty(name, flags | BindingFlags.DeclaredOnly);
+                if (property != null && property.CanWrite)
+                {
+                    property.SetValue(target, value);
+                    return;
+                }
+                var field = t.GetField(name, flags | BindingFlags.DeclaredOnly);
+                if (field != null)
+                {
+                    field.SetValue(target, value);
+                    return;
+                }
+            }
+            throw new MissingMemberException(target.GetType().Name, name);
+        }
+
+        private static object Get(object target, string name)
+        {
+            for (var t = target.GetType(); t != null; t = t.BaseType)
+            {
+                var field = t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
+                if (field != null)
+                {
+                    return field.GetValue(target);
+                }
+            }
+            throw new MissingMemberException(target.GetType().Name, name);
+        }
+
+        private static object Invoke(object target, string name, params object[] args)
+        {
+            return target.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Invoke(target, args);
+        }
+
+        private static IDefibConfig MakeDefibConfig(DefibType model)
+        {
+            var config = (IDefibConfig)NewParserObject("DefibConfig");
+            Set(config, "Model", model);
+            Set(config, "Date", "01/02/2024");
+            Set(config, "Time", "10:00:00");
+            return config;
+        }
+
+        /// <summary>
+        /// SpO2 pleth samples every 40 ms, a triangle between 0 and 100, in the given seconds.
+        /// </summary>
+        private static List<IDataSample> MakeSpo2(double fromSecond, double toSecond)
+        {
+            var samples = new List<IDataSample>();
+            for (var ms = (int)(fromSecond * 1000); ms < toSecond * 1000; ms += 40)
+            {
+                var value = Math.Abs(ms % 1000 - 500) / 5.0;
+                samples.Add((IDataSample)NewParserObject("DataSampleSpo2", ms / 1000, ms % 1000, value, true));
+            }
+            return samples;
+        }
+
+        private static int DarkRows(Bitmap image, int fromX, int toX)
+        {
+            var rows = 0;
+            for (var y = 0; y < image.Height; y++)
+            {
+                for (var x = fromX; x < toX; x++)
+                {
+                    var c = image.GetPixel(x, y);
+                    if (c.R < 80 && c.G < 80 && c.B < 80)
+                    {
+                        rows++;
+                        break;
+                    }
+                }
+            }
+            return rows;
+        }
+
         // --- The licence check ---
 
         [Fact]
@@ -81,6 +164,66 @@ namespace Tests
             finally
             {
                 System.IO.File.Delete(path);
+            }
+        }
+
+        // --- Reports behind the licence check ---
+
+        /// <summary>
+        /// A report object whose constructors ran up to the licence check: the field initializers
+        /// and the base constructors ran, the check refused, and the test goes on behind it.
+        /// </summary>
+        private static T BehindTheLicenceCheck<T>(Type checkingClass)
+        {
+            var report = (T)FormatterServices.GetUninitializedObject(typeof(T));
+            var refusal = Assert.Throws<TargetInvocationException>(() => checkingClass.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null).Invoke(report, null));
+            Assert.Equal(RALBEREN.EvmeFen.Resource.Resources.LicenseNotValid, refusal.InnerException.Message);
+            return report;
+        }
+
+        [Fact]
+        public void ReportGenerator_RefusesWithoutALicence()
+        {
+            // Its strip reports check the licence as they are made, so the generator itself refuses.
+            var refusal = Assert.ThrowsAny<Exception>(() => new ReportGenerator());
+            Assert.Equal(RALBEREN.EvmeFen.Resource.Resources.LicenseNotValid, refusal.Message);
+        }
+
+        [Fact]
+        public void TwelveLeadReport_DrawsTheLeadsUnlessTheReadingCarriesItsImage()
+        {
+            // The whole PDF is not reachable: every report's footer adds the hidden
+            // Resources.ReportPage, which is null here. The lead images are made behind that.
+            var report = BehindTheLicenceCheck<TwelveLeadReport>(typeof(ReportTwelveLeadsBase));
+            var addLeadImages = typeof(TwelveLeadReport).GetMethod("AddLeadImages", BindingFlags.Instance | BindingFlags.NonPublic);
+            var document = new MigraDocCore.DocumentObjectModel.Document();
+            document.AddSection();
+
+            var drawn = MakeTwelveLead(2500);
+            var carried = MakeTwelveLead(2500);
+            using (var bitmap = new Bitmap(4, 4))
+            using (var png = new MemoryStream())
+            {
+                bitmap.Save(png, System.Drawing.Imaging.ImageFormat.Png);
+                carried.TwelveLeadImage = png.ToArray();
+            }
+            addLeadImages.Invoke(report, new object[] { document, drawn, null });
+            addLeadImages.Invoke(report, new object[] { document, carried, null });
+
+            var images = document.LastSection.Elements.OfType<MigraDocCore.DocumentObjectModel.Shapes.Image>().ToList();
+            Assert.Equal(2, images.Count);
+            try
+            {
+                using (var image = new Bitmap(images[0].Source.Name))
+                {
+                    // The report's own 12-lead graph drew it.
+                    Assert.Equal(new TwelveLeadEcgGraph().Width, image.Width);
+                }
+                Assert.Equal(carried.TwelveLeadImage, File.ReadAllBytes(images[1].Source.Name));
+            }
+            finally
+            {
+                images.ForEach(i => File.Delete(i.Source.Name));
             }
         }
 
@@ -109,6 +252,114 @@ namespace Tests
                     Assert.True(DarkPixels(image, 0, image.Width) > flat + 25 * 2 * 20);
                     Assert.Equal(0, DarkPixels(image, image.Width * 3 / 4, image.Width));
                 }
+            }
+        }
+        [Fact]
+        public void TwelveLeadEcgGraph_DrawsOneRowPerLeadAndTheExtendedLeadBelow()
+        {
+            using (var graph = new TwelveLeadEcgGraph { Monochrome = true })
+            {
+                graph.Plot(MakeTwelveLead(2500, spikes: false), "flat");
+                var rowsHeight = graph.Height;
+                int flat;
+                using (var image = (Bitmap)graph.SnapShot)
+                {
+                    flat = DarkPixels(image, 0, image.Width);
+                }
+
+                graph.ShowExtendedEcg = true;
+                graph.Plot(MakeTwelveLead(2500), "spikes");
+                // The extended lead takes one more row of the same height.
+                Assert.Equal(rowsHeight * 14 / 13, graph.Height);
+                using (var image = (Bitmap)graph.SnapShot)
+                {
+                    Assert.Equal(graph.Height, image.Height);
+                    // 13 rows of 25 spikes draw many more strokes than the flat traces.
+                    Assert.True(DarkPixels(image, 0, image.Width) > flat + 13 * 25 * 2 * 5);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Hands a waveform graph what its Plot sets behind the licence check.
+        /// </summary>
+        private static void BehindThePlotsLicenceCheck(BaseWaveformGraph graph, BaseWaveformGraph.PlotCursor cursor, IDefibConfig config, Waveform waveform, List<IDataSample> samples)
+        {
+            graph.drawEnabled = true;
+            Set(graph, "defibConfig", config);
+            cursor.waveform = waveform;
+            cursor.SetSamples(samples);
+            cursor.missingState = PlotUtils.GetWaveformState(config, waveform);
+        }
+
+        [Fact]
+        public void NonEcgWaveformGraph_DrawsItsWindowAndShowsAGapAsMissingOrAsBadData()
+        {
+            Func<bool, List<IDataSample>, Bitmap> draw = (continuous, samples) =>
+            {
+                using (var graph = new NonEcgWaveformGraph { Width = 600, Height = 200 })
+                {
+                    var config = MakeDefibConfig(DefibType.XSeries);
+                    Set(config, "ContinuousSpo2", continuous);
+                    BehindThePlotsLicenceCheck(graph, (BaseWaveformGraph.PlotCursor)Get(graph, "data"), config, Waveform.Spo2, samples);
+                    Set(graph, "IncidentStart", new DateTime(2024, 1, 2, 10, 0, 0));
+                    graph.YMinimum = 0;
+                    graph.YSpan = 100;
+                    graph.XSpan = TimeSpan.FromSeconds(10);
+                    graph.Second = 5;
+                    return (Bitmap)graph.SnapShot;
+                }
+            };
+            var gap = MakeSpo2(0, 3).Concat(MakeSpo2(8, 10)).ToList();
+
+            using (var whole = draw(false, MakeSpo2(0, 10)))
+            using (var missing = draw(false, gap))
+            using (var bad = draw(true, gap))
+            {
+                int middle = whole.Width * 2 / 5, end = whole.Width * 3 / 5;
+                // The pleth triangle spans the height in every part of the window.
+                Assert.True(DarkRows(whole, middle, end) > whole.Height * 3 / 4);
+                Assert.True(DarkRows(missing, 0, whole.Width / 4) > whole.Height * 3 / 4);
+                // A gap over the threshold leaves nothing where data is missing, and a flat
+                // line where the device measures SpO2 continuously.
+                Assert.Equal(0, DarkRows(missing, middle, end));
+                Assert.InRange(DarkRows(bad, middle, end), 1, 3);
+            }
+        }
+
+        [Fact]
+        public void EcgWaveformGraph_DrawsTheLeadsSamples()
+        {
+            Func<short, Bitmap> draw = spike =>
+            {
+                var samples = new List<IDataSample>();
+                for (var ms = 0; ms < 10000; ms += 4)
+                {
+                    samples.Add((IDataSample)NewParserObject("DataSampleEcg", ms / 1000, ms % 1000, (short)(ms % 1000 < 40 ? spike : 0), LeadType.Pads, GainSetting.One));
+                }
+                using (var graph = new EcgWaveformGraph { Width = 600, Height = 200 })
+                {
+                    var config = MakeDefibConfig(DefibType.XSeries);
+                    Set(config, "Length", 10);
+                    var cursors = (Dictionary<Waveform, BaseWaveformGraph.PlotCursor>)Get(graph, "waveForms");
+                    BehindThePlotsLicenceCheck(graph, cursors[Waveform.Ecg], config, Waveform.Ecg, samples);
+                    Invoke(graph, "SetIncidentTimes", config, samples);
+                    // The event texts and the vitals readout are left out: they need the hidden
+                    // Resources.ReportDefaultFont and 016's numeric line lengths.
+                    Invoke(graph, "PlotEvents", new List<IEvent>(), new List<EventType>(), new List<IVital>(), true);
+                    graph.XSpan = TimeSpan.FromSeconds(10);
+                    graph.Second = 5;
+                    return (Bitmap)graph.SnapShot;
+                }
+            };
+
+            using (var flat = draw(0))
+            using (var spikes = draw(6000))
+            {
+                // Ten 0.9 mV spikes raise the trace over many rows; the flat lead keeps to one.
+                Assert.InRange(DarkRows(flat, 0, flat.Width), 1, 40);
+                Assert.True(DarkRows(spikes, 0, spikes.Width) > DarkRows(flat, 0, flat.Width) + 15);
+                Assert.True(DarkPixels(spikes, 0, spikes.Width) > DarkPixels(flat, 0, flat.Width) + 10 * 2 * 15);
             }
         }
     }

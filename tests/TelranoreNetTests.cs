@@ -220,6 +220,24 @@ namespace Tests
         }
 
         [Fact]
+        public void TheVideoServicesDialingStatusesShowAsDialing()
+        {
+            // VideoService adds CallingSMS or CallingDevices when it places a call; the status line
+            // knows them as ZoomSmsOrEmailCalling and Dialing.
+            var viewModel = new StatusViewModel();
+            var statusManager = new StatusManager(viewModel);
+
+            statusManager.AddStatus(Status.Ids.CallingSMS);
+            Assert.Equal("Dialing...", viewModel.SpecificStatusText);
+            Assert.Equal(System.Drawing.Color.Orange, viewModel.SpecificStatusColor);
+
+            statusManager.AddStatus(Status.Ids.SendingMessage);
+            Assert.Equal("Sending message...", viewModel.SpecificStatusText);
+            statusManager.AddStatus(Status.Ids.CallingDevices);
+            Assert.Equal("Dialing...", viewModel.SpecificStatusText);
+        }
+
+        [Fact]
         public void DispatcherTimerTicksUntilStopped()
         {
             var timer = new Timer();

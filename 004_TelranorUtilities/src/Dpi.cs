@@ -26,7 +26,7 @@ namespace Telranor.Utilities
             }
         }
 
-        public static Point Scale(Point point)
+        public static Point Scale(this Point point)
         {
             return new Point(point.X / Factor, point.Y / Factor);
         }
@@ -42,7 +42,7 @@ namespace Telranor.Utilities
                 (int)System.Math.Round(rectangle.Width / Factor), (int)System.Math.Round(rectangle.Height / Factor));
         }
 
-        public static System.Drawing.Size Scale(System.Drawing.Size size)
+        public static System.Drawing.Size Scale(this System.Drawing.Size size)
         {
             return new System.Drawing.Size((int)System.Math.Round(size.Width / Factor), (int)System.Math.Round(size.Height / Factor));
         }

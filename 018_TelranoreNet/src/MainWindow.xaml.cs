@@ -299,6 +299,7 @@ namespace Telranor.eNet
                 _caseService = new Workflow.CaseService(_authService, _caseRepo, _pubNubService, _acknowledgeService, _cacheService, _forwardingManager, _serverSettingsService);
                 _caseListControl = new Workflow.CaseListControl(this, _messageListControl, _caseService, _authService, _caseRepo, _acknowledgeService, _lifenetService, _epcrService, _zentevikService, _ralberenService, _serverSettingsService, _videoService, _patientDataImporter);
                 _casesTabItem.Content = _caseListControl;
+                SetPdfRoutingPrompt();
             }
 
             // _caseListControl and _caseService are null here when workflow is off. InitWorkflow
@@ -408,7 +409,7 @@ namespace Telranor.eNet
                     Globals.Settings.Messenger.GetPubNubServerChannelName(),
                     $"{Globals.Settings.Messenger.PubNubAppName}.{Globals.Settings.Messenger.GetPunNubEnvironmentName()}.{account.Device.Id}",
                     Globals.Settings.General.PubNubPresenceTimeoutInSeconds,
-                    proxyHost: systemProxy?.ProxyUri,
+                    proxyUri: systemProxy?.ProxyUri,
                     proxyCredentials: systemProxy?.ProxyCredentials));
 
                 await _serverSettingsService.LoadSettings(account.Device.Id, account.Device.Facility.Id, account.Device.OrganizationId);
@@ -574,6 +575,7 @@ namespace Telranor.eNet
                     _caseService = new Workflow.CaseService(_authService, _caseRepo, _pubNubService, _acknowledgeService, _cacheService, _forwardingManager, _serverSettingsService);
                     _caseListControl = new Workflow.CaseListControl(this, _messageListControl, _caseService, _authService, _caseRepo, _acknowledgeService, _lifenetService, _epcrService, _zentevikService, _ralberenService, _serverSettingsService, _videoService, _patientDataImporter);
                     _casesTabItem.Content = _caseListControl;
+                    SetPdfRoutingPrompt();
                     await _homeScreenService.SetCaseService(_caseService);
                     _alertManager.SetCaseListControl(_caseListControl);
                     _alertManager.SetCaseService(_caseService);
@@ -1764,10 +1766,10 @@ namespace Telranor.eNet
                     || statusColor != "red") // This is the case where everything is good, but we're not logged in
                 {
                     string imagePathName = imagePath + "audio_video_" + statusColor + "_64x64_96dpi.png";
-                    _videoCallButton.SetValue(Gd.Wpf.Button.ImageProperty, new System.Windows.Media.Imaging.BitmapImage(new Uri(imagePathName, UriKind.Relative)));
+                    _videoCallButton.SetValue(Telranor.Wpf.Button.ImageProperty, new System.Windows.Media.Imaging.BitmapImage(new Uri(imagePathName, UriKind.Relative)));
 
                     string imagePathNameHistory = imagePath + "history_" + statusColor + "_64x64_96dpi.png";
-                    _callHistoryButton?.SetValue(Gd.Wpf.Button.ImageProperty, new System.Windows.Media.Imaging.BitmapImage(new Uri(imagePathNameHistory, UriKind.Relative)));
+                    _callHistoryButton?.SetValue(Telranor.Wpf.Button.ImageProperty, new System.Windows.Media.Imaging.BitmapImage(new Uri(imagePathNameHistory, UriKind.Relative)));
 
                 }
             }
@@ -1777,10 +1779,10 @@ namespace Telranor.eNet
                 // These two names lack the "_96dpi" suffix the others use. Each composed name must
                 // match a resource that exists, such as "message_green_64x64.png".
                 string imagePathName = imagePath + "message_" + statusColor + "_64x64.png";
-                _messagesButton.SetValue(Gd.Wpf.Button.ImageProperty, new System.Windows.Media.Imaging.BitmapImage(new Uri(imagePathName, UriKind.Relative)));
+                _messagesButton.SetValue(Telranor.Wpf.Button.ImageProperty, new System.Windows.Media.Imaging.BitmapImage(new Uri(imagePathName, UriKind.Relative)));
 
                 string imagePathNameTelemetry = imagePath + "telemetry_" + statusColor + "_64x64.png";
-                _telemetryButton.SetValue(Gd.Wpf.Button.ImageProperty, new System.Windows.Media.Imaging.BitmapImage(new Uri(imagePathNameTelemetry, UriKind.Relative)));
+                _telemetryButton.SetValue(Telranor.Wpf.Button.ImageProperty, new System.Windows.Media.Imaging.BitmapImage(new Uri(imagePathNameTelemetry, UriKind.Relative)));
 
                 // GD drives the dashboard icon only when workflow is off. Otherwise the Workflow
                 // branch below sets it.
@@ -1792,26 +1794,57 @@ namespace Telranor.eNet
             else if (type == ServerType.SignalR)
             {
                 imagePath = imagePath + "ambulance_" + statusColor + "_64x64_96dpi.png";
-                _trackingButton.SetValue(Gd.Wpf.Button.ImageProperty, new System.Windows.Media.Imaging.BitmapImage(new Uri(imagePath, UriKind.Relative)));
+                _trackingButton.SetValue(Telranor.Wpf.Button.ImageProperty, new System.Windows.Media.Imaging.BitmapImage(new Uri(imagePath, UriKind.Relative)));
             }
             else if (type == ServerType.Workflow)
             {
                 string imagePathName = imagePath + "case_" + statusColor + "_64x64_96dpi.png";
-                _casesButton.SetValue(Gd.Wpf.Button.ImageProperty, new System.Windows.Media.Imaging.BitmapImage(new Uri(imagePathName, UriKind.Relative)));
+                _casesButton.SetValue(Telranor.Wpf.Button.ImageProperty, new System.Windows.Media.Imaging.BitmapImage(new Uri(imagePathName, UriKind.Relative)));
 
                 SetDashboardIcon(imagePath, statusColor);
             }
             else if (type == ServerType.Config)
             {
                 imagePath = imagePath + "home_" + statusColor + "_64x64_96dpi.png";
-                _homeScreenButton.SetValue(Gd.Wpf.Button.ImageProperty, new System.Windows.Media.Imaging.BitmapImage(new Uri(imagePath, UriKind.Relative)));
+                _homeScreenButton.SetValue(Telranor.Wpf.Button.ImageProperty, new System.Windows.Media.Imaging.BitmapImage(new Uri(imagePath, UriKind.Relative)));
             }
+        }
+
+        /// <summary>
+        /// Prompt-mode folder monitors and the PDF printer ask where a captured file goes: the
+        /// forwarding manager gets the routing dialog once the case list and the message service's
+        /// attachment manager exist. Without either, such files are dropped with a message.
+        /// </summary>
+        private void SetPdfRoutingPrompt()
+        {
+            var attachmentManager = _messageService?.AttachmentManager;
+            if (_caseListControl == null || attachmentManager == null)
+                return;
+
+            _forwardingManager.SetPdfRoutingPrompt(new Messenger.Forwarding.PdfRoutingPrompt(_caseListControl, attachmentManager),
+                path => ValidatePdfIntake(path, attachmentManager),
+                request => Dispatcher.Invoke(() => MessageBox.Show(this,
+                    $"'{request.FileName}' could not be routed to a case. e-Bridge attachment routing is unavailable.",
+                    "e-Bridge", MessageBoxButton.OK, MessageBoxImage.Exclamation)));
+        }
+
+        /// <summary>
+        /// A missing or empty file has nothing to attach; with no attachment types from the server,
+        /// attaching is unavailable.
+        /// </summary>
+        private static Messenger.Forwarding.PdfIntakeValidation ValidatePdfIntake(string path, Messenger.AttachmentManager attachmentManager)
+        {
+            if (!System.IO.File.Exists(path) || new System.IO.FileInfo(path).Length == 0)
+                return Messenger.Forwarding.PdfIntakeValidation.Invalid;
+            if (attachmentManager.AllowedExtensions.Count == 0)
+                return Messenger.Forwarding.PdfIntakeValidation.Unavailable;
+            return Messenger.Forwarding.PdfIntakeValidation.Select;
         }
 
         private void SetDashboardIcon(string imagePath, string imageColor)
         {
             var imagePathName = imagePath + "dashboard_" + imageColor + "_64x64_96dpi.png";
-            _dashboardButton.SetValue(Gd.Wpf.Button.ImageProperty, new System.Windows.Media.Imaging.BitmapImage(new Uri(imagePathName, UriKind.Relative)));
+            _dashboardButton.SetValue(Telranor.Wpf.Button.ImageProperty, new System.Windows.Media.Imaging.BitmapImage(new Uri(imagePathName, UriKind.Relative)));
         }
 
         public void ShowTrackingControl(SelectTabReason reason)
@@ -1955,7 +1988,7 @@ namespace Telranor.eNet
             _isAlertButtonBlinking = blink;
             if (Dispatcher.CheckAccess())
             {
-                Gd.Wpf.Button.SetIsBlinking(_alertButton, blink);
+                Telranor.Wpf.Button.SetIsBlinking(_alertButton, blink);
             }
             else
             {

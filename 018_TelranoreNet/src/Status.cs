@@ -112,6 +112,12 @@ namespace Telranor.eNet
             /// StatusManager's name for Undefined: no status.
             /// </summary>
             None = Undefined,
+            /// <summary>
+            /// The video service's names for the two dialing statuses: a call to SMS or email
+            /// contacts, and a call to devices.
+            /// </summary>
+            CallingSMS = ZoomSmsOrEmailCalling,
+            CallingDevices = Dialing,
         }
 
         /// <summary>

@@ -38,6 +38,7 @@ namespace Delimon.Win32.IO
         private readonly System.IO.DirectoryInfo _directoryInfo;
         public DirectoryInfo(string path) { _directoryInfo = new System.IO.DirectoryInfo(path); }
         public string FullName => _directoryInfo.FullName;
+        public bool Exists => _directoryInfo.Exists;
     }
 
     public class FileInfo

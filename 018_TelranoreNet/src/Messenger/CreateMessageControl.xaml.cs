@@ -684,7 +684,7 @@ namespace Telranor.eNet.Messenger
             {
                 return;
             }
-            if (quickText.PasteMode == QuickText.PasteModes.Replace)
+            if (quickText.PasteMode == QuickText.PasteModes.Overwrite)
             {
                 _subjectTextBox.Text = quickText.Subject;
                 _bodyTextBox.Text = quickText.Body;
@@ -787,7 +787,7 @@ namespace Telranor.eNet.Messenger
                     {
                         // Picture and camera screens open the attachment window in My Pictures
                         // without starting the camera.
-                        AttachmentManager.ShowAttachmentWindow(this, Environment.GetFolderPath(Environment.SpecialFolder.MyPictures), null, openCameraImmediately: false);
+                        AttachmentManager.ShowAttachmentWindow(this, Environment.GetFolderPath(Environment.SpecialFolder.MyPictures));
                         break;
                     }
                 case Config.QuickMessageScreenType.Form:
@@ -953,8 +953,7 @@ namespace Telranor.eNet.Messenger
             {
                 _formTemplateMenuItemsWindow = new MenuItemsWindow(
                     Telranor.eNet.Windows.MenuItem.From(_homeScreenService.LocalFormTemplates, formTemplate => formTemplate.Name, formTemplate => "/Resources/Buttons/HighResImages/form_gray_64x64.png"),
-                    openedFromHomeScreen: openedFromHomeScreen,
-                    fullName: false
+                    showCancelButton: openedFromHomeScreen
                 )
                 {
                     Owner = Window.GetWindow(this),
@@ -1127,7 +1126,7 @@ namespace Telranor.eNet.Messenger
                 }
                 // Runs after the text is placed, so the body is updated even if attaching reports
                 // does nothing.
-                Helpers.Attach12LeadReports(record, this, AttachmentManager);
+                Telemetry.Ralberen.Control.Helpers.Attach12LeadReports(record, this, AttachmentManager);
             }
         }
       
@@ -1170,7 +1169,7 @@ namespace Telranor.eNet.Messenger
         private async Task On12LeadInfoClicked(TwelveLeadInfo info)
         {
             LogClick($"'Zentevik' menu item '{info.Label}'");
-            Get12LeadResponse response = await _zentevikService.Get12Lead(info, includeMessageText: true);
+            Get12LeadResponse response = await _zentevikService.Get12Lead(info, includeVitalsMessageText: true);
             // A null response leaves the body unchanged and attaches nothing, without logging.
             if (response == null)
             {
@@ -1220,7 +1219,7 @@ namespace Telranor.eNet.Messenger
                     }
                 }
             }
-            Helpers.Attach12Lead(response, this, AttachmentManager);
+            Telemetry.Ralberen.Control.Helpers.Attach12Lead(response, this, AttachmentManager);
         }
 
         private void ShowRalberenMenu()
@@ -1260,7 +1259,7 @@ namespace Telranor.eNet.Messenger
         private async Task OnOnWebServiceCatalogItemClicked(WebServiceCatalogItem item)
         {
             LogClick($"'Ralberen' menu item '{item.ID}'");
-            Helpers.Attach12Lead(await _ralberenService.Download12LeadAndConvertToPdf(item.ID), item, this, AttachmentManager);
+            Telemetry.Ralberen.Control.Helpers.Attach12Lead(await _ralberenService.Download12LeadAndConvertToPdf(item.ID), item, this, AttachmentManager);
         }
 
         #endregion

@@ -55,6 +55,19 @@ namespace Telranor.eNet.Messenger
             }
         }
 
+        // The contact menu of video calls keeps its own expanded state (its group header binds
+        // this), apart from the destination lists' IsExpanded.
+        private bool _isExpandedVideoContact = true;
+        public bool IsExpandedVideoContact
+        {
+            get => _isExpandedVideoContact;
+            set
+            {
+                _isExpandedVideoContact = value;
+                NotifyPropertyChanged("IsExpandedVideoContact");
+            }
+        }
+
         public override string ToString()
         {
             return Name;

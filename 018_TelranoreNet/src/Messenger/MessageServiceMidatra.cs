@@ -84,7 +84,7 @@ namespace Telranor.eNet.Messenger
             _signalRLocationTracking.ConnectingToSignalrServer += () => ConnectingToSignalrServer?.Invoke();
             _signalRLocationTracking.ConnectedToSignalrServer += () => ConnectedToSignalrServer?.Invoke();
             _signalRLocationTracking.ErrorConnectingToSignalrServer += () => ErrorConnectingToSignalrServer?.Invoke();
-            _signalRLocationTracking.ReceivedTripUpdateMessage += (ISignalrMessage message) => ReceivedTripUpdateMessage?.Invoke(message);
+            _signalRLocationTracking.ReceivedTripUpdateMessage += (SignalR.ISignalrMessage message) => ReceivedTripUpdateMessage?.Invoke(message);
             _signalRLocationTracking.ReceivedStopTrackingMessage += (int linkedMessageOrCaseId) => ReceivedStopTrackingMessage?.Invoke(linkedMessageOrCaseId);
             
             pubNubService.ReceivedUpdateCachedDataMessage += ReceivedUpdateCachedDataMessage;
@@ -203,7 +203,7 @@ namespace Telranor.eNet.Messenger
             }
             _logger.Log(LogLevel.Info, $"\t\t\tSending {allMessages.Count} items in {messagesGroups.Count} batch{(messagesGroups.Count > 1 ? "es" : "")}.");
             bool success = true;
-            List<MessageInfo> messagesStatuses = new List<MessageInfo>();
+            List<VelnoTor.Messages.MessageInfo> messagesStatuses = new List<VelnoTor.Messages.MessageInfo>();
 
             List<long> uploadedFileIds = new List<long>();
             int batchId = 0;
@@ -216,14 +216,14 @@ namespace Telranor.eNet.Messenger
 
                 _logger.Log(LogLevel.Info, $"\t\t\tSending {batchId} batch. Items: [{string.Join(",", messages.Select(m => m.Id).ToList())}]");
 
-                var messageInfos = new List<MessageInfo>();
+                var messageInfos = new List<VelnoTor.Messages.MessageInfo>();
                 // A new RequestId for each batch request.
                 string requestId = Guid.NewGuid().ToString();
                 // Each batch goes out as one request. Subject, body, priority, acknowledge request
                 // and attachment names come from the batch's first message only. The other
                 // messages add just a recipient and a LocalRefNum, so a batch must hold copies of
                 // one message going to different devices.
-                messageInfos.Add(new MessageInfo
+                messageInfos.Add(new VelnoTor.Messages.MessageInfo
                 {
                     RequestId = requestId,
                     Priority = (int)messages[0].Priority,
@@ -303,7 +303,7 @@ namespace Telranor.eNet.Messenger
                         var attUploadResult = await _midatraService.UploadAttachment(requestFile);
                         if (attUploadResult != null)
                         {
-                            foreach (MessageInfo fileMessageStatus in attUploadResult)
+                            foreach (VelnoTor.Messages.MessageInfo fileMessageStatus in attUploadResult)
                             {
                                 if (fileMessageStatus.Attachments?.Count > 0)
                                 {
@@ -384,7 +384,7 @@ namespace Telranor.eNet.Messenger
             return success;
         }
 
-        private Task HandleSentTextTransactionEvent(MessageInfo messageInfo)
+        private Task HandleSentTextTransactionEvent(VelnoTor.Messages.MessageInfo messageInfo)
         {
             var args = new SentMessageEventArgs();
             args.TransactionId = messageInfo.Id;
@@ -396,7 +396,7 @@ namespace Telranor.eNet.Messenger
             return Task.CompletedTask;
         }
 
-        private Task HandleSentFileTransactionEvent(MessageInfo messageInfo, VelnoTor.Messages.MessageAttachment messageAttachment)
+        private Task HandleSentFileTransactionEvent(VelnoTor.Messages.MessageInfo messageInfo, VelnoTor.Messages.MessageAttachment messageAttachment)
         {
             var args = new SentMessageEventArgs();
             args.TransactionId = messageInfo.Id;
@@ -488,7 +488,7 @@ namespace Telranor.eNet.Messenger
             // Set before the try so the finally below always clears it, even after an exception.
             _checkNewMessagesInprogress = true;
             _logger.Log(LogLevel.Info, "Checking for new messages...");
-            List<MessageInfo> statuses;
+            List<VelnoTor.Messages.MessageInfo> statuses;
             try
             {
                 _statusManager.AddStatus(Status.Ids.CheckingForMessages);
@@ -1101,7 +1101,7 @@ namespace Telranor.eNet.Messenger
             }
             else
             {
-                _authService.OnErrorLoggingUserIntoServer(resp?.ErrorMessage, isServerError: false);
+                _authService.OnErrorLoggingUserIntoServer(resp?.ErrorMessage, cleanUpUserInfo: false);
             }
         }
 
@@ -1113,7 +1113,7 @@ namespace Telranor.eNet.Messenger
 
             if (resp == null || !resp.IsSuccessful)
             {
-                _authService.OnErrorLoggingUserIntoServer(resp?.ErrorMessage, isServerError: false);
+                _authService.OnErrorLoggingUserIntoServer(resp?.ErrorMessage, cleanUpUserInfo: false);
             }
         }
 
@@ -1125,7 +1125,7 @@ namespace Telranor.eNet.Messenger
 
             if (resp == null || string.IsNullOrWhiteSpace(resp.TotpSecret))
             {
-                _authService.OnErrorLoggingUserIntoServer(isServerError: true);
+                _authService.OnErrorLoggingUserIntoServer(cleanUpUserInfo: true);
             }
             else
             {
@@ -1147,7 +1147,7 @@ namespace Telranor.eNet.Messenger
             var resp = await _midatraService?.CompleteTotpEnrollment(completeTotpEnrollmentRequest);
             if (resp == null || !resp.IsSuccessful)
             {
-                _authService.OnErrorLoggingUserIntoServer(resp?.ErrorMessage, isServerError: false);
+                _authService.OnErrorLoggingUserIntoServer(resp?.ErrorMessage, cleanUpUserInfo: false);
             }
             else
             {
@@ -1170,7 +1170,7 @@ namespace Telranor.eNet.Messenger
             var resp = await _midatraService?.ValidateTotpCode((int)loginType, validateTotpCodeRequest);
             if (resp == null || !resp.IsCodeValid)
             {
-                _authService.OnErrorLoggingUserIntoServer(resp?.ErrorMessage, isServerError: false);
+                _authService.OnErrorLoggingUserIntoServer(resp?.ErrorMessage, cleanUpUserInfo: false);
             }
             else
             {
@@ -1649,7 +1649,7 @@ namespace Telranor.eNet.Messenger
         /// recipient, the signed-in device is used. Acknowledged is NotApplicable when no
         /// acknowledgement was requested.
         /// </summary>
-        private async Task<Message> MessageInfoToMessage(MessageInfo messageInfo)
+        private async Task<Message> MessageInfoToMessage(VelnoTor.Messages.MessageInfo messageInfo)
         {
             var header = new MessageHeader();
             header.TransactionId = messageInfo.Id;

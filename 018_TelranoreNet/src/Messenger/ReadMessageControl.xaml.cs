@@ -481,7 +481,7 @@ namespace Telranor.eNet.Messenger
             }
 
             // The video call tab is selected before the window is minimized and the dial starts.
-            _mainWindow.SelectTab(TabPages.VideoCall, isAudioOnlyCall ? SelectTabReason.ClickAudioCallButton : SelectTabReason.ClickVideoCallButton);
+            _mainWindow.SelectTab(TabPages.VideoCall, isAudioOnlyCall ? SelectTabReason.ReadMessageAudioCall : SelectTabReason.ReadMessageVideoCall);
 
             Window window = Window.GetWindow(this);
             if (window != null)

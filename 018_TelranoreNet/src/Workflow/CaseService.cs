@@ -816,7 +816,7 @@ namespace Telranor.eNet.Workflow
 
                 if (await _caseRepo.DeleteCaseAsync(context, @case))
                 {
-                    attachmentsToDelete.ForEach(a => _attachmentManager.DeleteAttachment(a));
+                    attachmentsToDelete.ForEach(a => _attachmentManager?.DeleteAttachment(a));
 
                     // Auto-delete calls this from a thread-pool thread (Task.Run), so listeners
                     // are invoked on the UI dispatcher. The synchronous DeleteCase invokes them on
@@ -844,7 +844,7 @@ namespace Telranor.eNet.Workflow
 
                 if (_caseRepo.DeleteCase(context, @case))
                 {
-                    attachmentsToDelete.ForEach(a => _attachmentManager.DeleteAttachment(a));
+                    attachmentsToDelete.ForEach(a => _attachmentManager?.DeleteAttachment(a));
                     DeletedCase?.Invoke(@case);
 
                     return true;
@@ -1412,7 +1412,7 @@ namespace Telranor.eNet.Workflow
                 if (!string.IsNullOrEmpty(encryptedLocalPath))
                 {
                     var attachment = new Attachment(encryptedLocalPath);
-                    _attachmentManager.MoveAttachmentToAttachmentDirectory(attachment);
+                    _attachmentManager?.MoveAttachmentToAttachmentDirectory(attachment);
                     attachmentEvent.LocalPath = attachment.EncryptedPath;
                 }
             }
@@ -1874,7 +1874,7 @@ namespace Telranor.eNet.Workflow
                     return;
                 }
 
-                _attachmentManager.ShowAttachmentWindow(attachmentControl, null, new List<string> { forwardingInfo.FileToForward }, forwardingInfo.DeleteWhenDone);
+                _attachmentManager?.ShowAttachmentWindow(attachmentControl, null, new List<string> { forwardingInfo.FileToForward }, forwardingInfo.DeleteWhenDone);
 
                 caseWindow.ScrollIntoView(attachmentControl.Name);
 

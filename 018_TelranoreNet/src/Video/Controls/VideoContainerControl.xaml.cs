@@ -40,7 +40,7 @@ namespace Telranor.eNet.Video.Controls
         private OutgoingCallWindow _outgoingCallWindow;
         private VolumeWindow _volumeWindow;
         private MicWindow _micWindow;
-        private AudioWindow _audioWindow;
+        private Video.Windows.AudioWindow _audioWindow;
         private DispatcherTimer _pressTwiceToHangUpTimer;
         private readonly bool _useCustomizedZoom;
 
@@ -907,7 +907,7 @@ namespace Telranor.eNet.Video.Controls
         {
             if (_audioWindow == null || _audioWindow.IsClosed)
             {
-                _audioWindow = new AudioWindow(_videoService)
+                _audioWindow = new Video.Windows.AudioWindow(_videoService)
                 {
                     Owner = Window.GetWindow(this),
                     Position = _headsetAudioButton.PointToScreen(new System.Windows.Point(0, _headsetAudioButton.ActualHeight)).Scale()

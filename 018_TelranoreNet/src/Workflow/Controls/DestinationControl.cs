@@ -178,7 +178,7 @@ namespace Telranor.eNet.Workflow.Controls
             {
                 // This control is passed as the callback, so the picker's result arrives through
                 // SetDestinations.
-                _templateControl.MessageListControl.ShowDestinationWindow(Devices.ToList(), this, "", false);
+                _templateControl.MessageListControl?.ShowDestinationWindow(Devices.ToList(), this, "", false);
             }
         }
 

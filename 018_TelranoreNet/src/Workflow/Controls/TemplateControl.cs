@@ -338,12 +338,12 @@ namespace Telranor.eNet.Workflow.Controls
                 return null;
             }
 
-            return MessageListControl.GetDeviceById(deviceId.Value);
+            return MessageListControl?.GetDeviceById(deviceId.Value);
         }
 
         public Device GetDeviceById(int deviceId)
         {
-            return MessageListControl.GetDeviceById(deviceId);
+            return MessageListControl?.GetDeviceById(deviceId);
         }
 
         public Device GetDeviceByDisplayName(string displayName)
@@ -353,7 +353,7 @@ namespace Telranor.eNet.Workflow.Controls
                 return null;
             }
 
-            return MessageListControl.GetDeviceByDisplayName(displayName);
+            return MessageListControl?.GetDeviceByDisplayName(displayName);
         }
 
         public List<Device> GetDevicesByRole(string roleName)
@@ -372,18 +372,17 @@ namespace Telranor.eNet.Workflow.Controls
 
         public List<Device> GetDevicesByRole(string roleName, List<int> organizationIds)
         {
-            return MessageListControl.GetDevicesByRole(roleName, organizationIds);
+            return MessageListControl?.GetDevicesByRole(roleName, organizationIds) ?? new List<Device>();
         }
 
         /// <summary>
-        /// Must be set before any device lookup or attachment open; the lookups above dereference
-        /// it without a check.
+        /// Null when messages are off: device lookups then find no device.
         /// </summary>
         public MessageListControl MessageListControl { get; set; }
 
         public void OpenAttachment(Attachment attachment)
         {
-            MessageListControl.MessageService?.AttachmentManager?.OpenAttachment(attachment);
+            MessageListControl?.MessageService?.AttachmentManager?.OpenAttachment(attachment);
         }
 
         public void RaiseOnAddedOrSetCustomEvent(CustomEvent customEvent, EventSubTypeId subTypeId, bool hasEmbeddedControls)

@@ -55,10 +55,9 @@ namespace Telranor.eNet.Workflow.Controls.Expressions
                 }
             }
 
-            var localDeviceId = _templateControl.AuthService.LoggedInStandardOrParentAccount.Device.Id;
             foreach (var device in Devices)
             {
-                if (device.SourceControl?.DeviceExists(localDeviceId) == true)
+                if (device.SourceControl?.DeviceExists(_templateControl.AuthService.LoggedInStandardOrParentAccount.Device.Id) == true)
                 {
                     outcome = device.IsVisible;
                 }
