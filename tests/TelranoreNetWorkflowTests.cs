@@ -1,5 +1,10 @@
+using System.Collections.Generic;
 using System.Linq;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using Telranor.eNet.Workflow.CaseNaming;
+using Telranor.eNet.Workflow.Service;
+using Telranor.eNet.Workflow.Service.Dtos;
 using Xunit;
 
 namespace Tests
@@ -46,6 +51,84 @@ namespace Tests
             Assert.Equal("Years", Expression.Parse("{Dob.Unit}").GetValue(dateOfBirth));
             Assert.Equal("6", Expression.Parse("{Nihss.Score}").GetValue("2|1|x|3"));
             Assert.Equal("", Expression.Parse("{Nihss.Score}").GetValue("a|b"));
+        }
+    }
+
+    /// <summary>
+    /// The case service's wire form of events, as CaseServiceProxy uploads and downloads them.
+    /// </summary>
+    public class TelranoreNetWorkflowCaseEventJsonTests
+    {
+        private static readonly JsonSerializerSettings Settings = new JsonSerializerSettings
+        {
+            Converters = new List<JsonConverter> { new CaseEventJsonConverter() }
+        };
+
+        [Fact]
+        public void Events_TravelWithTheirTypeFieldsUnderDetails_AndComeBackAsTheirType()
+        {
+            var fieldValueEvent = new FieldValueEvent { ClientId = "A", TypeName = "FieldValue", SubTypeName = "Set", FieldName = "Weight" };
+            fieldValueEvent.FieldValues.Add(new FieldValueEventFieldValue { FieldValue = "80" });
+            var chatEvent = new ChatEvent
+            {
+                ClientId = "B", TypeName = "Chat", SubTypeName = "Send", ControlName = "Team", Text = "hello", IsPrivate = true,
+                Destinations = new List<EventDestination> { new EventDestination { DeviceId = 12 } }
+            };
+
+            var json = JsonConvert.SerializeObject(new List<CaseEvent> { fieldValueEvent, chatEvent }, Settings);
+
+            var written = JArray.Parse(json);
+            Assert.Equal("Weight", (string)written[0]["details"]["fieldName"]);
+            Assert.Equal("80", (string)written[0]["details"]["fieldValues"][0]["fieldValue"]);
+            Assert.Null(written[1]["text"]);
+            Assert.Equal("hello", (string)written[1]["details"]["text"]);
+
+            var read = JsonConvert.DeserializeObject<List<CaseEvent>>(json, Settings);
+            var readFieldValue = Assert.IsType<FieldValueEvent>(read[0]);
+            Assert.Equal("A", readFieldValue.ClientId);
+            Assert.Equal("Weight", readFieldValue.FieldName);
+            Assert.Equal("80", readFieldValue.FieldValues.Single().FieldValue);
+            var readChat = Assert.IsType<ChatEvent>(read[1]);
+            Assert.Equal("Team", readChat.ControlName);
+            Assert.True(readChat.IsPrivate);
+            Assert.Equal(12, readChat.Destinations.Single().DeviceId);
+        }
+
+        [Fact]
+        public void CustomEvent_KeepsTheEventTypeOnTopAndItsOwnNameUnderDetails()
+        {
+            var customEvent = new CustomEvent { TypeName = "Custom", SubTypeName = "Add", Name = "EmsArrivedEvent", ObjectId = "o1" };
+            customEvent.Fields.Add(new CustomEventField { FieldName = "Eta", FieldValues = { new CustomEventFieldValue { FieldValue = "5" } } });
+
+            var json = JsonConvert.SerializeObject(customEvent, Settings);
+
+            var written = JObject.Parse(json);
+            Assert.Equal("Custom", (string)written["typeName"]);
+            Assert.Equal("EmsArrivedEvent", (string)written["details"]["typeName"]);
+            var read = Assert.IsType<CustomEvent>(JsonConvert.DeserializeObject<CaseEvent>(json, Settings));
+            Assert.Equal("EmsArrivedEvent", read.Name);
+            Assert.Equal("o1", read.ObjectId);
+            Assert.Equal("5", read.Fields.Single().FieldValues.Single().FieldValue);
+        }
+
+        [Fact]
+        public void NotificationReminder_IsWrittenOnlyWithAnIntervalAndACount()
+        {
+            var withReminder = new NotificationEvent
+            {
+                TypeName = "Notification", Text = "Stroke alert", Destinations = new List<EventDestination>(),
+                ReminderText = "Still waiting", ReminderIntervalInMinutes = 5, ReminderMaxCount = 3
+            };
+            var withoutCount = new NotificationEvent
+            {
+                TypeName = "Notification", Text = "Stroke alert", Destinations = new List<EventDestination>(),
+                ReminderText = "Still waiting", ReminderIntervalInMinutes = 5, ReminderMaxCount = 0
+            };
+
+            var written = JObject.Parse(JsonConvert.SerializeObject(withReminder, Settings));
+            Assert.Equal("Still waiting", (string)written["details"]["reminder"]["text"]);
+            Assert.Equal(3, (int)written["details"]["reminder"]["maxCount"]);
+            Assert.Null(JObject.Parse(JsonConvert.SerializeObject(withoutCount, Settings))["details"]["reminder"]);
         }
     }
 }

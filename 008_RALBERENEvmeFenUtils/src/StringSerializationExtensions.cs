@@ -8,8 +8,8 @@ using System.Xml.Linq;
 using Microsoft.Win32;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using RALBEREN.EvmeFen.Domain;
-using RALBEREN.EvmeFen.Model;
+using Domain;
+using Model;
 using RALBEREN.EvmeFen.Resource;
 using RALBEREN.EvmeFen.Utilities.OggVorbis;
 
@@ -19,7 +19,7 @@ namespace RALBEREN.EvmeFen.Utils
 	/// Deserialize data and ensure it's presented the way the legacy .NET Evmefen library would
 	/// </summary>
 	[ComVisible(false)]
-	public static class StringSerializationExtensions
+	public static partial class StringSerializationExtensions
 	{
 		/// <summary>
 		/// Deserialize an XML, JSON or TDP string to an XElement, taking care of load vs parse issue

@@ -116,6 +116,18 @@ namespace Telranor.eNet.Properties {
 
         [global::System.Configuration.UserScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("400")]
+        public double ChatWindowHeight {
+            get {
+                return ((double)(this["ChatWindowHeight"]));
+            }
+            set {
+                this["ChatWindowHeight"] = value;
+            }
+        }
+
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
         public global::System.Collections.Specialized.StringCollection CollapsedFacilityIds {
             get {
                 return ((global::System.Collections.Specialized.StringCollection)(this["CollapsedFacilityIds"]));

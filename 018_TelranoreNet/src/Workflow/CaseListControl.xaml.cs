@@ -974,6 +974,15 @@ namespace Telranor.eNet.Workflow
             cvm?.Update(caseWithoutEvents); // update the case
         }
 
+        /// <summary>
+        /// A copy, so the caller (the PDF routing dialog) is not affected by windows that open or
+        /// close meanwhile.
+        /// </summary>
+        public List<CaseWindow> GetOpenCaseWindows()
+        {
+            return _openedCaseWindows.ToList();
+        }
+
         public bool IsCaseWindowOpened(int caseId)
         {
             return _openedCaseWindows.Any(cw => cw.TemplateControl.Case.Id == caseId);

@@ -606,7 +606,7 @@ namespace Telranor.eNet.Workflow.Controls
                 IncludeSnapshotVitals = false,
                 IncludeVitalsMessageText = true
             });
-            Telemetry.Helpers.Attach12LeadReports(record, this, _attachmentManager);
+            Telemetry.Ralberen.Control.Helpers.Attach12LeadReports(record, this, _attachmentManager);
         }
 
         private bool ShowZentevikMenu()
@@ -641,7 +641,7 @@ namespace Telranor.eNet.Workflow.Controls
 
         private async Task OnTwelveLeadInfoClicked(VelnoTor.Zentevik.TwelveLeadInfo info)
         {
-            Telemetry.Helpers.Attach12Lead(await _templateControl.ZentevikService.Get12Lead(info, false), this, _attachmentManager);
+            Telemetry.Ralberen.Control.Helpers.Attach12Lead(await _templateControl.ZentevikService.Get12Lead(info, false), this, _attachmentManager);
         }
 
         private bool ShowRalberenMenu()
@@ -674,7 +674,7 @@ namespace Telranor.eNet.Workflow.Controls
 
         private async Task OnOnWebServiceCatalogItemClicked(RALBEREN.EvmeFen.Transfer.WebServiceCatalogItem item)
         {
-            Telemetry.Helpers.Attach12Lead(await _templateControl.RalberenService.Download12LeadAndConvertToPdf(item.ID), item, this, _attachmentManager);
+            Telemetry.Ralberen.Control.Helpers.Attach12Lead(await _templateControl.RalberenService.Download12LeadAndConvertToPdf(item.ID), item, this, _attachmentManager);
         }
 
         public override void Uninitialize()

@@ -450,7 +450,7 @@ namespace Telranor.eNet.Workflow.Controls.Team
 
         private void ShowDestinationWindow(string roleFilter = null)
         {
-            _templateControl.MessageListControl?.ShowDestinationWindow(TeamMembers.ToList(), this, roleFilter, true);
+            _templateControl.MessageListControl?.ShowDestinationWindow(TeamMembers.ToList<Device>(), this, roleFilter, true);
         }
 
         /// <summary>
