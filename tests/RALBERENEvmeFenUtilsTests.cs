@@ -8,6 +8,8 @@ using System.Text;
 using System.Threading;
 using System.Windows.Forms;
 using System.Xml.Linq;
+using Domain;
+using Newtonsoft.Json.Linq;
 using RALBEREN.EvmeFen.Resource;
 using RALBEREN.EvmeFen.Utils;
 using Xunit;
@@ -230,6 +232,64 @@ namespace Tests
             Assert.Contains("1 stream(s), 8000 Hz", path.DescribeOggVorbisFile());
         }
 
+        /// <summary>
+        /// A full disclosure report: its markup entries in the information list below the Grid root.
+        /// </summary>
+        private static string Report(params string[] markupEntries)
+        {
+            return "{\"Grid\":{\"Format\":3,\"ZlInfo\":[{\"MarkupInfo\":[" + string.Join(",", markupEntries) + "]}]}}";
+        }
+
+        private const string SilenceSegment = "{\"PhraseList\":{\"AudioType\":\"Silence\",\"SegmentDuration\":{\"Seconds\":0,\"Milliseconds\":500}}}";
+
+        [Fact]
+        public void ToXElementReadsAFullDisclosureJsonWithTheAudioBesideIt()
+        {
+            var path = MakeFile("report.json", Report(SilenceSegment, "{\"SegmentText\":\"hello <silence> there\"}",
+                "{\"RepeatedText\":\"again\"}", "{\"RawData\":{\"SpaceNodes\":[1,2],\"SegmentNodes\":[3]}}"));
+            File.WriteAllBytes(Path.Combine(_dir, "report.ogg"), EncodeTone(8000, 1600, 440));
+
+            var report = path.ToXElement();
+
+            Assert.Equal("Grid", report.Name.LocalName);
+            Assert.Equal("5", (string)report.Element("Format"));
+            var markup = report.Element("MarkupInfo");
+            Assert.Equal("500", (string)markup.Element("PhraseList").Element("SegmentDuration").Element("Milliseconds"));
+            Assert.Equal("hello (silence) there", (string)markup.Element("SegmentText"));
+            Assert.Equal("again", (string)markup.Element("Text"));
+            Assert.Equal("//1//2", (string)markup.Element("RawData").Element("SpaceNodes"));
+            Assert.Equal("//3", (string)markup.Element("RawData").Element("SegmentNodes"));
+            // The audio beside the report starts after the silence of its segment: 500 ms at 8 kHz.
+            var samples = DecodeAll(Convert.FromBase64String((string)markup.Element("AudioData")));
+            Assert.Equal(4000 + 1600, samples.Length);
+            Assert.True(samples.Take(3700).All(s => Math.Abs(s) < 0.01));
+
+            // Inline XML is parsed, and JSON without the Grid root is converted as it stands.
+            Assert.Equal("b", "<a><b/></a>".ToXElement().Elements().Single().Name.LocalName);
+            Assert.Equal("7", (string)MakeFile("case.json", "{\"Case\":{\"Id\":7}}").ToXElement().Element("Id"));
+            Assert.Throws<ArgumentNullException>(() => string.Empty.ToXElement());
+        }
+
+        [Fact]
+        public void InjectAudioFilePutsTheAudioInTheMarkupOnce()
+        {
+            var report = Report(SilenceSegment, "{\"SegmentText\":\"hi\"}");
+            Assert.False(report.ContainsAudioFile());
+
+            var withAudio = report.InjectAudioFile(Convert.ToBase64String(EncodeTone(8000, 1600, 440)));
+
+            Assert.True(withAudio.ContainsAudioFile());
+            var markup = (JArray)JObject.Parse(withAudio)["Grid"]["ZlInfo"][0]["MarkupInfo"];
+            Assert.Equal(new[] { "AudioData", "PhraseList", "SegmentText" }, markup.Select(entry => ((JObject)entry).Properties().Single().Name));
+            // Converted, the embedded audio is padded with the silence of the segment as well.
+            var samples = DecodeAll(Convert.FromBase64String((string)withAudio.ToXElementFromJSONText(null).Element("MarkupInfo").Element("AudioData")));
+            Assert.Equal(4000 + 1600, samples.Length);
+
+            Assert.Throws<ArgumentException>(() => withAudio.InjectAudioFile("QUJD"));
+            Assert.Throws<ArgumentException>(() => "{\"Grid\":{}}".InjectAudioFile("QUJD"));
+            Assert.Throws<ArgumentNullException>(() => report.InjectAudioFile(null));
+        }
+
         [Fact]
         public void WorkerRunsItsStatesAndSurvivesAFailingHandler()
         {
@@ -336,6 +396,60 @@ namespace Tests
                     Trace.Listeners.Remove(listener);
                 }
             }
+        }
+    }
+
+    /// <summary>
+    /// TDP to XML goes through the record viewer's shared model and settings, so it runs with the
+    /// record viewer's tests.
+    /// </summary>
+    [Collection("RecordViewer")]
+    public class RALBERENEvmeFenUtilsTdpTests : IDisposable
+    {
+        private readonly string _path = Path.Combine(Path.GetTempPath(), "UtilsTests" + Guid.NewGuid().ToString("N") + ".tdp");
+        private readonly string _applicationPath = TdrProperties.ApplicationExecutablePath;
+
+        public void Dispose()
+        {
+            TdrProperties.ApplicationExecutablePath = _applicationPath;
+            File.Delete(_path);
+        }
+
+        private static byte[] Link(ushort status, uint length, uint forward)
+        {
+            var link = new byte[PreambleLink.LinkSize];
+            Buffer.BlockCopy(ConversionUtil.GetBytes(status), 0, link, 0, 2);
+            ModelTests.Put(link, 4, length);
+            ModelTests.Put(link, 12, forward);
+            ModelTests.Put(link, 16, forward);
+            return link;
+        }
+
+        [Fact]
+        public void ToXElementReadsATdpFileThroughTheRecordViewerModel()
+        {
+            // A version 4 .tdp file: header, partition table, and the disclosure partition alone,
+            // holding a case's three records.
+            var body = new MemoryStream();
+            foreach (var record in ModelTests.CaseRecords())
+            {
+                body.Write(Link(0, (uint)record.Length, (uint)(body.Length + PreambleLink.LinkSize + record.Length)), 0, PreambleLink.LinkSize);
+                body.Write(record, 0, record.Length);
+            }
+            body.Write(Link(0xFFFF, uint.MaxValue, uint.MaxValue), 0, PreambleLink.LinkSize);
+            var table = new byte[92];
+            for (int i = 1; i < 9; i++)
+                ModelTests.Put(table, i * 8 + 4, PartitionDescriptor.EmptyPartitionFlag);
+            ModelTests.Put(table, 0, 4 + 92);
+            ModelTests.Put(table, 80, (uint)(4 + 92 + body.Length));
+            File.WriteAllBytes(_path, ConversionUtil.GetBytes((ushort)0xC000).Concat(ConversionUtil.GetBytes((ushort)4)).Concat(table).Concat(body.ToArray()).ToArray());
+            var tempFiles = Directory.GetFiles(Path.GetTempPath()).Length;
+
+            var records = _path.ToXElement();
+
+            Assert.Equal("TdrDataRecords", records.Name.LocalName);
+            Assert.Equal(3, records.Elements().Count());
+            Assert.Equal(tempFiles, Directory.GetFiles(Path.GetTempPath()).Length);
         }
     }
 }
