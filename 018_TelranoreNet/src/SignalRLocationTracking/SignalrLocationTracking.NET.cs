@@ -368,7 +368,7 @@ namespace Telranor.eNet.SignalRLocationTracking
             }
 
             // Wraps the same Fields dictionary without copying it.
-            SignalrMessage signalrMessage = new SignalrMessage()
+            SignalR.SignalrMessage signalrMessage = new SignalR.SignalrMessage()
             {
                 Fields = receivedMessage.Fields
             };

@@ -32,9 +32,9 @@ namespace Telranor.eNet.Tracking
         private MapControl _map;
         private PromptWindow _deleteTripConfirmationPrompt;
 
-        public static double USA_LATITUDE = 37.5445773208558;
-        public static double USA_LONGITUDE = -95.7568359375;
-        public static double USA_ZOOM = 5;
+        public const double USA_LATITUDE = 37.5445773208558;
+        public const double USA_LONGITUDE = -95.7568359375;
+        public const double USA_ZOOM = 5;
 
         /// <summary>
         /// This is the percentage of the view that must be empty in both height and width before

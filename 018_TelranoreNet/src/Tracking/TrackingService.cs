@@ -583,7 +583,7 @@ namespace Telranor.eNet.Tracking
                     return StoppedSendingTrackingUpdatesReason.UserLoggedOut;
 
                 case TripRemovalReason.DeletedLinkedMidatraMessage:
-                    return StoppedSendingTrackingUpdatesReason.DeletedLinkedMessage;
+                    return StoppedSendingTrackingUpdatesReason.DeletedLinkedMidatraMessage;
 
                 case TripRemovalReason.DeletedLinkedCase:
                     return StoppedSendingTrackingUpdatesReason.DeletedLinkedCase;
@@ -604,13 +604,13 @@ namespace Telranor.eNet.Tracking
                     return StoppedSendingTrackingUpdatesReason.ReceivedStopSendingTrackingUpdatesMessage;
 
                 default:
-                    return StoppedSendingTrackingUpdatesReason.None;
+                    return StoppedSendingTrackingUpdatesReason.Undefined;
             }
         }
 
         private void ApplyCaseInfo(TripUpdate update)
         {
-            var @case = _caseService?.GetCaseWithoutEvents(update.LinkedCaseId, isExcludedFromRemoteChangesNotifications: true);
+            var @case = _caseService?.GetCaseWithoutEvents(update.LinkedCaseId, usingServerId: true);
 
             // Since for cases there are no Messages, we still want to derive the device name from the message list
             update.AmbulanceDisplayName = _messageListControl?.GetDeviceById(update.AmbulanceDeviceId)?.Alias ??
@@ -891,7 +891,7 @@ namespace Telranor.eNet.Tracking
                     StartPosition = snappedPosition ?? _gpsService.LastPosition,
                     EndPosition = destinationPosition,
                     RoutingMode = Globals.Settings.Tracking.TakeTrafficIntoAccountForEta
-                        ? RoutingMode.Driving
+                        ? RoutingMode.DrivingWithTraffic
                         : RoutingMode.DrivingWithNoTraffic,
                     IncludeRouteCoordinates = false
                 });
@@ -1217,7 +1217,7 @@ namespace Telranor.eNet.Tracking
             // null or old.
             if (!_gpsService.IsStarted)
             {
-                _gpsService.Start(isQuickStart: true);
+                _gpsService.Start(waitForPosition: true);
                 _gpsService.Stop();
             }
 

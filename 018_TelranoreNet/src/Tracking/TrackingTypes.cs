@@ -42,7 +42,11 @@ namespace Telranor.eNet.Tracking
         UserLoggedOut,
         ReceivedStopSendingTrackingUpdatesMessage,
         ReceivedStoppedSendingTrackingUpdatesMessage,
-        ReceivedDeviceUpdateWithEmptyCoordinates
+        ReceivedDeviceUpdateWithEmptyCoordinates,
+        /// <summary>
+        /// No reason given; such a removal does not make the trip permanent.
+        /// </summary>
+        None
     }
 
     /// <summary>

@@ -27,8 +27,8 @@ public partial class TrackingWindow : Window
         Closed += OnClosed;
 
         // Set values from last time we opened
-        Width = Settings.Default.TrackingWindowWidth;
-        Height = Settings.Default.TrackingWindowHeight;
+        Width = Properties.Settings.Default.TrackingWindowWidth;
+        Height = Properties.Settings.Default.TrackingWindowHeight;
         // Saved sizes below 100 wide or 50 high fall back to 1024 x 768 rather than opening an
         // unusably small window.
         if (Width < 100)
@@ -41,8 +41,8 @@ public partial class TrackingWindow : Window
             Height = 768;
         }
 
-        Left = Settings.Default.TrackingWindowLeft;
-        Top = Settings.Default.TrackingWindowTop;
+        Left = Properties.Settings.Default.TrackingWindowLeft;
+        Top = Properties.Settings.Default.TrackingWindowTop;
 
         // Add tracking control to the window
         _trackingControl = trackingControl;
@@ -52,13 +52,13 @@ public partial class TrackingWindow : Window
     private void OnLoaded(object sender, RoutedEventArgs routedEventArgs)
     {
         // Load values from last time we opened
-        if (Settings.Default.TrackingWindowMaximized)
+        if (Properties.Settings.Default.TrackingWindowMaximized)
         {
             WindowState = WindowState.Maximized;
         }
 
         // Checked after maximized, so if both flags were saved as true the window opens minimized.
-        if (Settings.Default.TrackingWindowMinimized)
+        if (Properties.Settings.Default.TrackingWindowMinimized)
         {
             WindowState = WindowState.Minimized;
         }
@@ -73,13 +73,13 @@ public partial class TrackingWindow : Window
         _grid.Children.Remove(_trackingControl);
 
         // Save values for next time
-        Settings.Default.TrackingWindowWidth = Width;
-        Settings.Default.TrackingWindowHeight = Height;
-        Settings.Default.TrackingWindowMaximized = WindowState == WindowState.Maximized;
-        Settings.Default.TrackingWindowMinimized = WindowState == WindowState.Minimized;
-        Settings.Default.TrackingWindowLeft = Left;
-        Settings.Default.TrackingWindowTop = Top;
-        Settings.Default.Save();
+        Properties.Settings.Default.TrackingWindowWidth = Width;
+        Properties.Settings.Default.TrackingWindowHeight = Height;
+        Properties.Settings.Default.TrackingWindowMaximized = WindowState == WindowState.Maximized;
+        Properties.Settings.Default.TrackingWindowMinimized = WindowState == WindowState.Minimized;
+        Properties.Settings.Default.TrackingWindowLeft = Left;
+        Properties.Settings.Default.TrackingWindowTop = Top;
+        Properties.Settings.Default.Save();
 
         IsClosed = true;
     }

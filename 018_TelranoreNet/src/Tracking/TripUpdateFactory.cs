@@ -277,7 +277,7 @@ namespace Telranor.eNet.Tracking
         public TripUpdate Build(ISignalrMessage message)
         {
             if (message == null ||
-                message.MessageType != MessageType.TripEvent || message.Fields == null)
+                message.MessageType != SignalR.MessageType.TripEvent || message.Fields == null)
             {
                 return null;
             }
