@@ -21,6 +21,7 @@ namespace VelnoTor.Config
         public uint? BackgroundColor { get; set; }
         public string Arguments { get; set; }
         public List<ActionButton> ActionButtons { get; set; }
+        public bool IsSearchEnabled { get; set; }
         public QuickMessage QuickMessage { get; set; }
         public CaseTemplate CaseTemplate { get; set; }
         public VideoCall VideoCall { get; set; }

@@ -216,7 +216,7 @@ namespace Telranor.eNet.Authorization
             }
         }
 
-        public bool ShowLoginWindowIfStandardOrChildAccountNotLoggedIn(LoginCallback loginCallback)
+        public bool ShowLoginWindowIfStandardOrChildAccountNotLoggedIn(LoginCallback loginCallback = null)
         {
             if (StandardAccount.IsLoggedIn || ChildAccount.IsLoggedIn)
             {

@@ -812,7 +812,7 @@ namespace Telranor.eNet.Dashboard
             }
 
             SetDashboardMessage message = new SetDashboardMessage { Json = json };
-            if (_pubNubService.SendMessageToDevices(message, Device.From(destinationDeviceIds, DeviceType.DASHBOARD)))
+            if (_pubNubService.SendMessageToDevices(message, PubNubSdk.Device.From(destinationDeviceIds, DeviceType.DASHBOARD)))
             {
                 // The last message is remembered only after a successful send, so a failed send is
                 // tried again on the next export.
@@ -828,7 +828,7 @@ namespace Telranor.eNet.Dashboard
         private bool SendGetDashboardViaPubNub(List<int> destinationDeviceIds)
         {
             GetDashboardMessage message = new GetDashboardMessage();
-            return _pubNubService.SendMessageToDevices(message, Device.From(destinationDeviceIds, DeviceType.DASHBOARD));
+            return _pubNubService.SendMessageToDevices(message, PubNubSdk.Device.From(destinationDeviceIds, DeviceType.DASHBOARD));
         }
     }
 }
