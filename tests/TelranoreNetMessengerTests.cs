@@ -32,21 +32,7 @@ namespace Tests
         private static void WithOwnSettingsFiles(Action test, params string[] fileNames)
         {
             Directory.CreateDirectory(SettingsDirectory);
-            var files = fileNames.Select(f => Path.Combine(SettingsDirectory, f)).ToList();
-            var kept = files.ToDictionary(f => f, f => File.Exists(f) ? File.ReadAllBytes(f) : null);
-            try
-            {
-                foreach (var f in files) File.Delete(f);
-                test();
-            }
-            finally
-            {
-                foreach (var f in files)
-                {
-                    File.Delete(f);
-                    if (kept[f] != null) File.WriteAllBytes(f, kept[f]);
-                }
-            }
+            TelranoreNetTests.WithOwnFiles(test, fileNames.Select(f => Path.Combine(SettingsDirectory, f)).ToArray());
         }
 
         private static string NewTempDirectory()

@@ -28,7 +28,14 @@ namespace Tests
         private static void WithOwnSettingsFile(Action test)
         {
             Directory.CreateDirectory(SettingsDirectory);
-            var files = new[] { SettingsPath, Path.Combine(SettingsDirectory, "midaTraSettings.xml") };
+            WithOwnFiles(test, SettingsPath, Path.Combine(SettingsDirectory, "midaTraSettings.xml"));
+        }
+
+        /// <summary>
+        /// Runs the test with the machine's files at these paths moved aside, and puts them back afterwards.
+        /// </summary>
+        internal static void WithOwnFiles(Action test, params string[] files)
+        {
             var kept = files.ToDictionary(f => f, f => File.Exists(f) ? File.ReadAllBytes(f) : null);
             try
             {

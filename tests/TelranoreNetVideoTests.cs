@@ -30,21 +30,7 @@ namespace Tests
         private static void WithOwnHistoryFile(Action test)
         {
             Directory.CreateDirectory(VideoDirectory);
-            var files = new[] { HistoryPath, InvalidHistoryPath };
-            var kept = files.ToDictionary(f => f, f => File.Exists(f) ? File.ReadAllBytes(f) : null);
-            try
-            {
-                foreach (var f in files) File.Delete(f);
-                test();
-            }
-            finally
-            {
-                foreach (var f in files)
-                {
-                    File.Delete(f);
-                    if (kept[f] != null) File.WriteAllBytes(f, kept[f]);
-                }
-            }
+            TelranoreNetTests.WithOwnFiles(test, HistoryPath, InvalidHistoryPath);
         }
 
         private static CallHistoryItem Call(string local, string remote, string recording = null) => new CallHistoryItem
