@@ -307,15 +307,6 @@ namespace Telranor.eNet.Video.Zoom
 
         public bool StartMeeting(string userName, string userId, ZoomMeeting zoomMeeting, int deviceId)
         {
-            if (!_isCustomizedUserInterface)
-            {
-                LegacyCustomizeUI();
-            }
-            else
-            {
-                CustomizeUI();
-            }
-
             StartParam startParam = new() {
                 userType = SDKUserType.SDK_UT_WITHOUT_LOGIN,
                 withoutloginStart = new StartParam4WithoutLogin()
@@ -332,18 +323,7 @@ namespace Telranor.eNet.Video.Zoom
                 }
             };
 
-            _leftSingleParticipantUserMeetingByHimSelfOrWithSingleUser = false;
-            SDKError error = CIxvoFeneDotNetWrap.Instance.GetMeetingServiceWrap().Start(startParam);
-            if (error == SDKError.SDKERR_SUCCESS)
-            {
-                _logger.Info($"Success starting meeting #{zoomMeeting.Id}");
-                return true;
-            }
-
-            _logger.Error($"Error starting meeting #{zoomMeeting.Id}: {error}");
-            if (StatusChanged != null)
-                _uiDispatcher.BeginInvoke(StatusChanged, ZoomStatus.ErrorStartingMeeting);
-            return false;
+            return StartMeeting(startParam, zoomMeeting.Id.ToString());
         }
 
         /// <summary>
@@ -352,15 +332,6 @@ namespace Telranor.eNet.Video.Zoom
         /// </summary>
         public bool StartMeetingAsHost(string meetingNumber, string zak, string userName, int deviceId)
         {
-            if (!_isCustomizedUserInterface)
-            {
-                LegacyCustomizeUI();
-            }
-            else
-            {
-                CustomizeUI();
-            }
-
             StartParam startParam = new() {
                 userType = SDKUserType.SDK_UT_WITHOUT_LOGIN,
                 withoutloginStart = new StartParam4WithoutLogin()
@@ -373,15 +344,33 @@ namespace Telranor.eNet.Video.Zoom
                 }
             };
 
+            return StartMeeting(startParam, meetingNumber + " as host");
+        }
+
+        /// <summary>
+        /// Customizes the meeting UI, then starts the meeting; a failure is logged and reported as
+        /// ErrorStartingMeeting.
+        /// </summary>
+        private bool StartMeeting(StartParam startParam, string meeting)
+        {
+            if (!_isCustomizedUserInterface)
+            {
+                LegacyCustomizeUI();
+            }
+            else
+            {
+                CustomizeUI();
+            }
+
             _leftSingleParticipantUserMeetingByHimSelfOrWithSingleUser = false;
             SDKError error = CIxvoFeneDotNetWrap.Instance.GetMeetingServiceWrap().Start(startParam);
             if (error == SDKError.SDKERR_SUCCESS)
             {
-                _logger.Info($"Success starting meeting #{meetingNumber} as host");
+                _logger.Info($"Success starting meeting #{meeting}");
                 return true;
             }
 
-            _logger.Error($"Error starting meeting #{meetingNumber} as host: {error}");
+            _logger.Error($"Error starting meeting #{meeting}: {error}");
             if (StatusChanged != null)
                 _uiDispatcher.BeginInvoke(StatusChanged, ZoomStatus.ErrorStartingMeeting);
             return false;
