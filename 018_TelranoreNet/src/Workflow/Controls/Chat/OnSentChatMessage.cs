@@ -15,13 +15,17 @@ namespace Telranor.eNet.Workflow.Controls.Chat
 
         public static OnSentChatMessage FromJson(JToken parent, TemplateControl templateControl)
         {
-            JToken token = parent?["onSentChatMessage"];
+            return FromJson<OnSentChatMessage>(parent?["onSentChatMessage"], templateControl);
+        }
+
+        protected static T FromJson<T>(JToken token, TemplateControl templateControl) where T : OnSentChatMessage, new()
+        {
             if (token == null)
             {
                 return null;
             }
 
-            return new OnSentChatMessage
+            return new T
             {
                 SendNotification = SendNotification.FromJson(token, templateControl),
                 SendNotifications = token.ParseArray("sendNotifications", SendNotification.FromJsonArray, templateControl, true)

@@ -1,51 +1,15 @@
-using System.Collections.Generic;
 using Newtonsoft.Json.Linq;
-using Telranor.eNet.Workflow.Database.Entities;
-using Telranor.eNet.Workflow.Service;
 
 namespace Telranor.eNet.Workflow.Controls.Chat
 {
     /// <summary>
     /// Notification actions parsed from "onSentPrivateChatMessage", added when a private chat message is sent.
     /// </summary>
-    public class OnSentPrivateChatMessage
+    public class OnSentPrivateChatMessage : OnSentChatMessage
     {
-        public SendNotification SendNotification { get; set; }
-        public List<SendNotification> SendNotifications { get; set; }
-
-        public static OnSentPrivateChatMessage FromJson(JToken parent, TemplateControl templateControl)
+        public static new OnSentPrivateChatMessage FromJson(JToken parent, TemplateControl templateControl)
         {
-            JToken token = parent?["onSentPrivateChatMessage"];
-            if (token == null)
-            {
-                return null;
-            }
-
-            return new OnSentPrivateChatMessage
-            {
-                SendNotification = SendNotification.FromJson(token, templateControl),
-                SendNotifications = token.ParseArray("sendNotifications", SendNotification.FromJsonArray, templateControl, true)
-            };
-        }
-
-        /// <summary>
-        /// The array, when present, takes precedence over the single form.
-        /// </summary>
-        public List<CaseEvent> ToCaseEvents(string sourceControlName)
-        {
-            var caseEvents = new List<CaseEvent>();
-            if (SendNotifications != null)
-            {
-                foreach (var sendNotification in SendNotifications)
-                {
-                    caseEvents.Add(sendNotification?.ToCaseEvent(sourceControlName));
-                }
-            }
-            else
-            {
-                caseEvents.Add(SendNotification?.ToCaseEvent(sourceControlName));
-            }
-            return caseEvents;
+            return FromJson<OnSentPrivateChatMessage>(parent?["onSentPrivateChatMessage"], templateControl);
         }
     }
 }
