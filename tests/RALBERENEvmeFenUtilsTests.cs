@@ -187,6 +187,19 @@ namespace Tests
         }
 
         [Fact]
+        public void OggUtilsRepeatsTheLastStartTimeForTheClipsAfterIt()
+        {
+            var input = new MemoryStream(EncodeTone(8000, 1600, 440).Concat(EncodeTone(8000, 1600, 880)).ToArray());
+            var output = new MemoryStream();
+
+            // One start time, as the report converters pass when they find no silence segment: the
+            // second clip follows the first at once.
+            input.FlattenAndPrependSilence(output, new List<long> { 500 });
+
+            Assert.Equal(4000 + 1600 + 1600, DecodeAll(output.ToArray()).Length);
+        }
+
+        [Fact]
         public void OggUtilsReportsBadInputThroughInformationInsteadOfThrowing()
         {
             var path = Path.Combine(_dir, "broken.ogg");

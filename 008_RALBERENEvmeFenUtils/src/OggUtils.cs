@@ -122,6 +122,10 @@ namespace RALBEREN.EvmeFen.Utils
 								targetStartTimesMS.RemoveAt( 0 );
 							}
 
+							// Repeat the last start position for streams that have none.
+							while (targetStartTimesMS.Count > 0 && targetStartTimesMS.Count < decoder.StreamCount)
+								targetStartTimesMS.Add( targetStartTimesMS[targetStartTimesMS.Count - 1] );
+
 							// Write silence, then decoded data.
 							int lastPos = 0;
 							for (int idx = 0; idx < Math.Min( targetStartTimesMS.Count, decoder.StreamCount ); ++idx)
