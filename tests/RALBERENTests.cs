@@ -6,6 +6,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Security;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
@@ -178,6 +179,23 @@ namespace Tests
 
             Assert.Equal(data, File.ReadAllBytes(Path.Combine(_dir, "bad.zol")));
             Assert.Equal(1, receiver.LastTransfer == null ? receiver.CurrentTransfer.BadDataBlocksReceived : receiver.LastTransfer.BadDataBlocksReceived);
+        }
+
+        [Fact]
+        public void ZModemFileThatStartsWithLineEndsIsReceivedWhole()
+        {
+            var (parser, receiver, replies) = Link();
+            byte[] data = { 0x0A, 0x0D, 0x8D, 1, 2, 3 };
+            var line = new MemoryStream();
+            BinHeader(line, ZModemParser.FrameType.ZRQINIT, 0);
+            BinHeader(line, ZModemParser.FrameType.ZFILE, 0);
+            Subpacket(line, Encoding.ASCII.GetBytes("lf.zol\0" + data.Length + "\0"), ZModemParser.FrameEndType.ZCRCW);
+            BinHeader(line, ZModemParser.FrameType.ZDATA, 0);
+            Subpacket(line, data, ZModemParser.FrameEndType.ZCRCE);
+            BinHeader(line, ZModemParser.FrameType.ZEOF, (uint)data.Length);
+            Feed(parser, line);
+
+            Assert.Equal(data, File.ReadAllBytes(Path.Combine(_dir, "lf.zol")));
         }
 
         #endregion
@@ -383,7 +401,7 @@ namespace Tests
         /// <summary>The transport as the patient demographic client sees it.</summary>
         private sealed class DeviceTransport : IWebTransferClient
         {
-            public readonly List<string> Verbs = new List<string>();
+            public readonly List<string> Accepts = new List<string>();
             public string Uploaded;
             public string Authorization;
 
@@ -400,7 +418,7 @@ namespace Tests
                 responseHeaders = new WebHeaderCollection();
             }
 
-            public void SetHeaders(WebHeaderCollection headers, string name) { Verbs.Add(name); }
+            public void SetHeaders(WebHeaderCollection headers, string name) { Accepts.Add(name); }
             public Stream Compress(Stream rawstream, CompressionMethod method) { return rawstream; }
             public void SetMacAddress(System.Net.NetworkInformation.PhysicalAddress macAddr) { }
             public void SetTimeout(int timeout) { }
@@ -421,8 +439,24 @@ namespace Tests
             Assert.Equal("AR12", info.SerialNumber);
             string defaults = Resources.RestDiscoveryDefaultUserName + ":" + Resources.RestDiscoveryDefaultPassword;
             Assert.Equal("Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes(defaults)), transport.Authorization);
-            Assert.Equal(new[] { "GET", "PUT" }, transport.Verbs);
+            Assert.Equal(new[] { "application/json", "application/json" }, transport.Accepts);
             Assert.Contains("'FirstName' : 'Anna'", transport.Uploaded);
+        }
+
+        [Fact]
+        public void PatientDemographicsAreAskedOfTheDeviceAtItsAddress()
+        {
+            var (url, request) = Device(Encoding.UTF8.GetBytes("{\"PatientDemographicInfo\":{\"LastName\":\"Lee\"}}"));
+            // Behind the licence check: the address the constructor keeps, and the device's own
+            // certificate accepted as it does.
+            var client = new PatientDemographicClient(null, new CommunicationClient());
+            typeof(PatientDemographicClient).GetField("_address", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(client, new Uri(url).Authority);
+            ServicePointManager.ServerCertificateValidationCallback = (s, c, ch, e) => true;
+
+            Assert.Equal("Lee", client.GetData().LastName);
+            string head = request.Result;
+            Assert.StartsWith("GET /data/v3/PatientDemographic/ HTTP/1.1", head);
+            Assert.Contains("Accept: application/json", head);
         }
 
         [Fact]

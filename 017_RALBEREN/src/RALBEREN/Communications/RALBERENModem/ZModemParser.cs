@@ -186,6 +186,8 @@ namespace RALBEREN.Communications.RALBERENModem
 				ushort crc = Crc16(bytes, 0, 5, 0);
 				bool good = crc == (ushort)((bytes[5] << 8) | bytes[6]);
 				HeaderComplete(bytes, good);
+				// A hex header ends in CR LF, which comes before any data that follows it.
+				_lineEndToSkip = 2;
 			}
 		}
 
@@ -212,8 +214,6 @@ namespace RALBEREN.Communications.RALBERENModem
 					good = Crc16(bytes, 0, 5, 0) == (ushort)((bytes[5] << 8) | bytes[6]);
 				}
 				HeaderComplete(bytes, good);
-				// A hex header ends in CR LF, which comes before any data that follows it.
-				_lineEndToSkip = 2;
 			}
 		}
 

@@ -17,7 +17,7 @@ namespace RALBEREN.EvmeFen.Transfer
         private string _password = string.Empty;
         private string _address;
         private bool _hasCheckedDevice;
-        private readonly string _uriSuffix;
+        private string _uriSuffix => "https://" + _address + baseUrl + '/';
         internal IWebTransferClient communicationClient;
         private bool certificateValidationWasIgnored;
         internal string baseUrl = "/data/v3/PatientDemographic";
@@ -38,7 +38,6 @@ namespace RALBEREN.EvmeFen.Transfer
         public PatientDemographicClient(string address) : this()
         {
             _address = address;
-            _uriSuffix = baseUrl + '/' + _address + '/';
         }
         
         /// <summary>
@@ -91,7 +90,7 @@ namespace RALBEREN.EvmeFen.Transfer
             var headers = new WebHeaderCollection();
             WriteCredentialsToHeader(headers);
             WriteAcceptedCompressionMethodsToHeader(headers, CompressionMethod.Deflate);
-            communicationClient.SetHeaders(headers, HttpVerb.GET);
+            communicationClient.SetHeaders(headers, "application/json");
             var returnHeaders = new WebHeaderCollection();
             var receivedBytes = communicationClient.DownloadData(_uriSuffix, headers, out returnHeaders);
 
@@ -115,7 +114,7 @@ namespace RALBEREN.EvmeFen.Transfer
             WriteCredentialsToHeader(lanHeaders);
             WriteAcceptedCompressionMethodsToHeader(lanHeaders, CompressionMethod.Deflate);
 
-            communicationClient.SetHeaders(lanHeaders, HttpVerb.PUT);
+            communicationClient.SetHeaders(lanHeaders, "application/json");
 
             var jsonAsString = (patientDemographicInfo as PatientDemographicInfo).ToJsonString();
             var returnHeaders = new WebHeaderCollection();
