@@ -217,6 +217,33 @@ namespace Tests
             return fileName;
         }
 
+        /// <summary>
+        /// Opens a TDR file of the case records: records mode.
+        /// </summary>
+        private void OpenRecords()
+        {
+            string fileName = Path.Combine(mFolder, "log.tdr");
+            File.WriteAllBytes(fileName, CaseRecords().SelectMany(r => r).ToArray());
+            mMainMenu.OpenTdrFile(fileName);
+        }
+
+        /// <summary>
+        /// A JSON log of one case: its new case and one annotation.
+        /// </summary>
+        private string JsonLog()
+        {
+            MediaRecordDto media = new MediaRecordDto();
+            JArray caseRecords = new JArray(
+                JObject.Parse(JsonConvert.SerializeXNode(NewCaseXmlMapper.ToXml(NewCase(), media))),
+                JObject.Parse(JsonConvert.SerializeXNode(AnnotationEventXmlMapper.ToXml(Annotation(0x13, 5), media))));
+            JArray logCases = new JArray();
+            logCases.Add(caseRecords);
+            string fileName = Path.Combine(mFolder, "log.json");
+            File.WriteAllText(fileName, new JObject(new JProperty("SchemaVersion", 5), new JProperty("TdrVersion", 4),
+                new JProperty("Cases", logCases)).ToString());
+            return fileName;
+        }
+
         #endregion
 
         [Fact]
@@ -294,15 +321,7 @@ namespace Tests
         [Fact]
         public void OpenJsonFile_ReadsTheCasesOfTheLog()
         {
-            MediaRecordDto media = new MediaRecordDto();
-            JArray caseRecords = new JArray(
-                JObject.Parse(JsonConvert.SerializeXNode(NewCaseXmlMapper.ToXml(NewCase(), media))),
-                JObject.Parse(JsonConvert.SerializeXNode(AnnotationEventXmlMapper.ToXml(Annotation(0x13, 5), media))));
-            JArray logCases = new JArray();
-            logCases.Add(caseRecords);
-            string fileName = Path.Combine(mFolder, "log.json");
-            File.WriteAllText(fileName, new JObject(new JProperty("SchemaVersion", 5), new JProperty("TdrVersion", 4),
-                new JProperty("Cases", logCases)).ToString());
+            string fileName = JsonLog();
             List<CaseDto> cases = null;
             mData.SubscribeOpenXmlFile(obj => cases = (List<CaseDto>)obj);
 
@@ -312,6 +331,18 @@ namespace Tests
             Assert.Equal(CaseId, Assert.Single(cases).UniqueCaseId);
             Assert.Equal(new[] { typeof(NewCaseDto), typeof(AnnotationEventDto) }, mData.GetCaseEvents(cases[0].CaseListId).Select(r => r.GetType()));
             Assert.Equal(fileName, mData.CurrentDataSource);
+        }
+
+        [Fact]
+        public void OpenJsonFile_AfterARecordsFile_SavesItsCases()
+        {
+            OpenRecords();
+
+            Assert.Equal(0, mMainMenu.OpenJsonFile(JsonLog()));
+
+            string xmlFile = Path.Combine(mFolder, "log.xml");
+            mMainMenu.SaveXmlFile(xmlFile, false);
+            Assert.Single(XElement.Load(xmlFile).Elements(CaseXml.XNameCase));
         }
 
         [Fact]
@@ -356,6 +387,17 @@ namespace Tests
             Assert.Single(root.Element("MaintenanceLog").Elements());
             Assert.Equal("audio", File.ReadAllText(Path.Combine(outFolder, CaseId + ".ogg")));
             Assert.Equal(new object[] { xmlFile, true }, saved);
+        }
+
+        [Fact]
+        public void SaveXmlFile_BesideTheCaseAudio_LeavesItInPlace()
+        {
+            OpenCaseList();
+            Write(CaseId + ".ogg", "audio");
+
+            mMainMenu.SaveXmlFile(Path.Combine(mFolder, "case.xml"), false);
+
+            Assert.Equal("audio", File.ReadAllText(Path.Combine(mFolder, CaseId + ".ogg")));
         }
 
         [Fact]
@@ -490,6 +532,19 @@ namespace Tests
         }
 
         [Fact]
+        public void PrintOptions_OfARecordsFile_ListTheRecords()
+        {
+            OpenRecords();
+            List<ReportSection> printed = null;
+            mMainMenu.SubscribePrintSelection(obj => printed = (List<ReportSection>)obj);
+
+            mMainMenu.GetPrintOptions();
+            mPrintOptions.PrintOptions = new PrintOptions { Clinical = true };
+
+            Assert.Equal(new[] { "Event Count Summary", "Event List" }, printed.Select(section => section.Header));
+        }
+
+        [Fact]
         public void ShowPlayback_SendsTheSelectedCaseWithItsTrendsAndAudio()
         {
             Assert.Equal(0, mMainMenu.OpenTdpFile(Tdp("play.tdp", (Disclosure, CaseRecords()), (CaseIndex, new byte[0][]), (Trend, new[] { TrendRecord() }))));
@@ -554,37 +609,33 @@ namespace Tests
         }
 
         [Fact]
+        public void FileTool_TransformAFolder_LeavesTheViewersFileAsItWas()
+        {
+            FileToolModel fileTool = (FileToolModel)ModelHelper.FileToolModel;
+            OpenRecords();
+            EventTable eventTable = TdrProperties.EventTable;
+            Tdp("a.tdp", (Disclosure, new[] { NewCaseTdrMapper.ToBinary(NewCase()) }), (CaseIndex, new byte[0][]));
+            Write("copy.xsl", "<xsl:stylesheet version=\"1.0\" xmlns:xsl=\"http://www.w3.org/1999/XSL/Transform\"><xsl:template match=\"/\"><xsl:copy-of select=\".\"/></xsl:template></xsl:stylesheet>");
+            ManualResetEventSlim done = new ManualResetEventSlim();
+            fileTool.SubscribeTransformComplete(done.Set);
+
+            fileTool.StartXslTransform(mFolder, Directory.CreateDirectory(Path.Combine(mFolder, "out")).FullName, "xml", Path.Combine(mFolder, "copy.xsl"), false, false, false);
+            Assert.True(done.Wait(20000));
+
+            Assert.Same(eventTable, TdrProperties.EventTable);
+            string xmlFile = Path.Combine(mFolder, "log.xml");
+            mMainMenu.SaveXmlFile(xmlFile, false);
+            Assert.Equal(3, XElement.Load(xmlFile).Elements().Count());
+        }
+
+        [Fact]
         public void ConnectToServer_LogsInAndAddsTheCompressed12LeadReports()
         {
             ClientConnectionModel client = (ClientConnectionModel)ModelHelper.ClientConnectionModel;
-            MediaRecordDto media = new MediaRecordDto();
-            XElement reports = new XElement("Reports", new XElement(Report12LeadXml.XNameReport12Lead,
-                NewCaseXmlMapper.ToXml(NewCase(), media),
-                PatientDataXmlMapper.ToXml(new PatientData { Header = Header(RecordId.PatientData, 1, 1) }, media),
-                Ecg12LeadXmlMapper.ToXml(new Ecg12Lead { Header = Header(RecordId.Ecg12Lead, 1, 2), TwelveLeadId = "12L-1", UniqueCaseId = CaseId }, media)));
-            MemoryStream zipped = new MemoryStream();
-            using (GZipStream zip = new GZipStream(zipped, CompressionMode.Compress, true))
-            {
-                byte[] xml = Encoding.UTF8.GetBytes(reports.ToString());
-                zip.Write(xml, 0, xml.Length);
-            }
+            XElement reports = Reports("12L-1");
             TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
             string login = null;
-            Thread server = new Thread(() =>
-            {
-                using (Socket socket = listener.AcceptSocket())
-                {
-                    socket.Send(Encoding.UTF8.GetBytes("?"));
-                    login = Encoding.UTF8.GetString(Receive(socket, "TDRV-Client".Length));
-                    socket.Send(Encoding.UTF8.GetBytes("?"));
-                    login += "/" + Encoding.UTF8.GetString(Receive(socket, "YOUR_AUTH_TOKEN".Length));
-                    socket.Send(ConversionUtil.GetBytes((int)zipped.Length));
-                    socket.Send(zipped.ToArray());
-                    Thread.Sleep(2000);
-                }
-            });
-            server.Start();
             ManualResetEventSlim added = new ManualResetEventSlim();
             Report12LeadDto report = null;
             string received = null;
@@ -592,6 +643,7 @@ namespace Tests
             client.SubscribeConnectSuccess(obj => connected = (string[])obj);
             client.SubscribeReceiveEvent(obj => received = (string)obj);
             mData.SubscribeAddXml12LeadReport(obj => { report = (Report12LeadDto)obj; added.Set(); });
+            Thread server = Serve(listener, Message(reports), () => connected != null, obj => login = obj);
 
             try
             {
@@ -610,6 +662,26 @@ namespace Tests
             Assert.Equal(reports.ToString(), received);
             Assert.Equal("12L-1", report.Ecg12LeadDto.Ecg12Lead.TwelveLeadId);
             Assert.False(TdrProperties.ServerConnected);
+        }
+
+        [Fact]
+        public void ConnectToServer_TwoReportsInOneReceive_AddsBoth()
+        {
+            ClientConnectionModel client = (ClientConnectionModel)ModelHelper.ClientConnectionModel;
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            bool connected = false;
+            List<string> added = new List<string>();
+            client.SubscribeConnectSuccess(obj => connected = true);
+            mData.SubscribeAddXml12LeadReport(obj => added.Add(((Report12LeadDto)obj).Ecg12LeadDto.Ecg12Lead.TwelveLeadId));
+            Thread server = Serve(listener, Message(Reports("12L-1")).Concat(Message(Reports("12L-2"))).ToArray(), () => connected, obj => { });
+
+            client.ConnectToServer("127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port.ToString());
+            server.Join();
+            client.DisconnectFromServer();
+            listener.Stop();
+
+            Assert.Equal(new[] { "12L-1", "12L-2" }, added);
         }
 
         [Fact]
@@ -633,6 +705,55 @@ namespace Tests
             mData.SaveCsvGraphFile(csvFile);
             Assert.Equal(waveDto.CsvHeader + waveDto.Csv, File.ReadAllText(csvFile));
             Assert.NotEqual("", File.ReadAllText(csvFile));
+        }
+
+        /// <summary>
+        /// The reports XML of one 12-lead report, as the 12-lead server sends it.
+        /// </summary>
+        private static XElement Reports(string twelveLeadId)
+        {
+            MediaRecordDto media = new MediaRecordDto();
+            return new XElement("Reports", new XElement(Report12LeadXml.XNameReport12Lead,
+                NewCaseXmlMapper.ToXml(NewCase(), media),
+                PatientDataXmlMapper.ToXml(new PatientData { Header = Header(RecordId.PatientData, 1, 1) }, media),
+                Ecg12LeadXmlMapper.ToXml(new Ecg12Lead { Header = Header(RecordId.Ecg12Lead, 1, 2), TwelveLeadId = twelveLeadId, UniqueCaseId = CaseId }, media)));
+        }
+
+        /// <summary>
+        /// A message of the 12-lead server: the gzipped XML behind its length.
+        /// </summary>
+        private static byte[] Message(XElement reports)
+        {
+            MemoryStream zipped = new MemoryStream();
+            using (GZipStream zip = new GZipStream(zipped, CompressionMode.Compress, true))
+            {
+                byte[] xml = Encoding.UTF8.GetBytes(reports.ToString());
+                zip.Write(xml, 0, xml.Length);
+            }
+            return ConversionUtil.GetBytes((int)zipped.Length).Concat(zipped.ToArray()).ToArray();
+        }
+
+        /// <summary>
+        /// A local 12-lead server: it answers the client's login, sends the messages in one send once
+        /// the client is connected, and holds the connection for two seconds.
+        /// </summary>
+        private static Thread Serve(TcpListener listener, byte[] messages, Func<bool> connected, Action<string> login)
+        {
+            Thread server = new Thread(() =>
+            {
+                using (Socket socket = listener.AcceptSocket())
+                {
+                    socket.Send(Encoding.UTF8.GetBytes("?"));
+                    string realm = Encoding.UTF8.GetString(Receive(socket, "TDRV-Client".Length));
+                    socket.Send(Encoding.UTF8.GetBytes("?"));
+                    login(realm + "/" + Encoding.UTF8.GetString(Receive(socket, "YOUR_AUTH_TOKEN".Length)));
+                    SpinWait.SpinUntil(connected, 10000);
+                    socket.Send(messages);
+                    Thread.Sleep(2000);
+                }
+            });
+            server.Start();
+            return server;
         }
 
         private static byte[] Receive(Socket socket, int count)

@@ -137,13 +137,13 @@ namespace Model {
 			// disconnect is signalled here.
 			if(e.BytesTransferred > 0) {
 				bool bReceive = true;
-				string message = null;
 				try {
-					message = readCompressedMessage(e);
+					readCompressedMessage(e);
 				} catch(Exception exc) {
 					sayException("Error reading data from socket", exc);
 				}
-				if(message != null) {
+				while(mImportQueue.Count > 0) {
+					string message = mImportQueue.Dequeue();
 					if(receiveEvent != null) {
 						receiveEvent(message);
 					}
@@ -169,11 +169,10 @@ namespace Model {
 
 		/// <summary>
 		/// Messages arrive as a 4-byte length followed by that many compressed bytes. Partial
-		/// messages carry over between receives in mMsgSize, mMsgBuffer and mFullMsgCount. If one
-		/// receive completes several messages, only the last is returned.
+		/// messages carry over between receives in mMsgSize, mMsgBuffer and mFullMsgCount. Each
+		/// message this receive completes is queued in mImportQueue.
 		/// </summary>
-		private string readCompressedMessage(SocketAsyncEventArgs e) {
-			string message = null;
+		private void readCompressedMessage(SocketAsyncEventArgs e) {
 			int offset = 0;
 			while(offset < e.BytesTransferred) {
 				//get length of data
@@ -203,13 +202,12 @@ namespace Model {
 				// The state is reset before the loop continues, so any bytes left in this receive
 				// start with a fresh length prefix.
 				if(mFullMsgCount == mMsgSize) {
-					message = ConversionUtil.UnZipData(mMsgBuffer);
+					mImportQueue.Enqueue(ConversionUtil.UnZipData(mMsgBuffer));
 					mMsgSize = 0;
 					mMsgBuffer = null;
 					mFullMsgCount = 0;
 				}
 			}
-			return message;
 		}
 
 		private string readUncompressedMessage(SocketAsyncEventArgs e) {

@@ -599,10 +599,13 @@ namespace Model
                                 if (!string.IsNullOrEmpty(audioPath))
                                 {
                                     // Each case's audio file is copied next to the saved XML,
-                                    // overwriting any file of the same name. filesCopied reports
-                                    // this to the saveXmlFileEvent listener.
+                                    // overwriting any file of the same name, unless it is already
+                                    // there. filesCopied reports this to the saveXmlFileEvent listener.
                                     String newAudio = Path.Combine(Path.GetDirectoryName(fileName), Path.GetFileName(audioPath));
-                                    File.Copy(audioPath, newAudio, true);
+                                    if (!String.Equals(Path.GetFullPath(audioPath), Path.GetFullPath(newAudio), StringComparison.OrdinalIgnoreCase))
+                                    {
+                                        File.Copy(audioPath, newAudio, true);
+                                    }
                                     filesCopied = true;
                                 }
 

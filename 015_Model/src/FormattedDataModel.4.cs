@@ -957,6 +957,7 @@ namespace Model
                 textReader = new StreamReader(fileName);
                 mJsonFileName = fileName;
                 TdrProperties.CurrentSourceType = TdrProperties.TdrSourceType.Json;
+                TdrProperties.ProcessingMode = TdrProperties.ProcessingModeEnum.Standard;
                 // The length comes from the file on disk and is used for the file descriptor.
                 parseJason(textReader, new FileInfo(fileName).Length);
 

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 
 using DataTransfer;
+using Domain;
 using Model;
 
 namespace DataSource
@@ -45,6 +46,12 @@ namespace DataSource
 
         public void ProcessBatch()
         {
+            // Each file's model sets the process-wide TdrProperties of the viewer's file; they are
+            // restored when the batch ends.
+            TdrProperties.ProcessingModeEnum processingMode = TdrProperties.ProcessingMode;
+            TdrProperties.TdrSourceType sourceType = TdrProperties.CurrentSourceType;
+            string currentFile = TdrProperties.CurrentFile;
+            EventTable eventTable = TdrProperties.EventTable;
             StreamWriter oneFileWriter = null;
             try
             {
@@ -70,6 +77,10 @@ namespace DataSource
                 {
                     oneFileWriter.Close();
                 }
+                TdrProperties.ProcessingMode = processingMode;
+                TdrProperties.CurrentSourceType = sourceType;
+                TdrProperties.CurrentFile = currentFile;
+                TdrProperties.EventTable = eventTable;
                 if (mComplete != null)
                 {
                     mComplete();
@@ -78,7 +89,8 @@ namespace DataSource
         }
 
         /// <summary>
-        /// Loads the file into a model of its own, so the viewer's shared model is left as it is.
+        /// Loads the file into a model of its own, so the viewer's shared model is left as it is;
+        /// ProcessBatch restores the TdrProperties that this model changes.
         /// </summary>
         private void transformFile(string fileName, StreamWriter oneFileWriter)
         {
