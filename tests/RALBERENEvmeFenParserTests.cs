@@ -116,7 +116,7 @@ namespace Tests
 
         // --- Job 2: parse a recording of each format whose logic the part holds ---
 
-        private static byte[] RSeriesCase(int serial, byte shockStage, short deliveredTenths, int cases = 1)
+        private static byte[] RSeriesCase(int serial, byte shockStage, short deliveredTenths, int cases = 1, byte[] tail = null)
         {
             var ms = new MemoryStream();
             var w = new BinaryWriter(ms);
@@ -134,6 +134,7 @@ namespace Tests
                 // Heart rate block two seconds after power-on: id, size, timestamp, rate.
                 w.Write((byte)14); w.Write((byte)6); w.Write(3000); w.Write((short)72);
             }
+            w.Write(tail ?? new byte[0]);
             // Trailing bytes that are not a block.
             w.Write(new byte[8]);
             w.Flush();
@@ -161,6 +162,36 @@ namespace Tests
             var heartRate = results.Vitals.OfType<IVitalHeartRate>().Single();
             Assert.Equal(72, heartRate.Rate);
             Assert.Equal(2, heartRate.Second);
+        }
+
+        [Fact]
+        public void RParser_Nibp_KeepsSystolicDiastolicMeanAndPulseApart()
+        {
+            // NIBP block: id, size, timestamp, 150/90 mean 105 (shorts), pulse 81, valid flag,
+            // reserved, cuff mode and status, one spare byte.
+            var nibpBlock = new byte[] { 56, 16, 0xA0, 0x0F, 0, 0, 150, 0, 90, 0, 105, 0, 81, 0x40, 0, 0, 0, 0 };
+            var path = WriteFile("nibp.lif", RSeriesCase(42, 20, 1505, tail: nibpBlock));
+            var results = new ParseResults { Events = new List<IEvent>(), Vitals = new List<IVital>() };
+
+            ((IDefibParserExtended)new ParserFactory().CreateParser(path)).Parse(path, ref results);
+
+            var nibp = results.Vitals.OfType<IVitalNibp>().Single();
+            Assert.Equal(new short[] { 150, 90, 105, 81 }, new[] { nibp.Systolic, nibp.Diastolic, nibp.Mean, nibp.Pulse });
+        }
+
+        [Fact]
+        public void RParser_RecordingInsideALargerFile_KeepsItsLastBlock()
+        {
+            // A code marker block ends the recording; the 8 bytes after it stand for the rest of
+            // the case file the recording is stored in.
+            var marker = new byte[] { 8, 7, 0xA0, 0x0F, 0, 0, (byte)'E', (byte)'P', (byte)'I' };
+            var bytes = RSeriesCase(42, 20, 1505, tail: marker);
+            var path = WriteFile("case.zol", bytes);
+            var results = new ParseResults { Events = new List<IEvent>(), Vitals = new List<IVital>() };
+
+            new RParser().Parse(path, 0, bytes.Length - 8, ref results);
+
+            Assert.Equal("EPI", results.Events.OfType<IEventCodemarker>().Single().Description);
         }
 
         private static byte[] PdCase(byte leadCode)
@@ -204,6 +235,34 @@ namespace Tests
 
             Assert.Equal(new DateTime(2020, 1, 2, 3, 4, 5), config.Recorded);
             Assert.Equal(DefibType.XSeries, config.Model);
+        }
+
+        [Fact]
+        public void M2Parser_Parse_FindsItsOwnParseData()
+        {
+            var m2 = "<logData><complex-data><underlying-System>3</underlying-System></complex-data></logData>";
+            var path = WriteFile("m2.crd", Encoding.UTF8.GetBytes(m2));
+            var parser = (IDefibParserExtended)new ParserFactory().CreateParser(path);
+            var results = ParseResults.All;
+
+            parser.Parse(path, ref results);
+
+            Assert.Equal(DefibType.M2, results.DefibConfig.Model);
+        }
+
+        [Fact]
+        public void VersatileXParser_ParsesTheXmlAndJsonFilesRoutedToIt()
+        {
+            var x = "<logData><complex-data><underlying-System>1</underlying-System></complex-data></logData>";
+            var xml = WriteFile("x.xml", Encoding.UTF8.GetBytes(x));
+            var results = ParseResults.All;
+            ((IDefibParserExtended)new ParserFactory().CreateParser(xml)).Parse(xml, ref results);
+            Assert.Equal(DefibType.XSeries, results.DefibConfig.Model);
+
+            // A downloaded 12-lead report, as the telemetry converter hands it on.
+            var json = WriteFile("report.json", Encoding.UTF8.GetBytes("{\"logData\":{\"complex-data\":{\"underlying-System\":1}}}"));
+            new ParserFactory().CreateParser(json).ParseRealTime(json, out _, out var twelveLeads);
+            Assert.Empty(twelveLeads);
         }
 
         // --- Job 3: split a card image into per-incident files ---
@@ -307,6 +366,25 @@ namespace Tests
             var segment = Assert.Single(files);
             Assert.Equal("full_20200501_100000.json", Path.GetFileName(segment));
             Assert.Contains("case-1", File.ReadAllText(segment));
+        }
+
+        [Fact]
+        public void XSeriesSplitter_SplitFullDisclosure_WritesJsonSegmentsByHour()
+        {
+            var json = "{\"Cases\":[" +
+                       "{\"CaseInfo\":{\"UniqueCaseId\":\"case-1\",\"EventReport\":{\"DeviceTimestamp\":\"2020-05-01 10:00:00\",\"RelativeTimeMsecs\":0}}}," +
+                       "{\"PatientVitals\":{\"XidCode\":7,\"EventReport\":{\"DeviceTimestamp\":\"2020-05-01 11:30:00\",\"RelativeTimeMsecs\":5400000}}}" +
+                       "]}";
+            var path = WriteFile("hours.json", Encoding.UTF8.GetBytes(json));
+            var outDir = Directory.CreateDirectory(Path.Combine(_dir, "hours")).FullName;
+
+            var files = path.SplitFullDisclosure(outDir);
+
+            Assert.Equal(2, files.Length);
+            var second = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(files[1]));
+            Assert.Equal(1800000L, (long)second.SelectToken("$..PatientVitals.EventReport.RelativeTimeMsecs"));
+            var other = WriteFile("other.json", Encoding.UTF8.GetBytes("{\"Other\":[]}"));
+            Assert.Equal("Unsupported version of Full Disclosure input", Assert.ThrowsAny<Exception>(() => other.SplitFullDisclosure(outDir)).Message);
         }
         // --- FromInterval, which the trend report reads its rows through ---
 

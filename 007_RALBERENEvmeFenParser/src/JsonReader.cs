@@ -118,6 +118,7 @@ namespace RALBEREN.EvmeFen.Parser
                   continue;
                //end object
                case JsonToken.EndObject:
+                  if (Preserve) obj.Source = $"{{{obj.Source}}}";
                   return obj;
                // End of input inside an object returns the partial object.
                case JsonToken.None:

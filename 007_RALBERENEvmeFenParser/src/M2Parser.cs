@@ -133,7 +133,7 @@ namespace RALBEREN.EvmeFen.Parser
 
          // The overrides below fetch this instance under the same key, so initialization must run
          // before they do.
-         parseResults.InternalData["M2"] = internalData; //so it's stored here
+         parseResults.InternalData["PARSE_VULCAN_DATA"] = internalData; //so it's stored here
       }
 
       protected override DefibType CalculateModelFromSerialNumber(string value)
@@ -205,7 +205,7 @@ namespace RALBEREN.EvmeFen.Parser
                                  $", {Etco2ModuleUco2Version}: {etco2ModuleUco2Version}, {Etco2ModuleUco3Version}: {etco2ModuleUco3Version}");
          }
 
-         (parseResults.InternalData["M2"] as InternalData).UseDefibBasedCompressions = true;
+         (parseResults.InternalData["PARSE_VULCAN_DATA"] as InternalData).UseDefibBasedCompressions = true;
          var channelEnableMap = reader.Value<int>(IdOfXSeriesChannelPostAnalysisEnableMap, false);
 
          // Bit n-1 of the map corresponds to idBitValue n. Only bit 5 (0x0010, SpO2) and bit 10
@@ -239,7 +239,7 @@ namespace RALBEREN.EvmeFen.Parser
          var idString = reader.Value<string>(Id, false);
          var idInt = reader.Value<int>(Value, true);
          // ReSharper disable once UnusedVariable
-         var internalData = parseResults.InternalData["M2"] as InternalData;
+         var internalData = parseResults.InternalData["PARSE_VULCAN_DATA"] as InternalData;
          // These annotation codes map directly to events, and any other code is handled by the
          // base parser.
          switch (idInt)
@@ -278,7 +278,7 @@ namespace RALBEREN.EvmeFen.Parser
       {
          var value = reader.Value<int>(Value, true);
          // ReSharper disable once UnusedVariable
-         var internalData = parseResults.InternalData["M2"] as InternalData;
+         var internalData = parseResults.InternalData["PARSE_VULCAN_DATA"] as InternalData;
          // Pace values other than 306, 304 and 313 add no event.
          switch (value)
          {

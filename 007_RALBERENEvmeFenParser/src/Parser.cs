@@ -237,9 +237,9 @@ namespace RALBEREN.EvmeFen.Parser
             // back up the stream length bytes.
             length = Math.Max(length, 4);
             // The scan reads length bytes and then seeks back by length, so those bytes must
-            // exist. With exactly length bytes left, nothing is read and the data is treated as
-            // not corrupt.
-            if (br.BaseStream.Length - br.BaseStream.Position <= length)
+            // exist within the reader's window. With exactly length bytes left, nothing is read
+            // and the data is treated as not corrupt.
+            if (((br as BoundedBinaryReader)?.DataLeft ?? br.BaseStream.Length - br.BaseStream.Position) <= length)
             {
                 return false;
             }

@@ -219,7 +219,7 @@ namespace RALBEREN.EvmeFen.Parser
         {
             DiagnosticsWriteLine("Entered with filePath:{0}, dataStart:{1}, dataLength:{2}", filePath, dataStart, dataLength);
             VerifyPath.File(filePath, "Source file");
-            VerifyPath.Extension(filePath, new[] { ".crd", ".tdp", ".tdpx.zip" }, "Source file");
+            VerifyPath.Extension(filePath, new[] { ".crd", ".tdp", ".tdpx.zip", ".xml", ".json" }, "Source file");
             Cancelled = false;
             string file = filePath;
             var temporaryFiles = new List<string>();

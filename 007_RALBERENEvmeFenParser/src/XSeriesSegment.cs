@@ -46,7 +46,7 @@ namespace RALBEREN.EvmeFen.Parser
         {
             // Replacements are plain text substitutions on the element source, so they only hit
             // text formatted exactly as the search string builds it.
-            var replacedString = @"""EventReport"":{""Source"":" + element.Source + "}";
+            var replacedString = element.Source;
             var topLevelKey = element.First().Key;
             var eventReport = element.ValueObject(topLevelKey).ValueObject("EventReport");
             if (eventReport != null)
@@ -90,19 +90,19 @@ namespace RALBEREN.EvmeFen.Parser
         }
 
         /// <summary>
-        /// Builds the exact "key":"value" text as it is expected to appear in the source, for use
+        /// Builds the exact "key": "value" text as it is expected to appear in the source, for use
         /// as a search string.
         /// </summary>
         internal static string GetTextToReplaceDateTime(ReaderObject element, string keyName)
         {
             DateTime currValue = element.Value<DateTime>(keyName, false);
-            return @"""" + keyName + @""":""" + currValue.ToString(XSeriesSplitter.XSeriesDateTimeFormat) + @"""";
+            return @"""" + keyName + @""": """ + currValue.ToString(XSeriesSplitter.XSeriesDateTimeFormat) + @"""";
         }
 
         internal static string GetTextToReplacePlainValue(ReaderObject element, string keyName)
         {
             string currValue = element.Value<string>(keyName, false);
-            return @"""" + keyName + @""":" + currValue;
+            return @"""" + keyName + @""": " + currValue;
         }
 
         /// <summary>

@@ -70,7 +70,7 @@ namespace RALBEREN.EvmeFen.Parser
             using (var reader = Reader.Create(filename, true))
             {
                 // Only inputs whose root is Cases are accepted.
-                if (reader.Root != @"Cases")
+                if (reader?.Root != @"Cases")
                 {
                     throw new Exception("Unsupported version of Full Disclosure input");
                 }
