@@ -330,6 +330,34 @@ namespace Tests
             Assert.Same(cheaper, VideoCapability.GetBestMatch(new List<VideoCapability> { otherSize, cheaper }, desired));
             Assert.Null(VideoCapability.GetBestMatch(new List<VideoCapability>(), desired));
         }
+
+        [Fact]
+        public void ProgramHoldsTheImagesItsScreensLoad()
+        {
+            // eNet.g.resources, where WPF's pack URIs look (names in lower case).
+            var names = new HashSet<string>();
+            using (var stream = typeof(Constants).Assembly.GetManifestResourceStream("eNet.g.resources"))
+            using (var reader = new System.Resources.ResourceReader(stream))
+            {
+                var entries = reader.GetEnumerator();
+                while (entries.MoveNext())
+                    names.Add((string)entries.Key);
+            }
+
+            // The volume button, the case window's banners and buttons, the alert window and its
+            // rows (green, orange, red, blue by priority), the tracking map's pins.
+            var buttons = new[] { "volume_0_gray", "volume_1_gray", "volume_1_blue", "volume_2_gray", "volume_2_blue",
+                "refresh_gray", "alarm_gray", "alarm_crossed_red", "add_event_gray", "add_user_gray", "check_gray", "cross_gray",
+                "camera_gray", "microphone_gray", "alarm_green", "ok_blue", "alarm_blue" };
+            foreach (var name in buttons)
+                Assert.Contains($"resources/buttons/highresimages/{name}_64x64.png", names);
+            foreach (var color in new[] { "green", "orange", "red", "blue" })
+            {
+                Assert.Contains($"resources/buttons/highresimages/case_notification_{color}_64x64_96dpi.png", names);
+                Assert.Contains($"resources/images/ambulance_pin_{(color == "orange" ? "yellow" : color)}_128x128.png", names);
+            }
+            Assert.Contains("resources/images/hospital_pin_blue_128x128.png", names);
+        }
     }
 
     [CollectionDefinition("eNet settings file", DisableParallelization = true)]
