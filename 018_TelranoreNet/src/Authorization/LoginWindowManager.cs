@@ -138,8 +138,8 @@ namespace Telranor.eNet.Authorization
             mfaWindow.ResendCodeNeeded += _userName => { ResendSmsCode?.Invoke(_userName); };
             mfaWindow._cancelButton.Click += _smsWindowCancelButton_Click;
             // Replaces the owner set in the initializer, so closing the SMS window focuses the
-            // login window. The TOTP windows keep _owner.
-            mfaWindow.Owner = _loginWindow;
+            // login window, once one has been shown. The TOTP windows keep _owner.
+            mfaWindow.Owner = _loginWindow ?? _owner;
             return mfaWindow;
         }
 
@@ -198,14 +198,17 @@ namespace Telranor.eNet.Authorization
             {
                 _isSsoLoginFromDiscoverWindow = false;
             }
-            // Dereferences _loginWindow, so the login window must have been created at least once
-            // before any status update.
-            _loginWindow._logInButton.Visibility = loginStatus == LoginStatus.LoggingIn
-                ? Visibility.Collapsed
-                : Visibility.Visible;
-            _loginWindow._logInSSOButton.Visibility = loginStatus == LoginStatus.LoggingIn
-                ? Visibility.Collapsed
-                : Visibility.Visible;
+            // The window's controls are set only once it exists; the status texts are kept
+            // either way, and ShowWindow pushes them into a new window.
+            if (_loginWindow != null)
+            {
+                _loginWindow._logInButton.Visibility = loginStatus == LoginStatus.LoggingIn
+                    ? Visibility.Collapsed
+                    : Visibility.Visible;
+                _loginWindow._logInSSOButton.Visibility = loginStatus == LoginStatus.LoggingIn
+                    ? Visibility.Collapsed
+                    : Visibility.Visible;
+            }
             // When parent is logging in for the child, to avoid confusion let's just not show the child
             var isParent = account.Device.LoginType == Messenger.LoginType.Parent ||
                 account.Device.LoginType == Messenger.LoginType.Undefined && account.User.IsParent;
@@ -237,7 +240,7 @@ namespace Telranor.eNet.Authorization
                     // Mutates the account's user so the login window shows it in the parent
                     // layout.
                     account.User.IsParent = true;
-                    _loginWindow.SetLoggedInUser(account.User);
+                    _loginWindow?.SetLoggedInUser(account.User);
                 }
             }
             else
@@ -258,7 +261,7 @@ namespace Telranor.eNet.Authorization
                 UpdateStatusText(LoggedInDeviceStatusText, LoginStatus.NotLoggedIn, Account.Null);
             }
             // Cancel button is no longer needed once logged in
-            if (loginStatus == LoginStatus.LoggedIn)
+            if (loginStatus == LoginStatus.LoggedIn && _loginWindow != null)
             {
                 _loginWindow._cancelAutoLoginButton.Visibility = Visibility.Collapsed;
             }
@@ -270,6 +273,10 @@ namespace Telranor.eNet.Authorization
         {
             // The button follows whichever account tab is shown: the device account in device
             // mode, the user account otherwise.
+            if (_loginWindow == null)
+            {
+                return;
+            }
             _loginWindow._logOutButton.Visibility = (_isDeviceModeShown ? _isDeviceAccountLoggedIn : _isUserAccountLoggedIn)
                 ? Visibility.Visible
                 : Visibility.Collapsed;
@@ -693,8 +700,8 @@ namespace Telranor.eNet.Authorization
 
         private void HideLoginWindow()
         {
-            // Hiding is skipped only when the window reports closed and is also minimized.
-            if (!_loginWindow.IsClosed || _loginWindow.WindowState != WindowState.Minimized)
+            // Hiding is skipped when no window has been shown, or it reports closed and is also minimized.
+            if (_loginWindow != null && (!_loginWindow.IsClosed || _loginWindow.WindowState != WindowState.Minimized))
             {
                 _loginWindow.Hide();
             }
