@@ -82,6 +82,7 @@ namespace Tests
                 settings.SipAccount.Password = "sip secret";
                 settings.Telemetry.MaxLifenetRecordAgeUnits = Time.Unit.Hours;
                 settings.Tracking.GpsSnapBufferSize = 7;
+                settings.Tracking.MapServiceUrl = "http://localhost:5000";
                 settings.Dashboard.CardSortOrder = (Telranor.eNet.Dashboard.CardSortOrder)1;
                 settings.Dashboard.RemoteDeviceIds = new List<string> { "11", "12" };
                 settings.Video.Devices = new List<Telranor.eNet.Video.Zoom.Device>
@@ -125,6 +126,7 @@ namespace Tests
                 Assert.Equal("sip secret", loaded.SipAccount.Password);
                 Assert.Equal(Time.Unit.Hours, loaded.Telemetry.MaxLifenetRecordAgeUnits);
                 Assert.Equal(7, loaded.Tracking.GpsSnapBufferSize);
+                Assert.Equal("http://localhost:5000", loaded.Tracking.MapServiceUrl);
                 Assert.Equal((Telranor.eNet.Dashboard.CardSortOrder)1, loaded.Dashboard.CardSortOrder);
                 Assert.Equal(new[] { "11", "12" }, loaded.Dashboard.RemoteDeviceIds);
                 var camera = Assert.Single(loaded.Video.Devices);

@@ -350,6 +350,7 @@ namespace Telranor.eNet
             Tracking.ShowArrivedDistanceThresholdOnMap = bool.Parse(_xmlSettings.GetSetting("tracking/show_arrived_distance_threshold_on_map", Tracking.ShowArrivedDistanceThresholdOnMap.ToString()));
             Tracking.TimeToRemoveArrivedTripInSeconds = _xmlSettings.GetSetting("tracking/time_to_remove_arrived_ambulance_in_seconds", Tracking.TimeToRemoveArrivedTripInSeconds);
             Tracking.MapProvider = _xmlSettings.GetSetting("tracking/map_provider", Tracking.MapProvider);
+            Tracking.MapServiceUrl = _xmlSettings.GetSetting("tracking/map_service_url", Tracking.MapServiceUrl);
             Tracking.UseMidatraProxySettings = bool.Parse(_xmlSettings.GetSetting("tracking/use_midatra_proxy_settings", Tracking.UseMidatraProxySettings.ToString()));
             Tracking.EnableAutoZoom = bool.Parse(_xmlSettings.GetSetting("tracking/enable_auto_zoom", Tracking.EnableAutoZoom.ToString()));
             Tracking.ManualZoomLatitude = _xmlSettings.GetSetting("tracking/manual_zoom_latitude", Tracking.ManualZoomLatitude);
@@ -669,6 +670,7 @@ namespace Telranor.eNet
             _xmlSettings.SetSetting("tracking/show_arrived_distance_threshold_on_map", Tracking.ShowArrivedDistanceThresholdOnMap.ToString());
             _xmlSettings.SetSetting("tracking/time_to_remove_arrived_ambulance_in_seconds", Tracking.TimeToRemoveArrivedTripInSeconds);
             _xmlSettings.SetSetting("tracking/map_provider", Tracking.MapProvider);
+            _xmlSettings.SetSetting("tracking/map_service_url", Tracking.MapServiceUrl);
             _xmlSettings.SetSetting("tracking/use_midatra_proxy_settings", Tracking.UseMidatraProxySettings.ToString());
 
             _xmlSettings.SetSetting("tracking/enable_auto_zoom", Tracking.EnableAutoZoom.ToString());
