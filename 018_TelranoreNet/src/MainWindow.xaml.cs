@@ -1320,6 +1320,7 @@ namespace Telranor.eNet
         private void _settingsWindow_OnSettingsChanged(Video.Settings.ChangedSettings changedSettings)
         {
             _videoContainerControl?.ApplySettingsWithoutRestart(changedSettings);
+            _forwardingManager.ReapplyFolderMonitors(_serverSettingsService.GetEffectiveFolderMonitors());
         }
         #endregion
 
