@@ -1575,7 +1575,8 @@ namespace Telranor.eNet.Video.Zoom
         /// <summary>
         /// Resets all per-meeting state, including the host expectation and the one-time-link start
         /// guard, so the next StartMeetingAsHost is accepted. The prompt is closed synchronously on
-        /// the UI thread before the ended events are posted.
+        /// the UI thread before the ended events are posted; the one-time-link mark is cleared after
+        /// them, once their handlers have read it.
         /// </summary>
         public void OnMeetingEnded()
         {
@@ -1602,6 +1603,7 @@ namespace Telranor.eNet.Video.Zoom
             {
                 _uiDispatcher.BeginInvoke(MeetingEnded);
             }
+            _uiDispatcher.BeginInvoke(new Action(() => _meeting?.SetIsOneTimeLinkZoom(false)));
             _logger.Info("Update call status on meeting ended");
         }
 
