@@ -831,7 +831,7 @@ namespace Telranor.eNet.Video.Controls
 
         #region Do Not Remove
         /// <summary>
-        /// Only one incoming call window exists at a time. While a window named IncomingCall
+        /// Only one incoming call window exists at a time. While a window titled IncomingCall
         /// exists, it is only brought forward, and the new contact, type and text are ignored.
         /// Calls from other threads are marshalled synchronously.
         /// </summary>
