@@ -154,8 +154,7 @@ namespace Tests
             Assert.Equal(nextChange, s.NextAlertStatusChange);
             var z = Assert.IsType<StartZoomVideoCallMessage>(await Within(zoom.Task, 10));
             Assert.Equal("pw", z.MeetingPassword);
-            // The program reads the start of a call under its other name.
-            Assert.Equal(MessageType.ZoomVideoCallWith3Callees, z.Type);
+            Assert.Equal(MessageType.StartZoomVideoCall, z.Type);
             Assert.Equal(8, (await Within(logout.Task, 10)).FromDeviceId);
         }
 
@@ -238,6 +237,13 @@ namespace Tests
             // A plain message to a Windows desk carries only the top-level data.
             var desk = JObject.Parse(JsonConvert.SerializeObject(new PubNubMessage(new RestartAppMessage(), DeviceType.Monitor, true, true, true)));
             Assert.Equal(new[] { "data" }, ((IDictionary<string, JToken>)desk).Keys);
+        }
+
+        [Fact]
+        public void StartZoomVideoCallMessage_TravelsUnderItsOwnTypeName()
+        {
+            var start = JObject.Parse(JsonConvert.SerializeObject(new PubNubMessage(new StartZoomVideoCallMessage(), DeviceType.Dispatcher, true, true, true)));
+            Assert.Equal("StartZoomVideoCall", (string)start["data"]["type"]);
         }
     }
 }

@@ -65,10 +65,6 @@ namespace PubNubSdk.Messages
         ReloginUser,
         GoToPercentage,
         LogoutUser,
-        DeviceStatusChanged,
-        // Names the program uses for the same values.
-        ZoomVideoCallWith3Callees = StartZoomVideoCall,
-        ZoomVideoCallRejectedBy2Callees = RejectZoomVideoCall,
-        JoinZoomVideoCallId = JoinZoomVideoCall
+        DeviceStatusChanged
     }
 }

@@ -9,10 +9,6 @@ namespace PubNubSdk.Messages
         Undefined = 0,
         Start = 1,
         Reject = 2,
-        Busy = 3,
-        // Names the program uses for the same values.
-        StartZoomVideoCall = Start,
-        RejectZoomVideoCall = Reject,
-        ZoomVideoCallBusy = Busy
+        Busy = 3
     }
 }

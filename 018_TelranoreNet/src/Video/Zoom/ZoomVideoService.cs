@@ -950,7 +950,7 @@ namespace Telranor.eNet.Video.Zoom
                 message = new ZoomMessage
                 {
                     Type = MessageType.ZoomVideoCall,
-                    Action = ZoomActionType.RejectZoomVideoCall,
+                    Action = ZoomActionType.Reject,
                     FromDeviceId = _account.Device.Id,
                     MeetingId = meetingNumber
                 };
@@ -978,7 +978,7 @@ namespace Telranor.eNet.Video.Zoom
                 message = new ZoomMessage
                 {
                     Type = MessageType.ZoomVideoCall,
-                    Action = ZoomActionType.ZoomVideoCallBusy,
+                    Action = ZoomActionType.Busy,
                     FromDeviceId = _account.Device.Id,
                     MeetingId = meetingNumber
                 };
@@ -1051,7 +1051,7 @@ namespace Telranor.eNet.Video.Zoom
                         message = new ZoomMessage
                         {
                             Type = MessageType.ZoomVideoCall,
-                            Action = ZoomActionType.StartZoomVideoCall,
+                            Action = ZoomActionType.Start,
                             FromDeviceId = _account.Device.Id,
                             MeetingId = _meetingId,
                             NotificationText = $"Incoming call from {_account.Device.Alias}"
@@ -1665,7 +1665,7 @@ namespace Telranor.eNet.Video.Zoom
                             message = new ZoomMessage
                             {
                                 Type = MessageType.ZoomVideoCall,
-                                Action = ZoomActionType.StartZoomVideoCall,
+                                Action = ZoomActionType.Start,
                                 FromDeviceId = _account.Device.Id,
                                 MeetingId = _meetingId,
                                 NotificationText = $"Incoming call from {_account.Device.Alias}"
@@ -1789,8 +1789,8 @@ namespace Telranor.eNet.Video.Zoom
 
             // Each branch accepts either the newer message Type or the legacy Action value. Both
             // forms are therefore understood, whatever UseLegacyZoomProtocol says for sending.
-            if (message.Type == MessageType.ZoomVideoCallWith3Callees || 
-                message.Action == ZoomActionType.StartZoomVideoCall)
+            if (message.Type == MessageType.StartZoomVideoCall || 
+                message.Action == ZoomActionType.Start)
             {
                 if (_isActiveZoomMeeting)
                 {
@@ -1814,8 +1814,8 @@ namespace Telranor.eNet.Video.Zoom
                     }
                 }
             }
-            else if (message.Type == MessageType.ZoomVideoCallRejectedBy2Callees || 
-                     message.Action == ZoomActionType.RejectZoomVideoCall)
+            else if (message.Type == MessageType.RejectZoomVideoCall || 
+                     message.Action == ZoomActionType.Reject)
             {
                 var deviceId = message?.FromDeviceId;
 
@@ -1842,7 +1842,7 @@ namespace Telranor.eNet.Video.Zoom
                 }
             }
             else if (message.Type == MessageType.ZoomVideoCallBusy || 
-                     message.Action == ZoomActionType.ZoomVideoCallBusy)
+                     message.Action == ZoomActionType.Busy)
             {
                 // A busy reply ends the outgoing attempt at once, whatever the other callees
                 // answered.
@@ -1853,7 +1853,7 @@ namespace Telranor.eNet.Video.Zoom
                     _uiDispatcher.BeginInvoke(CallStatusChanged, ZoomVideoCallStatus.VideoCallBusyRequest, _meeting);
                 }
             }
-            else if (message.Type == MessageType.JoinZoomVideoCallId)
+            else if (message.Type == MessageType.JoinZoomVideoCall)
             {
                 _meeting?.Incoming?.Update(message);
                 if (CallStatusChanged != null)
