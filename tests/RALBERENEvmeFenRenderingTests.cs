@@ -227,6 +227,25 @@ namespace Tests
             }
         }
 
+        [Fact]
+        public void ReportIncidentLog_FindsEveryIconItAddsToItsTables()
+        {
+            // The icons go in through Set(cell, name, height); the hidden texts beside them keep
+            // the whole report out of reach here.
+            var report = new ReportIncidentLog();
+            var set = typeof(ReportIncidentLog).GetMethod("Set", BindingFlags.Instance | BindingFlags.NonPublic, null,
+                new[] { typeof(MigraDocCore.DocumentObjectModel.Tables.Cell), typeof(string), typeof(string) }, null);
+            var table = new MigraDocCore.DocumentObjectModel.Tables.Table();
+            table.AddColumn(Constants.k_Inch1_5);
+            var cell = table.AddRow().Cells[0];
+            var names = new[] { "icon_clock.png", "icon_comment.png", "icon_user.png", "icon_white_file.png" }
+                .Concat(Enum.GetValues(typeof(DefibType)).Cast<DefibType>().Select(model => $"icon_defibrillator{model}.png")).ToList();
+
+            names.ForEach(name => set.Invoke(report, new object[] { cell, name, Constants.k_DefibimageHeight }));
+
+            Assert.Equal(names, cell.Elements.OfType<MigraDocCore.DocumentObjectModel.Shapes.Image>().Select(i => i.Source.Name));
+        }
+
         // --- Job 2: the graph controls draw their data to a bitmap ---
 
         [Fact]
@@ -328,6 +347,23 @@ namespace Tests
         }
 
         [Fact]
+        public void Tiles_StartEachTileAtItsIndexTimesTheSpan()
+        {
+            var tiles = new Tiles { TileSpan = TimeSpan.FromSeconds(4) };
+            var combined = (CombinedWaveformGraph)Get(tiles, "_graph");
+            var graph = (NonEcgWaveformGraph)((Dictionary<Waveform, BaseWaveformGraph>)Get(combined, "graphs"))[Waveform.Spo2];
+            // What loading a case file does behind the licence check: the SpO2 graph plotted, the
+            // file named.
+            BehindThePlotsLicenceCheck(graph, (BaseWaveformGraph.PlotCursor)Get(graph, "data"), MakeDefibConfig(DefibType.XSeries), Waveform.Spo2, MakeSpo2(0, 10));
+            Set(graph, "IncidentStart", new DateTime(2024, 1, 2, 10, 0, 0));
+            ((HashSet<Waveform>)Get(combined, "plotted")).Add(Waveform.Spo2);
+            Set(tiles, "_sourceFile", "case.zcf");
+
+            Assert.Equal(new DateTime(2024, 1, 2, 10, 0, 0), tiles[0].Min);
+            Assert.Equal(new DateTime(2024, 1, 2, 10, 0, 4), tiles[1].Min);
+        }
+
+        [Fact]
         public void EcgWaveformGraph_DrawsTheLeadsSamples()
         {
             Func<short, Bitmap> draw = spike =>
@@ -344,8 +380,7 @@ namespace Tests
                     var cursors = (Dictionary<Waveform, BaseWaveformGraph.PlotCursor>)Get(graph, "waveForms");
                     BehindThePlotsLicenceCheck(graph, cursors[Waveform.Ecg], config, Waveform.Ecg, samples);
                     Invoke(graph, "SetIncidentTimes", config, samples);
-                    // The event texts and the vitals readout are left out: they need the hidden
-                    // Resources.ReportDefaultFont and 016's numeric line lengths.
+                    // The event texts are left out: they need the hidden Resources.ReportDefaultFont.
                     Invoke(graph, "PlotEvents", new List<IEvent>(), new List<EventType>(), new List<IVital>(), true);
                     graph.XSpan = TimeSpan.FromSeconds(10);
                     graph.Second = 5;
@@ -360,6 +395,26 @@ namespace Tests
                 Assert.InRange(DarkRows(flat, 0, flat.Width), 1, 40);
                 Assert.True(DarkRows(spikes, 0, spikes.Width) > DarkRows(flat, 0, flat.Width) + 15);
                 Assert.True(DarkPixels(spikes, 0, spikes.Width) > DarkPixels(flat, 0, flat.Width) + 10 * 2 * 15);
+            }
+        }
+
+        [Fact]
+        public void EcgWaveformGraph_ShowsTheVitalsReadout()
+        {
+            var samples = Enumerable.Range(0, 2500).Select(i => (IDataSample)NewParserObject("DataSampleEcg", i / 250, i % 250 * 4, (short)0, LeadType.Pads, GainSetting.One)).ToList();
+            using (var graph = new EcgWaveformGraph { Width = 600, Height = 200, ShowVitals = true })
+            {
+                var config = MakeDefibConfig(DefibType.XSeries);
+                Set(config, "Length", 10);
+                BehindThePlotsLicenceCheck(graph, ((Dictionary<Waveform, BaseWaveformGraph.PlotCursor>)Get(graph, "waveForms"))[Waveform.Ecg], config, Waveform.Ecg, samples);
+                Invoke(graph, "SetIncidentTimes", config, samples);
+                var heartRate = (IVital)NewParserObject("VitalHeartRate", 2, 0, (short)80, VitalAlarm.None, HeartRateSource.Unspecified);
+                Set(graph, "Measurements", new Measurements(config, new List<IEvent>(), new List<IVital> { heartRate }));
+                graph.XSpan = TimeSpan.FromSeconds(10);
+
+                graph.Second = 5;
+
+                Assert.Contains("80", ((Iocomp.Instrumentation.Plotting.Plot)Get(graph, "plot1")).Labels["VitalsLabel"].Text);
             }
         }
     }

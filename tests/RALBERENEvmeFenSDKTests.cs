@@ -92,7 +92,7 @@ namespace Tests
         public void CaseLoadsTheRecordingAndSavesItsPartsBackIntoTheZolFile()
         {
             var zol = MakeZol("case.zol",
-                "<root><Patient><LastName>Doe</LastName></Patient><Incident><Date>20240101</Date><Time>13:05:00</Time></Incident></root>",
+                "<root><Patient><PatientLastName>Doe</PatientLastName></Patient><Incident><Date>20240101</Date><Time>13:05:00</Time></Incident></root>",
                 PdRecording());
             var loaded = new Case();
             var progress = new List<int>();
@@ -219,6 +219,19 @@ namespace Tests
             var device = Encoding.ASCII.GetString(DefibData(anonymized));
             Assert.DoesNotContain("device-1", device);
             Assert.Contains("\"note\":\"kept\"", device);
+        }
+
+        [Fact]
+        public void AnonymizeClearsTheNamesOfThePatientSavedInTheZolFile()
+        {
+            var zol = MakeZol("case.zol", "<root />", Encoding.ASCII.GetBytes("{\"uniqueId\":\"device-1\"}"));
+            new Patient { TempFolder = _dir, FirstName = "Jane", Middle = "Q", LastName = "Doe" }.Save(zol);
+            var anonymized = Path.Combine(_dir, "anonymized.zol");
+
+            new Anonymize().AnonymizeZolFile(zol, anonymized);
+
+            Assert.Equal("Jane Q Doe", new Patient(zol) { TempFolder = _dir }.Name);
+            Assert.Equal(string.Empty, new Patient(anonymized) { TempFolder = _dir }.Name);
         }
 
         [Fact]

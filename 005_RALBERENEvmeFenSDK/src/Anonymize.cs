@@ -26,6 +26,9 @@ namespace RALBEREN.EvmeFen.SDK
             Name.EvmeFen.XmlNodePatientDOB,
             Name.EvmeFen.XmlNodePatientMedicalRecordNumber,
             Name.EvmeFen.XmlNodePatientEndCareID,
+            Name.EvmeFen.XmlNodePatientLastName,
+            Name.EvmeFen.XmlNodePatientFirstName,
+            Name.EvmeFen.XmlNodePatientMiddleName,
         };
 
         /// <summary>

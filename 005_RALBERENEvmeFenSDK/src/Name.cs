@@ -19,6 +19,9 @@ namespace RALBEREN.EvmeFen.SDK
 			public const string XmlNodePatientDOB = "PatientDOB";
 			public const string XmlNodePatientMedicalRecordNumber = "PatientMedicalRecordNumber";
 			public const string XmlNodePatientEndCareID = "PatientEndCareID";
+			public const string XmlNodePatientLastName = "PatientLastName";
+			public const string XmlNodePatientFirstName = "PatientFirstName";
+			public const string XmlNodePatientMiddleName = "PatientMiddleName";
 			public const string XmlNodeMedicationEventEKUUID = "MedicationEventEKUUID";
 		}
 

@@ -103,8 +103,8 @@ namespace RALBEREN.EvmeFen.SDK
         }
 
         /// <summary>
-        /// Replaces the patient section of the case information. The identifier and the date of
-        /// birth stand under the node names that Anonymize clears.
+        /// Replaces the patient section of the case information. The identifier, the names and the
+        /// date of birth stand under the node names that Anonymize clears.
         /// </summary>
         public virtual void ToXml(XElement doc)
         {
@@ -116,9 +116,9 @@ namespace RALBEREN.EvmeFen.SDK
             doc.Elements(XmlPatientTag).Remove();
             var patient = new XElement(XmlPatientTag);
             patient.AddChild(SDK.Name.EvmeFen.XmlNodePatientMedicalRecordNumber, Identifier ?? string.Empty);
-            patient.AddChild("LastName", LastName ?? string.Empty);
-            patient.AddChild("FirstName", FirstName ?? string.Empty);
-            patient.AddChild("Middle", Middle ?? string.Empty);
+            patient.AddChild(SDK.Name.EvmeFen.XmlNodePatientLastName, LastName ?? string.Empty);
+            patient.AddChild(SDK.Name.EvmeFen.XmlNodePatientFirstName, FirstName ?? string.Empty);
+            patient.AddChild(SDK.Name.EvmeFen.XmlNodePatientMiddleName, Middle ?? string.Empty);
             patient.AddChild("Generation", (int)Generation);
             patient.AddChild("Gender", (int)Gender);
             patient.AddChild("Race", (int)Race);
@@ -148,9 +148,9 @@ namespace RALBEREN.EvmeFen.SDK
             }
 
             Identifier = patient.TextValue<string>(SDK.Name.EvmeFen.XmlNodePatientMedicalRecordNumber);
-            LastName = patient.TextValue<string>("LastName");
-            FirstName = patient.TextValue<string>("FirstName");
-            Middle = patient.TextValue<string>("Middle");
+            LastName = patient.TextValue<string>(SDK.Name.EvmeFen.XmlNodePatientLastName);
+            FirstName = patient.TextValue<string>(SDK.Name.EvmeFen.XmlNodePatientFirstName);
+            Middle = patient.TextValue<string>(SDK.Name.EvmeFen.XmlNodePatientMiddleName);
             Generation = (GenerationType)patient.TextValue<int>("Generation");
             Gender = (GenderType)patient.TextValue<int>("Gender");
             Race = (RaceType)patient.TextValue<int>("Race");

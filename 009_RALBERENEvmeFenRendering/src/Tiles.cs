@@ -250,7 +250,7 @@ namespace RALBEREN.EvmeFen.Rendering
             // Setting Second positions the graph, and SnapShot then draws at that position. This
             // order matters because the graph is shared by every caller, so calls into Generate
             // from more than one thread can interleave between these two steps.
-            _graph.Second = second;
+            _graph.Second = second + TileSpan.TotalSeconds / 2;
             watch.Stop();
             _positionTimes.Add(watch.ElapsedMilliseconds);
 
