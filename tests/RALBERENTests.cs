@@ -444,19 +444,43 @@ namespace Tests
         }
 
         [Fact]
-        public void PatientDemographicsAreAskedOfTheDeviceAtItsAddress()
+        public void PatientDemographicsAreReadAndWrittenAtTheDevicesAddress()
         {
-            var (url, request) = Device(Encoding.UTF8.GetBytes("{\"PatientDemographicInfo\":{\"LastName\":\"Lee\"}}"));
-            // Behind the licence check: the address the constructor keeps, and the device's own
-            // certificate accepted as it does.
+            var free = new TcpListener(IPAddress.Loopback, 0);
+            free.Start();
+            string address = "127.0.0.1:" + ((IPEndPoint)free.LocalEndpoint).Port;
+            free.Stop();
+            var device = new HttpListener();
+            device.Prefixes.Add("http://" + address + "/data/v3/PatientDemographic/");
+            device.Start();
+            Task<List<string>> requests = Task.Run(() =>
+            {
+                var heard = new List<string>();
+                for (int i = 0; i < 2; i++)
+                {
+                    HttpListenerContext context = device.GetContext();
+                    using (var body = new StreamReader(context.Request.InputStream))
+                        heard.Add(context.Request.HttpMethod + " " + context.Request.Url.AbsolutePath + " " + context.Request.Headers["Accept"] + " " + body.ReadToEnd());
+                    byte[] reply = Encoding.UTF8.GetBytes("{\"PatientDemographicInfo\":{\"LastName\":\"Lee\"}}");
+                    context.Response.OutputStream.Write(reply, 0, reply.Length);
+                    context.Response.Close();
+                }
+                device.Stop();
+                return heard;
+            });
+            // Behind the licence check: the address the constructor keeps.
             var client = new PatientDemographicClient(null, new CommunicationClient());
-            typeof(PatientDemographicClient).GetField("_address", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(client, new Uri(url).Authority);
-            ServicePointManager.ServerCertificateValidationCallback = (s, c, ch, e) => true;
+            typeof(PatientDemographicClient).GetField("_address", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(client, address);
 
-            Assert.Equal("Lee", client.GetData().LastName);
-            string head = request.Result;
-            Assert.StartsWith("GET /data/v3/PatientDemographic/ HTTP/1.1", head);
-            Assert.Contains("Accept: application/json", head);
+            IPatientDemographicInfo info = client.GetData();
+            info.FirstName = "Anna";
+            client.UpdateDevice(info);
+
+            Assert.Equal("Lee", info.LastName);
+            List<string> heardRequests = requests.Result;
+            Assert.Equal("GET /data/v3/PatientDemographic/ application/json ", heardRequests[0]);
+            Assert.StartsWith("PUT /data/v3/PatientDemographic/ application/json ", heardRequests[1]);
+            Assert.Contains("'FirstName' : 'Anna'", heardRequests[1]);
         }
 
         [Fact]

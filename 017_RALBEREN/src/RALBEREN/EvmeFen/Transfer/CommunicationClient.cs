@@ -235,8 +235,11 @@ namespace RALBEREN.EvmeFen.Transfer
                     webReq.ContentType = "application/json";
                     webReq.Method = "PUT";
                     webReq.Timeout = GetTimeout();
-                    // The body is written before Accept is set; the request is only sent by
-                    // GetResponse.
+                    if (!string.IsNullOrWhiteSpace(this.Accept()) && webReq is HttpWebRequest)
+                    {
+                        ((HttpWebRequest)webReq).Accept = this.Accept();
+                    }
+                    // The request is only sent by GetResponse.
                     var stream = webReq.GetRequestStream();
                     // Encoding.Default is the system ANSI code page, while the Bluetooth path
                     // declares utf-8.
@@ -244,10 +247,6 @@ namespace RALBEREN.EvmeFen.Transfer
                     stream.Write(sendBytes, 0, sendBytes.Length);
                     stream.Close();
 
-                    if (!string.IsNullOrWhiteSpace(this.Accept()) && webReq is HttpWebRequest)
-                    {
-                        ((HttpWebRequest)webReq).Accept = this.Accept();
-                    }
                     using (WebResponse webResponse = webReq.GetResponse())
                     {
                         HttpStatusCode sc;

@@ -17,7 +17,7 @@ namespace RALBEREN.EvmeFen.Transfer
         private string _password = string.Empty;
         private string _address;
         private bool _hasCheckedDevice;
-        private string _uriSuffix => "https://" + _address + baseUrl + '/';
+        private string _uriSuffix => "http://" + _address + baseUrl + '/';
         internal IWebTransferClient communicationClient;
         private bool certificateValidationWasIgnored;
         internal string baseUrl = "/data/v3/PatientDemographic";
