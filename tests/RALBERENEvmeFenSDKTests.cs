@@ -64,15 +64,6 @@ namespace Tests
             }
         }
 
-        private static int FreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
-        }
-
         /// <summary>
         /// A PD 1600 recording: its header, a card id (serial 4.2, 12:34:56 on 21.07.2019) and a
         /// lead event.
@@ -339,7 +330,7 @@ namespace Tests
                 done.Set();
             };
 
-            var port = FreePort();
+            var port = FakeService.FreePort();
             Assert.True(realtime.ReceiveStart(port, 9600, destination));
             try
             {

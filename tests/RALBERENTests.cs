@@ -446,41 +446,25 @@ namespace Tests
         [Fact]
         public void PatientDemographicsAreReadAndWrittenAtTheDevicesAddress()
         {
-            var free = new TcpListener(IPAddress.Loopback, 0);
-            free.Start();
-            string address = "127.0.0.1:" + ((IPEndPoint)free.LocalEndpoint).Port;
-            free.Stop();
-            var device = new HttpListener();
-            device.Prefixes.Add("http://" + address + "/data/v3/PatientDemographic/");
-            device.Start();
-            Task<List<string>> requests = Task.Run(() =>
+            string address = "127.0.0.1:" + FakeService.FreePort();
+            using (var device = new FakeService("http://" + address + "/"))
             {
-                var heard = new List<string>();
-                for (int i = 0; i < 2; i++)
-                {
-                    HttpListenerContext context = device.GetContext();
-                    using (var body = new StreamReader(context.Request.InputStream))
-                        heard.Add(context.Request.HttpMethod + " " + context.Request.Url.AbsolutePath + " " + context.Request.Headers["Accept"] + " " + body.ReadToEnd());
-                    byte[] reply = Encoding.UTF8.GetBytes("{\"PatientDemographicInfo\":{\"LastName\":\"Lee\"}}");
-                    context.Response.OutputStream.Write(reply, 0, reply.Length);
-                    context.Response.Close();
-                }
-                device.Stop();
-                return heard;
-            });
-            // Behind the licence check: the address the constructor keeps.
-            var client = new PatientDemographicClient(null, new CommunicationClient());
-            typeof(PatientDemographicClient).GetField("_address", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(client, address);
+                device.Json("GET", "/data/v3/PatientDemographic/", new { PatientDemographicInfo = new { LastName = "Lee" } });
+                device.Status("PUT", "/data/v3/PatientDemographic/", HttpStatusCode.OK);
+                // Behind the licence check: the address the constructor keeps.
+                var client = new PatientDemographicClient(null, new CommunicationClient());
+                typeof(PatientDemographicClient).GetField("_address", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(client, address);
 
-            IPatientDemographicInfo info = client.GetData();
-            info.FirstName = "Anna";
-            client.UpdateDevice(info);
+                IPatientDemographicInfo info = client.GetData();
+                info.FirstName = "Anna";
+                client.UpdateDevice(info);
 
-            Assert.Equal("Lee", info.LastName);
-            List<string> heardRequests = requests.Result;
-            Assert.Equal("GET /data/v3/PatientDemographic/ application/json ", heardRequests[0]);
-            Assert.StartsWith("PUT /data/v3/PatientDemographic/ application/json ", heardRequests[1]);
-            Assert.Contains("'FirstName' : 'Anna'", heardRequests[1]);
+                Assert.Equal("Lee", info.LastName);
+                var requests = device.Requests("/data/v3/PatientDemographic/");
+                Assert.Equal(new[] { "GET", "PUT" }, requests.Select(r => r.Method));
+                Assert.All(requests, r => Assert.Equal("application/json", r.Headers["Accept"]));
+                Assert.Contains("'FirstName' : 'Anna'", requests[1].Text);
+            }
         }
 
         [Fact]

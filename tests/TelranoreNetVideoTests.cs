@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Threading;
 using Moq;
 using PubNubSdk;
@@ -127,10 +126,7 @@ namespace Tests
 
             public AxisCamera(HttpStatusCode status = HttpStatusCode.OK)
             {
-                var probe = new TcpListener(IPAddress.Loopback, 0);
-                probe.Start();
-                Port = ((IPEndPoint)probe.LocalEndpoint).Port;
-                probe.Stop();
+                Port = FakeService.FreePort();
                 _listener.Prefixes.Add($"http://127.0.0.1:{Port}/");
                 _listener.AuthenticationSchemes = AuthenticationSchemes.Basic;
                 _listener.Start();
