@@ -307,7 +307,7 @@ namespace DataTransfer
                         {
                             // Blank cells keep the columns of later waves lined up when this wave
                             // has no record at this row.
-                            sb.Append(",,,,,,");
+                            sb.Append(",,,,,");
                         }
                     }
                     sb.Append(Environment.NewLine);
