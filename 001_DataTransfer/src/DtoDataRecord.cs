@@ -337,8 +337,8 @@ namespace DataTransfer
         {
             bool a = DataRecord.Compare(dto.DataRecord);
             // With no linked record on this side the link counts as a match. If this side has one
-            // and the other does not, the linked record's Compare receives null.
-            bool b = (LinkDataRecord != null) ? LinkDataRecord.Compare(dto.LinkDataRecord) : true;
+            // and the other does not, the records do not match.
+            bool b = (LinkDataRecord != null) ? (dto.LinkDataRecord != null && LinkDataRecord.Compare(dto.LinkDataRecord)) : true;
 
             return (a) ? b : false;
         }
