@@ -140,9 +140,9 @@ namespace DataTransfer
         public FRAMDto(StandardHeaderDto header, byte[] buf, int offset, long fileOffset, MediaRecord mediaRecord)
             : this()
         {
-            // The fileOffset argument is not stored; FileOffset is always set to 0 by this
+            // The fileOffset argument is stored as FileOffset by this
             // constructor.
-            FileOffset = 0;
+            FileOffset = fileOffset;
             // The header has already been parsed by the caller, so the mapper reads only the body
             // from buf starting at offset.
             FRAM = FRAMTdrMapper.FromBinary(header.StandardHeader, buf, offset, mediaRecord);
