@@ -199,10 +199,9 @@ namespace DataTransfer
                     StringBuilder sb = new StringBuilder();
                     for (int i = 0; i < NewCase.EncryptionKey.Length; i++)
                     {
-                        // Each byte is written in hex with no padding, so 0x0A gives "A" instead
-                        // of "0A". Separate bytes can therefore not be told apart in the joined
-                        // string.
-                        sb.Append(NewCase.EncryptionKey[i].ToString("X"));
+                        // Each byte is written as two hex digits, so 0x0A gives "0A" and separate
+                        // bytes can be told apart in the joined string.
+                        sb.Append(NewCase.EncryptionKey[i].ToString("X2"));
                     }
                     retVal.Add(new DisplayAttribute("New Case", 4, "Encryption Key", sb.ToString()));
                 }
