@@ -1042,9 +1042,12 @@ namespace DataTransfer
                     // Integer division and remainder split the raw reading into whole and
                     // fractional parts. With multiplier 10, a value of 372 prints as "37.2". With
                     // multiplier 1, it prints as "372.0" because the remainder is always 0. The
-                    // fraction is not zero-padded, so with multiplier 100 a value of 705 prints as
-                    // "7.5" rather than "7.05".
-                    text = string.Format("{0}.{1} {2}", value / multiplier, value % multiplier,
+                    // fraction is zero-padded, so with multiplier 100 a value of 705 prints as
+                    // "7.05". The sign is applied once, ahead of the whole part.
+                    long absValue = Math.Abs((long)value);
+                    string sign = value < 0 ? "-" : "";
+                    text = string.Format("{0}{1}.{2} {3}", sign, absValue / multiplier,
+                                         (absValue % multiplier).ToString().PadLeft((multiplier - 1).ToString().Length, '0'),
                                          DisplayUnits(units));
                     break;
                 case 1: // Value not available yet
