@@ -96,7 +96,7 @@ namespace Domain
             ushort minutes = (ushort)((msCount / (60 * 1000)) % 60);
             uint hours = (uint)(msCount / (60 * 60 * 1000));
 
-            return String.Format("{0}:{1:D2}:{2:D2}.{3} ({4} ms)", hours, minutes, seconds, milliseconds, msCount);
+            return String.Format("{0}:{1:D2}:{2:D2}.{3:D3} ({4} ms)", hours, minutes, seconds, milliseconds, msCount);
         }
 
         /// <summary>
