@@ -625,10 +625,9 @@ namespace Domain
                             new LeadDataArray(WaveformName(11), LeadV6, LeadDataStatus, StatusDisplayFilter, 14, LocalDateTime, Header.MillisecondMarker, WaveSampleRate(11))};
                     if (FilteredECG != null)
                     {
-                        // WaveformName(12) passes 12 to DataChannelType, which has no case for 12
-                        // and returns null, so this call depends on how GetDescription treats the
-                        // Id of a null type.
-                        mChannelArray.Add(new LeadDataArray(WaveformName(12), FilteredECG, LeadDataStatus, StatusDisplayFilter, 22, LocalDateTime, Header.MillisecondMarker, WaveSampleRate(12)));
+                        // DataChannelType has no case for position 12, so the name is taken
+                        // directly from channel type 22.
+                        mChannelArray.Add(new LeadDataArray(DataChannelUnitType.GetDescription(DataChannelUnitType.Dictionary[22].Id), FilteredECG, LeadDataStatus, StatusDisplayFilter, 22, LocalDateTime, Header.MillisecondMarker, WaveSampleRate(12)));
                     }
                 }
                 return mChannelArray;
