@@ -248,13 +248,13 @@ namespace Domain {
             // Marks the comparison as run before any member is read, so a report built after an
             // exception still shows the compare was attempted.
             mDidCompare = true;
-            // The type and both names come from the viewer object only, so a null viewer object
-            // throws here and the type-match test that follows always passes.
+            // The type comes from the viewer object, so a null viewer object throws here. A null
+            // file object counts as a type match.
             System.Type type = mObject1.GetType();
             mName1 = type.Name;
-            mName2 = mObject1.GetType().Name;
+            mName2 = mObject2 != null ? mObject2.GetType().Name : "null";
 
-            mObjectTypeMatch = type == mObject1.GetType();
+            mObjectTypeMatch = mObject2 == null || type == mObject2.GetType();
             if (mObjectTypeMatch) {
                 bool didCompareAnything = false;
                 // Only members tagged RequiredMember or OptionalMember are compared. Untagged
@@ -341,11 +341,11 @@ namespace Domain {
                 if (val2 is Array) {
                     Array arry1 = (Array)val1;
                     Array arry2 = (Array)val2;
-                    // Walks the viewer array's length and indexes the file array in step, so the
-                    // file array must be at least as long. Extra file elements are ignored.
+                    // Walks the viewer array's length and indexes the file array in step. Missing file
+                    // elements compare against null, and extra file elements are ignored.
                     for (int index = 0; index < arry1.Length; index++) {
                         bool isEqual;
-                        isEqual = (arry1.GetValue(index) as DomainBase).Compare(arry2.GetValue(index) as DomainBase);
+                        isEqual = (arry1.GetValue(index) as DomainBase).Compare(index < arry2.Length ? arry2.GetValue(index) as DomainBase : null);
                         if (!isEqual) {
                             ObjectComparison compare = (arry1.GetValue(index) as DomainBase).Comparison;
                             mAllEqual = false;
@@ -362,6 +362,9 @@ namespace Domain {
                     }
                 } else {
                     mAllEqual = false;
+                    if (required) {
+                        mRequiredEqual = false;
+                    }
                     CompareResult result = new CompareResult(name, required);
                     result.Value1 = "Is an array";
                     result.Value2 = "Is not an array";
@@ -373,10 +376,9 @@ namespace Domain {
                 MethodInfo containsKey = type.GetMethod("ContainsKey");
                 MethodInfo getEnumerator = type.GetMethod("GetEnumerator");
                 MethodInfo getCount = type.GetProperty("Count").GetGetMethod();
-                // Count is invoked on both sides without a null check, so a dictionary member is
-                // assumed non-null in the file object.
+                // A null dictionary member in the file object counts as empty.
                 int val1Count = (int)getCount.Invoke(val1, null);
-                int val2Count = (int)getCount.Invoke(val2, null);
+                int val2Count = val2 != null ? (int)getCount.Invoke(val2, null) : 0;
                 // A count mismatch is recorded as a comment only. The keys the viewer does have
                 // are still compared below.
                 if (val1Count != val2Count) {
@@ -399,7 +401,7 @@ namespace Domain {
                     object innerVal2 = null;
                     // A key the file lacks leaves innerVal2 null, so the nested compare sees every
                     // member as missing on the file side.
-                    bool val2HasKey = (bool) containsKey.Invoke(val2, new object[] {key});
+                    bool val2HasKey = val2 != null && (bool) containsKey.Invoke(val2, new object[] {key});
                     if (val2HasKey) {
                         innerVal2 = getItem.Invoke(val2, new object[] {key});
                     }
@@ -493,13 +495,14 @@ namespace Domain {
                     Array val2Array = (Array)val2;
                     int firstIndex = 0;
                     int mismatchCount = 0;
-                    // Indexes val2Array by val1's length, so a shorter file array throws. A longer
-                    // one has its extra elements ignored.
+                    // Walks val1's length, and elements missing from a shorter file array compare
+                    // as null. A longer one has its extra elements ignored.
                     for (int i = 0; i < val1Array.Length; i++)
                     {
+                        object item2 = i < val2Array.Length ? val2Array.GetValue(i) : null;
                         // Uses element Equals, so boxed values of different numeric types never
                         // match, for example an int 1 and a uint 1.
-                        bool valuesEqual = (val1Array.GetValue(i).Equals(val2Array.GetValue(i)));
+                        bool valuesEqual = (val1Array.GetValue(i).Equals(item2));
                         // firstIndex stores the position plus one, so zero can mean "no mismatch
                         // yet". A first mismatch at index 0 is stored as 1, and the comment
                         // reports that 1-based position.
@@ -507,7 +510,7 @@ namespace Domain {
                         {
                             areEqual = false;
                             result.Value1 = setValue(val1Array.GetValue(i));
-                            result.Value2 = setValue(val2Array.GetValue(i));
+                            result.Value2 = setValue(item2);
                             firstIndex = i + 1;
                             mismatchCount++;
                         }
