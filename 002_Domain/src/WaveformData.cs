@@ -70,13 +70,13 @@ namespace Domain
         {
             // Sample time from index; the rate is first divided by 100, e.g. a stored 25000 gives
             // 250 per second, so index 250 is 1000 ms. A stored rate below 100 divides by zero.
-            return mStartDateTime.AddMilliseconds(index * 1000 / (mSampleRate / 100));
+            return mStartDateTime.AddMilliseconds((long)index * 1000 / (mSampleRate / 100));
         }
 
         /// <summary>
         /// Same step as GetDateTime, but counted from the channel's start in milliseconds.
         /// </summary>
-        public UInt64 GetMilliseconds(int index) { return (UInt64)(mStartMillisecond + (UInt64)(index * 1000 / (mSampleRate / 100))); }
+        public UInt64 GetMilliseconds(int index) { return (UInt64)(mStartMillisecond + (UInt64)((long)index * 1000 / (mSampleRate / 100))); }
 
         public short GetShort(int index)
         {
