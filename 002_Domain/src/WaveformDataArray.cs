@@ -404,7 +404,10 @@ namespace Domain
         /// <returns>The encapsulated data</returns>
         public IEnumerator<IWaveDataDisplay> GetEnumerator()
         {
-            return this;
+            for (int index = 0; index < this.Length; index++)
+            {
+                yield return this[index];
+            }
         }
 
         #endregion
@@ -417,7 +420,7 @@ namespace Domain
         /// <returns>The encapsulated data</returns>
         IEnumerator IEnumerable.GetEnumerator()
         {
-            return this;
+            return GetEnumerator();
         }
 
         #endregion
@@ -447,8 +450,6 @@ namespace Domain
         /// </summary>
         public void Dispose()
         {
-            // Dispose resets the position, so a foreach that finishes leaves the shared enumerator
-            // ready to be used again.
             this.mCurrentIndex = -1;
         }
 
