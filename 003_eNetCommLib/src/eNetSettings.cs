@@ -640,7 +640,7 @@ namespace eNetCommLib
             dllConfiguration.AppSettings.Settings.Add(KEY_INTEGER_IP_INDEX, (-1).ToString());
             dllConfiguration.AppSettings.Settings.Add(KEY_INTEGER_BUFFER_SIZE, "1024");
             dllConfiguration.AppSettings.Settings.Add(KEY_INTEGER_WEB_CALLS_TRYING_COUNT, "10");
-            dllConfiguration.AppSettings.Settings.Add(KEY_BOOL_BYPASS_HTTP_CERT, "True");
+            dllConfiguration.AppSettings.Settings.Add(KEY_BOOL_BYPASS_HTTP_CERT, "False");
             dllConfiguration.AppSettings.Settings.Add(KEY_STRING_BASE_DIRECTORY, "");
             dllConfiguration.AppSettings.Settings.Add(KEY_STRING_SERVER_ADDRESS, PRODUCTION_SERVER_ADDRESS);
             dllConfiguration.AppSettings.Settings.Add(KEY_INTEGER_SETTINGS_VERSION, "1");
@@ -1050,7 +1050,7 @@ namespace eNetCommLib
                 }
                 else
                 {
-                    dllConfiguration.AppSettings.Settings.Add(KEY_BOOL_BYPASS_HTTP_CERT, "True");
+                    dllConfiguration.AppSettings.Settings.Add(KEY_BOOL_BYPASS_HTTP_CERT, "False");
                     _bypassHttpCertificate = false;
                     configFileChanged = true;
                 }
