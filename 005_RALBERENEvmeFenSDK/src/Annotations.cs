@@ -112,6 +112,7 @@ namespace RALBEREN.EvmeFen.SDK
         public void Save(string zolFilePath)
         {
             VerifyPath.File(zolFilePath, Name.Resources.m_NoZoleFile);
+            LoadFromZolFileIfNeeded();
 
             var zolParser = new ZolParser(zolFilePath, m_strTempFolder);
             XElement doc = XElement.Parse(zolParser.Info);
