@@ -262,7 +262,7 @@ namespace RALBEREN.EvmeFen.SDK
             {
                 if (AdjustedPowerOnTime.HasValue)
                 {
-                    if (AdjustedPowerOnTime.HasValue)
+                    if (AdjustedPowerOnTime.HasValue && DefibConfig != null)
                     {
                         UpdateDefibConfigRecorded(AdjustedPowerOnTime.Value);
                     }
