@@ -625,7 +625,8 @@ namespace RALBEREN.EvmeFen.SDK
 			PadsImpedanceVentilations   = new List<IVentilation>();
 			EcgImpedanceVentilations    = new List<IVentilation>();
 			UserEnteredVentilations     = new List<IVentilation>();
-			RoscPeriods                 = new TimePeriods();
+			ResQPumpPeriods             = new TimePeriods();
+			CprPausePeriods             = new CprPausePeriods();
 			AutoPulsePeriods            = new TimePeriods();
 			//
 			// Expect RALBEREN.EvmeFen.SDK CPR Details section, not current file,  so don't fall back, bail out...
