@@ -41,7 +41,7 @@ namespace RALBEREN.EvmeFen.SDK
                   .Where(q => q != null)
                   .Select(q => new
                                {
-                                       Description = q.Reason == CprPauseReason.Other ? q.OtherReason : q.Reason.Description(),
+                                       Description = q.Reason == CprPauseReason.Other ? (q.OtherReason ?? q.Reason.Description()) : q.Reason.Description(),
                                        q.Length,
                                })
                   .GroupBy(q => q.Description)
