@@ -59,6 +59,7 @@ namespace RALBEREN.EvmeFen.SDK
          // Save reads the archive's existing info XML and merges the events into it, so the file
          // must already exist.
          VerifyPath.File( zolFilePath, "zolFilePath" );
+         EnsureAutoLoad();
 
          var _Parser = new ZolParser( zolFilePath, m_TempFolder );
          var _DataXml = XElement.Parse( _Parser.Info, LoadOptions.None );
@@ -147,7 +148,7 @@ namespace RALBEREN.EvmeFen.SDK
          else
          {
             // Existing entries are removed first; the in-memory list is written as the whole
-            // trail, so events not loaded before saving are lost.
+            // trail, so Save loads the stored events before it writes.
             _ItemsNode.RemoveAll();
          }
 
