@@ -276,8 +276,8 @@ namespace RALBEREN.EvmeFen.SDK
 		private static void ConvertToJson2(string originalFile, string fullDisclosureFile, string audioFile)
 		{
 			using (var inStream = File.OpenRead(originalFile))
-			using (var fullDisclosureStream = File.OpenWrite(fullDisclosureFile))
-			using (var audioStream = File.OpenWrite(audioFile))
+			using (var fullDisclosureStream = File.Create(fullDisclosureFile))
+			using (var audioStream = File.Create(audioFile))
 			{
 				new VersatileXParser().SplitAudio(inStream, fullDisclosureStream, audioStream);
 			}
