@@ -102,6 +102,9 @@ namespace RALBEREN.EvmeFen.SDK
 						}
 					}
 
+					file.Write( BitConverter.GetBytes( 0 ), 0, 4 );
+					file.SetLength( file.Position );
+
 					file.Close();
 				}
 
