@@ -540,7 +540,7 @@ namespace RALBEREN.EvmeFen.Parser
                         while (!eof)
                         {
                             var ch = reader.Read();
-                            if (ch == 0)
+                            if (ch <= 0)
                             {
                                 eof = true;
                             }
