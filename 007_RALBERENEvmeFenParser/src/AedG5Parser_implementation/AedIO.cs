@@ -52,6 +52,8 @@ namespace RALBEREN.EvmeFen.Parser.AedG5Parser_implementation
             MemoryStream stream = new MemoryStream();
             using (FileStream fs = AedIO.CreateFileStream(file, AccessMethod.Read))
             {
+                if (fs == null)
+                    throw new IOException("Unable to open file: " + file);
                 byte[] buffer = new byte[4096];// 4K
                 int bytesRead = buffer.Length;
                 // The loop stops at the first short read. For example, a file of 10000 bytes is
@@ -85,6 +87,8 @@ namespace RALBEREN.EvmeFen.Parser.AedG5Parser_implementation
             MemoryStream stream = new MemoryStream();
             using (FileStream fs = AedIO.CreateFileStream(file, AccessMethod.Read))
             {
+                if (fs == null)
+                    throw new IOException("Unable to open file: " + file);
                 fs.Seek(starta, SeekOrigin.Begin);
 
                 byte[] buffer = new byte[4096];// 4K
