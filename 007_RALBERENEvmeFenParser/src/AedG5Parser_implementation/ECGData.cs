@@ -40,7 +40,7 @@ namespace RALBEREN.EvmeFen.Parser.AedG5Parser_implementation
                 if(WaveformData == null)
                     return 0;
                 else if(WaveformData.Length == 0)
-                    return RawData.Length / 2;
+                    return RawData == null ? 0 : RawData.Length / 2;
                 else
                     return WaveformData.Length;
             } 
@@ -115,13 +115,15 @@ namespace RALBEREN.EvmeFen.Parser.AedG5Parser_implementation
             set
             {
                 // Assigning stores the samples as little-endian bytes in RawData and clears the
-                // cache so the next get decodes afresh. A null value throws.
+                // SampleData placeholder and the cache so the next get decodes afresh. A null
+                // value throws.
                 RawData = new byte[value.Length * 2];
                 if (RawData != null)
                 {
                     try
                     {
                         System.Buffer.BlockCopy(value, 0, RawData, 0, RawData.Length);
+                        m_sampleData = null;
                         m_waveformData = null;
                     }
                     catch
