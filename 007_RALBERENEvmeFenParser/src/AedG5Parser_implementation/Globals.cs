@@ -76,7 +76,7 @@ namespace RALBEREN.EvmeFen.Parser.AedG5Parser_implementation
               {210 , GetTimezoneFromKey( @"Asia/Tehran")},
               {240, GetTimezoneFromKey( @"Asia/Dubai")},
               {241, GetTimezoneFromKey(@"Afghanistan Standard Time")},
-              {242, GetTimezoneFromKey(@"Indian Standard Time")},
+              {242, GetTimezoneFromKey(@"India Standard Time")},
               {243, GetTimezoneFromKey(@"Pacific/Auckland")},
               {244, GetTimezoneFromKey(@"America/St_Johns")},
               {270, GetTimezoneFromKey(@"Venezuela Standard Time")},
@@ -124,8 +124,8 @@ namespace RALBEREN.EvmeFen.Parser.AedG5Parser_implementation
               {-240 , GetTimezoneFromKey(@"Mountain Standard Time (Mexico)")},
               {-239 , GetTimezoneFromKey(@"Mountain Standard Time (Mexico)")},
               {-238 , GetTimezoneFromKey(@"Mountain Standard Time (Mexico)")},
-              {-237 , GetTimezoneFromKey(@"New_Foundland Standard Time")},
-              {-236 , GetTimezoneFromKey(@"New_Foundland Standard Time")},
+              {-237 , GetTimezoneFromKey(@"Newfoundland Standard Time")},
+              {-236 , GetTimezoneFromKey(@"Newfoundland Standard Time")},
               {-270 , GetTimezoneFromKey(@"Nepal Standard Time")},
               {-300 , GetTimezoneFromKey(@"North Asia East Standard Time")},
               {-299 , GetTimezoneFromKey(@"Pacific Standard Time")},
@@ -142,7 +142,7 @@ namespace RALBEREN.EvmeFen.Parser.AedG5Parser_implementation
               {-540 , GetTimezoneFromKey(@"Tokyo Standard Time")},
               {-600 , GetTimezoneFromKey(@"Vladivostok Standard Time")},
               {-660 , GetTimezoneFromKey(@"Central Pacific Standard Time")},
-              {-720 , GetTimezoneFromKey(@"New_Zealand Standard Time")}
+              {-720 , GetTimezoneFromKey(@"New Zealand Standard Time")}
             };
         }
         /// <summary>
