@@ -336,9 +336,9 @@ namespace RALBEREN.EvmeFen.Parser.AedG5Parser_implementation
                                     myEcgRefSubAnn = rfdata.EcgBlock_refSubAnn[modifiedName];
                                     myGsa.Name = myEcgRefSubAnn.Name;
                                     // This dictionary key is the string shaped with an uppercase
-                                    // X4 format, so the lowercase literals here only match ids
-                                    // whose hex digits are all numeric.
-                                    if (modifiedName == "0x3e87")
+                                    // X4 format, so the literals here are written in uppercase
+                                    // to match it.
+                                    if (modifiedName == "0x3E87")
                                     {
                                         rescue.NumOFShocks++;
                                     }
@@ -349,7 +349,7 @@ namespace RALBEREN.EvmeFen.Parser.AedG5Parser_implementation
                                     // the current waveform end.
                                     if (ecgEvent == false && timeStampValue != 0)
                                     {
-                                        if (modifiedName == "0x3e86")
+                                        if (modifiedName == "0x3E86")
                                         {
                                             myRescuePacePulseDetectRecord = new RescuePacePulseDetectRecord(timeStampValue / 4, rescue, myEcgRefSubAnn.Name, myGsaList);
                                             timeStampValue = 0;
@@ -362,7 +362,7 @@ namespace RALBEREN.EvmeFen.Parser.AedG5Parser_implementation
                                     }
                                     else
                                     {
-                                        if (modifiedName == "0x3e86")
+                                        if (modifiedName == "0x3E86")
                                         {
                                             myRescuePacePulseDetectRecord = new RescuePacePulseDetectRecord(waveformData.Count, rescue, myEcgRefSubAnn.Name, myGsaList);
                                         }
@@ -1943,7 +1943,7 @@ namespace RALBEREN.EvmeFen.Parser.AedG5Parser_implementation
                                 {
                                     myEcgRefSubAnn = rfdata.EcgBlock_refSubAnn[modifiedName];
                                     myGsa.Name = myEcgRefSubAnn.Name;
-                                    if (modifiedName == "0x3e87")
+                                    if (modifiedName == "0x3E87")
                                     {
                                         rescue.NumOFShocks++;
                                     }
