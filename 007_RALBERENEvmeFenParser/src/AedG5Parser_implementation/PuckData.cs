@@ -21,7 +21,7 @@ namespace RALBEREN.EvmeFen.Parser.AedG5Parser_implementation
 		public short[] SampleData
 		{
 			get { return sampleData; }
-			set { sampleData = value; }
+			set { sampleData = value; waveformData = null; }
 		}
 
 		/// <summary>
@@ -56,13 +56,11 @@ namespace RALBEREN.EvmeFen.Parser.AedG5Parser_implementation
 					{
 						return null;
 					}
-					// An odd trailing byte is dropped from the sample count, and the BlockCopy
-					// below then overruns by one byte and throws. The catch leaves an all-zero
-					// array in that case.
+					// An odd trailing byte is dropped from the sample count and is not copied.
 					waveformData = new short[RawData.Length / 2];
 					try
 					{
-						Buffer.BlockCopy(RawData, 0, waveformData, 0, RawData.Length);
+						Buffer.BlockCopy(RawData, 0, waveformData, 0, waveformData.Length * 2);
 					}
 					catch
 					{
