@@ -2,6 +2,7 @@ namespace RALBEREN.EvmeFen.Parser
 {
     using System;
     using System.Collections.Generic;
+    using System.Globalization;
     using System.IO;
     using System.Linq;
     using System.Net;
@@ -129,6 +130,7 @@ namespace RALBEREN.EvmeFen.Parser
             }
 
             var fileHeader = new byte[HeaderLength + 2]; // 2 bytes from beginning of record
+            var headerBytesRead = fileHeader.Length;
             var tlv = image.ReadBytes(2); // Next 2 bytes after record
             // The header is expected as type 1 with length HeaderLength. A shorter record is
             // skipped and the next bytes are read as the header; a longer one leaves fileHeader
@@ -140,6 +142,10 @@ namespace RALBEREN.EvmeFen.Parser
                     image.ReadBytes(tlv[1]);
                     recordLength -= tlv[1] + 2;
                     fileHeader = image.ReadBytes(HeaderLength + 2);
+                }
+                else
+                {
+                    headerBytesRead = tlv.Length;
                 }
             }
             else
@@ -166,7 +172,7 @@ namespace RALBEREN.EvmeFen.Parser
             // '0' fill, and the stream is rewound so its bytes stay part of the record body.
             if (fileHeader[0] != 1 || fileHeader[1] != HeaderLength || !sensible)
             {
-                image.BaseStream.Seek(-fileHeader.Length, SeekOrigin.Current);
+                image.BaseStream.Seek(-headerBytesRead, SeekOrigin.Current);
                 fileHeader = Enumerable.Repeat(0x30, fileHeader.Length).Select(t => (byte) t).ToArray();
                 fileHeader[0] = 0x01;
                 fileHeader[1] = (byte) HeaderLength;
@@ -261,14 +267,14 @@ namespace RALBEREN.EvmeFen.Parser
         {
             // The name is the date and time digits, an underscore, and header bytes 4 to 14 as
             // characters, e.g. "20240102030405_ABC....dat.ap". Spaces and NULs at either end are
-            // trimmed before ".ap" is added.
-            return string.Format("{0}{1:D2}{2:D2}{3:D2}{4:D2}{5:D2}_{6}{7}{8}{9}{10}{11}{12}{13}{14}{15}.dat",
+            // trimmed before ".dat.ap" is added.
+            return string.Format("{0}{1:D2}{2:D2}{3:D2}{4:D2}{5:D2}_{6}{7}{8}{9}{10}{11}{12}{13}{14}{15}",
                 fileHeader[20] + 2000, fileHeader[19], fileHeader[18],
                 fileHeader[17], fileHeader[16], fileHeader[15],
                 (char) fileHeader[4], (char) fileHeader[5], (char) fileHeader[6],
                 (char) fileHeader[7], (char) fileHeader[8], (char) fileHeader[9],
                 (char) fileHeader[10], (char) fileHeader[11], (char) fileHeader[12],
-                (char) fileHeader[13], (char) fileHeader[14]).Trim(new[] {' ', '\x00'}) + ".ap";
+                (char) fileHeader[13], (char) fileHeader[14]).Trim(new[] {' ', '\x00'}) + ".dat.ap";
         }
 
         /// <summary>
@@ -372,22 +378,22 @@ namespace RALBEREN.EvmeFen.Parser
             var currentIndex = IPAddress.NetworkToHostOrder(br.ReadInt32());
             blockRead += 4;
 
-            // The gap from the previous compression's index gives the rate; a diff of zero would
-            // divide by zero.
+            // The gap from the previous compression's index gives the rate; a diff of zero gives
+            // a rate of 0.
             var diff = currentIndex - lastIndex;
 
 
             // Legacy code handling of retro data
             var needAdjustment = false;
             double ver;
-            if (double.TryParse(parseResults.DefibConfig.Software, out ver))
+            if (double.TryParse(parseResults.DefibConfig.Software, NumberStyles.Float, CultureInfo.InvariantCulture, out ver))
             {
                 // Software versions below 2.26 count indices at 125 per second, others at 1000.
                 // With 1000, a diff of 500 gives 60*1000/500 = 120 per minute.
                 needAdjustment = ver < 2.26;
             }
             var sampPerSec = needAdjustment ? SamplesPerSecondCpr : 1000;
-            var freq = (short) (60 * sampPerSec / diff);
+            var freq = diff != 0 ? (short) (60 * sampPerSec / diff) : (short) 0;
             // Saved so the next block measures its interval from this compression.
             lastIndex = currentIndex;
 
