@@ -52,27 +52,30 @@ namespace RALBEREN.EvmeFen.Parser
         public override int Read(byte[] buffer, int index, int count)
         {
             var left = DataLeft;
-            // When more is asked for than remains, the remaining part is still read into the
-            // buffer, but 0 is returned.
+            // When more is asked for than remains, only the remaining part is read into the
+            // buffer, and its length is returned.
             if (count > left)
             {
                 // Read as much as we can
-                base.Read(buffer, index, (int)left);
-                return 0;
+                return base.Read(buffer, index, (int)left);
             }
             return base.Read(buffer, index, count);
         }
 
         public override int Read(char[] buffer, int index, int count)
         {
-            var left = DataLeft;
-            if (count > left)
+            var read = 0;
+            // Read as much as we can, one char at a time while the window has bytes left
+            while (read < count && DataLeft > 0)
             {
-                // Read as much as we can
-                base.Read(buffer, index, (int)left);
-                return 0;
+                var n = base.Read(buffer, index + read, 1);
+                if (n == 0)
+                {
+                    break;
+                }
+                read += n;
             }
-            return base.Read(buffer, index, count);
+            return read;
         }
 
         [TargetedPatchingOptOut("Performance critical to inline across NGen image boundaries")]
