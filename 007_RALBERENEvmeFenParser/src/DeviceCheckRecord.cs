@@ -124,7 +124,8 @@ namespace RALBEREN.EvmeFen.Parser
             {
                 // Runs even when parsing throws, so RawData holds whatever span was read, up to
                 // the farthest position the reader reached. With format 1 the checksum loop ends
-                // at offset 120, so the captured length is 120, not 124.
+                // at offset 120 and the stream is then moved past the checksum, so the captured
+                // length is 124.
                 int length = (int)(reader.BaseStream.Position - _StartPosition);
                 if (length > 0)
                 {
@@ -553,6 +554,7 @@ namespace RALBEREN.EvmeFen.Parser
             {
                 sum += reader.ReadByte();
             }
+            SeekTo(reader, 124);
             sum = 0 - sum;
             if (_CheckSum != sum)
             {
