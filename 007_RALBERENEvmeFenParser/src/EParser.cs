@@ -84,7 +84,10 @@ namespace RALBEREN.EvmeFen.Parser
             // Short configs end after the biphasic flag. Unit id, units and the continuous flags
             // are read only when the block extends past lenManagement + 17.
             if (lenConfig <= lenManagement + 4 + 13)
+            {
+                br.BaseStream.Seek(lenConfig - (br.BaseStream.Position - startConfig), SeekOrigin.Current);
                 return;
+            }
 
             br.BaseStream.Seek(lenManagement - (br.BaseStream.Position - startConfig) + 16, SeekOrigin.Current);
             var unId = br.ReadBytes(12);
