@@ -49,6 +49,7 @@ namespace RALBEREN.EvmeFen.Parser
                     case ElectrodeType.StatPadzPed:
                     case ElectrodeType.MegaPed:
                     case ElectrodeType.MegaCprPed:
+                    case ElectrodeType.MegaCprPulsePed:
                         return true;
                     default:
                         return false;
