@@ -18,7 +18,7 @@ namespace RALBEREN.EvmeFen.Parser
          _Preserve = pPreserve;
          if (pDisposeInput) ObjectsToDispose.Push(pInput);
          Input = pInput;
-         mJsonTextReader = new JsonTextReader(pInput);
+         mJsonTextReader = new JsonTextReader(pInput) { CloseInput = pDisposeInput };
          ObjectsToDispose.Push(mJsonTextReader);
       }
 
