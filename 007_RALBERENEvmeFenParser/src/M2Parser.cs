@@ -303,19 +303,19 @@ namespace RALBEREN.EvmeFen.Parser
          //2017-07-25T05:27:30Z
          //07/25/2017 05:27:30 UTC
          var dtResult = DateTime.Now;
-         // A culture-dependent parse is tried first, and the exact formats below are only a
+         // The exact formats below are tried first, and a culture-dependent parse is only a
          // fallback.
-         if (DateTime.TryParse(dateTimeValue, out dtResult)) return dtResult;
          // The input is upper-cased so that a lower-case UTC suffix still matches the quoted
          // literal. Exact matches are adjusted to universal time, with the zone assumed to be
          // universal when none is given.
-         DateTime.TryParseExact(
+         if (DateTime.TryParseExact(
             dateTimeValue.ToUpperInvariant(),
             new[] { DateTimeFormats.UniversalWithZ.Text, "MM/dd/yyyy HH:mm:ss 'UTC'" },
             System.Globalization.CultureInfo.InvariantCulture,
             System.Globalization.DateTimeStyles.AdjustToUniversal | System.Globalization.DateTimeStyles.AssumeUniversal,
-            out dtResult);
-         // If both parses fail, TryParseExact leaves DateTime.MinValue, not the current time, and
+            out dtResult)) return dtResult;
+         DateTime.TryParse(dateTimeValue, out dtResult);
+         // If both parses fail, TryParse leaves DateTime.MinValue, not the current time, and
          // that value is returned.
          return dtResult;
       }
