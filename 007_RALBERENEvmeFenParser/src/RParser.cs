@@ -619,7 +619,7 @@ namespace RALBEREN.EvmeFen.Parser
 				if (parseResults.Cpr != null && fileInfo.CprSamples != null && fileInfo.CprPuckFirstValue.HasValue && fileInfo.CprPuckSecondValue.HasValue)
 				{
 					var rawCpr = fileInfo.CprSamples.ToArray();
-					var ecg = fileInfo.Ecg.Cast<DataSampleEcg>().Select(ecg2 => new EcgSample
+					var ecg = (fileInfo.Ecg ?? new List<IDataSample>()).Cast<DataSampleEcg>().Select(ecg2 => new EcgSample
 					{
 						Valid = ecg2.Valid,
 						DoNotFilter = ecg2.LeadType != LeadType.MFE,
@@ -1738,9 +1738,9 @@ namespace RALBEREN.EvmeFen.Parser
 			byteCount++;
 
             short threshold = 0x04;
-            // The value is masked with 0x15, so the threshold is 0x08 only when the low bits read
+            // The value is masked with 0x03, so the threshold is 0x08 only when the low bits read
             // 0x01 and 0x10 only when they read 0x02; anything else keeps 0x04.
-            switch (rawSensitivity & 0x15)
+            switch (rawSensitivity & 0x03)
             {
                 case 0x01:
                     threshold = 0x08;
@@ -2551,7 +2551,7 @@ namespace RALBEREN.EvmeFen.Parser
 						var syncTick = fileInfo.SyncTick;
 						// Statuses are looked up under the current power-on's SyncTick, since each
 						// power-on starts its own tick range.
-						var leadStatuses = fileInfo.EcgStatuses.FirstOrDefault(entry => entry.Key == syncTick).Value;
+						var leadStatuses = fileInfo.EcgStatuses?.FirstOrDefault(entry => entry.Key == syncTick).Value ?? new EcgStatusTimeline();
 						var effectiveLeadId = fileInfo.Lead;
 
 						if (fileInfo.CableId == EcgCableId.Mwp)
