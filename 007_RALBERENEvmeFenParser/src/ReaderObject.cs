@@ -16,8 +16,8 @@ namespace RALBEREN.EvmeFen.Parser
                 return result;
 
             // A nested object stored under the key is read through the same key one level down. If
-            // the nested object lacks that key, the indexer throws KeyNotFoundException.
-            var v = (this[key] is ReaderObject ro) ? ro[key] : this[key];
+            // the nested object lacks that key, the stored value itself is used.
+            var v = (this[key] is ReaderObject ro && ro.ContainsKey(key)) ? ro[key] : this[key];
 
             //Sometimes the data is in inconsistent, developers mix up units within the value since there is also a UNIT key.
             //Only one known offender was found at this time: eseries FilePlayTime file is mixing units.
