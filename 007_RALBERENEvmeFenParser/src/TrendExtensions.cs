@@ -67,7 +67,7 @@ namespace RALBEREN.EvmeFen.Parser
 
                 bool anyRemain = false;
                 // Every vitals entry below the bound is merged into this bucket, and the source
-                // list is never trimmed. The loop stops only when nothing matches.
+                // list is never trimmed. The loop stops after the bucket that holds the last entry.
                 foreach (Vitals vitals in measurements.Vitals.Where(v => v.ReferenceSecond < nextInterval.Value))
                 {
                     anyRemain = true;
@@ -85,6 +85,8 @@ namespace RALBEREN.EvmeFen.Parser
                     yield return secondData;
                 }
                 else break;
+                if (!measurements.Vitals.Any(v => v.ReferenceSecond >= nextInterval.Value))
+                    break;
             }
         }
 
@@ -308,21 +310,23 @@ namespace RALBEREN.EvmeFen.Parser
             // ComputeTrendInterval. An empty input leaves this null, so the loop never runs and
             // nothing is yielded.
             DateTime? nextInterval = trends.Any() ? (DateTime?)trends.Min(t => t.TimeStamp.ComputeTrendInterval()) : null;
+            DateTime? previousBound = null;
             while (nextInterval.HasValue)
             {
                 bool anyRemain = false;
 
                 // Each pass enumerates the full input again and yields every trend whose timestamp
-                // falls before the end of the current bucket. The bucket end is nextInterval plus
+                // falls within the current bucket. The bucket end is nextInterval plus
                 // interval seconds, and the bound is exclusive.
-                foreach (ITrend trend in trends.Where(t => t.TimeStamp < nextInterval.Value.AddSeconds(interval)))
+                foreach (ITrend trend in trends.Where(t => (!previousBound.HasValue || t.TimeStamp >= previousBound.Value) && t.TimeStamp < nextInterval.Value.AddSeconds(interval)))
                 {
                     anyRemain = true;
                     yield return trend;
                 }
-                // The loop ends on the first pass that yields nothing. Without this break it would
-                // advance forever, because nextInterval is never cleared.
-                if (anyRemain && nextInterval.HasValue)
+                previousBound = nextInterval.Value.AddSeconds(interval);
+                // The loop ends once no trend remains at or after the end of the current bucket.
+                // Without this break it would advance forever, because nextInterval is never cleared.
+                if (trends.Any(t => t.TimeStamp >= previousBound.Value) && nextInterval.HasValue)
                     nextInterval = nextInterval.Value.AddSeconds(interval);
                 else
                     break;
