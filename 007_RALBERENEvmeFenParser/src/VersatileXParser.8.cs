@@ -44,7 +44,7 @@ namespace RALBEREN.EvmeFen.Parser
             var deviceDateTime = internalData.DeviceDateTime ?? DateTime.MinValue;
             // Method is read as milliseconds before the recorded time. For example, a recorded
             // time of 10:00:05 with Method 5000 gives a start of 10:00:00.
-            var started = deviceDateTime - method;
+            var started = deviceDateTime.Ticks >= method.Ticks ? deviceDateTime - method : DateTime.MinValue;
             var treatRef = rEvent.Value<string>("TreatRef", false);
             var rhythm = OriginatingRhythm.None;
             var length = (double)0;
@@ -542,6 +542,7 @@ namespace RALBEREN.EvmeFen.Parser
 
             var reader = new StreamReader(originalFile);
             var jsonReader = new JsonTextReader(reader);
+            jsonReader.DateParseHandling = DateParseHandling.None;
             var jsonWriter = new JsonTextWriter(new StreamWriter(anonymizedFile));
             var currentName = string.Empty;
             var endGUIDs = new Dictionary<string, string>();
