@@ -30,9 +30,20 @@ namespace RALBEREN.EvmeFen.Parser
 
         public override int GetHashCode()
         {
-            // Hashes the array reference, not its contents, so equal objects holding different
-            // arrays can hash differently.
-            return SampleSets == null ? 0 : SampleSets.GetHashCode();
+            // Hashes the array contents element by element, matching Equals.
+            if (SampleSets == null)
+            {
+                return 0;
+            }
+            unchecked
+            {
+                int hash = 17;
+                foreach (var sampleSet in SampleSets)
+                {
+                    hash = hash * 31 + (sampleSet == null ? 0 : sampleSet.GetHashCode());
+                }
+                return hash;
+            }
         }
 
         public static bool operator ==(VitalTwlEcgData left, VitalTwlEcgData right)
