@@ -29,8 +29,8 @@ namespace RALBEREN.EvmeFen.Parser
 
         public override int GetHashCode()
         {
-            // Hashes the array reference, so content-equal sets may hash differently.
-            return Leads == null ? 0 : Leads.GetHashCode();
+            // Combines the lead hashes in order, so content-equal sets hash alike.
+            return Leads == null ? 0 : Leads.Aggregate(17, (h, l) => unchecked(h * 31 + (l == null ? 0 : l.GetHashCode())));
         }
 
         public static bool operator ==(VitalTwlEcgDataSampleSet left, VitalTwlEcgDataSampleSet right)
