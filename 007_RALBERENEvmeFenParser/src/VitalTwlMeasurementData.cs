@@ -20,9 +20,9 @@ namespace RALBEREN.EvmeFen.Parser
             {
                 return true;
             }
-            // Null on both sides is equal; a null other.Leads with non-null Leads makes
-            // SequenceEqual throw.
-            return (Leads == null && other.Leads == null) || (Leads != null && Leads.SequenceEqual<IVitalTwlReadings>(other.Leads));
+            // Null on both sides is equal; a null other.Leads with non-null Leads is
+            // unequal.
+            return (Leads == null && other.Leads == null) || (Leads != null && other.Leads != null && Leads.SequenceEqual<IVitalTwlReadings>(other.Leads));
         }
 
         public IVitalTwlReadings[] Leads { get; set; }
