@@ -95,6 +95,7 @@ namespace RALBEREN.EvmeFen.Parser
                 switch (_reader.NodeType)
                 {
                     case XmlNodeType.Text:
+                    case XmlNodeType.CDATA:
                         {
                             element.Add(ATTRIBUTE_VALUE_PROPERTY, _reader.Value);
                             break;
@@ -112,11 +113,11 @@ namespace RALBEREN.EvmeFen.Parser
                                 {
                                     var item = new ReaderObject();
                                     ReadAttributes(item);
-                                    element.Add(name, item);
+                                    AddChild(element, name, item);
                                 }
                                 else
                                 {
-                                    element.Add(name, string.Empty);
+                                    AddChild(element, name, string.Empty);
                                 }
                             }
                             else if (element.ContainsKey(name))
@@ -175,6 +176,20 @@ namespace RALBEREN.EvmeFen.Parser
             // Returns to the element node, so the caller's HasAttributes and later Read calls
             // start from the element and not from the last attribute.
             _reader.MoveToElement();
+        }
+
+        private static void AddChild(ReaderObject element, string name, object value)
+        {
+            if (!element.ContainsKey(name))
+            {
+                element.Add(name, value);
+                return;
+            }
+            if (!(element[name] is ReaderArray))
+            {
+                element[name] = new ReaderArray { element[name] };
+            }
+            (element[name] as ReaderArray).Add(value);
         }
         #endregion
 
