@@ -142,12 +142,13 @@ namespace RALBEREN.EvmeFen.Utils
 		}
 
 		/// <summary>
-		/// The base method is not called. Each change replaces the snapshot with the current items,
+		/// The base method is called after the snapshot is taken. Each change replaces the snapshot with the current items,
 		/// so a later sort starts from the list as it is shown.
 		/// </summary>
 		protected override void OnListChanged(ListChangedEventArgs e)
 		{
 			originalList = Items.ToList();
+			base.OnListChanged(e);
 		}
 	}
 }
