@@ -40,6 +40,12 @@ namespace RALBEREN.EvmeFen.Utils
 			{
 				components.Dispose();
 			}
+			if (disposing && (_textBoxTraceListener != null))
+			{
+				System.Diagnostics.Trace.Listeners.Remove(_textBoxTraceListener);
+				_textBoxTraceListener.Dispose();
+				_textBoxTraceListener = null;
+			}
 			base.Dispose(disposing);
 		}
 
