@@ -411,6 +411,10 @@ namespace RALBEREN.EvmeFen.Rendering {
             // trace that is already open; the previous time is seeded so the gap check does not
             // fire on the first sample.
             if ((cursor.sampleIndex == 0)) {
+                IData first = (cursor.GetData().First() as IData);
+                if ((cursor.currentTime == DateTime.MinValue) && (first != null)) {
+                    cursor.currentTime = start + TimeSpan.FromSeconds(first.Second) + TimeSpan.FromMilliseconds(first.Millisecond);
+                }
                 if (continuation == false) {
                     PlotUtils.PlotSampleTransition(cursor.currentTime, offset, invalidValue, 0, goodChannel, badChannel, SampleState.Begin, cursor.previousState);
                 }
