@@ -235,9 +235,13 @@ namespace RALBEREN.EvmeFen.Rendering
                     throw new ArgumentOutOfRangeException(nameof(ActiveEcgChannel));
                 }
 
-                foreach (var channel in this.plot1.Channels.Cast<PlotChannelBase>().Where(x => x.Name.Contains("XAxisActionAndXAxisBase")))
+                var channelNames = new[] { "Ecg", "Ecg2", "EcgZoomed", "Ecg4" };
+                for (var i = 0; i < channelNames.Length; i++)
                 {
-                    channel.Visible = channel.Name.Contains(value.ToString(CultureInfo.InvariantCulture));
+                    foreach (var suffix in new[] { string.Empty, "CompressedBackup", "Baseline" })
+                    {
+                        this.plot1.Channels[channelNames[i] + suffix].Visible = (i + 1) == value;
+                    }
                 }
 
                 // Re-assigning the current second redraws the plot and readout for the newly
