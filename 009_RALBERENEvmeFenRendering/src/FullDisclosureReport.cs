@@ -86,7 +86,7 @@ namespace RALBEREN.EvmeFen.Rendering
             }
 
             int begin = GetRangeStart() ?? 0;
-            int end = GetRangeEnd() ?? GetCase().DefibConfig.Length;
+            int end = GetRangeEnd() ?? (GetCase().DefibConfig != null ? GetCase().DefibConfig.Length : 0);
             int clocktime = end - begin;
 
             bool hasResults = false;
@@ -123,7 +123,7 @@ namespace RALBEREN.EvmeFen.Rendering
 
             int i;
             int begin = GetRangeStart() ?? 0;
-            int end = GetRangeEnd() ?? GetCase().DefibConfig.Length;
+            int end = GetRangeEnd() ?? (GetCase().DefibConfig != null ? GetCase().DefibConfig.Length : 0);
             int clocktime = end - begin;
 
             var tiles = new List<string>();
