@@ -297,7 +297,8 @@ internal sealed class HipaaDisclosureReport : ReportBuilderBase
         row.HeightRule = RowHeightRule.Exactly;
         row.Height = 6;
         row = AddRow(table, m_HeaderBlue_FontSmall.Clone());
-        AddImage(row.Cells[0], GetSubject(), "Copyright © 2007-2021 RALBEREN Medical Corporation, All Rights Reserved");
+        row.Cells[0].AddParagraph().AddText(GetSubject());
+        row.Cells[0].AddParagraph().AddText("Copyright © 2007-2021 RALBEREN Medical Corporation, All Rights Reserved");
         row.Cells[1].AddParagraph().AddText(GetFooterText());
         row.Cells[1].VerticalAlignment = VerticalAlignment.Center;
         row = AddRow(table, m_HeaderBlue_FontSmall.Clone());
@@ -306,7 +307,7 @@ internal sealed class HipaaDisclosureReport : ReportBuilderBase
         paragraph.AddPageField();
         paragraph.AddText(Resources.ReportOf);
         paragraph.AddNumPagesField();
-        // This merge must come after the third row exists. It makes the text-and-image cell of row
+        // This merge must come after the third row exists. It makes the text cell of row
         // 1 span the page-number row below it.
         table.Rows[1].Cells[0].MergeDown = 1;
 
