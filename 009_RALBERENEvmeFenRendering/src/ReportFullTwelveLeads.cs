@@ -138,9 +138,9 @@ namespace RALBEREN.EvmeFen.Rendering
                     {
                         _report.PaperSpeedMultiplier = GetScale();
                         _report.ShowLeadFaultLabel = vital.Version == null;
-                        // Graph info appears on AVR, V3 and V6, the last lead of each group of
+                        // Graph info appears on AVF, V3 and V6, the last lead of each group of
                         // three.
-                        if (lead == TwelveLeadType.AVR || lead == TwelveLeadType.V3 || lead == TwelveLeadType.V6)
+                        if (lead == TwelveLeadType.AVF || lead == TwelveLeadType.V3 || lead == TwelveLeadType.V6)
                         {
                             _report.ShowGraphInfo = true;
                         }
