@@ -858,7 +858,7 @@ namespace RALBEREN.EvmeFen.Rendering
                         paragraph.AddLineBreak();
                     }
 
-                    if (aciResult.Rbbb != 0)
+                    if (aciResult.Lbbb != 0)
                     {
                         text = Resources.ReportTwelveLeadStudyLbbb;
                         paragraph.AddText(text);
