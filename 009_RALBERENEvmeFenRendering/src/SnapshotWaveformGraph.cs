@@ -125,7 +125,12 @@ namespace RALBEREN.EvmeFen.Rendering
                 TableLayoutPanel.SuspendLayout();
                 // Clearing drops the designer placeholder graphs as well as any strips from an
                 // earlier call. Everything that follows reads only the strips added here.
+                var removed = TableLayoutPanel.Controls.Cast<Control>().ToArray();
                 TableLayoutPanel.Controls.Clear();
+                foreach (var c in removed)
+                {
+                    c.Dispose();
+                }
 
                 var order = 0;
 
@@ -289,7 +294,7 @@ namespace RALBEREN.EvmeFen.Rendering
                     this.ForEachWaveformGraph(x =>
                     {
                         x.Second = offset;
-                        x.XSpan = TimeSpan.FromSeconds(xSpan / GraphWidthPerSecond);
+                        x.XSpan = TimeSpan.FromSeconds(xSpan / (double)GraphWidthPerSecond);
                     });
 
                     var bitmap = this.FirstWaveformGraph();
