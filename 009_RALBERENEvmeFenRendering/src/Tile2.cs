@@ -47,7 +47,7 @@ namespace RALBEREN.EvmeFen.Rendering
 
         public bool Equals(ITile other)
         {
-            return other != null && base.Equals(other) && this.startTime.Equals(other.Min) && this.duration.Equals(other.Span);
+            return other != null && this.startTime.Equals(other.Min) && this.duration.Equals(other.Span);
         }
 
         public override bool Equals(object obj)
