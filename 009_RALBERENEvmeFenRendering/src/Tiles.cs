@@ -525,9 +525,10 @@ namespace RALBEREN.EvmeFen.Rendering
         /// <inheritdoc />
         public void Clear()
         {
-            // Clearing sets an empty path, so the path check and the load run again on that value
-            // instead of simply resetting state.
-            SourceFile = string.Empty;
+            // Clearing empties the path and loads it, which clears the graph and the case; the
+            // path check of SourceFile would refuse an empty path.
+            _sourceFile = string.Empty;
+            LoadSourceFile(_sourceFile);
         }
 
         /// <inheritdoc />
@@ -605,6 +606,12 @@ namespace RALBEREN.EvmeFen.Rendering
             // format leaves no plot while Case still holds the earlier case until SetCase(null)
             // below.
             _graph.Clear();
+
+            if (string.IsNullOrEmpty(path))
+            {
+                SetCase(null);
+                return;
+            }
 
             string fullPath = Path.GetFullPath(path);
             if (!File.Exists(fullPath))
