@@ -223,9 +223,9 @@ internal sealed partial class TrendReportWriter : TrendReportBase {
                 }
                 if (hasNibp) {
                     if (sample.Nibp != null) {
-                        // For mmHg readings the actual-unit values are printed. Any other unit
+                        // For units other than mmHg the actual-unit values are printed. mmHg
                         // uses the plain Systolic, Diastolic and Mean values.
-                        if (((IVitalPressure)sample.Nibp).Units == RALBEREN.EvmeFen.Parser.PressureUnits.Mmhg) {
+                        if (((IVitalPressure)sample.Nibp).Units != RALBEREN.EvmeFen.Parser.PressureUnits.Mmhg) {
                             paragraph.AddText(dj(((IVitalPressure)sample.Nibp).SystolicInActualUnits, ((IVitalPressure)sample.Nibp).Valid, ((IVitalPressure)sample.Nibp).SystolicAlarm, sample.Nibp.Artifact));
                             paragraph.AddTab();
                             paragraph.AddText(dj(((IVitalPressure)sample.Nibp).DiastolicInActualUnits, ((IVitalPressure)sample.Nibp).Valid, ((IVitalPressure)sample.Nibp).DiastolicAlarm, sample.Nibp.Artifact));
