@@ -212,6 +212,7 @@ namespace VelnoTor
             // _refreshToken. Its failure is only logged, and sign-out goes on.
             RevokeRefreshToken();
             _accessToken = null;
+            _refreshToken = null;
             _username = null;
             _authenticator = null;
             AuthenticateResponse = null;
@@ -248,7 +249,7 @@ namespace VelnoTor
             {
                 var request = new RestRequest("v1/sms/validate-code", Method.Post);
                 request.AddJsonBody(validadeRequest);
-                result = await ExecuteRawAsync<MfaCodeValidationResult>(request);
+                result = await ExecuteRawAsync<MfaCodeValidationResult>(request) ?? new MfaCodeValidationResult();
                 // New tokens are stored only for a valid code and a login type other than 3. The
                 // authenticator is replaced only when a token actually arrived.
                 if (result.IsCodeValid && loginType != 3)
@@ -291,7 +292,7 @@ namespace VelnoTor
             var request = new RestRequest("v1/totp/validate-code", Method.Post);
             request.AddJsonBody(validadeRequest);
 
-            var result = await ExecuteRawAsync<MfaCodeValidationResult>(request);
+            var result = await ExecuteRawAsync<MfaCodeValidationResult>(request) ?? new MfaCodeValidationResult();
             // Same token-adoption rule as the SMS validator: valid code and login type other than
             // 3.
             if (result.IsCodeValid && loginType != 3)
