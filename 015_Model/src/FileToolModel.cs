@@ -235,7 +235,7 @@ namespace Model
             // restored after the loop. An exception thrown outside the per-file try would skip the
             // restore.
             bool loadTraceData = TdrProperties.LoadDefibTraceData;
-            TdrProperties.LoadDefibTraceData = RecordTypes.IsTraceRecord(mSearchRecordType.RecordId);
+            TdrProperties.LoadDefibTraceData = mSearchRecordType != null && RecordTypes.IsTraceRecord(mSearchRecordType.RecordId);
             uint maxDataRecordsTemp = TdrProperties.MaxDataRecords;
             // uint.MaxValue removes the record cap, so no matching record is dropped from a large
             // file.
