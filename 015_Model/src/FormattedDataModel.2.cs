@@ -701,7 +701,7 @@ namespace Model
           mRecordNumber = 1;
           clearRecordLists();
 
-          using (FileStream fs = new FileStream(mTdrFileName, FileMode.Open))
+          using (FileStream fs = new FileStream(mTdrFileName, FileMode.Open, FileAccess.Read))
           {
               MediaInterface media = new FileMedia(new FileIo(fs));
               exceptionCount += ReadAllMediaRecords(media);
@@ -904,6 +904,8 @@ namespace Model
           while (!mediaEmpty)
           {
               DtoDataRecord dispRcrd;
+              bool recordAdded = false;
+              bool readAttempted = false;
 
               if (!mediaRcrd.HasExceptions)
               {
@@ -928,6 +930,7 @@ namespace Model
                               dispRcrd.RecordNumber = mRecordNumber++;
                               recordCounter++;
                               mDataRecordList.Add(dispRcrd.RecordNumber, dispRcrd);
+                              recordAdded = true;
 
                               dispRcrd.GetPayloadDetails(mEcgRecordList);
 
@@ -939,9 +942,8 @@ namespace Model
                               }
 
                               // Throwing here is caught below, which attaches the exception to
-                              // this record and re-enters the loop through the exception branch.
-                              // That branch then lists the record a second time under a new number
-                              // and stops reading because the counter is past the limit.
+                              // this already listed record, counts it once and stops reading
+                              // because the counter is past the limit.
                               if (recordCounter > TdrProperties.MaxDataRecords)
                               {
                                   String ex = String.Format("Maximum of {0} records were read in partion {1}. This may be caused by a Preamble pointer error. Modify the Max Record setting to read more records.", recordCounter - 1, dispRcrd.MediaRecord.Partition);
@@ -966,6 +968,7 @@ namespace Model
                           throw new ApplicationException("Data corruption detected. Check the Preamble");
                       }
 
+                      readAttempted = true;
                       // MaxRecords from the media ends the loop without another read.
                       if (mediaRcrd.Status != MediaStatus.MaxRecords)
                       {
@@ -980,6 +983,29 @@ namespace Model
                   catch(Exception ex)
                   {
                       mediaRcrd.AddException(ex);
+
+                      // A record that is already listed is not listed again.
+                      if (recordAdded)
+                      {
+                          if (!readAttempted)
+                          {
+                              exceptionCount++;
+                          }
+
+                          mediaEmpty = true;
+                          if (!readAttempted && recordCounter <= TdrProperties.MaxDataRecords && mediaRcrd.Status != MediaStatus.MaxRecords)
+                          {
+                              try
+                              {
+                                  mediaRcrd = media.ReadRecord();
+                                  mediaEmpty = (mediaRcrd.Status == MediaStatus.EndOfData);
+                              }
+                              catch
+                              {
+                                  mediaEmpty = true;
+                              }
+                          }
+                      }
                   }
               }                      
               else
