@@ -866,6 +866,15 @@ namespace Model
                     }
 
                     Performance.StopNow("XML - " + CaseXml.XNameCase);
+
+                    // Check for the opening tag of a new element and read until next element
+                    nextElementFound = ReadToNextElement(nodeReader, nextElementFound);
+                }
+                else
+                {
+                    // Read to next element
+                    nextElementFound = nodeReader.Read();
+                    nextElementFound = ReadToNextElement(nodeReader, nextElementFound);
                 }            
             }            
         
