@@ -250,8 +250,8 @@ namespace Model
         /// <param name="fullFileName"></param>
         public void SaveAedAdvisoryFiles(string fullFileName)
         {
-            // Extract the common file name part of the path sans extension.
-            string fileName = Path.GetFileNameWithoutExtension(fullFileName);
+            // Extract the common path sans extension.
+            string fileName = Path.ChangeExtension(fullFileName, null);
 
             // One of the two records (3 single analysis or 1 waveform) has been passed into this function
             ContinuousWaveformDto caw = SelectedDataRecord is ContinuousWaveformDto ? SelectedDataRecord as ContinuousWaveformDto : null;
@@ -269,25 +269,26 @@ namespace Model
                 // the selected record is a single analysis record. Get the waveform records immediately before
                 beforeWaveforms = GetRecordsBeforeMillisecond(single.AEDSingleAnalysis.Segments[0].StartTime, 26, single.Header.CaseListId);
                 // The waveform to use for the ecg file is in the last record in the list.
-                caw = beforeWaveforms.ElementAt(beforeWaveforms.Count()-1) as ContinuousWaveformDto;
+                caw = beforeWaveforms.LastOrDefault() as ContinuousWaveformDto;
 
                 // Get the single analysis records from the selected record forward. There should be three
-                singleAnalysisRecords = GetRecordsFromRecordNumber(single.RecordNumber, 29, single.Header.CaseListId);
+                singleAnalysisRecords = GetRecordsFromRecordNumber(single.RecordNumber, 29, single.Header.CaseListId).Take(3);
             }
             else
             {
                 // the selected record is a waveform record. Get the single analysis records immediately after the waveform record
-                singleAnalysisRecords = GetRecordsFromRecordNumber(caw.RecordNumber,29,caw.Header.CaseListId);
+                singleAnalysisRecords = GetRecordsFromRecordNumber(caw.RecordNumber,29,caw.Header.CaseListId).Take(3);
             }
             // Get the three waveform records from the selected waveform record forward
-            beforeWaveforms = GetRecordsFromRecordNumber(caw.RecordNumber, 26, caw.Header.CaseListId);
+            if (caw != null)
+                beforeWaveforms = GetRecordsFromRecordNumber(caw.RecordNumber, 26, caw.Header.CaseListId).Take(3);
 
             // Create the three AED_Advisory files
-            FileStream fsEcg = new FileStream(fileName + ".ecg", FileMode.Create);
-            // The files are named from the bare file name, without the folder, so they land in the
-            // current working directory and not beside fullFileName.
+            Stream fsEcg = caw != null ? new FileStream(fileName + ".ecg", FileMode.Create) : Stream.Null;
+            // The files are named from fullFileName without its extension, so they land beside
+            // fullFileName.
             StreamWriter swEcg = new StreamWriter(fsEcg);
-            FileStream fsEsb = new FileStream(fileName + ".esb", FileMode.Create);
+            Stream fsEsb = caw != null ? new FileStream(fileName + ".esb", FileMode.Create) : Stream.Null;
             StreamWriter swEsb = new StreamWriter(fsEsb);
             FileStream fsAd2 = new FileStream(fileName + ".ad2", FileMode.Create);
             StreamWriter swAd2 = new StreamWriter(fsAd2);
