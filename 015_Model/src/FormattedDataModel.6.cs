@@ -14,7 +14,7 @@ namespace Model
         /// <summary>
         /// Pairs a viewer record with the file records that share its time and type. One candidate
         /// compares directly; several are tried until one matches exactly; none marks the record as
-        /// extra. Every candidate that gets compared receives this record's Comparison object, so
+        /// extra. The candidate it is paired with receives this record's Comparison object, so
         /// viewer and file records then share a single result.
         /// </summary>
         private void compareMatchList(DtoDataRecord dataRecord, IEnumerable<DtoDataRecord> dtoList)
@@ -42,11 +42,11 @@ namespace Model
                     if (hasCompare == false)
                     {
                         foundMatch = dataRecord.Compare(dtoList.ElementAt(x));
-                        // Each tried candidate is tagged, even when it does not match. A candidate
-                        // rejected here is therefore not reported as missing from the viewer.
-                        dtoList.ElementAt(x).DataRecord.Comparison = dataRecord.DataRecord.Comparison;
+                        // Only the matching candidate is tagged. A candidate rejected here stays
+                        // free for later viewer records and is reported as missing if never paired.
                         if (foundMatch)
                         {
+                            dtoList.ElementAt(x).DataRecord.Comparison = dataRecord.DataRecord.Comparison;
                             break;
                         }
                         else if (dataRecord.DataRecord.Comparison.RequiredEqual)
@@ -68,6 +68,7 @@ namespace Model
                     // Comparing again makes the stored result describe the required-only match
                     // instead.
                     dataRecord.Compare(dtoList.ElementAt(reqEqual));
+                    dtoList.ElementAt(reqEqual).DataRecord.Comparison = dataRecord.DataRecord.Comparison;
                     dataRecord.DataRecord.Comparison.SetError(string.Format("{0} records were found in the file matching this record time and type. At least one record matched the required elements", dtoList.Count()), true, false);
                 }
                 else
@@ -367,7 +368,7 @@ namespace Model
                     throw new ApplicationException(exMessage);
                 }
 
-                // File records never tried by FindMatchAndCompare still hold a Comparison that
+                // File records never paired by FindMatchAndCompare still hold a Comparison that
                 // never ran. Those records exist only in the file.
                 foreach (DtoDataRecord dataRecord in selectedCase.DataRecordsList)
                 {
