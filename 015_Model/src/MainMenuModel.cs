@@ -547,7 +547,7 @@ namespace Model
         /// <summary>
         /// Loads the events of any case whose list is empty and stores them back on the CaseDto.
         /// The case list section built later depends on this, so it must run first, as
-        /// GetReportContents does. The result stays null when there are no cases, and the counts
+        /// GetReportContents does. The result is empty when there are no cases, and the counts
         /// are accumulated by FormattedDataModel across cases.
         /// </summary>
         private SortedDictionary<string, int> sortRecordTypes(List<CaseDto> cases)
@@ -561,7 +561,7 @@ namespace Model
                 }
                 recordCounts = ModelHelper.FormattedDataModel.SortRecordTypes(recordCounts, dto.DataRecordsList);
             }
-            return recordCounts;
+            return recordCounts ?? new SortedDictionary<string, int>();
         }
 
         /// <summary>
