@@ -50,8 +50,8 @@ internal sealed class AddressRecord : RALBEREN.EvmeFen.Transfer.DNSRecord {
         return nv.ToUpper().Equals(((AddressRecord)other).nv.ToUpper());
     }
     internal override bool IsEqualTo(RALBEREN.EvmeFen.Transfer.DNSRecord other) {
-        // Throws if this Address is null, for example after a failed raw parse.
-        return Address.Equals(((AddressRecord)other).GetAddress());
+        // Returns false if this Address is null, for example after a failed raw parse.
+        return Address != null && Address.Equals(((AddressRecord)other).GetAddress());
     }
     internal System.Net.IPAddress GetAddress() {
         return Address;
