@@ -288,12 +288,13 @@ internal sealed class CatalogClient : RALBEREN.EvmeFen.Transfer.WebServiceClient
                 WriteText(output, report);
             }
             // A trend or snapshot reply of 60 characters or fewer, on the first try, leads to a
-            // second request with the id in upper case. That reply is appended after the short one
-            // already written. The retry returns early, so SetProgress(100) is called once, by the
-            // nested call.
+            // second request with the id in upper case. The short one already written is discarded
+            // before that reply is written. The retry returns early, so SetProgress(100) is called
+            // once, by the nested call.
             if (!upperCaseId) {
                 RALBEREN.EvmeFen.Transfer.WebServiceType serviceType = _ServiceType;
                 if ((serviceType == RALBEREN.EvmeFen.Transfer.WebServiceType.XTrend || serviceType == RALBEREN.EvmeFen.Transfer.WebServiceType.XSnapshot) && !string.IsNullOrEmpty(report) && report.Length <= 60) {
+                    output.SetLength(0L);
                     ReadInto(output, id, option, true);
                     return;
                 }
