@@ -347,7 +347,7 @@ namespace RALBEREN.Communications.RALBERENModem
 				_current_transfer.FileName = _current_file.FullName;
 				_current_transfer.FileSize = Convert.ToInt32( _file_size);
 				_current_transfer.StartTime = _transfer_start_time;
-				_current_transfer.ReceivedByteCount = Convert.ToInt32(_last_reported_byte_count);
+				_current_transfer.ReceivedByteCount = Convert.ToInt32(_ack_event_byte_count);
 				_current_transfer.BadDataBlocksReceived = _bad_frame_data_count;
 				_current_transfer.BadHeadersReceived = _bad_frame_header_count;
 				_current_transfer.GoodDataBlocksReceived = _good_frame_data_count;
@@ -1134,7 +1134,7 @@ namespace RALBEREN.Communications.RALBERENModem
 			// Check the file size
 			if (file_len.Length > 0)
 			{
-				_file_size = uint.Parse(file_len);
+				_file_size = uint.Parse(file_len.Split(' ')[0]);
 			}
 
 			_current_transfer = new TransferStats(_current_file.FullName, Convert.ToInt32(_file_size), DateTime.Now);
