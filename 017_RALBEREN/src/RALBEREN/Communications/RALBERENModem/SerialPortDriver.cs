@@ -165,6 +165,7 @@ namespace RALBEREN.Communications.RALBERENModem
 							// An already open port is rebuilt from the stored fields and the
 							// reader thread is restarted. connectionParamsChangedClosed decides
 							// whether the rebuilt port is opened again.
+							connectionParamsChangedClosed = true;
 							CreateNewSerialPortFromProperties();
 							StartNewEventQueueThread();
 						}
@@ -302,8 +303,8 @@ namespace RALBEREN.Communications.RALBERENModem
 			}
 			set
 			{
-				// Each value is rounded into a band, for example 0.5 gives None, 1 gives One, 1.5
-				// gives OnePointFive and 2 or more gives Two.
+				// Each value is rounded into a band, for example 0.5 gives None (refused by
+				// SetStopBits), 1 gives One, 1.5 gives OnePointFive and 2 or more gives Two.
 				if (value <= .9)
 				{
 					SetStopBits(System.IO.Ports.StopBits.None);
@@ -519,6 +520,10 @@ namespace RALBEREN.Communications.RALBERENModem
 		/// <param name="newStopBits">The new stop bits to use</param>
 		void SetStopBits(System.IO.Ports.StopBits newStopBits)
 		{
+			if (newStopBits == System.IO.Ports.StopBits.None)
+			{
+				throw new ArgumentOutOfRangeException("newStopBits");
+			}
 			connectionParamsChangedClosed = serPort.IsOpen;
 			_stopBits = newStopBits;
 
@@ -679,8 +684,8 @@ namespace RALBEREN.Communications.RALBERENModem
 					}
 				}
                 
-                // The flag is reset so that a later rebuild without a setter, for example from
-                // Run, reopens only if a setter sets it again.
+                // The flag is reset so that a later rebuild reopens only if its caller, a setter or
+                // Run, sets it again.
                 this.connectionParamsChangedClosed = false;
 			}
 			else
