@@ -402,7 +402,7 @@ namespace RALBEREN.EvmeFen.Transfer
         private void SendZdrErrorResponse(ZdrResponse.ErrorCodes e)
         {
             ZdrResponse response =
-                new ZdrResponse(ZdrResponse.Responses.OK, e);
+                new ZdrResponse(ZdrResponse.Responses.ERR, e);
 
             SendResponse(response);
         }
