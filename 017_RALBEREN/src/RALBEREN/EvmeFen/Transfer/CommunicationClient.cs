@@ -71,7 +71,7 @@ namespace RALBEREN.EvmeFen.Transfer
             if (BluetoothManager.Instance.ContainsMacAdress(webReq.RequestUri.Authority) || (GetMacAddress() != null))
             {
 
-                var uriBuilder = new UriBuilder(serviceUrl.Replace("http", "https"));
+                var uriBuilder = new UriBuilder(webReq.RequestUri) { Scheme = Uri.UriSchemeHttps, Port = webReq.RequestUri.IsDefaultPort ? -1 : webReq.RequestUri.Port };
 
                 if (GetMacAddress() == null)
                 {
@@ -241,9 +241,8 @@ namespace RALBEREN.EvmeFen.Transfer
                     }
                     // The request is only sent by GetResponse.
                     var stream = webReq.GetRequestStream();
-                    // Encoding.Default is the system ANSI code page, while the Bluetooth path
-                    // declares utf-8.
-                    byte[] sendBytes = Encoding.Default.GetBytes(json);
+                    // The body is encoded as UTF-8, the same charset the Bluetooth path declares.
+                    byte[] sendBytes = Encoding.UTF8.GetBytes(json);
                     stream.Write(sendBytes, 0, sendBytes.Length);
                     stream.Close();
 
@@ -282,14 +281,14 @@ namespace RALBEREN.EvmeFen.Transfer
 
         private string GetHeader(string url, string authorization, string json)
         {
-            // Content-Length counts characters, not bytes; e.g. a body "{\"a\":\"ä\"}" has 9
+            // Content-Length counts UTF-8 bytes, not characters; e.g. a body "{\"a\":\"ä\"}" has 9
             // characters but 10 bytes in UTF-8.
             return "PUT " + url + " HTTP/1.1" + Environment.NewLine +
                      "Authorization: " + authorization + Environment.NewLine +
                      "Content-Type: application/json; charset=utf-8" + Environment.NewLine +
                      "Accept-Encoding: gzip, deflate" + Environment.NewLine +
                      "Host: " + "0.0.0.0" + Environment.NewLine +
-                     "Content-Length: " + json.Length + Environment.NewLine + Environment.NewLine + json + Environment.NewLine;
+                     "Content-Length: " + Encoding.UTF8.GetByteCount(json) + Environment.NewLine + Environment.NewLine + json + Environment.NewLine;
 
         }
 
