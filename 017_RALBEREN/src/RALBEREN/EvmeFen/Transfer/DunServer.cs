@@ -66,13 +66,14 @@ namespace RALBEREN.EvmeFen.Transfer
                 {
                     listener = new TcpListener(IPAddress.Any, port);
                     listener.Start();
-                    listener.BeginAcceptSocket(new AsyncCallback(AcceptSocketCallback), this);
-                    // Reset only after the listener and first accept are in place. If either
-                    // throws, the event stays set and Stopped remains true.
+                    // Reset before the first accept is queued so its callback sees the server
+                    // running. If anything throws, the event is set again and Stopped remains true.
                     stoppedEvent.Reset();
+                    listener.BeginAcceptSocket(new AsyncCallback(AcceptSocketCallback), this);
                 }
                 catch (System.Exception ex)
                 {
+                    stoppedEvent.Set();
                     DunServerLogger.StartFailure(ex);
                     throw;
                 }
@@ -225,6 +226,7 @@ namespace RALBEREN.EvmeFen.Transfer
                     {
                         socket.Close();
                     }
+                    ListenAgain(server);
                     return;
                 }
 
@@ -261,16 +263,16 @@ namespace RALBEREN.EvmeFen.Transfer
                 catch (System.Exception ex)
                 {
                     DunServerLogger.StartClientHandlerFailure(ex);
-                    // Returning here skips the BeginAcceptSocket below, so after a handler start
-                    // failure the server stops accepting new connections while Stopped still reads
-                    // false.
+                    // The next accept is queued before returning, so a handler start failure does
+                    // not stop the server accepting new connections.
+                    ListenAgain(server);
                     return;
                 }
 
                 try
                 {
                     // Exactly one accept is outstanding at a time; the next one is queued only
-                    // after this connection has been handed off.
+                    // after this connection has been handed off or has failed.
                     server.listener.BeginAcceptSocket(new AsyncCallback(AcceptSocketCallback), server);
                     DunServerLogger.ListeningAgain(server.Port);
                 }
@@ -279,6 +281,19 @@ namespace RALBEREN.EvmeFen.Transfer
                     DunServerLogger.BeginAcceptSocketFailure(server.Port, ex);
                     return;
                 }
+            }
+        }
+
+        private void ListenAgain(DunServer server)
+        {
+            try
+            {
+                server.listener.BeginAcceptSocket(new AsyncCallback(AcceptSocketCallback), server);
+                DunServerLogger.ListeningAgain(server.Port);
+            }
+            catch (System.Exception ex)
+            {
+                DunServerLogger.BeginAcceptSocketFailure(server.Port, ex);
             }
         }
     }
