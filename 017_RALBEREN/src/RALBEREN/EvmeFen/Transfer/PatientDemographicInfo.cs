@@ -94,6 +94,9 @@ namespace RALBEREN.EvmeFen.Transfer
 
         private void ValidateStringFields(string value, string fieldName)
         {
+            if (value == null)
+                return;
+
             if (value.Length > 20)
                 throw new Exception(String.Format(ERROR_INVALID_LENGTH, fieldName));
 
@@ -106,12 +109,17 @@ namespace RALBEREN.EvmeFen.Transfer
         internal string ToJsonString()
         {
             return String.Format("'{0}' : '{1}','{2}' : '{3}','{4}' : '{5}','{6}' : {7},'{8}' : {9},'{10}' : '{11}'",
-                nameof(FirstName), FirstName,
-                nameof(MiddleName), MiddleName,
-                nameof(LastName), LastName,
+                nameof(FirstName), EscapeQuotes(FirstName),
+                nameof(MiddleName), EscapeQuotes(MiddleName),
+                nameof(LastName), EscapeQuotes(LastName),
                 nameof(Age), Age,
                 nameof(Gender), (int)Gender,
-                nameof(PatientId), PatientId);
+                nameof(PatientId), EscapeQuotes(PatientId));
+        }
+
+        private static string EscapeQuotes(string value)
+        {
+            return value?.Replace("'", "\\'");
         }
     }
 }
