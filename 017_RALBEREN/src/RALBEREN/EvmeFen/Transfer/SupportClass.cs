@@ -64,7 +64,7 @@ namespace RALBEREN.EvmeFen.Transfer
 			if (objectCollection != null)
 			{
 				ArrayList objectCollectionList = new ArrayList(objectCollection);
-				bool firstEntry =  (objectCollection is BitArray || objectCollection is Hashtable || objectCollection is IDictionary || objectCollection is System.Collections.Specialized.NameValueCollection || (objectCollectionList.Count > 0 && objectCollectionList[0] is System.Collections.DictionaryEntry));
+				bool firstEntry =  (objectCollection is Hashtable || objectCollection is IDictionary || objectCollection is System.Collections.Specialized.NameValueCollection || (objectCollectionList.Count > 0 && objectCollectionList[0] is System.Collections.DictionaryEntry));
 				for (int index=0; index < objectCollectionList.Count; index++)
 				{
                     if (objectCollectionList[index] == null)
