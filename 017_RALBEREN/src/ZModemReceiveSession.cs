@@ -734,10 +734,11 @@ internal sealed class ZModemReceiveSession
             // close the previous
             if (m_bLogFile != null)
             {
-                // The closed stream is not set to null here; if the next log file already exists,
-                // the closed stream stays in the field and CanWrite stops writes to it.
+                // The closed stream is cleared here, so if the next log file already exists no
+                // closed stream stays in the field.
                 m_bLogFile.Flush();
                 m_bLogFile.Close();
+                m_bLogFile = null;
             }
 
             if ((m_strEventsPath != null) && (m_strEventsPath != String.Empty))
