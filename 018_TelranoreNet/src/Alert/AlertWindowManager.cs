@@ -81,6 +81,10 @@ namespace Telranor.eNet.Alert
             if (_alertWindow == null || _alertWindow.IsClosed)
             {
                 _alertWindow = CreateAlertWindow();
+                if (_alertManager != null)
+                {
+                    _alertWindow.SetAlertManager(_alertManager);
+                }
                 _alerts.ForEach(_alertWindow.AddAlert);
                 return true;
             }
