@@ -9,7 +9,7 @@ namespace Telranor.eNet.Alert
     {
         private readonly Trip _trip;
 
-        public override string ItemId => _trip.Guid;
+        public override string ItemId => _trip?.Guid;
 
         public AmbulanceArrivedAlert(AuthService authService, SoundInfo soundInfo, Trip trip) : base(authService, soundInfo)
         {
@@ -27,7 +27,7 @@ namespace Telranor.eNet.Alert
         public bool IsAssociatedWithAmbulance(Trip trip)
         {
             // Trips match by Guid, not by reference.
-            return _trip.Guid == trip.Guid;
+            return _trip != null && _trip.Guid == trip.Guid;
         }
     }
 }
