@@ -573,7 +573,7 @@ namespace Telranor.eNet.Authorization
                 {
                 }
                 _isSsoWebViewWindowOpened = false;
-                await SsoWebViewWindowDeleteCookiesAsync();
+                await Task.WhenAny(SsoWebViewWindowDeleteCookiesAsync(), Task.Delay(timeoutMs));
             }
         }
 
