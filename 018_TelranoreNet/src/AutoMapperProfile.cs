@@ -78,6 +78,7 @@ namespace Telranor.eNet
                 .Include<Database.Entities.ButtonEvent, Service.Dtos.ButtonEvent>()
                 .Include<Database.Entities.CaseStatusEvent, Service.Dtos.CaseStatusEvent>()
                 .Include<Database.Entities.ChatEvent, Service.Dtos.ChatEvent>()
+                .Include<Database.Entities.TrackingEvent, Service.Dtos.TrackingEvent>()
                 .Include<Database.Entities.CustomEvent, Service.Dtos.CustomEvent>()
                 .Include<Database.Entities.FieldValueEvent, Service.Dtos.FieldValueEvent>()
                 .Include<Database.Entities.MetricsEvent, Service.Dtos.MetricsEvent>()
