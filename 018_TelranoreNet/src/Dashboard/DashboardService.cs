@@ -124,6 +124,7 @@ namespace Telranor.eNet.Dashboard
                     handler => Cards.CollectionChanged += handler,
                     handler => Cards.CollectionChanged -= handler)
                     .Throttle(TimeSpan.FromSeconds(1))
+                    .ObserveOnDispatcher()
                     .Subscribe(pattern => ExportDashboardWithRetries(allowDuplicateMessages: false));
             }
 
