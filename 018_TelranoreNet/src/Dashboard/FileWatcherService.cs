@@ -36,8 +36,7 @@ namespace Telranor.eNet.Dashboard
             {
                 _watcher = new FileSystemWatcher();
                 _watcher.Error += WatcherOnError;
-                _watcher.Path = path;
-                _watcher.NotifyFilter = NotifyFilters.LastWrite;
+                _watcher.NotifyFilter = NotifyFilters.LastWrite | NotifyFilters.FileName;
                 _watcher.Filter = _searchPattern;
             }
             catch (Exception exception)
@@ -62,6 +61,8 @@ namespace Telranor.eNet.Dashboard
         private Task StartWatching(bool detectExistingFiles = false)
         {
             _logger.Info("Starting dashboard file watcher.");
+
+            _watcher.Path = _path;
 
             if (detectExistingFiles)
             {
