@@ -466,8 +466,7 @@ namespace Telranor.eNet.Dashboard.ViewModels
                 var name = property.Key.Replace(Column.ETA_ARRIVAL_TIME_SUFFIX, "");
                 var etaName = name + Column.ETA_IN_MINUTES_SUFFIX;
                 // Stays "?" when there is neither a parsable time nor a non-null value under the
-                // base name. The base key itself must exist, since the dictionary indexer throws
-                // KeyNotFoundException when it is absent.
+                // base name, including when the base key is absent.
                 var etaText = "?";
 
                 if (property.Value != null && DateTime.TryParse(property.Value.ToString(), out DateTime arrivalTime))
@@ -485,15 +484,15 @@ namespace Telranor.eNet.Dashboard.ViewModels
                     // timer stays stopped and the text stays until the next Update.
                     if (etaSpan.TotalMinutes >= 1)
                     {
-                        var secondsUntilNextChange = 60 - etaSpan.Seconds;
+                        var secondsUntilNextChange = etaSpan.Seconds;
                         secondsUntilNextMinuteChange = secondsUntilNextMinuteChange.HasValue ?
                             Math.Min(secondsUntilNextMinuteChange.Value, secondsUntilNextChange) : 
                             secondsUntilNextChange;
                     }
                 }
-                else if (DynamicProperties[name] != null)
+                else if (DynamicProperties.TryGetValue(name, out object baseValue) && baseValue != null)
                 {
-                    etaText = DynamicProperties[name].ToString();
+                    etaText = baseValue.ToString();
                 }
 
                 // Written in place, so callers must follow with UpdateDynamicProperties to notify.
