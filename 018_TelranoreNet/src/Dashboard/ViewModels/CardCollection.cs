@@ -152,6 +152,12 @@ namespace Telranor.eNet.Dashboard.ViewModels
 			base.OnCollectionChanged(e);
 		}
 
+		protected override void ClearItems()
+		{
+			RemovePropertyChanged(Items);
+			base.ClearItems();
+		}
+
 		private void AddPropertyChanged(IEnumerable items)
 		{
 			if (items != null)
