@@ -153,7 +153,7 @@ namespace DirectX.Capture
 	{
 		[PreserveSig]
 		int GetStreams(
-			[Out] out short[] pwStreamNumArray,
+			[Out, MarshalAs(UnmanagedType.LPArray)] short[] pwStreamNumArray,
 			ref short pcStreams);
 
 		[PreserveSig]
