@@ -192,7 +192,7 @@ namespace Telranor.eNet.HomeScreen
             {
                 await _getConfigPolicy.ExecuteAsync((context, cancellationToken) => DownloadConfig(force), context, _getConfigCancellationTokenSource.Token);
             }
-            catch (TaskCanceledException)
+            catch (OperationCanceledException)
             {
                 _logger.Error("Get Config retry Task was canceled.");
                 return;
@@ -631,7 +631,7 @@ namespace Telranor.eNet.HomeScreen
 
             // The button is found by its display text, and only among top-level buttons. The first
             // match wins, and no match leaves actionButton null, which ExecuteButton ignores.
-            var actionButton = Config.ActionButtons.FirstOrDefault(ab => ab.Text == forwardingInfo.HomeScreenButtonText);
+            var actionButton = Config?.ActionButtons?.FirstOrDefault(ab => ab.Text == forwardingInfo.HomeScreenButtonText);
             ExecuteButton(actionButton);
         }
     }
