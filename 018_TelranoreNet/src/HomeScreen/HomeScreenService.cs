@@ -776,7 +776,7 @@ namespace Telranor.eNet.HomeScreen
             _mainWindow.BringToFront();
             // Only top-level buttons are searched, by exact, case-sensitive Text. The first match
             // wins.
-            ExecuteButton(Config.ActionButtons.FirstOrDefault(ab => ab.Text == forwardingInfo.HomeScreenButtonText));
+            ExecuteButton(Config?.ActionButtons?.FirstOrDefault(ab => ab.Text == forwardingInfo.HomeScreenButtonText));
         }
 
     }
