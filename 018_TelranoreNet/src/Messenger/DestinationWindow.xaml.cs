@@ -445,11 +445,11 @@ namespace Telranor.eNet.Messenger
         private void AddDevice(Device device)
         {
             // Custom entries are replaced by the non-custom device with the same Id from the
-            // available list.
+            // available list, when there is one.
             if (device.IsCustom)
             {
                 // Get real device
-                device = GetRealDevice(device);
+                device = GetRealDevice(device) ?? device;
             }
 
             // Add device to Picked Destinations
