@@ -189,7 +189,7 @@ namespace Telranor.eNet.Messenger
                 foreach (Flag flag in newFlags)
                 {
                     Flag partFlag = part.GetFlag(flag.Type);
-                    if (!partFlag.IsTheSameAs(flag))
+                    if (partFlag != null && !partFlag.IsTheSameAs(flag))
                     {
                         partFlag.State = flag.State;
                         partFlag.Time = flag.Time;
