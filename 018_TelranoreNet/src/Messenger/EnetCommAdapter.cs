@@ -936,7 +936,7 @@ namespace Telranor.eNet.Messenger
                 // true.
                 try
                 {
-                    File.Create(handshakeFilePath);
+                    File.Create(handshakeFilePath).Dispose();
                 }
                 catch (Exception) { }
             }
