@@ -177,7 +177,7 @@ namespace Telranor.eNet.Messenger.Forwarding
 
             // The comparison is case-insensitive and uses the extension without its dot; for
             // example, "report.xml" matches a list of "tmp,xml".
-            if (extension != null && IgnoreAndDeleteExtensions.ToUpper().Contains(extension.TrimStart('.')))
+            if (!string.IsNullOrEmpty(extension) && IgnoreAndDeleteExtensions.ToUpper().Contains(extension.TrimStart('.')))
             {
                 return true;
             }
