@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using Telranor.Utilities;
@@ -200,9 +201,11 @@ namespace Telranor.eNet.Messenger.Forwarding
         private bool IsFileExtensionIgnored(string path)
         {
             string ext = System.IO.Path.GetExtension(path)?.ToUpper();
-            // This is a substring test against the whole upper-cased list, e.g. "tmp;log" ignores
-            // "a.TMP". No separator is needed, so any extension contained in the text matches.
-            return !string.IsNullOrEmpty(ext) && this.IgnoreAndDeleteExtensions.ToUpper().Contains(ext.TrimStart('.'));
+            // The upper-cased list is split into entries and each entry must equal the extension,
+            // e.g. "tmp;log" ignores "a.TMP".
+            return !string.IsNullOrEmpty(ext) && this.IgnoreAndDeleteExtensions.ToUpper()
+                .Split(new[] { ';', ',', ' ', '|', '\t', '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries)
+                .Any(entry => entry.TrimStart('*', '.') == ext.TrimStart('.'));
         }
     }
 }
