@@ -219,8 +219,8 @@ namespace Telranor.eNet.Messenger.Forwarding
             string autoSend = ReadValue(emailElement, "auto_send", null);
             string maximizeWhenAutoSending = ReadValue(emailElement, "maximize_when_auto_sending", null);
 
-            // The match is the instance held in the global settings, so the overrides below change
-            // it there too.
+            // The match is the instance held in the global settings, so the overrides below are
+            // applied to a copy of it.
             QuickMessage quickMessage = Globals.QuickMessageSettings.QuickMessages.Find(quickMsg => quickMsg.Title == title);
             if (quickMessage == null)
             {
@@ -244,6 +244,7 @@ namespace Telranor.eNet.Messenger.Forwarding
             }
             else
             {
+                quickMessage = new QuickMessage(quickMessage);
                 quickMessage.Title = title ?? "";
                 quickMessage.DestinationsString = destinations ?? quickMessage.DestinationsString;
                 quickMessage.Subject = subject ?? quickMessage.Subject;
