@@ -301,8 +301,8 @@ namespace Telranor.eNet.Messenger.Forwarding
             string maximizeWhenAutoSending = ReadValue(xQuickMessage, "maximize_when_auto_sending", null);
 
             QuickMessage quickMessage;
-            // Matched by title against the configured quick messages. A match is the configured
-            // instance itself, so the values below are written onto that shared object.
+            // Matched by title against the configured quick messages. A match is copied, so the
+            // values below are written onto this file's own instance.
             quickMessage = Globals.QuickMessageSettings.QuickMessages.Find(quickMsg => quickMsg.Title == title);
 
             if (quickMessage == null)
@@ -326,6 +326,7 @@ namespace Telranor.eNet.Messenger.Forwarding
             else
             {
                 // Match: only elements present in the file override the configured values.
+                quickMessage = new QuickMessage(quickMessage);
                 quickMessage.Title = title ?? "";
                 quickMessage.DestinationsString = destinations ?? quickMessage.DestinationsString;
                 quickMessage.Subject = subject ?? quickMessage.Subject;
