@@ -65,6 +65,12 @@ namespace Telranor.eNet.Messenger
 
     }
 
+    protected override void ClearItems()
+    {
+      RemovePropertyChanged(Items);
+      base.ClearItems();
+    }
+
     protected override void OnCollectionChanged(NotifyCollectionChangedEventArgs e)
     {
       switch (e.Action)
