@@ -116,6 +116,10 @@ namespace Telranor.eNet.Messenger
             {
                 _acknowledgedCheckBox.IsEnabled = false;
             }
+            else
+            {
+                _acknowledgedCheckBox.IsEnabled = (message.Acknowledged.State != Flag.States.Set);
+            }
 
             _trackingCheckBox.IsChecked = message.IsTracking;
 
@@ -423,6 +427,11 @@ namespace Telranor.eNet.Messenger
             {
                 _videoCallButton.Visibility = Visibility.Visible;
                 _audioCallButton.Visibility = Visibility.Visible;
+            }
+            else
+            {
+                _videoCallButton.Visibility = Visibility.Collapsed;
+                _audioCallButton.Visibility = Visibility.Collapsed;
             }
         }
 
