@@ -167,6 +167,11 @@ namespace Telranor.eNet.Messenger
 			// Stopped first so the timer fires only once.
 			_initializeWebcamDelayTimer.Stop();
 
+			if (_isClosed)
+			{
+				return;
+			}
+
 			InitializeWebcam();
 
 			// Raised only after _webcamSdk exists. AcquireCamera dereferences it, so it must not
@@ -202,6 +207,8 @@ namespace Telranor.eNet.Messenger
 		private void VideoWindow_Closed(object sender, EventArgs e)
 		{
 			_isClosed = true;
+
+			_recordingTimer.Stop();
 
 			if (this.OnReleasedCamera != null)
 			{
