@@ -676,7 +676,7 @@ namespace Telranor.eNet.Messenger
     {
       if (_videoWindow != null && _previewPanel != null)
       {
-        _videoWindow.SetWindowPosition(_previewPanel.Left, _previewPanel.Top, _previewPanel.Width, _previewPanel.Height);
+        _videoWindow.SetWindowPosition(0, 0, _previewPanel.Width, _previewPanel.Height);
       }
     }
 
