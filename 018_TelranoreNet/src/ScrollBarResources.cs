@@ -24,12 +24,12 @@ namespace Telranor.eNet
             res["ScrollBarThumbWidth"] = thumbWidth;
 
             // Up/Down Buttons
-            res["ScrollBarUpButtonData"] = Geometry.Parse($"M 0 {thumbWidth} L {thumbWidth} {thumbWidth} L {thumbWidth / 2} 0 Z");
+            res["ScrollBarUpButtonData"] = Geometry.Parse(System.FormattableString.Invariant($"M 0 {thumbWidth} L {thumbWidth} {thumbWidth} L {thumbWidth / 2} 0 Z"));
             // Each arrow is a triangle filling a thumbWidth square, with its tip at the middle of
             // one edge. A thumb width of 10 puts the tip at 5.
-            res["ScrollBarDownButtonData"] = Geometry.Parse($"M 0 0 L {thumbWidth / 2} {thumbWidth} L {thumbWidth} 0 Z");
-            res["ScrollBarLeftButtonData"] = Geometry.Parse($"M 0 {thumbWidth / 2} L {thumbWidth} {thumbWidth} L {thumbWidth} 0 Z");
-            res["ScrollBarRightButtonData"] = Geometry.Parse($"M 0 0 L {thumbWidth} {thumbWidth / 2} L 0 {thumbWidth} Z");
+            res["ScrollBarDownButtonData"] = Geometry.Parse(System.FormattableString.Invariant($"M 0 0 L {thumbWidth / 2} {thumbWidth} L {thumbWidth} 0 Z"));
+            res["ScrollBarLeftButtonData"] = Geometry.Parse(System.FormattableString.Invariant($"M 0 {thumbWidth / 2} L {thumbWidth} {thumbWidth} L {thumbWidth} 0 Z"));
+            res["ScrollBarRightButtonData"] = Geometry.Parse(System.FormattableString.Invariant($"M 0 0 L {thumbWidth} {thumbWidth / 2} L 0 {thumbWidth} Z"));
         }
     }
 }
