@@ -864,7 +864,7 @@ namespace Telranor.eNet
             {
                 string iconFilename = GetIconName();
 
-                IconBitmapDecoder icon = new IconBitmapDecoder(new Uri(String.Format("pack://application:,,/{0}", iconFilename),
+                IconBitmapDecoder icon = new IconBitmapDecoder(new Uri(String.Format("pack://application:,,,/{0}", iconFilename),
                     UriKind.RelativeOrAbsolute),
                     BitmapCreateOptions.None, BitmapCacheOption.Default);
 
