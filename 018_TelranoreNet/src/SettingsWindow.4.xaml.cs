@@ -318,8 +318,15 @@ namespace Telranor.eNet
             // as not saved.
             if (result == true)
             {
-                File.WriteAllText(saveFileDialog.FileName, configJson);
-                saveToFile = true;
+                try
+                {
+                    File.WriteAllText(saveFileDialog.FileName, configJson);
+                    saveToFile = true;
+                }
+                catch (Exception ex)
+                {
+                    _logger.Warn(ex, "Could not save folder monitor config to file.");
+                }
             }
 
             // Notify user of success or error
