@@ -156,9 +156,9 @@ namespace Telranor.eNet
             Globals.Settings.General.AiModel = _aiModelComboBox.SelectedItem?.ToString() ?? Globals.Settings.General.AiModel;
             Globals.Settings.General.AwsAccessKey = _awsAccessKeyTextBox.Password;
             Globals.Settings.General.AwsSecretKey = _awsSecretKeyTextBox.Password;
-            Globals.Settings.General.AiMaxResponseTokenCount = int.Parse(_aiMaxResponseTokenCountTextBox.Text);
-            Globals.Settings.General.AiTemperature = double.Parse(_aiTemperatureTextBox.Text);
-            Globals.Settings.General.AiTopp = double.Parse(_aiToppTextBox.Text);
+            Globals.Settings.General.AiMaxResponseTokenCount = Conversion.StringToInt(_aiMaxResponseTokenCountTextBox.Text, Globals.Settings.General.AiMaxResponseTokenCount);
+            Globals.Settings.General.AiTemperature = Conversion.StringToDouble(_aiTemperatureTextBox.Text, Globals.Settings.General.AiTemperature);
+            Globals.Settings.General.AiTopp = Conversion.StringToDouble(_aiToppTextBox.Text, Globals.Settings.General.AiTopp);
             Globals.Settings.General.AiFieldMappingPrompt = _aiFieldMappingPromptTextBox.Text;
             Globals.Settings.General.AiNarrativePrompt = _aiNarrativePromptTextBox.Text;
             // Every proxy field, including the user name and password, asks for a restart when
@@ -668,17 +668,20 @@ namespace Telranor.eNet
             // positive values only, because the cast truncates toward zero.
             Globals.Settings.Dashboard.AddCaseCardAgeThresholdInSeconds = (int)((Conversion.StringToDouble(_addCaseCardAgeThresholdInMinutesTextBox.Text, 0) * 60) + 0.5);
             Globals.Settings.Dashboard.HeaderFontName = _dashboardHeaderFontComboBox.Text;
-            Globals.Settings.Dashboard.HeaderFontSize = _dashboardHeaderFontSizeSpinner.Value.Value;
+            if (_dashboardHeaderFontSizeSpinner.Value.HasValue)
+                Globals.Settings.Dashboard.HeaderFontSize = _dashboardHeaderFontSizeSpinner.Value.Value;
             Globals.Settings.Dashboard.IsHeaderFontBold = _dashboardHeaderBoldCheckBox.IsChecked.Value;
             Globals.Settings.Dashboard.HeaderFontColor = _dashboardHeaderFontColorTextBox.Text;
             Globals.Settings.Dashboard.ContentFontName = _dashboardContentFontComboBox.Text;
-            Globals.Settings.Dashboard.ContentFontSize = _dashboardContentFontSizeSpinner.Value.Value;
+            if (_dashboardContentFontSizeSpinner.Value.HasValue)
+                Globals.Settings.Dashboard.ContentFontSize = _dashboardContentFontSizeSpinner.Value.Value;
             Globals.Settings.Dashboard.IsContentFontBold = _dashboardContentBoldCheckBox.IsChecked.Value;
             Globals.Settings.Dashboard.IsContentFontColorDeterminedByPriority = _priorityDeterminesContentFontColorCheckBox.IsChecked.Value;
             Globals.Settings.Dashboard.ContentFontColor = _dashboardContentFontColorTextBox.Text;
             Globals.Settings.Dashboard.ContentBackgroundColor = _dashboardContentBackgroundColorTextBox.Text;
             Globals.Settings.Dashboard.HighlightColor = _dashboardHighlightColorTextBox.Text;
-            Globals.Settings.Dashboard.HighlightOpacityPercentage = _dashboardHighlightOpacityPercentageSpinner.Value.Value;
+            if (_dashboardHighlightOpacityPercentageSpinner.Value.HasValue)
+                Globals.Settings.Dashboard.HighlightOpacityPercentage = _dashboardHighlightOpacityPercentageSpinner.Value.Value;
             Globals.Settings.Dashboard.UseCaseEtaValues = _useCaseEtaValuesCheckBox.IsChecked.Value;
             Globals.Settings.Dashboard.ShowLocalCasesOnly = _showLocalCasesOnlyCheckBox.IsChecked.Value;
             Globals.Settings.Dashboard.AppendSubjectToAmbulance = _appendSubjectToAmbulance.IsChecked.Value;
