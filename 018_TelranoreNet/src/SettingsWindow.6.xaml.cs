@@ -468,16 +468,16 @@ namespace Telranor.eNet {
             _enableProxyAuthenticationCheckBox = new CheckBox();
             _proxyUserNameTextBox = new TextBox();
             _proxyPasswordControl = new Telranor.Wpf.PasswordControl();
-            _messengerMidatraProxyRadioButton = new RadioButton();
-            _messengerSystemProxyRadioButton = new RadioButton();
-            _pubNubMidatraProxyRadioButton = new RadioButton();
-            _pubNubSystemProxyRadioButton = new RadioButton();
-            _trackingMidatraProxyRadioButton = new RadioButton();
-            _trackingSystemProxyRadioButton = new RadioButton();
-            _workflowMidatraProxyRadioButton = new RadioButton();
-            _workflowSystemProxyRadioButton = new RadioButton();
-            _zoomMidatraProxyRadioButton = new RadioButton();
-            _zoomSystemProxyRadioButton = new RadioButton();
+            _messengerMidatraProxyRadioButton = new RadioButton { GroupName = "MessengerProxy" };
+            _messengerSystemProxyRadioButton = new RadioButton { GroupName = "MessengerProxy" };
+            _pubNubMidatraProxyRadioButton = new RadioButton { GroupName = "PubNubProxy" };
+            _pubNubSystemProxyRadioButton = new RadioButton { GroupName = "PubNubProxy" };
+            _trackingMidatraProxyRadioButton = new RadioButton { GroupName = "TrackingProxy" };
+            _trackingSystemProxyRadioButton = new RadioButton { GroupName = "TrackingProxy" };
+            _workflowMidatraProxyRadioButton = new RadioButton { GroupName = "WorkflowProxy" };
+            _workflowSystemProxyRadioButton = new RadioButton { GroupName = "WorkflowProxy" };
+            _zoomMidatraProxyRadioButton = new RadioButton { GroupName = "ZoomProxy" };
+            _zoomSystemProxyRadioButton = new RadioButton { GroupName = "ZoomProxy" };
             _logMidatraServiceRequestsCheckBox = new CheckBox();
             _enableTls1_0CheckBox = new CheckBox();
 
@@ -740,8 +740,8 @@ namespace Telranor.eNet {
             _ringToneStopButton = new Button();
             _ringToneStopButton.Click += _ringToneStopButton_Click;
             _enableXpCompatibilityAudioModeCheckBox = new CheckBox();
-            _speakerphoneRadioButton = new RadioButton();
-            _headsetRadioButton = new RadioButton();
+            _speakerphoneRadioButton = new RadioButton { GroupName = "AudioDeviceMode" };
+            _headsetRadioButton = new RadioButton { GroupName = "AudioDeviceMode" };
             _speakerphoneMicComboBox = new ComboBox();
             _speakerphoneSpeakerComboBox = new ComboBox();
             _headsetMicComboBox = new ComboBox();
@@ -754,8 +754,8 @@ namespace Telranor.eNet {
             _zoomHoldSpaceKeyToSpeakCheckBox = new CheckBox();
             _zoomMicOrginalInputCheckBox = new CheckBox();
             _zoomStereoAudioCheckBox = new CheckBox();
-            _useLegacyZoomProtocolRadioButton = new RadioButton();
-            _useZoomCustomizedRadioButton = new RadioButton();
+            _useLegacyZoomProtocolRadioButton = new RadioButton { GroupName = "ZoomProtocol" };
+            _useZoomCustomizedRadioButton = new RadioButton { GroupName = "ZoomProtocol" };
             _enableAutoAnswerCheckBox = new CheckBox();
             _enableSmsDestinationsCheckBox = new CheckBox();
             _enableEmailDestinationsCheckBox = new CheckBox();
