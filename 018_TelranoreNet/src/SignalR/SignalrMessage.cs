@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using Telranor.Utilities;
 
 namespace Telranor.eNet.SignalR
@@ -118,12 +119,12 @@ namespace Telranor.eNet.SignalR
         }
 
         /// <summary>
-        /// The current culture formats the number, so the decimal separator follows the machine
-        /// (52.5 may become "52,5").
+        /// The invariant culture formats the number, so the decimal separator is always a point
+        /// (52.5 becomes "52.5").
         /// </summary>
         public void AddField(FieldType fieldType, double fieldValue)
         {
-            AddField(fieldType, fieldValue.ToString());
+            AddField(fieldType, fieldValue.ToString(CultureInfo.InvariantCulture));
         }
         
         /// <summary>
