@@ -204,7 +204,8 @@ namespace Telranor.eNet.Telemetry.Ralberen
                     Globals.StatusManager.AddStatus(Status.Ids.ErrorConverting12LeadToTlm);
                     break;
                 case EventId.Convert12LeadToTlmThreadCompleted: // Completed converting 12 Lead to TLM
-                    Globals.StatusManager.AddStatus(Status.Ids.Converted12LeadToTlm);
+                    if (!string.IsNullOrEmpty((string)sdkEvent.Argument))
+                        Globals.StatusManager.AddStatus(Status.Ids.Converted12LeadToTlm);
                     _logger.Info("Copying TLM to: " + (string)sdkEvent.Argument + "%");
                     break;
                 //
@@ -404,10 +405,11 @@ namespace Telranor.eNet.Telemetry.Ralberen
             // out of the result.
             _discovery.Starting += (s, e) => { finished = false; _discovery.VisibleAddresses.Clear(); OnSdkEvent(EventId.DiscoveringMonitors); _logger.Info("Starting discovery..."); };
             _discovery.Finished += (s, e) => { finished = true; if (_discovery.VisibleAddresses.Any()) OnSdkEvent(EventId.DiscoveredMonitors); else OnSdkEvent(EventId.NoMonitorsDiscovered); };
-            Task.Run(() => _discovery.DiscoverNow());  // runs in thread pool (we block below)
+            Task discoveryTask = Task.Run(() => _discovery.DiscoverNow());  // runs in thread pool (we block below)
             // The poll waits one second per step, so this returns up to about a second after
             // Finished. MaximumDuration bounds the discovery itself.
-            while (!finished) { await Task.Delay(1000).ConfigureAwait(continueOnCapturedContext: false); }
+            while (!finished && !discoveryTask.IsCompleted) { await Task.Delay(1000).ConfigureAwait(continueOnCapturedContext: false); }
+            if (discoveryTask.IsFaulted) _logger.Error(discoveryTask.Exception, "Error discovering monitors.");
             // Only the first visible address is used; any other monitors are ignored.
             DiscoveryAddress monitor = _discovery.VisibleAddresses.FirstOrDefault();
             if (monitor != null) _logger.Info("Found monitor: " + monitor.AddressAsString); else _logger.Error("No monitors found.");
