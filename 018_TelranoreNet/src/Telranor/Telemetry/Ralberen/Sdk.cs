@@ -315,9 +315,10 @@ namespace Telranor.Telemetry.Ralberen
         {
             if (_firstMonitor == null)
             {
+                // A signal left by an earlier run that nobody waited on is cleared first, so the
+                // wait returns only when a discovery run ends after this point.
+                _monitorThreadFinishedEvent.Reset();
                 BeginDiscoveringMonitors();
-                // An AutoResetEvent that was set earlier and never waited on lets this return at
-                // once with stale state.
                 if (!_monitorThreadFinishedEvent.WaitOne(TimeSpan.FromMinutes(1)))
                 {
                     return false;
