@@ -29,6 +29,7 @@ namespace Telranor.Wpf
     private void SetPassword(string password)
     {
       _passwordPasswordBox.Password = password;
+      _passwordTextBox.Text = password;
     }
     private string GetPassword()
     {
