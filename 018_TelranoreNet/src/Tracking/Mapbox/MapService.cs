@@ -309,7 +309,7 @@ public class MapService : IMapService
     private string CoordinateToString(GpsPoint coordinate)
     {
         return
-            $"{coordinate.Longitude}{URL_ENCODED_COMMA}{coordinate.Latitude}";
+            FormattableString.Invariant($"{coordinate.Longitude}{URL_ENCODED_COMMA}{coordinate.Latitude}");
     }
 
     /// <summary>
