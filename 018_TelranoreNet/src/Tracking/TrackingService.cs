@@ -515,10 +515,12 @@ namespace Telranor.eNet.Tracking
 
             _logger.Log(LogLevel.Info, $"Remove Trip: TripGuid = {trip.Guid} (reason: {reason})");
 
-            // Any removal stops GPS unless the local position is always shown. StartedAnotherTrip
+            // A removal stops GPS unless the local position is always shown or another remaining
+            // trip still needs local GPS positions. StartedAnotherTrip
             // is exempt because the new outbound trip needs GPS right away.
             if (Globals.Settings.Tracking.AlwaysShowLocalDevicePositionOnMap == false &&
-                reason != TripRemovalReason.StartedAnotherTrip)
+                reason != TripRemovalReason.StartedAnotherTrip &&
+                !Trips.Any(t => t != trip && (t.IsOutbound || t.IsAmbulanceOnlyTrip)))
             {
                 _gpsService.Stop();
             }
