@@ -156,8 +156,11 @@ namespace Telranor.eNet.Tracking
             // afterwards. If the device has no coordinates, the old position is kept.
             if ((update.UpdateHospitalDeviceId && HospitalDeviceId != update.HospitalDeviceId) || update.UpdateHospitalPosition || UpdateHospitalPosition)
             {
-                HospitalDeviceId = update.HospitalDeviceId;
-                var device = _messageListControl?.MessageService?.DeviceService?.GetDeviceById(update.HospitalDeviceId);
+                if (update.UpdateHospitalDeviceId)
+                {
+                    HospitalDeviceId = update.HospitalDeviceId;
+                }
+                var device = _messageListControl?.MessageService?.DeviceService?.GetDeviceById(HospitalDeviceId ?? 0);
                 HospitalDisplayName = device?.Alias;
                 HospitalArrivedRadiusInFeet = device?.ArrivedRadiusInFeet == null ? (double?)null : (double)device.ArrivedRadiusInFeet;
                 if (device?.Latitude != null && device.Longitude != null)
