@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Telranor.eNet.Authorization;
@@ -166,6 +167,11 @@ namespace Telranor.eNet.Tracking
             etaInSeconds = 0;
             subjectWithoutEta = null;
 
+            if (messageSubject == null)
+            {
+                return false;
+            }
+
             var match = Regex.Match(messageSubject, @"\(ETA: (\d+)(min|sec)\)$");
             if (match.Success)
             {
@@ -208,13 +214,13 @@ namespace Telranor.eNet.Tracking
             if (match.Success)
             {
                 double lat;
-                if (!double.TryParse(match.Groups[1].Value, out lat))
+                if (!double.TryParse(match.Groups[1].Value, NumberStyles.Float, CultureInfo.InvariantCulture, out lat))
                 {
                     return false;
                 }
 
                 double lon;
-                if (!double.TryParse(match.Groups[2].Value, out lon))
+                if (!double.TryParse(match.Groups[2].Value, NumberStyles.Float, CultureInfo.InvariantCulture, out lon))
                 {
                     return false;
                 }
@@ -391,7 +397,7 @@ namespace Telranor.eNet.Tracking
         {
             try
             {
-                return new GpsPoint(double.Parse(latitude), double.Parse(longitude));
+                return new GpsPoint(double.Parse(latitude, CultureInfo.InvariantCulture), double.Parse(longitude, CultureInfo.InvariantCulture));
             }
             catch (Exception)
             {
