@@ -1121,9 +1121,9 @@ namespace Telranor.eNet.Video.Controls
                 Telranor.Wpf.Button.SetIsBlinking(_hangUpButton, blink);
 
                 if (blink)
-                    _pressTwiceToHangUpTimer.Start();
+                    _pressTwiceToHangUpTimer?.Start();
                 else
-                    _pressTwiceToHangUpTimer.Stop();
+                    _pressTwiceToHangUpTimer?.Stop();
             }
             else
             {
