@@ -297,7 +297,7 @@ public partial class VideoControl : UserControl, System.ComponentModel.INotifyPr
     {
         // Reset video aspect ratio after video unmuted
         if (!mute && _zoomUser.IsLocal)
-            _zoomWindowWrapper.ResetVideo();
+            _zoomWindowWrapper?.ResetVideo();
     }
 
     public void ExitFullScreenVideo()
@@ -363,7 +363,10 @@ public partial class VideoControl : UserControl, System.ComponentModel.INotifyPr
     void CreateOverlayWindow()
     {
         if (_overlayWindow != null)
+        {
+            _overlayWindow.Show();
             return;
+        }
 
         _overlayWindow = new VideoOverlayWindow(this, _videoService, _cameraController);
         _overlayWindow.Owner = System.Windows.Window.GetWindow(this);
