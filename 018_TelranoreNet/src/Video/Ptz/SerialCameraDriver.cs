@@ -747,6 +747,10 @@ namespace Telranor.eNet.Video.Ptz
             {
                 _logger.Log(LogLevel.Debug, "Command queue size exceeded - clearing queue.");
                 _commandQueue.Clear();
+                _commandTimeoutTimer.Stop();
+                _commandDelayTimer.Stop();
+                _commandRetryCount = 0;
+                _isWaitingForCommandResponse = false;
                 PanStop();
                 TiltStop();
                 ZoomStop();
