@@ -856,7 +856,7 @@ public class VideoService : IVideoService
         List<Contact> availableContacts = null;
         var contactsHaveEnabledAlerts = devicesAlertsStatus != null && devicesAlertsStatus.All(x => x.AreAlertsEnabled);
 
-        if (!contactsHaveEnabledAlerts)
+        if (!contactsHaveEnabledAlerts && devicesAlertsStatus != null)
         {
             // Contacts are matched to alert statuses by DeviceId. Statuses with alerts disabled
             // that match no contact give a false result with no prompt.
