@@ -160,12 +160,22 @@ namespace Telranor.eNet.Video.Windows
         }
 
         /// <summary>
-        /// loginCallbackType is not consulted, so any login callback to this window answers the
-        /// call.
+        /// loginCallbackType is not consulted; the action repeated after login follows Type.
         /// </summary>
         void ILoginCallbackTarget.Execute(LoginCallbackType loginCallbackType)
         {
-            AnswerCall();
+            if (Type == IncomingCallAlertType.Conference)
+            {
+                _hangupAndAnswerButton_Click(this, null);
+            }
+            else if (Type == IncomingCallAlertType.Join)
+            {
+                _joinButton_Click(this, null);
+            }
+            else
+            {
+                AnswerCall();
+            }
         }
 
         private void _hangupAndAnswerButton_Click(object sender, RoutedEventArgs e)
