@@ -229,7 +229,14 @@ namespace Telranor.eNet.Video.Zoom
             foreach (Action task in _ixvoFenTaskQue.GetConsumingEnumerable())
             {
                 _logger.Trace($"ZoomVideoService task pump executing: {task.Method.Name}");
-                task();
+                try
+                {
+                    task();
+                }
+                catch (Exception e)
+                {
+                    _logger.Error(e, $"ZoomVideoService task pump error in: {task.Method.Name}");
+                }
             }
         }
 
@@ -2085,8 +2092,8 @@ namespace Telranor.eNet.Video.Zoom
                 else
                 {
                     _uiDispatcher.Invoke(() => _idleZoomCallTimeoutWindow.Activate());
+                    StartIdleZoomCallTimeoutTimer(false);
                 }
-                StartIdleZoomCallTimeoutTimer(false);
             }
         }
 
