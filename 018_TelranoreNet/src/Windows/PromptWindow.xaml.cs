@@ -133,6 +133,12 @@ namespace Telranor.eNet.Windows
                 return;
             }
 
+            var newFocus = e.NewFocus as DependencyObject;
+            if (newFocus != null && GetWindow(newFocus) == this)
+            {
+                return;
+            }
+
             if (CloseOnDeactivation)
             {
                 Close();
