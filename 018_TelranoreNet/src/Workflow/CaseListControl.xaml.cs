@@ -460,6 +460,8 @@ namespace Telranor.eNet.Workflow
                     if (!caseViewModel.IsUploaded || caseViewModel.HasUnuploadedEvents)
                     {
                         Case casesEvents = _caseService.GetCaseWithEvents(caseViewModel.Id);
+                        if (casesEvents == null)
+                            continue;
 
                         // Unsent cases are retried only within a time window counted back from
                         // now: with RetryUnsentCasesForTime = 3600, a case created more than an
