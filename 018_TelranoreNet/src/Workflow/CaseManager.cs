@@ -103,12 +103,16 @@ namespace Telranor.eNet.Workflow
                 _notificationService.SignalrDisconnected += SignalrDisconnected;
                 _notificationService.ReceivedPushNotification += OnReceivedPushNotificationAsync;
             }
+            else if (_repository.LoggedInUsername != LoggedInUser.Username)
+            {
+                DisplayCasesFromDatabase(LoggedInUser.Username);
+            }
 
             // Login to workflow server
             if (!await AuthenticateAsync(LoggedInUser.Username, LoggedInUser.Password))
             {
-                _caseListControl.UpdateServerStatus(ServerStatus.Error);
                 UpdateServerStatusBasedOnJalnoDex(false);
+                _caseListControl.UpdateServerStatus(ServerStatus.Error);
                 return false;
             }
 
@@ -227,8 +231,18 @@ namespace Telranor.eNet.Workflow
             // runs is dropped here rather than queued; the next full download picks the case up.
             if (_isDownloadingCases) return;
             _isDownloadingCases = true;
-            await DownloadCaseOrEventsAsync(caseInfo);
-            _isDownloadingCases = false;
+            try
+            {
+                await DownloadCaseOrEventsAsync(caseInfo);
+            }
+            catch (Exception e)
+            {
+                _logger.Error(e, "Error downloading case from push notification!");
+            }
+            finally
+            {
+                _isDownloadingCases = false;
+            }
         }
 
         public Case GetCaseWithoutEvents(int caseId, bool usingServerId = false)
@@ -255,10 +269,16 @@ namespace Telranor.eNet.Workflow
             {
                 startTime = DateTime.UtcNow - TimeSpan.FromDays(Globals.Settings.Workflow.CaseDownloadThresholdInDays);
             }
-            // _isDownloadingCases is not reset if this throws, which would block every later
-            // download and push.
-            await DownloadCasesOrEventsAsync(startTime);
-            _isDownloadingCases = false;
+            // _isDownloadingCases is reset even if this throws, so later downloads and pushes
+            // are not blocked.
+            try
+            {
+                await DownloadCasesOrEventsAsync(startTime);
+            }
+            finally
+            {
+                _isDownloadingCases = false;
+            }
         }
 
         private async Task DownloadCasesOrEventsAsync(DateTime? startTime)
