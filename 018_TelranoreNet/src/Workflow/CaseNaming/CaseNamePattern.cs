@@ -90,15 +90,12 @@ namespace Telranor.eNet.Workflow.CaseNaming
             long unixTodayWithEta = new DateTimeOffset(todayWithEta).ToUnixTimeSeconds();
             long unixTomorrowWithEta = new DateTimeOffset(tomorrowWithEta).ToUnixTimeSeconds();
 
-            long etaUnixTimestamp = string.IsNullOrWhiteSpace(eta.Value.ToString()) ? DateTimeOffset.UtcNow.ToUnixTimeSeconds()
-                : DateTimeOffset.Parse(eta.Value.ToString(), CultureInfo.InvariantCulture,
-                    DateTimeStyles.AssumeUniversal).ToUnixTimeSeconds();
+            long unixTimestampNow = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
 
-            // picks whichever candidate, today or tomorrow, lies nearer the parsed ETA timestamp.
-            long closestEtaUnixTimestamp = Math.Abs(unixTodayWithEta - etaUnixTimestamp) < Math.Abs(unixTomorrowWithEta - etaUnixTimestamp) ?
+            // picks whichever candidate, today or tomorrow, lies nearer the current time.
+            long closestEtaUnixTimestamp = Math.Abs(unixTodayWithEta - unixTimestampNow) < Math.Abs(unixTomorrowWithEta - unixTimestampNow) ?
                 unixTodayWithEta : unixTomorrowWithEta;
 
-            long unixTimestampNow = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
             long secondsUntilEta = closestEtaUnixTimestamp - unixTimestampNow;
             long minutesUntilEta = secondsUntilEta / 60;
             // seconds are rounded to the nearest minute: 150 s gives 3, 89 s gives 1, 29 s gives
