@@ -246,6 +246,7 @@ namespace Telranor.eNet.Workflow.CaseNaming
                                 if (PropertyName == "Age")
                                 {
                                     // if the age property is specified, combine the age value and the age unit properties
+                                    if (((int)dateFormat) + 1 >= values.Length) return fieldValue;
                                     return string.Format(values[(int)dateFormat] + " " + values[((int)dateFormat) + 1]);
                                 }
                                 else
