@@ -211,16 +211,16 @@ namespace Telranor.eNet.Workflow.CaseNaming
                     break;
                 case "CaseSequenceNumber":
                     // a sequence number of 0 gives "0", not the unknown marker.
-                    result = _case.SequenceNumber.ToString();
+                    result = _case?.SequenceNumber.ToString();
                     break;
                 case "CaseCreator":
-                    result = _case.CreatedByDisplayName;
+                    result = _case?.CreatedByDisplayName;
                     break;
                 case "CaseCreatorFacilityName":
-                    result = _case.CreatedByFacilityName;
+                    result = _case?.CreatedByFacilityName;
                     break;
                 case "CaseCreatorOrganizationName":
-                    result = _case.CreatedByOrganizationName;
+                    result = _case?.CreatedByOrganizationName;
                     break;
             }
 
