@@ -999,7 +999,7 @@ namespace Telranor.eNet.Workflow
                 {
                     UploadedTrackingEvent?.Invoke(caseEvent as TrackingEvent);
                 }
-                else if (caseEvent.TypeId == EventTypeId.Custom && caseEvent.SubTypeId == EventSubTypeId.Remove && ((CustomEvent)caseEvent).Name.Contains("EmsInboundEvent)"))  // Don't need .FullName
+                else if (caseEvent.TypeId == EventTypeId.Custom && caseEvent.SubTypeId == EventSubTypeId.Remove && ((CustomEvent)caseEvent).Name.Contains("EmsInboundEvent"))  // Don't need .FullName
                 {
                     DeletedTrackingEvent?.Invoke(caseEvent);
                 }
