@@ -69,6 +69,13 @@ public class CaseViewModelCollection : ObservableCollection<CaseViewModel>
         base.OnCollectionChanged(e);
     }
 
+    protected override void ClearItems()
+    {
+        // The Reset raised by Clear carries no old items, so unsubscribe them here.
+        RemovePropertyChanged(Items);
+        base.ClearItems();
+    }
+
     private void AddPropertyChanged(IEnumerable items)
     {
         // Reset events carry null item lists.
