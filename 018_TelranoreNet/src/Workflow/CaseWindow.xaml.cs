@@ -79,7 +79,7 @@ public partial class CaseWindow : Window
     {
         // Only a Started case asks. Yes sets _skipCloseConfirmation and calls Close again, and
         // that second call passes this check.
-        if (!_skipCloseConfirmation && TemplateControl.Case.StatusId == CaseStatusId.Started)
+        if (!_skipCloseConfirmation && TemplateControl.Case?.StatusId == CaseStatusId.Started)
         {
             ShowCloseConfirmationPrompt();
 
