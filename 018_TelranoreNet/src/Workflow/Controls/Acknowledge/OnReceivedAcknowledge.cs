@@ -53,13 +53,21 @@ namespace Telranor.eNet.Workflow.Controls.Acknowledge
         /// <param name="acknowledgingDeviceId"></param>
         public void Execute(int acknowledgingDeviceId)
         {
-            // Text is written back to the shared ShowPrompt, so the substituted text is what later
-            // calls receive as input.
+            // Text is written to the shared ShowPrompt only while it executes, then the template text
+            // is restored for later calls.
             if (ShowPrompt != null)
             {
-                ShowPrompt.Text = ParameterHelper.SetParameterValue(ShowPrompt.Text, "{FromDisplayName}", _templateControl.GetDisplayNameByDeviceId(acknowledgingDeviceId));
+                string templateText = ShowPrompt.Text;
+                ShowPrompt.Text = ParameterHelper.SetParameterValue(templateText, "{FromDisplayName}", _templateControl.GetDisplayNameByDeviceId(acknowledgingDeviceId));
 
-                ShowPrompt.Execute();
+                try
+                {
+                    ShowPrompt.Execute();
+                }
+                finally
+                {
+                    ShowPrompt.Text = templateText;
+                }
             }
 
             // Audio is started only after the prompt's Execute returns.
