@@ -219,6 +219,13 @@ public class DateOfBirthControl : SingleValueControl
         // unit is chosen from the age.
         var unitsText = UnitComboBox.SelectedValue?.ToString();
 
+        if (ComboValuesToDateOfBirth() == null)
+        {
+            // With no date selected the typed age is kept and only the unit changes.
+            _ = CreateSetFieldEventIfRequiredAsync();
+            return;
+        }
+
         UpdateAge(Age.TextToUnit(unitsText));
     }
 
