@@ -46,6 +46,8 @@ namespace Telranor.eNet.Workflow.Controls.Event
 			// Acts as a toggle: a click while the menu is open closes it.
 			if (_addEventMenu == null || _addEventMenu.IsClosed)
 			{
+				if (_addEventMenu != null)
+					_addEventMenu.Content = null;
 				_addEventMenu = new PopupBaseWindow
 				{
 					Owner = _templateControl.CaseWindow,
