@@ -285,9 +285,9 @@ namespace Telranor.eNet.Workflow.Controls
                 // remove all events that were successfully uploaded
                 _caseEventQue.RemoveAll(e => e.IsUploaded);
 
-                // The flag reflects events that used up their attempts, so a reload re-queues
+                // The flag reflects events not yet uploaded, so a reload re-queues
                 // them.
-                _case.HasUnuploadedEvents = _case.Events.Any(e => e.ExceededUploadAttempts);
+                _case.HasUnuploadedEvents = _case.Events.Any(e => !e.IsUploaded);
                 if (_caseManager.Repository.SaveChanges(_context))
                 {
                     _state = UploadState.WaitingForEvents;
