@@ -202,7 +202,7 @@ namespace Telranor.eNet.Workflow.Controls
 
         private async Task ProcessBatch()
         {
-            if (_caseSendItem.State == UploadState.WaitingForEvents)
+            if (_caseSendItem.State == UploadState.WaitingForCaseStatusOpenEvent)
             {
                 // A queued CaseStatus Open event moves every queued event onto the case so the
                 // case and its events are stored in the database together.
@@ -213,7 +213,7 @@ namespace Telranor.eNet.Workflow.Controls
                 };
             }
 
-            if (_caseSendItem.State != UploadState.WaitingForEvents)
+            if (_caseSendItem.State != UploadState.WaitingForCaseStatusOpenEvent)
             {
                 await ProcessUploadQue();
             }
@@ -323,10 +323,10 @@ namespace Telranor.eNet.Workflow.Controls
 
             if (_caseSendItem.State == UploadState.SaveServerValuesToDatabase)
             {
-                // Uploaded events leave the queue. The case flag then records whether any of its
-                // events has exceeded its upload attempts.
+                // Uploaded events leave the queue. The case flag then records whether any queued
+                // event is still not uploaded.
                 _caseSendItem.CaseEventQue.RemoveAll(e => e.IsUploaded);
-                _caseSendItem.Case.HasUnuploadedEvents = _caseSendItem.Case.Events.Any(e => e.ExceededUploadAttempts);
+                _caseSendItem.Case.HasUnuploadedEvents = _caseSendItem.CaseEventQue.Any(e => !e.IsUploaded && !e.IsLocalEvent);
 
                 if (CaseRepo.SaveChanges(_context))
                 {
