@@ -267,12 +267,17 @@ namespace Telranor.eNet.Workflow.Controls.Metrics
                     {
                         if (labels[j].Quadrant > 2)
                             break;
+                        if (j > i)
+                        {
+                            labels[j].Overlap = -(labels[j].Top - labels[j - 1].Bottom);
+                            if (labels[j].Overlap < 0)
+                            {
+                                pendingOverlap += labels[j].Overlap;
+                                if (pendingOverlap < 0)
+                                    pendingOverlap = 0;
+                            }
+                        }
                         labels[j].RequiredYPush += pendingOverlap;
-                        if (labels[j].Overlap >= 0)
-                            continue;
-                        pendingOverlap += labels[j].Overlap;
-                        if (pendingOverlap < 0)
-                            pendingOverlap = 0;
                     }
                 }
             }
