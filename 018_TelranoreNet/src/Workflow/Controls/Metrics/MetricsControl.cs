@@ -81,7 +81,6 @@ namespace Telranor.eNet.Workflow.Controls.Metrics
         {
             if (_gauge.GoalSeconds == null || _gauge.GoalSeconds > goal.Target)
                 _gauge.GoalSeconds = goal.Target;
-            _gauge.GoalSeconds = goal.Target;
             // A goal already drawn is replaced rather than added, so a repeated event does not
             // duplicate its label.
             if (goal.IsAdded)
