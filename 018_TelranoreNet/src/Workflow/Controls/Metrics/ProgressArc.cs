@@ -110,7 +110,7 @@ namespace Telranor.eNet.Workflow.Controls.Metrics
             // from two half arcs.
             if (endAngleDegrees - startAngleDegrees >= 360)
                 return GetFullCircleFigureSource();
-            return GetArcFigureSource(_startAngleDegrees, _endAngleDegrees);
+            return GetArcFigureSource(startAngleDegrees, endAngleDegrees);
         }
 
         private void EnsureAnglesAreValid(ref int startAngleDegrees, ref int endAngleDegrees)
