@@ -473,6 +473,11 @@ namespace Telranor.eNet.Workflow.Controls
 
                 window.ShowDialog();
             }
+            else if (tcs.Task.IsFaulted || tcs.Task.IsCanceled)
+            {
+                _logger.Error(tcs.Task.Exception, "Printing failed");
+                _templateControl.PrintPromptWindow("Printing failed");
+            }
         }
 
         private void ShowPrintingPrompt()
