@@ -84,6 +84,14 @@ namespace Telranor.eNet.Workflow.Controls
             {
                 var page2Slice = FitTextToHeight(remainingBodyText, pageSize.Width - options.Margin.Left - options.Margin.Right, availableHeightForContent, 14, FontWeights.Normal, out string leftover);
 
+                if (leftover == remainingBodyText)
+                {
+                    // A token taller than a full page is placed alone on its own page.
+                    var firstToken = Regex.Split(remainingBodyText, @"(\r\n|\r|\n|[ \t])").First(t => t.Length > 0);
+                    page2Slice = firstToken;
+                    leftover = remainingBodyText.Substring(firstToken.Length);
+                }
+
                 remainingBodyText = leftover;
 
                 var pageExtra = GeneratePage(pageSize, "", page2Slice, options.LogoImage, options.PoweredByText, printTime, options.Margin);
