@@ -248,19 +248,22 @@ namespace Telranor.eNet.Workflow.Controls.Scores
         }
 
         /// <summary>
-        /// Extra entries beyond the row count are ignored. An empty entry clears the row; a
-        /// non-number or a score the row lacks leaves it unchanged. With duplicate scores in a row,
-        /// the first match is checked.
+        /// Extra entries beyond the row count are ignored. An empty or missing entry clears the
+        /// row; a non-number or a score the row lacks leaves it unchanged. With duplicate scores
+        /// in a row, the first match is checked.
         /// </summary>
         private void PopulateButtonMatrix(string value)
         {
+            if (_buttonMatrix == null)
+                return;
+
             var values = Telranor.Utilities.Conversion.StringToList(value, "|");
 
-            for (var i = 0; i < values.Count; i++)
+            for (var i = 0; i < _buttonMatrix.Count; i++)
             {
                 if (i < _buttonMatrix.Count)
                 {
-                    var buttonTagString = values[i];
+                    var buttonTagString = i < values.Count ? values[i] : "";
 
                     if (string.IsNullOrEmpty(buttonTagString))
                     {
