@@ -56,13 +56,15 @@ namespace Telranor.eNet.Workflow.Controls
 
         private void AppendFloatingControls(Grid screenGrid)
         {
-            // Every floating control goes into grid row 1, and they are added last-to-first.
+            // Every floating control goes into a dock panel in grid row 1, and they are added last-to-first.
+            var floatingPanel = new DockPanel {LastChildFill = false};
+            Grid.SetRow(floatingPanel, 1);
+            screenGrid.Children.Add(floatingPanel);
             for(int i = Controls.Count -1; i >=0; i--)
             {
                 var floatingControlView = Controls[i].CreateView();
-                Grid.SetRow(floatingControlView, 1);
                 DockPanel.SetDock(floatingControlView, System.Windows.Controls.Dock.Bottom);
-                screenGrid.Children.Add(floatingControlView);
+                floatingPanel.Children.Add(floatingControlView);
             }
         }
 
