@@ -73,8 +73,8 @@ namespace Telranor.eNet.Workflow.Controls
         public override FrameworkElement CreateView(bool isWrapped = false)
         {
             // A single-row UniformGrid places the child controls side by side in equal-width
-            // cells, in list order.
-            _uniformGrid = new UniformGrid{Rows = 1};
+            // cells, in list order; a vertical orientation uses a single column instead.
+            _uniformGrid = Orientation == Orientation.Vertical ? new UniformGrid{Columns = 1} : new UniformGrid{Rows = 1};
             for (int i = 0; i < Controls.Count; i++)
             {
                 var controlView = Controls[i].CreateView();
