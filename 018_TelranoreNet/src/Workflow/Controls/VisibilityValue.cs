@@ -209,10 +209,10 @@ namespace Telranor.eNet.Workflow.Controls
             DateTime dobValue;
             if (DateTime.TryParse(dateCaptured, out dobValue))
             {
-                // A future date leaves the age at 0. Going through "M-d-yyyy" drops the time of
+                // A future date leaves the age at 0. Using today's date drops the time of
                 // day, so today is counted from midnight.
                 if (dobValue < DateTime.Now)
-                    daysOld = (int)((DateTime.Parse(DateTime.Now.ToString("M-d-yyyy"))) - dobValue).TotalDays;
+                    daysOld = (int)(DateTime.Today - dobValue).TotalDays;
 
             }
             else
