@@ -134,6 +134,11 @@ namespace Telranor.eNet.Workflow.Database
 
         private void UpdateDynamicValue(CustomEvent @event)
         {
+            if (@event.SubTypeId != EventSubTypeId.Set && @event.SubTypeId != EventSubTypeId.Add)
+            {
+                return;
+            }
+
             foreach (var field in @event.Fields)
             {
                 var fieldValue = field.FieldValues.FirstOrDefault()?.DecryptedFieldValue;
@@ -165,7 +170,7 @@ namespace Telranor.eNet.Workflow.Database
 
             if (etaAcquisitionTime != null && int.TryParse(etaPropertyValue, out int etaDurationInSeconds))
             {
-                timeOfArrival = etaAcquisitionTime + TimeSpan.FromMinutes(etaDurationInSeconds);
+                timeOfArrival = etaAcquisitionTime + TimeSpan.FromSeconds(etaDurationInSeconds);
             }
 
             SetValue(caseId, column.GetEtaArrivalTimePropertyName(), timeOfArrival?.ToString());
