@@ -511,7 +511,20 @@ namespace Telranor.eNet.Workflow.Database
         public bool DeleteCase(Entities.Case caseWithEvents)
         {
             using (var context = new CaseDbContext())
+            {
+                try
+                {
+                    // The case comes from another context, so it is attached here before removal.
+                    context.Cases.Attach(caseWithEvents);
+                }
+                catch (Exception e)
+                {
+                    _logger.Error(e, $"Error deleting case (Id = {caseWithEvents?.Id})!");
+                    return false;
+                }
+
                 return DeleteCase(context, caseWithEvents);
+            }
         }
 
         /// <summary>
