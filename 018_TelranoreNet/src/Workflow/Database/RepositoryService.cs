@@ -395,9 +395,12 @@ namespace Telranor.eNet.Workflow.Database
         {
             try
             {
-                // Remove needs caseWithEvents to be tracked by this context. An entity loaded
-                // through a different context, such as the one in the overload that opens a new
-                // context, makes Remove throw, and the method then returns false.
+                // Remove needs caseWithEvents to be tracked by this context, so a detached entity,
+                // such as one passed to the overload that opens a new context, is attached first.
+                if (context.Entry(caseWithEvents).State == EntityState.Detached)
+                {
+                    context.Cases.Attach(caseWithEvents);
+                }
                 context.Cases.Remove(caseWithEvents);
                 context.DeletedCases.Add(new DeletedCase()
                 {
