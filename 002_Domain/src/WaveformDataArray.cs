@@ -146,7 +146,7 @@ namespace Domain
             // and calculate actual wave time: waveStart + delta time
             // delta time in ms = index * TimeBase (1000) / sampleRate            
 
-            int deltaTimeMs = index * DataChannelUnitType.TimeBase / ((int)mSampleRate / 100);
+            long deltaTimeMs = (long)index * DataChannelUnitType.TimeBase / ((int)mSampleRate / 100);
 
             return mStartDateTime.AddMilliseconds((double)deltaTimeMs);
         }
@@ -158,9 +158,7 @@ namespace Domain
         /// <returns>The millisecond marker for this data point</returns>
         public ulong GetMilliseconds(int index)
         {
-            // The index is multiplied in int before widening to ulong, so a large index times
-            // TimeBase can overflow.
-            return mStartMillisecond + (ulong)((index * DataChannelUnitType.TimeBase) / ((int)mSampleRate / 100));            
+            return mStartMillisecond + (ulong)(((long)index * DataChannelUnitType.TimeBase) / ((int)mSampleRate / 100));            
         }
 
         /// <summary>
