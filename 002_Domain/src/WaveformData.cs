@@ -7,8 +7,7 @@ using System.Runtime.InteropServices;
 namespace Domain
 {
     /// <summary>
-    /// Read-only list view over one waveform channel's samples; the class is its own enumerator, so
-    /// only one enumeration can run at a time.
+    /// Read-only list view over one waveform channel's samples.
     /// </summary>
     public class LeadDataArray : IList<IWaveDataDisplay>, IChannelArray, IEnumerator<IWaveDataDisplay>
     {
@@ -219,14 +218,15 @@ namespace Domain
 
         public IEnumerator<IWaveDataDisplay> GetEnumerator()
         {
-            // Returns this object, so the position is not reset; call Reset before enumerating
-            // again.
-            return this;
+            for (int index = 0; index < this.Length; index++)
+            {
+                yield return this[index];
+            }
         }
 
         IEnumerator IEnumerable.GetEnumerator()
         {
-            return this;
+            return GetEnumerator();
         }
 
         public IWaveDataDisplay Current
