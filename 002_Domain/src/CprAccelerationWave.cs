@@ -7,8 +7,8 @@ using System.Collections;
 namespace Domain
 {
     /// <summary>
-    /// A single-channel CPR acceleration record. It acts as its own wave data, its own channel
-    /// array and its own enumerator, so only one enumeration can run at a time over one instance.
+    /// A single-channel CPR acceleration record. It acts as its own wave data and its own channel
+    /// array.
     /// </summary>
     public class CprAccelerationWave : DomainDataRecord, IWaveData, IChannelArray, IEnumerator<IWaveDataDisplay>
     {
@@ -351,13 +351,12 @@ namespace Domain
 
         #region IEnumerable<IWaveDataDisplay> Members
 
-        /// <summary>
-        /// Returns this instance with its current position. A second GetEnumerator call does not
-        /// reset it, so a caller must call Reset before enumerating again.
-        /// </summary>
         public IEnumerator<IWaveDataDisplay> GetEnumerator()
         {
-            return this as IEnumerator<IWaveDataDisplay>;
+            for (int index = 0; index < Length; index++)
+            {
+                yield return this[index];
+            }
         }
 
         #endregion
@@ -366,7 +365,7 @@ namespace Domain
 
         IEnumerator IEnumerable.GetEnumerator()
         {
-            return this as IEnumerator;
+            return GetEnumerator();
         }
 
         #endregion
