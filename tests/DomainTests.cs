@@ -132,6 +132,39 @@ namespace Tests
 
             file.XidCode = 7;
             Assert.True(viewer.Compare(file));
+
+            // A file record of another type, shorter arrays or a missing dictionary are mismatches.
+            Assert.False(viewer.Compare(new AnnotationAlarm { XidCode = 7 }));
+            Assert.False(viewer.Comparison.RequiredEqual);
+            Assert.False(new Ecg12Lead { LeadI = new short[] { 1, 2 } }.Compare(new Ecg12Lead { LeadI = new short[] { 1 } }));
+            ContinuousWaveform wave = new ContinuousWaveform { Waveforms = new[] { new WaveformDataElement(null), new WaveformDataElement(null) } };
+            Assert.False(wave.Compare(new ContinuousWaveform { Waveforms = new[] { new WaveformDataElement(null) } }));
+            Assert.False(wave.Compare(new ContinuousWaveform()));
+            Assert.False(wave.Comparison.RequiredEqual);
+            DataChannelConfiguration channels = new DataChannelConfiguration();
+            channels.DataChannels.Add(1, new DataChannel(channels, 1, 10, 2, 0));
+            Assert.False(channels.Compare(new DataChannelConfiguration { DataChannels = null }));
+        }
+
+        /// <summary>
+        /// A header shows its millisecond marker as a time; a 12-lead record with a filtered ECG
+        /// gives that as a 13th channel; a channel can be walked twice at once.
+        /// </summary>
+        [Fact]
+        public void WaveRecordsGiveTimesAndChannels()
+        {
+            Assert.Equal("0:00:01.005 (1005 ms)", new StandardHeader { MillisecondMarker = 1005 }.DisplayMillisecondMarker);
+
+            Ecg12Lead ecg = new Ecg12Lead { Header = new StandardHeader(), SampleRate = 500, FilteredECG = new short[3] };
+            Assert.Equal(13, ecg.DataRecords.Count);
+            Assert.Equal("Filtered ECG", ecg.DataRecords[12].WaveformName);
+
+            ContinuousWaveform wave = new ContinuousWaveform { Header = new StandardHeader(), WaveformCount = 1,
+                Waveforms = new[] { new WaveformDataElement(null) { Samples = new[] { new WaveformDataRecord(), new WaveformDataRecord(), new WaveformDataRecord() } } } };
+            foreach (IChannelArray channel in new[] { ecg.DataRecords[12], wave.DataRecords[0], new CprAccelerationWave { SampleCount = 3 } })
+            {
+                Assert.Equal(new[] { "1/1", "2/2", "3/3" }, channel.Zip(channel, (a, b) => a.SampleNumber + "/" + b.SampleNumber));
+            }
         }
     }
 }
