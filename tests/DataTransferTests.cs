@@ -101,6 +101,48 @@ namespace Tests
         }
 
         [Fact]
+        public void DisplayAttributes_ShowScaledValuesWithTheirZerosAndSignAndKeyBytesInPairs()
+        {
+            AnnotationAlarm alarm = new AnnotationAlarm { Header = XmlDomainTests.Header(RecordId.AnnotationAlarm), XidCode = 0x101, ScaleFactor = 100, Value = 1205, LowerAlarmLimit = -5 };
+            alarm.RecordEventType = TdrProperties.GetEventType(alarm.XidCode);
+            var attributes = new AnnotationAlarmDto(alarm).DisplayAttributes;
+            Assert.StartsWith("12.05 ", attributes.Single(a => a.DislplayLabel == "Value").DislplayValue);
+            Assert.StartsWith("-0.05 ", attributes.Single(a => a.DislplayLabel == "Lower Alarm Limit").DislplayValue);
+
+            var trend = new TrendDataElementDto();
+            Assert.StartsWith("7.05 ", trend.ChannelDisplayValue(0xFFFF, 705, 0, 0, 100));
+            Assert.StartsWith("-0.5 ", trend.ChannelDisplayValue(0xFFFF, -5, 0, 0, 10));
+
+            NewCase newCase = new NewCase { Header = XmlDomainTests.Header(RecordId.NewCase), EncryptionKey = new byte[] { 0x0A, 0x1B } };
+            Assert.Equal("0A1B", new NewCaseDto(newCase).DisplayAttributes.Single(a => a.DislplayLabel == "Encryption Key").DislplayValue);
+        }
+
+        [Fact]
+        public void ContinuousWaveformDto_Csv_KeepsTheColumnsOfAWaveThatEndsEarly()
+        {
+            ContinuousWaveform wave = new ContinuousWaveform { Header = XmlDomainTests.Header(RecordId.ContinuousWaveform), WaveformCount = 2 };
+            wave.Waveforms = new[] { 1, 2 }.Select(n => new WaveformDataElement(wave)
+            {
+                DataChannelUnitType = DataChannelUnitType.IdImpedanceRespiration,
+                NumberOfDataRecords = (ushort)n,
+                Samples = Enumerable.Range(0, n).Select(i => new WaveformDataRecord()).ToArray(),
+            }).ToArray();
+            var dto = new ContinuousWaveformDto(wave);
+
+            string[] rows = dto.Csv.Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);
+            Assert.Equal(2, rows.Length);
+            Assert.All(rows, row => Assert.Equal(dto.CsvHeader.Count(c => c == ','), row.Count(c => c == ',')));
+        }
+
+        [Fact]
+        public void Compare_ARecordWithALinkAgainstOneWithout_IsAMismatch()
+        {
+            var viewer = new AnnotationEventDto(NewAnnotationEvent()) { LinkDataRecord = new AnnotationEventDto(NewAnnotationEvent()) };
+
+            Assert.False(viewer.Compare(new AnnotationEventDto(NewAnnotationEvent())));
+        }
+
+        [Fact]
         public void GetDtoObject_FromJson_TheSixMappedTypesBecomeTheirDtos()
         {
             var media = new MediaRecordDto();
