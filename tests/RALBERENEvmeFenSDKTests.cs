@@ -113,6 +113,13 @@ namespace Tests
             // The annotation stands among the device's events, four seconds after the recorded start.
             var annotation = reloaded.Events.OfType<IEventAnnotation>().Single();
             Assert.Equal(4, annotation.Second);
+
+            // Saved again without its annotations or audit trail being read, the case keeps both.
+            var resaved = new Case();
+            resaved.Load(zol, null);
+            resaved.Save(zol);
+            Assert.Single(new HipaaEvents(zol).Items);
+            Assert.Single(new Annotations(zol).Items);
         }
 
         /// <summary>
@@ -233,6 +240,9 @@ namespace Tests
             var zol = MakeZol("case.zol", "<root><Kept /></root>", Encoding.ASCII.GetBytes(report));
             var fullDisclosure = Path.Combine(_dir, "split.zol");
             var ogg = Path.Combine(_dir, "split.ogg");
+            // Outputs of an earlier split, longer than the new ones, are replaced whole.
+            MakeZol("split.zol", "<root />", Enumerable.Repeat((byte)0x90, 64).ToArray());
+            File.WriteAllBytes(ogg, new byte[64]);
 
             XSeriesAudioInjector.SplitAudio(zol, fullDisclosure, ogg);
 
