@@ -363,7 +363,10 @@ namespace Tests
             bindingList.ApplySort(property, ListSortDirection.Ascending);
             Assert.Equal(new[] { 1, 2, 3 }, list.Select(r => r.Number));
 
+            var changes = 0;
+            list.ListChanged += (sender, e) => changes++;
             list.Add(new Row { Number = 0 });
+            Assert.Equal(1, changes);
             bindingList.ApplySort(property, ListSortDirection.Ascending);
             Assert.Equal(new[] { 3, 2, 1, 0 }, list.Select(r => r.Number));
         }
@@ -409,6 +412,14 @@ namespace Tests
                     Trace.Listeners.Remove(listener);
                 }
             }
+
+            // The control's listener leaves the trace listeners when the control is disposed.
+            var control = new TextboxAutoscrollTraceListener();
+            control.CreateControl();
+            var controlListener = control.TextBoxTrace;
+            Assert.Contains(controlListener, Trace.Listeners.Cast<TraceListener>());
+            control.Dispose();
+            Assert.DoesNotContain(controlListener, Trace.Listeners.Cast<TraceListener>());
         }
     }
 
