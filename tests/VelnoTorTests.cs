@@ -83,6 +83,7 @@ namespace Tests
             Assert.Equal("nurse3", (string)revoke.Json["Username"]);
             Assert.Equal("rA", (string)revoke.Json["RefreshToken"]);
             Assert.Null(_service.GetAccessToken);
+            Assert.Null(_service.GetRefreshToken);
             Assert.Null(_service.AuthenticateResponse);
 
             // A saved refresh token seeds a fresh client once, and is then what a refresh sends.
@@ -462,6 +463,8 @@ namespace Tests
             _server.Status("POST", "/api/attachments/v1/download", HttpStatusCode.NotFound);
             _server.Status("GET", "/api/telemetry/lifenet/v1/_health", HttpStatusCode.InternalServerError);
             _server.Status("POST", "/api/v1/zoom/end-meeting", HttpStatusCode.InternalServerError);
+            _server.Status("POST", "/api/v1/sms/validate-code", HttpStatusCode.InternalServerError);
+            _server.Status("POST", "/api/v1/totp/validate-code", HttpStatusCode.InternalServerError);
 
             Assert.Null(await _service.GetConfig(new GetConfigRequest { DeviceId = 7 }));
             Assert.Equal(0, communicationErrors);
@@ -470,6 +473,8 @@ namespace Tests
             Assert.Null(await _service.DownloadAttachment(new DownloadAttachmentRequest { Id = 1 }));
             Assert.False(await _service.GetHealth());
             Assert.False(await _service.EndZoomMeeting(1));
+            Assert.False((await _service.ValidateSmsCode(1, new ValidateSmsCodeRequest())).IsCodeValid);
+            Assert.False((await _service.ValidateTotpCode(1, new ValidateTotpCodeRequest())).IsCodeValid);
         }
 
         [Fact]
