@@ -266,6 +266,11 @@ namespace Tests
             XElement saved = XElement.Load(xmlFile);
             Assert.Equal("TdrDataRecords", saved.Name.LocalName);
             Assert.Equal(3, saved.Elements().Count());
+
+            // With a record limit, the record that reaches it is listed once.
+            TdrProperties.MaxDataRecords = 2;
+            mMainMenu.OpenTdrFile(fileName);
+            Assert.Equal(2, mData.GetRecordList().Count);
         }
 
         [Fact]
@@ -506,6 +511,10 @@ namespace Tests
             mData.CompareToTdp(Tdp("changed.tdp", (Disclosure, changed), (CaseIndex, new byte[0][])), report);
 
             Assert.False(comparison.AllEqual);
+
+            // A file record of the same time and type that no viewer record matches is listed as missing.
+            mData.CompareToTdp(Tdp("extra.tdp", (Disclosure, new[] { changed[0], changed[1], CaseRecords()[1], changed[2] }), (CaseIndex, new byte[0][])), report);
+            Assert.Contains("Total missing records: 1", File.ReadAllText(report));
             Assert.Empty(mErrors);
         }
 
@@ -529,6 +538,12 @@ namespace Tests
             mPrintOptions.PrintOptions = new PrintOptions { Clinical = true };
             Assert.Single(printed);
             Assert.Equal(2, preview.Count);
+
+            // A case list without cases prints an empty count summary.
+            Assert.Equal(0, mMainMenu.OpenTdpFile(Tdp("empty.tdp", (CaseIndex, new byte[0][]))));
+            mMainMenu.GetPrintOptions();
+            mPrintOptions.PrintOptions = new PrintOptions { Clinical = true };
+            Assert.Equal(new[] { "Event Count Summary", "Case List" }, printed.Last().Select(section => section.Header));
         }
 
         [Fact]
@@ -602,6 +617,13 @@ namespace Tests
             Assert.Equal("records=2", File.ReadAllText(Path.Combine(outFolder, "a.txt")));
             Assert.Contains("Using XSLT 1.0", messages);
             Assert.False(fileTool.TransformInProgress);
+
+            // No record type searches every record.
+            rows.Clear();
+            done.Reset();
+            fileTool.StartSearch(null, "");
+            Assert.True(done.Wait(20000));
+            Assert.Equal(new[] { "a.tdp - (2 found)", "b.tdp - (2 found)" }, rows.OrderBy(row => row, StringComparer.Ordinal));
 
             fileTool.OpenTdpFile(withError);
             Assert.Equal("b", mMainMenu.FileNameNoExt);
