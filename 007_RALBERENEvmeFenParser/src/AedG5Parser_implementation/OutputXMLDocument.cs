@@ -1951,7 +1951,7 @@ namespace RALBEREN.EvmeFen.Parser.AedG5Parser_implementation
                                     myGsaList.Add(myGsa);
                                     if (ecgEvent == false && timeStampValue != 0)
                                     {
-                                        if (modifiedName == "0x3e86")
+                                        if (modifiedName == "0x3E86")
                                         {
                                             myRescuePacePulseDetectRecord = new RescuePacePulseDetectRecord(timeStampValue / 4, rescue, myEcgRefSubAnn.Name, myGsaList);
                                             timeStampValue = 0;
@@ -1964,7 +1964,7 @@ namespace RALBEREN.EvmeFen.Parser.AedG5Parser_implementation
                                     }
                                     else
                                     {
-                                        if (modifiedName == "0x3e86")
+                                        if (modifiedName == "0x3E86")
                                         {
                                             myRescuePacePulseDetectRecord = new RescuePacePulseDetectRecord(waveformData.Count, rescue, myEcgRefSubAnn.Name, myGsaList);
                                         }
