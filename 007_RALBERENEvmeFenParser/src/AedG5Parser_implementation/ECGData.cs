@@ -53,7 +53,7 @@ namespace RALBEREN.EvmeFen.Parser.AedG5Parser_implementation
 		public short[] SampleData
 		{
 			get{ return m_sampleData; }
-			set{ m_sampleData = value; }
+			set{ m_sampleData = value; m_waveformData = null; }
 		}
 
         /// <summary>
@@ -65,8 +65,8 @@ namespace RALBEREN.EvmeFen.Parser.AedG5Parser_implementation
             {
 
                 // SampleData takes priority over RawData. The decoded array is cached on first
-                // access, so later changes to SampleData or RawData are not seen until the cache
-                // is cleared.
+                // access, so later changes to RawData are not seen until the cache is cleared;
+                // setting SampleData clears it.
                 if (SampleData != null)
                 {
                     if (m_waveformData == null)
@@ -92,8 +92,8 @@ namespace RALBEREN.EvmeFen.Parser.AedG5Parser_implementation
                         if (RawData == null)
                             return null;
 
-                        // Two bytes make one short. A trailing odd byte in RawData would not fit
-                        // the target array, BlockCopy then throws, and the getter returns null.
+                        // Two bytes make one short. A trailing odd byte in RawData is dropped from
+                        // the sample count and is not copied.
                         m_waveformData = new short[RawData.Length / 2];
 
                         if (m_waveformData == null)
@@ -101,7 +101,7 @@ namespace RALBEREN.EvmeFen.Parser.AedG5Parser_implementation
 
                         try
                         {
-                            System.Buffer.BlockCopy(RawData, 0, m_waveformData, 0, RawData.Length);
+                            System.Buffer.BlockCopy(RawData, 0, m_waveformData, 0, m_waveformData.Length * 2);
 
                         }
                         catch
