@@ -70,12 +70,13 @@ namespace RALBEREN.EvmeFen.Parser.AedG5Parser_implementation
 			}
 			set
 			{
-				// Overwrites RawData but not SampleData, so if SampleData is set the getter still
-				// returns the cached copy made from it.
+				// Overwrites RawData and clears the SampleData placeholder, so the getter decodes
+				// the assigned samples.
 				RawData = new byte[value.Length * 2];
 				try
 				{
 					Buffer.BlockCopy(value, 0, RawData, 0, RawData.Length);
+					sampleData = null;
 					waveformData = null;
 				}
 				catch
