@@ -40,9 +40,9 @@ namespace RALBEREN.EvmeFen.Parser
         #region Constructors
 
         /// <summary>
-        /// The caller's TextReader is queued for disposal only when disposeInput is true. The
-        /// XmlTextReader wrapper is always queued, after the input, so if the stack disposes in
-        /// order it is closed before the input.
+        /// The caller's TextReader is queued for disposal only when disposeInput is true. Closing
+        /// the XmlTextReader wrapper closes its input too, so it is queued, after the input, only
+        /// then as well.
         /// </summary>
         internal XmlReader(TextReader input, bool disposeInput) : base()
         {
@@ -52,7 +52,10 @@ namespace RALBEREN.EvmeFen.Parser
             }
             this.Input = input;
             _reader = new XmlTextReader(input);
-            this.ObjectsToDispose.Push(_reader);
+            if (disposeInput)
+            {
+                this.ObjectsToDispose.Push(_reader);
+            }
         }
 
         #endregion
