@@ -21,9 +21,8 @@ namespace RALBEREN.EvmeFen.Parser
             {
                 return true;
             }
-            // Both null counts as equal; SequenceEqual throws if this side is non-null and the
-            // other side's array is null.
-            return (SampleSets == null && other.SampleSets == null) || (SampleSets != null && SampleSets.SequenceEqual(other.SampleSets));
+            // Both null counts as equal; one null against one non-null is unequal.
+            return (SampleSets == null && other.SampleSets == null) || (SampleSets != null && other.SampleSets != null && SampleSets.SequenceEqual(other.SampleSets));
         }
 
         public IVitalTwlEcgDataSampleSet[] SampleSets { get; set; }
