@@ -22,9 +22,8 @@ namespace RALBEREN.EvmeFen.Parser
             {
                 return true;
             }
-            // Null on both sides is equal; a null other.Leads with non-null Leads makes
-            // SequenceEqual throw.
-            return (Leads == null && other.Leads == null) || (Leads != null && Leads.SequenceEqual<IVitalTwlEcgDataSample>(other.Leads));
+            // Null on both sides is equal; a null other.Leads with non-null Leads is unequal.
+            return (Leads == null && other.Leads == null) || (Leads != null && other.Leads != null && Leads.SequenceEqual<IVitalTwlEcgDataSample>(other.Leads));
         }
 
         public override int GetHashCode()
