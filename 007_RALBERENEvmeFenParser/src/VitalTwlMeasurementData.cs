@@ -29,8 +29,8 @@ namespace RALBEREN.EvmeFen.Parser
 
         public override int GetHashCode()
         {
-            // Hashes the array reference, not the readings it holds.
-            return Leads == null ? 0 : Leads.GetHashCode();
+            // Combines the lead hashes in order, so content-equal data hash alike.
+            return Leads == null ? 0 : Leads.Aggregate(17, (h, l) => unchecked(h * 31 + (l == null ? 0 : l.GetHashCode())));
         }
 
         public static bool operator ==(VitalTwlMeasurementData left, VitalTwlMeasurementData right)
