@@ -217,9 +217,8 @@ namespace RALBEREN.EvmeFen.Parser
                 int result = PAxis.GetHashCode();
                 result = (result*397) ^ RAxis.GetHashCode();
                 result = (result*397) ^ TAxis.GetHashCode();
-                // Hashes the array references while Equals compares the Analyses text, so equal
-                // objects may hash differently.
-                result = (result*397) ^ (AnalysisStrings != null ? AnalysisStrings.GetHashCode() : 0);
+                // Hashes the Analyses text, which Equals compares in place of the arrays.
+                result = (result*397) ^ Analyses.GetHashCode();
                 result = (result*397) ^ VentRate.GetHashCode();
                 result = (result*397) ^ PDuration.GetHashCode();
                 result = (result*397) ^ PrInterval.GetHashCode();
@@ -229,7 +228,6 @@ namespace RALBEREN.EvmeFen.Parser
                 result = (result*397) ^ InitialHeartRate;
                 result = (result*397) ^ (short) HeartRateSource;
                 result = (result*397) ^ (short) HeartRateStatus;
-                result = (result*397) ^ (AnalysisCodes != null ? AnalysisCodes.GetHashCode() : 0);
                 result = (result*397) ^ (int) Simoons;
                 result = (result*397) ^ (Culture != null ? Culture.GetHashCode() : 0);
                 result = (result*397) ^ AcuteStemi.GetHashCode();
