@@ -57,7 +57,7 @@ namespace RALBEREN.EvmeFen.Parser
             if (count > left)
             {
                 // Read as much as we can
-                return base.Read(buffer, index, (int)left);
+                return base.Read(buffer, index, (int)Math.Max(left, 0));
             }
             return base.Read(buffer, index, count);
         }
@@ -93,7 +93,7 @@ namespace RALBEREN.EvmeFen.Parser
         public override byte[] ReadBytes(int count)
         {
             // The result can be shorter than count, and is empty once the window is used up.
-            return base.ReadBytes((int) Math.Min(count, DataLeft));
+            return base.ReadBytes((int) Math.Max(Math.Min(count, DataLeft), 0));
         }
 
         public override char ReadChar()
@@ -104,7 +104,7 @@ namespace RALBEREN.EvmeFen.Parser
         [SecuritySafeCritical]
         public override char[] ReadChars(int count)
         {
-            return base.ReadChars((int)Math.Min(count, DataLeft));
+            return base.ReadChars((int)Math.Max(Math.Min(count, DataLeft), 0));
         }
 
         public override decimal ReadDecimal()
