@@ -162,6 +162,23 @@ namespace Tests
             var heartRate = results.Vitals.OfType<IVitalHeartRate>().Single();
             Assert.Equal(72, heartRate.Rate);
             Assert.Equal(2, heartRate.Second);
+
+            // A recording without ECG status blocks: CPR puck data (id, size, timestamp, the two
+            // puck values, reserved, mode), then an ECG (channel 1) and a CPR (channel 2) waveform
+            // block (id, size, channel, reserved, timestamp, UTC time, two samples, flags, 4 ms
+            // interval, two reserved shorts, the samples).
+            var waveforms = new byte[] { 36, 10, 0xB8, 0x0B, 0, 0, 10, 0, 20, 0, 0, 1 }
+                .Concat(new byte[] { 2, 22, 1, 0, 0xB8, 0x0B, 0, 0, 0, 0, 0, 0, 2, 0, 0, 4, 0, 0, 0, 0, 5, 0, 6, 0 })
+                .Concat(new byte[] { 2, 22, 2, 0, 0xB8, 0x0B, 0, 0, 0, 0, 0, 0, 2, 0, 0, 4, 0, 0, 0, 0, 7, 0, 8, 0 }).ToArray();
+            var wavePath = WriteFile("waves.lif", RSeriesCase(42, 20, 1505, tail: waveforms));
+            var withEcg = new ParseResults { Ecg = new List<IDataSample>(), Cpr = new List<IDataSample>() };
+            new RParser().Parse(wavePath, ref withEcg);
+            Assert.Equal(2, withEcg.Ecg.Count);
+            Assert.Equal(2, withEcg.Cpr.Count);
+            // CPR samples asked for without the ECG.
+            var cprOnly = new ParseResults { Cpr = new List<IDataSample>() };
+            new RParser().Parse(wavePath, ref cprOnly);
+            Assert.Equal(2, cprOnly.Cpr.Count);
         }
 
         [Fact]
@@ -235,6 +252,12 @@ namespace Tests
 
             Assert.Equal(new DateTime(2020, 1, 2, 3, 4, 5), config.Recorded);
             Assert.Equal(DefibType.XSeries, config.Model);
+
+            // The time in a CDATA section, beside two empty elements of one name.
+            hook = "<Hook><Recorded><Date_Time><SystemTime><![CDATA[2021-02-03T04:05:06]]></SystemTime></Date_Time><Note/><Note/></Recorded></Hook>";
+            path = WriteFile("hook2.crd", Encoding.UTF8.GetBytes(hook));
+            new VersatileXParser().ParseInfo(path, out config, out _, out _, out _);
+            Assert.Equal(new DateTime(2021, 2, 3, 4, 5, 6), config.Recorded);
         }
 
         [Fact]
