@@ -44,8 +44,8 @@ namespace RALBEREN.EvmeFen.Rendering
 
             // Set data range
             int startPeriod = GetRangeStart() ?? 0;
-            // Without a range end, the range runs to the length of DefibConfig.
-            int endPeriod   = GetRangeEnd()  ?? GetCase().DefibConfig.Length;
+            // Without a range end, the range runs to the length of DefibConfig, or to 0 without one.
+            int endPeriod   = GetRangeEnd()  ?? (GetCase().DefibConfig != null ? GetCase().DefibConfig.Length : 0);
 
             // int.MinValue marks that no strip has been placed yet. The first event always passes
             // the sec >= prev test, and the gap check below skips it.
@@ -121,7 +121,7 @@ namespace RALBEREN.EvmeFen.Rendering
 
             // Set data range
             int startPeriod = GetRangeStart() ?? 0;
-            int endPeriod = GetRangeEnd() ?? GetCase().DefibConfig.Length;
+            int endPeriod = GetRangeEnd() ?? (GetCase().DefibConfig != null ? GetCase().DefibConfig.Length : 0);
 
             int prev = int.MinValue;
             
