@@ -361,6 +361,9 @@ namespace Tests
 
             Assert.Equal(new DateTime(2024, 1, 2, 10, 0, 0), tiles[0].Min);
             Assert.Equal(new DateTime(2024, 1, 2, 10, 0, 4), tiles[1].Min);
+            // Each read renders a new tile; the one of the same time and span is found.
+            Set(graph, "IncidentLength", TimeSpan.FromSeconds(10));
+            Assert.Equal(1, tiles.IndexOf(tiles[1]));
         }
 
         [Fact]
@@ -415,6 +418,9 @@ namespace Tests
                 graph.Second = 5;
 
                 Assert.Contains("80", ((Iocomp.Instrumentation.Plotting.Plot)Get(graph, "plot1")).Labels["VitalsLabel"].Text);
+
+                graph.ActiveEcgChannel = 2;
+                Assert.Equal(2, graph.ActiveEcgChannel);
             }
         }
     }
