@@ -149,6 +149,7 @@ namespace Tests
 
             Assert.Equal(data, File.ReadAllBytes(Path.Combine(_dir, "rec.zol")));
             Assert.Equal(Path.Combine(_dir, "rec.zol"), Assert.Single(received).FileName);
+            Assert.True(received[0].Completed);
             // ZRINIT, ZRPOS at 0, ZRINIT after ZEOF, ZFIN
             Assert.Equal("0100000000|0900000000|0100000000|0800000000", Text(replies));
             Assert.Equal(RALBERENModemReceiver.ReceiverState.Idle, receiver.CurrentState);
@@ -189,7 +190,8 @@ namespace Tests
             var line = new MemoryStream();
             BinHeader(line, ZModemParser.FrameType.ZRQINIT, 0);
             BinHeader(line, ZModemParser.FrameType.ZFILE, 0);
-            Subpacket(line, Encoding.ASCII.GetBytes("lf.zol\0" + data.Length + "\0"), ZModemParser.FrameEndType.ZCRCW);
+            // The size as standard senders write it: followed by modification time and mode.
+            Subpacket(line, Encoding.ASCII.GetBytes("lf.zol\0" + data.Length + " 14712345670 100644\0"), ZModemParser.FrameEndType.ZCRCW);
             BinHeader(line, ZModemParser.FrameType.ZDATA, 0);
             Subpacket(line, data, ZModemParser.FrameEndType.ZCRCE);
             BinHeader(line, ZModemParser.FrameType.ZEOF, (uint)data.Length);
@@ -291,6 +293,21 @@ namespace Tests
                 Assert.Equal(ZdrResponse.ErrorCodes.LOGON_FAILURE, reply.ErrorCode);
             }
             Assert.False(fileReceived);
+
+            // A header of a version the server does not know is answered with an error.
+            (socket, device) = Connect();
+            new ClientHandler(20).Start(socket);
+            using (device)
+            {
+                NetworkStream stream = device.GetStream();
+                byte[] header = Header("s3cret", 300);
+                header[9] = 99;
+                stream.Write(header, 0, header.Length);
+                var reply = new ZdrResponse(ReadReply(stream));
+
+                Assert.Equal(ZdrResponse.Responses.ERR, reply.Response);
+                Assert.Equal(ZdrResponse.ErrorCodes.UNSUPPORTED_VERSION, reply.ErrorCode);
+            }
         }
 
         [Fact]
@@ -441,6 +458,12 @@ namespace Tests
             Assert.Equal("Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes(defaults)), transport.Authorization);
             Assert.Equal(new[] { "application/json", "application/json" }, transport.Accepts);
             Assert.Contains("'FirstName' : 'Anna'", transport.Uploaded);
+
+            // A name left empty, and one with an apostrophe, which the name check allows.
+            info.MiddleName = null;
+            info.LastName = "O'Lee";
+            client.UpdateDevice(info);
+            Assert.Equal("O'Lee", Newtonsoft.Json.Linq.JObject.Parse("{" + transport.Uploaded + "}")["LastName"].ToString());
         }
 
         [Fact]
