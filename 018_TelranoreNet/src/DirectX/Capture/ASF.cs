@@ -227,7 +227,7 @@ namespace DirectX.Capture
         /// IWMProfile2.
         /// </summary>
         [PreserveSig]
-        new int GetStreams(out short[] pwStreamNumArray, ref short pcStreams);
+        new int GetStreams([Out, MarshalAs(UnmanagedType.LPArray)] short[] pwStreamNumArray, ref short pcStreams);
 
         [PreserveSig]
         new int AddStream([In] short wStreamNum);
