@@ -223,7 +223,7 @@ namespace Telranor.eNet.HomeScreen
                     context,
                     _getConfigCancellationTokenSource.Token);
             }
-            catch (TaskCanceledException)
+            catch (OperationCanceledException)
             {
                 _logger.Error("Get Config retry Task was canceled.");
                 return;
