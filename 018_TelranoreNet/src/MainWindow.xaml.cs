@@ -611,19 +611,19 @@ namespace Telranor.eNet
             Application.Current.Resources.Add("ScrollBarThumbWidth", thumbWidth);
 
             // Up arrow: Triangle pointing up, centered horizontally
-            var up = Geometry.Parse($"M 0 {thumbWidth} L {thumbWidth} {thumbWidth} L {thumbWidth / 2} 0 Z");
+            var up = Geometry.Parse(FormattableString.Invariant($"M 0 {thumbWidth} L {thumbWidth} {thumbWidth} L {thumbWidth / 2} 0 Z"));
             Application.Current.Resources.Add("ScrollBarUpButtonData", up);
 
             // Down arrow: Triangle pointing down, centered horizontally
-            var down = Geometry.Parse($"M 0 0 L {thumbWidth / 2} {thumbWidth} L {thumbWidth} 0 Z");
+            var down = Geometry.Parse(FormattableString.Invariant($"M 0 0 L {thumbWidth / 2} {thumbWidth} L {thumbWidth} 0 Z"));
             Application.Current.Resources.Add("ScrollBarDownButtonData", down);
 
             // Left arrow: Triangle pointing left, centered horizontally
-            var left = Geometry.Parse($"M 0 {thumbWidth / 2} L {thumbWidth} {thumbWidth} L {thumbWidth} 0 Z");
+            var left = Geometry.Parse(FormattableString.Invariant($"M 0 {thumbWidth / 2} L {thumbWidth} {thumbWidth} L {thumbWidth} 0 Z"));
             Application.Current.Resources.Add("ScrollBarLeftButtonData", left);
 
             // Right arrow: Triangle pointing right, centered horizontally
-            var right = Geometry.Parse($"M 0 0 L {thumbWidth} {thumbWidth / 2} L 0 {thumbWidth} Z");
+            var right = Geometry.Parse(FormattableString.Invariant($"M 0 0 L {thumbWidth} {thumbWidth / 2} L 0 {thumbWidth} Z"));
             Application.Current.Resources.Add("ScrollBarRightButtonData", right);
         }
 
