@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 
 namespace Telranor.eNet.SignalR
 {
@@ -49,10 +50,10 @@ namespace Telranor.eNet.SignalR
             // For example [3, 7, 12] becomes "3,7,12". A null or empty list becomes "".
             message.AddField(FieldType.ReceivingDeviceIds, IntegerListToString(receivingDeviceIds));
             message.AddField(FieldType.TripDestinationDeviceId, tripDestinationDeviceId.ToString());
-            // Coordinates are formatted with the current culture, as in
+            // Coordinates are formatted with the invariant culture, as in
             // SignalrMessage.AddField(double).
-            message.AddField(FieldType.Latitude, latitude.ToString());
-            message.AddField(FieldType.Longitude, longitude.ToString());
+            message.AddField(FieldType.Latitude, latitude?.ToString(CultureInfo.InvariantCulture) ?? "");
+            message.AddField(FieldType.Longitude, longitude?.ToString(CultureInfo.InvariantCulture) ?? "");
             message.AddField(FieldType.EtaInSeconds, etaInSeconds.ToString());
             // bool.ToString() writes "True" or "False".
             message.AddField(FieldType.IsCaseTrip, isCaseTrip.ToString());
