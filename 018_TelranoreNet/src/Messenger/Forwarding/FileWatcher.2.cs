@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using NLog;
@@ -175,9 +176,11 @@ namespace Telranor.eNet.Messenger.Forwarding
         {
             var extension = Path.GetExtension(path)?.ToUpper();
 
-            // The comparison is case-insensitive and uses the extension without its dot; for
-            // example, "report.xml" matches a list of "tmp,xml".
-            if (!string.IsNullOrEmpty(extension) && IgnoreAndDeleteExtensions.ToUpper().Contains(extension.TrimStart('.')))
+            // The comparison is case-insensitive and each list entry must equal the extension
+            // without its dot; for example, "report.xml" matches a list of "tmp,xml".
+            if (!string.IsNullOrEmpty(extension) && IgnoreAndDeleteExtensions.ToUpper()
+                .Split(new[] { ';', ',', ' ', '|', '\t', '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries)
+                .Any(entry => entry.TrimStart('*', '.') == extension.TrimStart('.')))
             {
                 return true;
             }
