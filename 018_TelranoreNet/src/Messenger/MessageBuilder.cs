@@ -196,7 +196,7 @@ namespace Telranor.eNet.Messenger
           if (TripUpdateFactory.ExtractPositionFromBody(textPart.Text, out _, out var cleanBody))
             textPart.Text = cleanBody;
 
-          textPart.Text += $"\r\n\r\n{point.Latitude},{point.Longitude}";
+          textPart.Text += System.FormattableString.Invariant($"\r\n\r\n{point.Latitude},{point.Longitude}");
         }
       }
     }
