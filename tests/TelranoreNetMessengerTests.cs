@@ -133,19 +133,21 @@ namespace Tests
             string ignored = Path.Combine(dir, "spool.tmp");
             File.WriteAllText(existing, "%PDF-1.4 waiting");
             File.WriteAllText(ignored, "spool");
+            // "doc" is part of the listed "docx" but not on the list.
+            File.WriteAllText(Path.Combine(dir, "letter.doc"), "letter");
 
             var detected = new List<string>();
-            var watcher = new DirectFileWatcher("*.*") { IgnoreAndDeleteExtensions = "tmp;log" };
+            var watcher = new DirectFileWatcher("*.*") { IgnoreAndDeleteExtensions = "tmp;log;docx" };
             watcher.OnDetectedFile += path => { lock (detected) detected.Add(Path.GetFileName(path)); };
 
             Assert.False(watcher.Start(Path.Combine(dir, "missing")));
             Assert.True(watcher.Start(dir, ExistingFilesAction.Detect));
             File.WriteAllText(Path.Combine(dir, "new.pdf"), "%PDF-1.4 new");
-            WaitUntil(() => { lock (detected) return detected.Count >= 2; }, 250);
+            WaitUntil(() => { lock (detected) return detected.Count >= 3; }, 250);
             Thread.Sleep(1500);
             watcher.Stop();
 
-            Assert.Equal(new[] { "new.pdf", "waiting.pdf" }, detected.OrderBy(n => n));
+            Assert.Equal(new[] { "letter.doc", "new.pdf", "waiting.pdf" }, detected.OrderBy(n => n));
             Assert.False(File.Exists(ignored));
             Assert.True(File.Exists(existing));
         }
