@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -183,12 +184,18 @@ namespace Tests
                     // service (Globals holds a WPF window, which Mono cannot load).
                     var service = new MapService(credentials, server.Url);
 
-                    var duration = await service.GetRouteDurationInSeconds(new DirectionsParameters
+                    // The request path is built before the first await, here under a culture that writes
+                    // decimals with a comma; the coordinates still go out with points.
+                    var culture = CultureInfo.CurrentCulture;
+                    CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+                    var durationTask = service.GetRouteDurationInSeconds(new DirectionsParameters
                     {
                         StartPosition = new GpsPoint(40.85, -74.01),
                         EndPosition = new GpsPoint(40.83, -74.0),
                         RoutingMode = RoutingMode.DrivingWithTraffic
                     });
+                    CultureInfo.CurrentCulture = culture;
+                    var duration = await durationTask;
                     Assert.Equal(754, duration);
                     var directions = server.Requests.Where(r => r.Path.StartsWith("/directions/")).ToList();
                     Assert.Equal(2, directions.Count);
