@@ -723,6 +723,10 @@ public class CaseRepo
         try
         {
             PrepareCaseForDelete(caseWithEvents);
+            // Remove needs the case tracked here, so one loaded through another context, such as
+            // one passed to the overload that opens a new context, is attached first.
+            if (context.Entry(caseWithEvents).State == EntityState.Detached)
+                context.Cases.Attach(caseWithEvents);
             context.Cases.Remove(caseWithEvents);
             // This row is what CaseWasDeletedLocally looks for, so the case is recognised as
             // deleted by this user after its own row is gone.
