@@ -1,8 +1,12 @@
+using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
+using System.Threading;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Telranor.eNet.Workflow.CaseNaming;
+using Telranor.eNet.Workflow.Controls;
 using Telranor.eNet.Workflow.Service;
 using Telranor.eNet.Workflow.Service.Dtos;
 using Xunit;
@@ -49,8 +53,29 @@ namespace Tests
             Assert.Equal("24 Years", Expression.Parse("{Dob.Age}").GetValue(dateOfBirth));
             Assert.Equal("24", Expression.Parse("{Dob.AgeNumber}").GetValue(dateOfBirth));
             Assert.Equal("Years", Expression.Parse("{Dob.Unit}").GetValue(dateOfBirth));
+            Assert.Equal("2000-04-11|24", Expression.Parse("{Dob.Age}").GetValue("2000-04-11|24"));
             Assert.Equal("6", Expression.Parse("{Nihss.Score}").GetValue("2|1|x|3"));
             Assert.Equal("", Expression.Parse("{Nihss.Score}").GetValue("a|b"));
+        }
+    }
+
+    public class TelranoreNetWorkflowVisibilityTests
+    {
+        [Fact]
+        public void DateOfBirthRule_CountsTheAgeInADayFirstCulture()
+        {
+            var culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("en-GB");
+            try
+            {
+                var rule = new VisibilityValue(null) { Operator = "==", Value = "0.2" };
+                var dateOfBirth = DateTime.Today.AddDays(-73).ToString("yyyy-MM-dd") + "|10|Weeks";
+                Assert.True(rule.IsConditionMet(dateOfBirth, ControlType.DateOfBirth));
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
         }
     }
 
