@@ -46,6 +46,17 @@ namespace Tests
             Assert.Equal("3,9", arrived.Fields["ReceivingDeviceIds"]);
             Assert.Equal("7", arrived.Fields["SendingDeviceId"]);
             Assert.Equal("", stop.Fields["ReceivingDeviceIds"]);
+            Assert.Equal("", stop.Fields["Latitude"]);
+
+            // Coordinates keep a decimal point under a culture that writes decimals with a comma.
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            var comma = factory.CreateArrivedMessage(42, null, 5, 52.5, 13.25, 0, false);
+            var message = new SignalrMessage();
+            message.AddField(FieldType.Longitude, 13.25);
+            CultureInfo.CurrentCulture = culture;
+            Assert.Equal("52.5", comma.Fields["Latitude"]);
+            Assert.Equal("13.25", message.Fields["Longitude"]);
 
             var parser = new SignalrParser();
             var updates = new List<ISignalrMessage>();
