@@ -263,24 +263,11 @@ namespace RALBEREN.EvmeFen.Transfer
                 catch (System.Exception ex)
                 {
                     DunServerLogger.StartClientHandlerFailure(ex);
-                    // The next accept is queued before returning, so a handler start failure does
-                    // not stop the server accepting new connections.
-                    ListenAgain(server);
-                    return;
                 }
 
-                try
-                {
-                    // Exactly one accept is outstanding at a time; the next one is queued only
-                    // after this connection has been handed off or has failed.
-                    server.listener.BeginAcceptSocket(new AsyncCallback(AcceptSocketCallback), server);
-                    DunServerLogger.ListeningAgain(server.Port);
-                }
-                catch (System.Exception ex)
-                {
-                    DunServerLogger.BeginAcceptSocketFailure(server.Port, ex);
-                    return;
-                }
+                // Exactly one accept is outstanding at a time; the next one is queued only after
+                // this connection has been handed off or has failed.
+                ListenAgain(server);
             }
         }
 
