@@ -237,6 +237,7 @@ namespace Telranor.eNet.Workflow.Service
                     notificationEvent.SoundName = (string)details?["soundName"];
                     notificationEvent.AcknowledgeRequest = (string)details?["acknowledgeRequest"];
                     notificationEvent.Destinations = details?["destinations"]?.ToObject<List<EventDestination>>();
+                    notificationEvent.IsCriticalAlert = (bool?)details?["isCriticalAlert"] ?? notificationEvent.IsCriticalAlert;
                     return notificationEvent;
                 }
                 case EventTypeId.Chat:
