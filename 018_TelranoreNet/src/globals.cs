@@ -99,7 +99,7 @@ namespace Telranor.eNet
 
                 // The dashboard signs in with the first user that has a stored password.
                 var user = UserSettings.Users.Find(u => u.RememberPassword);
-                await midatraService.Authenticate(user.Username, user.Password, "");
+                if (user != null) { await midatraService.Authenticate(user.Username, user.Password, ""); }
 
                 var pubnubService = new PubNubService(new Authorization.DashboardCredentialService(midatraService), SynchronizationContext.Current);
 
