@@ -162,6 +162,8 @@ namespace Telranor.eNet.midaTra
             DisconnectedWavPath = localSoundDirectory + DEFAULT_DISCONNECTED_WAV_FILE;
             EnableXpCompatibilityAudioMode = false;
             DefaultAudioMode = Mode.Speakerphone;
+            SpeakerVolume = DEFAULT_SPEAKER_VOLUME;
+            MicLevel = DEFAULT_MIC_LEVEL;
             EnableZoomAlwaysMuteMicWhenJoinVoip = false;
             EnableZoomAutoAdjustMic = false;
             EnableZoomAutoJoinAudio = true;
