@@ -228,7 +228,10 @@ namespace Telranor.eNet.midaTra {
         private void _availableDestinationsDataGrid_MouseLeftButtonUp(object sender, MouseButtonEventArgs e) {
             var device = GetSelectedDevice((DependencyObject) e.OriginalSource);
             if (device == null) return;
+            PickDevice(device);
+        }
 
+        private void PickDevice(Messenger.Device device) {
             // The entry rows open an input window instead of being added, unless they are already
             // checked in conference mode, where the click toggles them instead.
             if (device.Id == SmsDestinationId && !device.IsDeviceSelected) {
@@ -255,9 +258,10 @@ namespace Telranor.eNet.midaTra {
                 return;
             }
 
-            // Unhooking the click handler stops a second click from adding another contact while
-            // the window fades out.
+            // Unhooking the click and Enter handlers stops a second click or Enter from adding
+            // another contact while the window fades out.
             _availableDevicesDataGrid.MouseLeftButtonUp -= _availableDestinationsDataGrid_MouseLeftButtonUp;
+            _searchTextBox.KeyDown -= _searchTextBox_KeyDown;
             var contact = new Contact {
                 Name = device.Name,
                 SipAddress = GetSipAddress(device),
@@ -470,8 +474,7 @@ namespace Telranor.eNet.midaTra {
         }
 
         /// <summary>
-        /// Enter with exactly one row left picks it, but unlike a click the window stays open and
-        /// the click handler stays attached.
+        /// Enter with exactly one row left picks it the same way a click does.
         /// </summary>
         private void SelectOnlyAvailableDevice() {
             if (Devices is null) {
@@ -482,14 +485,7 @@ namespace Telranor.eNet.midaTra {
             if (filteredDevices.Count != 1) {
                 return;
             }
-            var filteredDevice = filteredDevices.First();
-            var contact = new Contact {
-                Name = filteredDevice.Name,
-                SipAddress = GetSipAddress(filteredDevice),
-                DeviceId = filteredDevice.Id
-            };
-            _contacts.Add(contact);
-            _callback?.Invoke(_contacts);
+            PickDevice(filteredDevices.First());
         }
 
     }
