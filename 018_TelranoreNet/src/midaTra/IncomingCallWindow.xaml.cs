@@ -53,6 +53,7 @@ namespace Telranor.eNet.midaTra
             {
                 // restore owner focus when user closes
                 // this Window via the little x button
+                StopAutoAnswerTimer();
                 Owner.Focus();            
             };
         }
