@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Specialized;
+using System.Linq;
 using NewTek.NDI;
 using NLog;
 
@@ -103,14 +104,16 @@ namespace Telranor.eNet.midaTra
                 return false;
             }
 
-            // Case-insensitive substring match on the host, so id "cam1" also matches host
-            // "cam10.local".
-            if (source.Uri.Host.ToLower().Contains(_cameraId.ToLower()))
+            // Case-insensitive substring match on the host. A host that is the id itself wins: while
+            // one is listed, id "cam1" does not match host "cam10".
+            string host = source.Uri.Host;
+            if (host.Equals(_cameraId, StringComparison.OrdinalIgnoreCase))
             {
                 return true;
             }
 
-            return false;
+            return host.IndexOf(_cameraId, StringComparison.OrdinalIgnoreCase) >= 0
+                && _finder?.Sources.Any(s => s.Uri != null && s.Uri.Host.Equals(_cameraId, StringComparison.OrdinalIgnoreCase)) != true;
         }
 
         private bool Connect(Source source)
