@@ -796,14 +796,19 @@ namespace Telranor.eNet.midaTra
         /// <summary>
         /// When more than 20 commands are pending, the queue is flushed and stop commands are
         /// enqueued. These calls come back through SendCommand and EnqueueCommand on a queue that
-        /// is now empty, so they cannot recurse again.
+        /// now holds at most the command in flight, so they cannot recurse again.
         /// </summary>
         private void EnqueueCommand(String command)
         {
             if (_commandQueue.Count > MAX_COMMAND_QUEUE_SIZE)
             {
                 _logger.Log(NLog.LogLevel.Debug, "Command queue size exceeded - clearing queue.");
+                string inFlight = (_isWaitingForCommandResponse && _commandQueue.Count > 0) ? _commandQueue.Peek() : null;
                 _commandQueue.Clear();
+                if (inFlight != null)
+                {
+                    _commandQueue.Enqueue(inFlight);
+                }
 
                 // Safety: Reinitialize the pan/tilt/zoom values to a known state.
                 PanStop();
