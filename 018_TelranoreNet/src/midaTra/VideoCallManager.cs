@@ -117,6 +117,7 @@ namespace Telranor.eNet.midaTra
             }
 
             _usbDevicesChangedTimer?.Stop();
+            _retryConnectingToSipServerTimer?.Stop();
             Uninitialize();
         }
 
@@ -144,6 +145,12 @@ namespace Telranor.eNet.midaTra
         /// </summary>
         private void _retryConnectingToSipServerTimer_Tick(object sender, EventArgs e)
         {
+            if (!Globals.Settings.Midatra.IsEnabled)
+            {
+                _retryConnectingToSipServerTimer.Stop();
+                return;
+            }
+
             if (!string.IsNullOrEmpty(Globals.Settings.SipAccount.Username))
             {
                 // The timer is stopped before retrying; a new failure from the restart starts it
@@ -665,7 +672,7 @@ namespace Telranor.eNet.midaTra
                 // run.
                 if (changedSettings.CommPort)
                 {
-                    _localCameraController.InitCommPort();
+                    _localCameraController?.InitCommPort();
                 }
 
                 if (changedSettings.SrtpPolicy)
