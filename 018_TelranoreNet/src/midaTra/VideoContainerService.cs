@@ -49,6 +49,7 @@ namespace Telranor.eNet.midaTra
         private CallHistoryItem _callHistoryItem;
         private readonly ITimer _zoomCallNotificationTimer = new Timer();
         private const int CALL_NOTIFICATION_INTERVAL_IN_SECONDS = 60;
+        private bool _isSmsOrEmailCall;
         private readonly SoundPlayer _soundPlayer = new SoundPlayer();
         public VideoContainerControl VideoContainerControl { get; set; }
 
@@ -189,6 +190,8 @@ namespace Telranor.eNet.midaTra
                     StartZoomCallNotificationTimer(false);
                     break;
                 case ZoomVideoCallStatus.ZoomMeetingStarted:
+                    StartZoomCallNotificationTimer(true, _isSmsOrEmailCall);
+                    break;
                 case ZoomVideoCallStatus.IncomingVideoCallRequest:
                 case ZoomVideoCallStatus.IncomingVideoCallRequestWhileInCall:
                     StartZoomCallNotificationTimer(true);
@@ -398,6 +401,7 @@ namespace Telranor.eNet.midaTra
             VideoContainerControl.ShowOutgoingCallWindow(contacts);
 
             var containsSmsOrEmailDestinations = ContactsContainSmsOrEmailDestinations(contacts);
+            _isSmsOrEmailCall = containsSmsOrEmailDestinations;
             // The timeout is started before the meeting request is sent, so it covers the whole
             // ringing period, including meeting creation.
             StartZoomCallNotificationTimer(true, containsSmsOrEmailDestinations);
