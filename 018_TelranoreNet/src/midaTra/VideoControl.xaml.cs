@@ -298,7 +298,7 @@ namespace Telranor.eNet.midaTra
 		{
 			// The flag is false only while full screen is on, so leaving full screen is requested
 			// only when the meeting ends while in full screen.
-			if(_showFullScreenButton)
+			if(!_showFullScreenButton)
 			{
 				_videoContainerService.ExitFullScreenVideo(this);
 			}
