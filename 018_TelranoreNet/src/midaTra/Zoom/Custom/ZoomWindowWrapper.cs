@@ -252,6 +252,7 @@ namespace Telranor.eNet.midaTra.Zoom.Custom
             }
 
             _zoomWindowHostControl?.Dispose();
+            _zoomWindowHostControl = null;
         }
 
         /// <summary>
