@@ -198,7 +198,14 @@ namespace Telranor.eNet.midaTra.Zoom
             foreach (Action task in _ixvoFenTaskQue.GetConsumingEnumerable())
             {
                 _logger.Trace("ZoomVideoService task pump executing: " + task.Method.Name);
-                task();
+                try
+                {
+                    task();
+                }
+                catch (Exception ex)
+                {
+                    _logger.Error(ex, "ZoomVideoService task pump task failed: " + task.Method.Name);
+                }
             }
         }
 
