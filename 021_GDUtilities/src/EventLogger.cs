@@ -28,7 +28,7 @@ namespace GDUtilities
             sourceName = source;
 
             // Create the source, if it does not already exist.
-            if ( ! EventLog.SourceExists ( "BraneZa" ) )
+            if ( ! EventLog.SourceExists ( sourceName ) )
             {
                 // An event log source should not be created and immediately used.
                 // There is a latency time to enable the source, it should be created
