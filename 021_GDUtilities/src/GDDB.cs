@@ -153,14 +153,13 @@ namespace GDUtilities
         /// <summary>
         /// The "sequence" is a table with an identity column and a junk column; each call inserts
         /// one row and reads the identity it produced. SCOPE_IDENTITY must share the insert's
-        /// connection and scope, hence both commands on the same conn and trans. The caller owns
+        /// batch and scope, hence it runs in the same command as the insert. The caller owns
         /// conn and trans; only the commands are disposed here.
         /// </summary>
         public static decimal MSSQL_SequenceGetNext(string strSeqName, ref SqlConnection conn, ref SqlTransaction trans)
         {
             decimal nRetTargetId = new decimal(0);
             SqlCommand cmdIns = null;
-            SqlCommand cmdId = null;
             CheckSeqName(strSeqName);
             string strInsSql = "Insert Into " + strSeqName + " ( junk ) values ( 'a' )";
             string strIdSql = "SELECT SCOPE_IDENTITY()";
@@ -168,12 +167,10 @@ namespace GDUtilities
             string errMsg = "";
             try
             {
-                cmdIns = new SqlCommand(strInsSql, conn, trans);
-                cmdId = new SqlCommand(strIdSql, conn, trans);
-                cmdIns.ExecuteNonQuery();
+                cmdIns = new SqlCommand(strInsSql + "; " + strIdSql, conn, trans);
                 // A null identity is handed to GDConvert.ObjToDecimal as is; its result depends on
                 // that method.
-                nRetTargetId = GDConvert.ObjToDecimal(cmdId.ExecuteScalar());
+                nRetTargetId = GDConvert.ObjToDecimal(cmdIns.ExecuteScalar());
             }
             catch (Exception xcp)
             {
@@ -182,7 +179,6 @@ namespace GDUtilities
             finally
             {
                 CloseCmd(ref cmdIns);
-                CloseCmd(ref cmdId);
             }
 
             if ("" != errMsg)
@@ -316,12 +312,12 @@ namespace GDUtilities
         }
 
         /// <summary>
-        /// Closes and disposes only when bWasOpen is true, otherwise returns without touching the
+        /// Closes and disposes only when bWasOpen is false, otherwise returns without touching the
         /// connection.
         /// </summary>
         public static void CondCloseConn( ref OleDbConnection conn, bool bWasOpen )
         {
-            if  ( !bWasOpen )
+            if  ( bWasOpen )
             {   // nothing to do
                 return;
             }
@@ -553,7 +549,7 @@ namespace GDUtilities
         }
 
         /// <summary>
-        /// bWasOpen tells the matching CondCloseConn whether this call opened the connection.
+        /// bWasOpen tells the matching CondCloseConn whether the connection was already open.
         /// </summary>
         public static void CondOpenConn(ref SqlConnection dbConn, ref bool bWasOpen)
         {
@@ -591,7 +587,7 @@ namespace GDUtilities
 
         public static void CondCloseConn(ref SqlConnection conn, bool bWasOpen)
         {
-            if (!bWasOpen)
+            if (bWasOpen)
             {   // nothing to do
                 return;
             }
