@@ -440,8 +440,8 @@ namespace GDUtilities
         /// <returns>result of the string check</returns>
         public static bool IsStrongPass(string sTest, decimal nLen, decimal nNonLetter)
         {
-            // Passes only if the length is at least nLen and at least one character is outside A-Z
-            // and a-z.
+            // Passes only if the length is at least nLen and at least one, and at least nNonLetter,
+            // characters are outside A-Z and a-z.
             if (sTest.Length < nLen)
             {
                 return false;
@@ -451,6 +451,11 @@ namespace GDUtilities
             Regex r = new Regex(".*[^a-zA-Z]+.*", RegexOptions.Compiled | RegexOptions.IgnoreCase);
 
             if (!r.IsMatch(sTest))
+            {
+                return false;
+            }
+
+            if (Regex.Matches(sTest, "[^a-zA-Z]").Count < nNonLetter)
             {
                 return false;
             }
