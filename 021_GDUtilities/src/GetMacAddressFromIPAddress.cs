@@ -49,6 +49,11 @@ namespace GDUtilities
                     }
 
                     output = p.StandardOutput.ReadLine();
+                    if (output == null)
+                    {
+                        output = string.Empty;
+                        break;
+                    }
 
                 }
 
