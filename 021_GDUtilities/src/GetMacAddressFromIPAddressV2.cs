@@ -28,8 +28,8 @@ namespace GDUtilities
                 {
                     if (objMO["IPAddress"] != null)
                     {
-                        // An adapter's addresses are joined with ".", so it matches only when it
-                        // holds a single address equal to ip.
+                        // An adapter's addresses are joined with "." only to test whether it holds
+                        // any; it matches when any one of them equals ip.
                         String ipAddress = String.Join(".", (String[])objMO["IPAddress"]);
 
                         if (!ipAddress.Equals(""))
@@ -38,7 +38,7 @@ namespace GDUtilities
                             // that has a MAC is returned.
                             if (!ip.Equals(""))
                             {
-                                if (ipAddress.Equals(ip.Trim()))
+                                if (Array.IndexOf((String[])objMO["IPAddress"], ip.Trim()) >= 0)
                                 {
                                     assigned = true;
                                 }
