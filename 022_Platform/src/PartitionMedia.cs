@@ -204,7 +204,7 @@ namespace Platform
                                                       ? MediaStatus.DataCorruption
                                                       : (preamble.BackwardPointer == uint.MaxValue 
                                                          ? MediaStatus.EndOfData
-                                                         : ((preamble.BackwardPointer < mPartitionStart)
+                                                         : ((prevRecordPtr(preamble) < mPartitionStart)
                                                             ? MediaStatus.BeginningOfData
                                                             : MediaStatus.OK));
 
