@@ -278,16 +278,16 @@ namespace Presenter
 				model.LastTdrFolder = fileName;
 				// The binary record mode is set before the read, so the view already shows that
 				// mode while the record is opened.
-				if (Path.GetExtension(fileName) == ".tdr" || Path.GetExtension(fileName) == ".bin") //singe TDR or Binary
+				if (Path.GetExtension(fileName).ToLower() == ".tdr" || Path.GetExtension(fileName).ToLower() == ".bin") //singe TDR or Binary
 				{
 					SetRecordMode(Domain.TdrProperties.ProcessingModeEnum.BinaryRecord);
 					model.OpenTdrFile(fileName);
 				}
-				else if (Path.GetExtension(fileName) == ".tdf") //defrillator data
+				else if (Path.GetExtension(fileName).ToLower() == ".tdf") //defrillator data
 				{
 					SetRecordMode(Domain.TdrProperties.ProcessingModeEnum.DefibrillatorLog);
 				}
-				else if (Path.GetExtension(fileName) == ".tdp") //concatention of .tdr files
+				else if (Path.GetExtension(fileName).ToLower() == ".tdp") //concatention of .tdr files
 				{
 					// TDP files report an error count. Single binary records do not.
 					int errors = model.OpenTdpFile(fileName);
@@ -360,7 +360,7 @@ namespace Presenter
 		{
 			try
 			{
-				string fileName = view.GetSaveFileSelection("Save As Binary", model.LastTdrFolder, view.BinaryFileFilter, String.Format("{0}-{1}.bin", model.FileNameNoExt, model.SelectedDataRecord.DisplayName));
+				string fileName = view.GetSaveFileSelection("Save As Binary", model.LastTdrFolder, view.BinaryFileFilter, String.Format("{0}-{1}.bin", model.FileNameNoExt, model.SelectedDataRecord.DisplayName.Replace(":", "-")));
 				if (fileName != null)
 				{
 					model.LastTdrFolder = fileName;
