@@ -295,13 +295,14 @@ namespace TdrDomain
         }
 
         /// <summary>
-        /// Versions 2 and 3 share a size. Version 1 and any unknown version, including 5, fall back
-        /// to the 28-byte layout.
+        /// Versions 2 and 3 share a size, as do versions 4 and 5. Version 1 and any unknown version
+        /// fall back to the 28-byte layout.
         /// </summary>
         public static int ByteCount(int recordVersion)
         {
             switch (recordVersion)
             {
+                case 5:
                 case 4:
                     return ByteCount_v4;
                 case 3:
