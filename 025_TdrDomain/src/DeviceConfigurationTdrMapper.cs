@@ -332,15 +332,15 @@ namespace TdrDomain
         }
 
         /// <summary>
-        /// Only RecordVersion exactly 2 gives the longer 504-byte payload; 0, 1 and any other
-        /// version are sized as the 448-byte v1 payload. The 56-byte gap is the three v2 version
+        /// RecordVersion 2 or higher gives the longer 504-byte payload; 0 and 1 are sized as
+        /// the 448-byte v1 payload. The 56-byte gap is the three v2 version
         /// strings.
         /// </summary>
         public static int ByteCount(DeviceConfiguration dobj)
         {
             int byteCount = 0;
             ushort version = dobj.Header.RecordVersion;
-            if (version == 2)
+            if (version > 1)
             {
                 byteCount = ByteCount_v2;
             }
