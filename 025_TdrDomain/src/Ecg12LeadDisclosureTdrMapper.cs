@@ -244,7 +244,7 @@ namespace TdrDomain
         {
             Int32 count = 0;
 
-            // Versions other than 1 to 3 are sized as version 2 (24 bytes).
+            // Versions above 3 are sized as version 3 (36 bytes), and version 0 as version 2 (24 bytes).
             switch (((DomainDataRecord)dobj).Header.RecordVersion)
             {
                 case 3:
@@ -257,7 +257,7 @@ namespace TdrDomain
                     count = ByteCount_v1;
                     break;
                 default:
-                    count = ByteCount_v2;
+                    count = ((DomainDataRecord)dobj).Header.RecordVersion > 3 ? ByteCount_v3 : ByteCount_v2;
                     break;
             }
 
