@@ -42,7 +42,7 @@ namespace TdrDomain
         public const int RecordCountOffset_v8 = 26;
         public const int RecordCountOffset_v9 = 26;
         public const int RecordCountOffset_v10 = 26;
-        public const int RecordCountOffset_v11 = 26;
+        public const int RecordCountOffset_v11 = RecordCountOffset_v1;
         public const string TdrTitleTwelveLeadId = "Twelve Lead ID";
         public const string TdrTitleUniqueCaseId = "Unique Case ID";
         public const string TdrTitleCableId = "Cable ID";
@@ -166,7 +166,7 @@ namespace TdrDomain
                 // The whole-record length goes in the first four bytes of the header after the
                 // header itself is written, so it overwrites whatever length the header mapper put
                 // there. It always counts every record in dobj.RecordCount, not maxLeadRecords.
-                Buffer.BlockCopy(ConversionUtil.GetBytes(TotalByteCount(dobj)), 0, buf, 0, sizeof(uint));
+                Buffer.BlockCopy(ConversionUtil.GetBytes(TotalByteCount(dobj)), 0, buf, offset, sizeof(uint));
                 i += StandardHeaderTdrMapper.TotalByteCount();
             }
             // The stored bytes are reused only when every record is wanted. A truncated request
@@ -378,9 +378,9 @@ namespace TdrDomain
                                 ecg.Header.Length, ecg.DisplayName, TotalByteCount(ecg))));
                 }
 
-                // The trend block is read here from version 6 on. TotalByteCount and ToBinary
-                // count and write it only from version 7 on.
-                if (ecg.Header.RecordVersion > 5)
+                // The trend block is read here from version 7 on, matching how TotalByteCount and
+                // ToBinary count and write it.
+                if (ecg.Header.RecordVersion > 6)
                 {
                     ecg.Trend = TrendDataElementTdrMapper.FromBinary(buf, iPlusPlus(ref i, TrendDataElementTdrMapper.TotalByteCount(ecg)), ecg, mediaRecord);
                 }
@@ -571,8 +571,8 @@ namespace TdrDomain
                     lst.Add(desc);
                 }
             }
-            // The cursor always moves past the trend block here, whatever the record version.
-            startByte += TrendDataElementTdrMapper.TotalByteCount(dobj);  
+            // The cursor moves past the trend block only from version 7 on.
+            startByte += (dobj.Header.RecordVersion > 6 ? TrendDataElementTdrMapper.TotalByteCount(dobj) : 0);  
             for (int j = 0; j < dobj.RecordCount; j++)
             {
                 // Each lead record is one 18-byte descriptor. Its text shows the status in hex on
