@@ -46,7 +46,7 @@ namespace TdrDomain
         /// <returns></returns>
         public static Byte[] ToBinary(FRAM dobj)
         {
-            // TotalByteCount adds no header here, so the buffer is always 21504 bytes.
+            // TotalByteCount includes the standard header, so the buffer holds header and body.
             var buf = new Byte[TotalByteCount(dobj)];
             ToBinary(dobj, ref buf, 0);
             return buf;
@@ -71,9 +71,9 @@ namespace TdrDomain
                4);
             
 
-            // Body fields are placed from index 0 of buf. Version is at 0, count at 2, open space
-            // at 4 (within a 400-byte span), and CRC at 404.
-            Int32 actualOffset = 0;
+            // Body fields are placed after the standard header. Relative to the body, version is at 0,
+            // count at 2, open space at 4 (within a 400-byte span), and CRC at 404.
+            Int32 actualOffset = offset + StandardHeaderTdrMapper.TotalByteCount();
 
             if (dobj.OriginalBinary != null)
             {
@@ -133,9 +133,9 @@ namespace TdrDomain
                 dobj.StartOfOpenSpace = ConversionUtil.GetUshort(buf, iPlusPlus(ref actualOffset, 400));
                 dobj.CRC = ConversionUtil.GetShort(buf, iPlusPlus(ref actualOffset, 2));
 
-                // The offset table is read from absolute index 6, inside the 400-byte span after
+                // The offset table is read from index 6 of the body, inside the 400-byte span after
                 // the open space value, with one ushort per record.
-                actualOffset = 6;
+                actualOffset = offset + 6;
                 
                 // offset array
                 for (int i = 0; i < dobj.RecordCount; i++)
@@ -148,9 +148,9 @@ namespace TdrDomain
                 for (int i = 0; i < dobj.RecordCount; i++)
                 {
             
-                    // Each preamble sits 816 bytes plus its table offset into buf. It takes 8
+                    // Each preamble sits 816 bytes plus its table offset into the body. It takes 8
                     // bytes: ID 2, parameter count 1, data set count 1, data set size 2, CRC 2.
-                    actualOffset = 816 + dobj.FRAMRecordOffset[i];
+                    actualOffset = offset + 816 + dobj.FRAMRecordOffset[i];
 
 
                     dobj.FRAMRecordPreambles[i].RecordID = ConversionUtil.GetUshort(buf, iPlusPlus(ref actualOffset, 2));
@@ -203,9 +203,8 @@ namespace TdrDomain
 
             List<BinaryDescriptor> ret = StandardHeaderTdrMapper.GetBinaryDescriptor(dobj.Header);
 
-            // Offsets here start at 0 even though header descriptors precede them, matching the
-            // body positions ToBinary uses.
-            Int32 offset = 0;
+            // Offsets continue from the end of the header descriptors, where ToBinary puts the body.
+            Int32 offset = BinaryDescriptor.TotalByteCount(ret);
             ret.Add(BinaryDescriptor.GetDescriptor(
                 TdrTitleRecordVersion,
                 buf,
@@ -249,7 +248,7 @@ namespace TdrDomain
         /// <returns></returns>
         public static int TotalByteCount(FRAM dobj)
         {
-            return ByteCount(dobj);
+            return StandardHeaderTdrMapper.TotalByteCount() + ByteCount(dobj);
         }
 
         /// <summary>
