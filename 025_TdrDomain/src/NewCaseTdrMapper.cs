@@ -414,10 +414,12 @@ namespace TdrDomain
         {
             Int32 count = 0;
 
-            // Versions 0 and 6 and above fall back to the version 1 size, 72 * 2 + 4 + 16 = 164.
+            // Versions 0 and 7 and above fall back to the version 1 size, 72 * 2 + 4 + 16 = 164.
+            // Version 6 uses the version 5 layout and size.
             // Version 2 is 132 bytes and version 3 is 116.
             switch (((DomainDataRecord)dobj).Header.RecordVersion)
             {
+                case 6:
                 case 5:
                     count = ByteCount_v5;
                     break;
