@@ -929,7 +929,7 @@ namespace TdrDomain
             {
                 for (int i = 0; i < offsets.Length; i++)
                 {
-                    offsets[i] = ByteCount(dobj) + WaveformDataElementTdrMapper.TotalByteCount(dobj.Waveforms[i]);
+                    offsets[i] = (i == 0) ? ByteCount(dobj) : offsets[i - 1] + WaveformDataElementTdrMapper.TotalByteCount(dobj.Waveforms[i - 1]);
                 }                
             }
             return offsets;
@@ -1029,10 +1029,11 @@ namespace TdrDomain
         {
             int byteCount = 0;
             // Versions group by layout. ByteCount_v11 works out to 136, the same as ByteCount_v7
-            // (88 + 48), so version 11 sharing the v7 value gives the same size. Versions outside
-            // 2–11 fall back to the version 1 size of 114.
+            // (88 + 48), so version 11 sharing the v7 value gives the same size. Version 12 uses
+            // the version 11 layout. Versions outside 2–12 fall back to the version 1 size of 114.
             switch (((DomainDataRecord)dobj).Header.RecordVersion)
             {
+                case 12:
                 case 11:
                 case 7:
                 case 8:
@@ -1066,6 +1067,7 @@ namespace TdrDomain
             // Versions 2–6 have 16 bytes, and everything else has 4.
             switch (((DomainDataRecord)dobj).Header.RecordVersion)
             {
+                case 12:
                 case 11:
                 case 10:
                 case 9:
@@ -1121,7 +1123,11 @@ namespace TdrDomain
             }
             else
             {
-                byteOffset = ByteCount(dobj) + WaveformDataElementTdrMapper.TotalByteCount(dobj.Waveforms[waveNumber]);
+                byteOffset = ByteCount(dobj);
+                for (int i = 0; i < waveNumber; i++)
+                {
+                    byteOffset += WaveformDataElementTdrMapper.TotalByteCount(dobj.Waveforms[i]);
+                }
             }
 
             // The returned value is the waveform's position plus the place of the record count
