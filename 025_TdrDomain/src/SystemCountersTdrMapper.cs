@@ -290,16 +290,14 @@ namespace TdrDomain {
 		}
 
 		/// <summary>
-		/// Only version 2 exactly gets the larger size; every other version, including 0 and
-		/// versions above 2, uses the version 1 size. The field layout, however, treats any version
-		/// above 1 as the newer form, so a version 3 header gives a 104-byte layout with a 100-byte
-		/// size.
+		/// Any version above 1 gets the larger size, matching the field layout, which treats any
+		/// version above 1 as the newer form; versions 0 and 1 use the version 1 size.
 		/// </summary>
 		public static int ByteCount(SystemCounters dobj) {
 			int retVal = 0;
 			UInt16 recordVersion = dobj.Header.RecordVersion;
 
-			if (recordVersion == 2) {
+			if (recordVersion > 1) {
 				retVal = ByteCount_v2;
 			} else {
 				retVal = ByteCount_v1;
