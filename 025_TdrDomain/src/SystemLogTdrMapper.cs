@@ -195,9 +195,9 @@ namespace TdrDomain
         {
             int byteCount = 0;
             ushort recordVersion = dobj.Header.RecordVersion;
-            // Only version 2 counts 148 bytes; every other version, including 0 and 3, counts 144,
-            // so the version-3 software version number falls outside the counted length.
-            if (recordVersion == 2)
+            // Versions 2 and above count 148 bytes; versions 0 and 1 count 144, so the software
+            // version number written for any version above 1 falls inside the counted length.
+            if (recordVersion > 1)
             {
                 byteCount = ByteCount_v2;
             }
