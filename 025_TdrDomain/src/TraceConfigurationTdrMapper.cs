@@ -130,12 +130,13 @@ namespace TdrDomain
                 foreach (BinaryDescriptor dobjDesc in TraceConfigurationDataTdrMapper.GetBinaryDescriptor(dobjData))
                 {
                     // Entry descriptors are relative to their own entry, so the running position
-                    // is added to each. Each entry's descriptors are shifted by the same single
-                    // base position.
+                    // is added to each. The base position advances by one entry size after
+                    // each entry.
                     dobjDesc.StartByte += startByte;
                     dobjDesc.Uid = uid;
                     lst.Add(dobjDesc);
                 }
+                startByte += TraceConfigurationDataTdrMapper.TotalByteCount(dobj);
             }
 
             return lst;
