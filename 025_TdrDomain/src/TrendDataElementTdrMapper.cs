@@ -1597,11 +1597,11 @@ namespace TdrDomain
             else if (dobj is Domain.Ecg12Lead)
             {
                 // For Ecg12Lead, versions 10 and 11 map to V7, and 7 and 9 map to V6. Header
-                // version 8 is tested first and gives V7, so case 8 in the switch below is never
-                // reached. Every other version, including those below 7, is treated as V7.
+                // version 8 is tested first and gives V6, matching case 8 in the switch below.
+                // Every other version, including those below 7, is treated as V7.
                 if (dobj.Header.RecordVersion == 8)
                 {
-                    retval = TdrConstants.TrendDataElement.TrendDataElementV7;
+                    retval = TdrConstants.TrendDataElement.TrendDataElementV6;
                 }
                 else
                 {
