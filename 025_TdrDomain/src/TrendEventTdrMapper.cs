@@ -106,7 +106,7 @@ namespace TdrDomain
                 int iOffset = offset;
 
                 result.XidCode = ConversionUtil.GetUint(buf, iPlusPlus(ref iOffset, 4));
-                if (result.Header.RecordVersion > 2)
+                if (version > 2)
                 {
                     result.TrendCountId = ConversionUtil.GetUint(buf, iPlusPlus(ref iOffset, 4));
                 }
@@ -215,6 +215,7 @@ namespace TdrDomain
 
             switch ( dobj.Header.RecordVersion )
             {
+                case 8:
                 case 7:
                      count = ByteCount_v7;
                      break;
