@@ -79,7 +79,7 @@ namespace TdrDomain
                                   ref List<Exception> dataExceptions)
     {
       // The buffer is sized from TotalByteCount, which includes the 4 extra bytes for compressions
-      // 1 and 2. The writer below never fills those 4 bytes, so they stay zero.
+      // 1 and 2. The writer below puts the lead value in the first 2 of them; the other 2 stay zero.
       byte[] buf = new byte[TotalByteCount(dobj)];
       List<Exception> ioExceptions = ToBinary(dobj, ref buf, 0);
       if (ioExceptions != null)
@@ -182,9 +182,10 @@ namespace TdrDomain
                            buf,
                            iPlusPlus(ref thisOffset, 2),
                            2);
-          // Every compression writes the same 2-byte value plus status byte per record, stepping
-          // by DataRecordSize. The value written is the reconstructed absolute sample, not a
-          // difference. An unknown compression writes no samples, leaving those bytes zero.
+          // Compression 0 writes the absolute 2-byte value plus status byte per record, stepping
+          // by DataRecordSize. Compressions 1 and 2 write the 4 lead bytes and then one difference
+          // byte plus status byte per record, in the layout the readers decode. An unknown
+          // compression writes no samples, leaving those bytes zero.
           switch (dobj.Compression)
           {
             case 0: // no compression
@@ -207,34 +208,52 @@ namespace TdrDomain
               // Waveform Data (1 byte * (frame size + 1))
               // Waveform Status (1 byte)
               // Waveform Data (1 byte * (frame size))
-              for (int i = 0; i < dobj.NumberOfDataRecords; ++i)
+              if (dobj.NumberOfDataRecords > 0)
               {
-                Buffer.BlockCopy(ConversionUtil.GetBytes(dobj.Samples[i].Data.Data24),
+                short preValue = dobj.Samples[0].Data.Data24;
+                Buffer.BlockCopy(ConversionUtil.GetBytes(preValue),
                                  0,
                                  buf,
                                  thisOffset,
                                  2);
-                buf[thisOffset + 2] = dobj.Samples[i].Data.Status24;
-                // First and last bytes of 0x00 after the data are an artifact of how
-                // the data is stored on tape. Should not be included in output file.
-                thisOffset += dobj.DataRecordSize;
+                thisOffset += 4; // Lead value followed by 2 bytes of 0x00
+                for (int i = 0; i < dobj.NumberOfDataRecords; ++i)
+                {
+                  int diff = Math.Max(sbyte.MinValue, Math.Min(sbyte.MaxValue, dobj.Samples[i].Data.Data24 - preValue));
+                  buf[thisOffset] = (byte)(sbyte)diff;
+                  buf[thisOffset + 1] = dobj.Samples[i].Data.Status24;
+                  preValue = (short)(preValue + diff);
+                  thisOffset += dobj.DataRecordSize;
+                }
               }
               break;
             case 2: // 10-bit amplitude difference compression
               // Waveform Data (1 byte * (frame size + 1))
               // Waveform Status (2 bits)                     // Data sign, data bit 8
               // Waveform Data (8 bits * (frame size))        // Data bits 0-7
-              for (int i = 0; i < dobj.NumberOfDataRecords; ++i)
+              if (dobj.NumberOfDataRecords > 0)
               {
-                Buffer.BlockCopy(ConversionUtil.GetBytes(dobj.Samples[i].Data.Data24),
+                short preValue = dobj.Samples[0].Data.Data24;
+                Buffer.BlockCopy(ConversionUtil.GetBytes(preValue),
                                  0,
                                  buf,
                                  thisOffset,
                                  2);
-                buf[thisOffset + 2] = dobj.Samples[i].Data.Status24;
-                // First and last bytes of 0x00 after the data are an artifact of how
-                // the data is stored on tape. Should not be included in output file.
-                thisOffset += dobj.DataRecordSize;
+                thisOffset += 4; // Lead value followed by 2 bytes of 0x00
+                for (int i = 0; i < dobj.NumberOfDataRecords; ++i)
+                {
+                  int diff = Math.Max(-0x1FF, Math.Min(0x1FF, dobj.Samples[i].Data.Data24 - preValue));
+                  int magnitude = Math.Abs(diff);
+                  byte thisStatus = (byte)(dobj.Samples[i].Data.Status24 & 0x3F);
+                  if ((magnitude & 0x100) == 0x100)
+                    thisStatus |= WaveformElementStatusDataBit8;
+                  if (diff >= 0)
+                    thisStatus |= WaveformElementStatusDataSign;
+                  buf[thisOffset] = (byte)(magnitude & 0xFF);
+                  buf[thisOffset + 1] = thisStatus;
+                  preValue = (short)(preValue + diff);
+                  thisOffset += dobj.DataRecordSize;
+                }
               }
               break;
           }
