@@ -293,8 +293,8 @@ namespace XmlDomain
                 
                 xml.Add(tempDelta);
 
-                // SpCo and SpMet are written only for record versions above 2. FromXmlV4Plus does
-                // not read them back, so they are not part of a round trip through this class.
+                // SpCo and SpMet are written only for record versions above 2. FromXmlV4Plus reads
+                // them back under the same condition.
                 if (dobj.Header.RecordVersion > 2)
                 {
                     xml.Add(AlarmConfigXml.ToXml(XNameSpCo,
@@ -465,6 +465,23 @@ namespace XmlDomain
                         GetTempDeltaXml(dobj, xmlTemp);
                         break;
                 }
+            }
+
+            if (dobj.Header.RecordVersion > 2)
+            {
+                AlarmConfigXml.FromXml(xml.Element(XNameSpCo),
+                    ref ulimEn, ref ulimChng, ref llimEn, ref llimChng);
+                dobj.SpCoULimEnabled = ulimEn;
+                dobj.SpCoULimChanged = ulimChng;
+                dobj.SpCoLLimEnabled = llimEn;
+                dobj.SpCoLLimChanged = llimChng;
+
+                AlarmConfigXml.FromXml(xml.Element(XNameSpMet),
+                    ref ulimEn, ref ulimChng, ref llimEn, ref llimChng);
+                dobj.SpMetULimEnabled = ulimEn;
+                dobj.SpMetULimChanged = ulimChng;
+                dobj.SpMetLLimEnabled = llimEn;
+                dobj.SpMetLLimChanged = llimChng;
             }
         }
 
