@@ -237,7 +237,7 @@ namespace XmlDomain
 				dobj.PatientMode = byte.Parse(GetValue(xml, XNamePatientMode, "0"));
 				// Values are space-separated. Missing trailing values leave their fields
 				// unchanged, e.g. "5 7" sets only HeaderData1 and HeaderData2.
-				lead = GetValue(xml, XNameHeaderData1_v3, "0 0 0").Split(new[] { " " }, StringSplitOptions.RemoveEmptyEntries);
+				lead = GetValue(xml, XNameHeaderData, "0 0 0").Split(new[] { " " }, StringSplitOptions.RemoveEmptyEntries);
 				if (lead.Length > 0)
 					dobj.HeaderData1 = ushort.Parse(lead[0]);
 				if (lead.Length > 1)
@@ -301,7 +301,7 @@ namespace XmlDomain
 			var waveSettingXml = xml.Element("WaveSetting");			
 			var waveformDataElement = WaveSettingXmlMapper.FromXml(waveSettingXml, container, null, mediaInfo);
 			container.PatientMode = byte.Parse(GetValue(xml, XNamePatientMode, "0"));
-			string[] lead = GetValue(xml, XNameHeaderData1_v3, "0 0 0").Split(new[] { " " }, StringSplitOptions.RemoveEmptyEntries);
+			string[] lead = GetValue(xml, XNameHeaderData, "0 0 0").Split(new[] { " " }, StringSplitOptions.RemoveEmptyEntries);
 			if (lead.Length > 0)
 				container.HeaderData1 = ushort.Parse(lead[0]);
 			if (lead.Length > 1)
