@@ -33,12 +33,9 @@ namespace XmlDomain
                 result.Add(StandardHeaderXmlMapper.ToXml(dobj.Header, dobj.Case, mediaInfo));
                 result.Add(new XElement(XNameTimestamp, dobj.Timestamp));
                 UInt32 n = dobj.SampleCount;
-                // The sample rate is divided by 100 to give a base frequency. A rate below 100
-                // gives 0 and then a divide-by-zero on the next line, which ends up in the catch.
-                UInt32 baseNominalFreq = dobj.WaveSampleRate(0)/100;
-                // The integer division truncates before scaling. For example, 250 samples at a
-                // rate of 100 give 2 × 1000000 = 2000000, and 150 samples also give 1000000.
-                UInt32 runTime = (n/baseNominalFreq)*1000000;
+                // The run time is scaled before dividing by the sample rate, so partial units are
+                // kept.
+                UInt32 runTime = (UInt32)((UInt64)n * 1000000 * 100 / dobj.WaveSampleRate(0));
                 // Wave type 30 marks CPR acceleration, which FromXml checks on read. The cast to
                 // UInt16 wraps sample counts above 65535.
                 result.Add(WaveRecXmlMapper.ToXml(dobj.WaveformData, 30, runTime, (UInt16) dobj.SampleCount));
