@@ -188,8 +188,8 @@ namespace XmlDomain
                     XElement responseFiltElement = new XElement(XNameResponseFilter);
                     // Writes the low filter unscaled with two decimals; for example, a stored 5 is
                     // written as "0.05". FromXmlV4Plus multiplies by 100 to reverse this. The text
-                    // uses the current culture's decimal separator.
-                    responseFiltElement.Add(new XAttribute(XNameResponseFilterLow, String.Format("{0:F2}", dobj.ResponseFilterLow / 100.0f)));
+                    // uses the invariant culture's decimal separator.
+                    responseFiltElement.Add(new XAttribute(XNameResponseFilterLow, String.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:F2}", dobj.ResponseFilterLow / 100.0f)));
                     responseFiltElement.Add(new XAttribute(XNameResponseFilterHigh, dobj.ResponseFilterHigh));
                     ecgElement.Add(responseFiltElement);
                     ecgElement.Add(new XElement(XNameRecordCount, dobj.RecordCount));
@@ -210,7 +210,7 @@ namespace XmlDomain
                 {
                     XElement packedLeadData = new XElement(XNamePackedLeadData);
                     XElement responseFiltElement = new XElement(XNameResponseFilter);
-                    responseFiltElement.Add(new XAttribute(XNameResponseFilterLow, String.Format("{0:F2}", dobj.ResponseFilterLow / 100.0f)));
+                    responseFiltElement.Add(new XAttribute(XNameResponseFilterLow, String.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:F2}", dobj.ResponseFilterLow / 100.0f)));
                     responseFiltElement.Add(new XAttribute(XNameResponseFilterHigh, dobj.ResponseFilterHigh));
                     packedLeadData.Add(responseFiltElement);
                     if (TdrProperties.OptionalXml)
@@ -378,7 +378,7 @@ namespace XmlDomain
                     // The file stores the low filter as a decimal with two places, and the record
                     // stores it scaled by 100. For example, "0.05" becomes 5 and "0.50" becomes
                     // 50. The cast truncates, and a value above 2.55 does not fit in a byte.
-                    dobj.ResponseFilterLow = (byte)(float.Parse(GetAttr(respFilterElem, XNameResponseFilterLow, "0")) * 100f);
+                    dobj.ResponseFilterLow = (byte)(float.Parse(GetAttr(respFilterElem, XNameResponseFilterLow, "0").Replace(',', '.'), System.Globalization.CultureInfo.InvariantCulture) * 100f);
                     dobj.ResponseFilterHigh = byte.Parse(GetAttr(respFilterElem, XNameResponseFilterHigh, "0"));
                     dobj.Compression = ushort.Parse(GetValue(leadDataElem, XNameCompression, "0"));
                     // This replaces the top-level RecordCnt read earlier, so the count inside
@@ -426,7 +426,7 @@ namespace XmlDomain
                 else if (packedLeadDataElem != null)    // packed lead data
                 {
                     XElement respFilterElem = packedLeadDataElem.Element(XNameResponseFilter);
-                    dobj.ResponseFilterLow = (byte)(float.Parse(GetAttr(respFilterElem, XNameResponseFilterLow, "0")) * 100f);
+                    dobj.ResponseFilterLow = (byte)(float.Parse(GetAttr(respFilterElem, XNameResponseFilterLow, "0").Replace(',', '.'), System.Globalization.CultureInfo.InvariantCulture) * 100f);
                     dobj.ResponseFilterHigh = byte.Parse(GetAttr(respFilterElem, XNameResponseFilterHigh, "0"));
                     dobj.Compression = ushort.Parse(GetValue(packedLeadDataElem, XNameCompression, "0"));
                     byte[] tmpData = Convert.FromBase64String(GetValue(packedLeadDataElem, XNameLeadData, ""));
