@@ -70,7 +70,7 @@ namespace XmlDomain
         if (TdrProperties.OptionalXml)
         {
           // Media information
-          xc.Add(new XElement(XNameSourceFile, mediaInfo.Source));
+          if (mediaInfo != null) xc.Add(new XElement(XNameSourceFile, mediaInfo.Source));
           if (mediaInfo != null)
           {
             if (mediaInfo.Partition != null)
@@ -127,7 +127,7 @@ namespace XmlDomain
       dobj.MillisecondMarker = ulong.Parse(GetValue(xml, XNameMillisecondMarker, "0"));
 
       // Media information
-      mediaInfo.Source = GetValue(xml, XNameSourceFile, null);
+      if (mediaInfo != null) mediaInfo.Source = GetValue(xml, XNameSourceFile, null);
       // The partition name and offset are restored only when a partition object already exists.
       if (mediaInfo != null && mediaInfo.Partition != null)
       {
@@ -161,7 +161,7 @@ namespace XmlDomain
       dobj.MillisecondMarker = ulong.Parse(GetValue(xml, XNameMillisecondMarker_v3, "0"));
 
       // Media information
-      mediaInfo.Source = GetValue(xml, XNameSourceFile_v3, null);
+      if (mediaInfo != null) mediaInfo.Source = GetValue(xml, XNameSourceFile_v3, null);
       if (mediaInfo != null && mediaInfo.Partition != null)
       {
         mediaInfo.Partition.PartitionName = GetValue(xml, XNameSourcePartition_v3, null);
