@@ -375,7 +375,7 @@ namespace XmlDomain
             // The pattern gives two fractional-second digits. For example, 14:03:07.456 is written
             // as "14:03:07.45", so a round trip loses below a hundredth of a second. The same
             // pattern is parsed by the older readers.
-            mon.Add(new XElement(XNameTime, dobj.LocalNibpTime.ToString(@"yyyy-MM-ddTHH:mm:ss.ff")));
+            mon.Add(new XElement(XNameTime, dobj.LocalNibpTime.ToString(@"yyyy-MM-ddTHH:mm:ss.ff", CultureInfo.InvariantCulture)));
             if (TdrProperties.OptionalXml)
             {
                 mon.Add(new XElement(XNameIsNew, dobj.NibpIsNew));
