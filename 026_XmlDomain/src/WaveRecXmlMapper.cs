@@ -219,7 +219,7 @@ namespace XmlDomain
                             byte[] wavedata = Convert.FromBase64String(xSamples.Value);
                             // 3 bytes per 24-bit sample, so 30 decoded bytes give 10 records. A
                             // later UnpackedSamples section then overwrites this count with
-                            // nSamples, which is 0 when there is no such section.
+                            // nSamples.
                             dobj.NumberOfDataRecords = (ushort)(wavedata.Length / 3);
                             dobj.UncompressedData24 = wavedata;
                         }
@@ -264,10 +264,13 @@ namespace XmlDomain
                                 }
                             }
                         }
-                        dobj.NumberOfDataRecords = nSamples;
-                        // ToArray never returns null, so the null branch below is not reached from
-                        // this path.
-                        dobj.Samples = samples.ToArray();
+                        if (xSamples == null || samples.Count > 0)
+                        {
+                            dobj.NumberOfDataRecords = nSamples;
+                            // ToArray never returns null, so the null branch below is not reached from
+                            // this path.
+                            dobj.Samples = samples.ToArray();
+                        }
 
                         List<byte> statusBytes = new List<byte>();
                         var xSampleStatusElements = xml.Elements(WaveRecXmlMapper.XNameSampleStatus);
@@ -317,8 +320,9 @@ namespace XmlDomain
                                 }
                             }
                         }
-                        // else create status samples that are inactive
-                        else
+                        // else create status samples that are inactive; Base64 samples keep
+                        // the status they carry
+                        else if (xSamples == null || samples.Count > 0)
                         {
                             for (int i = 0; i < dobj.Samples.Length; i++)
                             {
