@@ -51,16 +51,15 @@ namespace XmlDomain
             if (TdrProperties.OptionalXml)
             {
                 element.Add(new XElement(XNameCompression, XmlCompressionType(dobj.Compression)));
-                // Units goes through the compression mapping, so any Units value other than 0, 1
-                // or 2 is written as -1.
-                element.Add(new XElement(XNameUnits, XmlCompressionType(dobj.Units)));
+                // Units is written as its stored value.
+                element.Add(new XElement(XNameUnits, dobj.Units));
                 element.Add(new XElement(XNameGeneralData, dobj.GeneralData));
             }
 
             XElement filterElem = new XElement(XNameResponseFilter);
             // Low is stored in hundredths and written as a two-decimal number, e.g. a stored 5
-            // becomes "0.05". The current culture's decimal separator is used.
-            filterElem.Add(new XAttribute(XNameLow, string.Format("{0:F2}", dobj.ResponseFilterLow / 100.0f ) ));
+            // becomes "0.05". The invariant culture's decimal separator is used.
+            filterElem.Add(new XAttribute(XNameLow, string.Format(CultureInfo.InvariantCulture, "{0:F2}", dobj.ResponseFilterLow / 100.0f ) ));
             // High is written unscaled, so only Low goes through the divide-by-100 conversion.
             filterElem.Add(new XAttribute(XNameHigh, dobj.ResponseFilterHigh ));
             element.Add(filterElem);
@@ -220,8 +219,8 @@ namespace XmlDomain
 
                 XElement filterElem = xml.Element(XNameResponseFilter);
                 // This undoes the /100 from ToXml, e.g. "0.05" → 5. The cast truncates, so float
-                // error can drop a value by one. It parses with the current culture.
-                float filterLow = 100f * float.Parse(GetAttr(filterElem, XNameLow, "0"), NumberStyles.Float);
+                // error can drop a value by one. It parses with the invariant culture, accepting a comma separator.
+                float filterLow = 100f * float.Parse(GetAttr(filterElem, XNameLow, "0").Replace(',', '.'), NumberStyles.Float, CultureInfo.InvariantCulture);
                 dobj.ResponseFilterLow = (byte)filterLow;
                 dobj.ResponseFilterHigh = byte.Parse(GetAttr(filterElem, XNameHigh, "0"));
 
