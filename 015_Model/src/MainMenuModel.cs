@@ -56,7 +56,7 @@ namespace Model
             }
             set
             {
-                string ext = Path.GetExtension(value);
+                string ext = Path.GetExtension(value)?.ToLower();
                 // Remembers only the folder when a data file path with a known extension is given.
                 // Any other value is stored as it stands, as a folder.
                 string val = (ext == ".tdp" || ext == ".tdf" || ext == ".tdr" || ext == ".bin") ? Path.GetDirectoryName(value) : value;
