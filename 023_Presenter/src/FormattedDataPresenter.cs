@@ -970,7 +970,7 @@ namespace Presenter
             var dto = model.SelectedDataRecord;
             // The name is the file name without its extension, then the record display name, then
             // the local time as 14 digits (yyyyMMddHHmmss), then ".csv".
-            var fileName = string.Format("{0}-{1}-{2}.csv", model.FileNameNoExt, dto.DisplayName,
+            var fileName = string.Format("{0}-{1}-{2}.csv", model.FileNameNoExt, dto.DisplayName.Replace(":", "-"),
                 dto.Header.LocalDateTime.ToString("yyyyMMddHHmmss"));
             var saveFileName = view.GetSaveFileSelection(ExportCsvFileDialogTitle, model.LastCsvFolder,
                 view.CsvFileFilter, fileName);
