@@ -21,6 +21,8 @@ namespace Tests
         private readonly Mock<IMainMenuView> mView = new Mock<IMainMenuView>();
         private readonly FormattedDataModel mData;
         private ObjectDelegate mOpenFile;
+        private ObjectDelegate mOpenTdr;
+        private readonly MainMenuModel mModel;
         private EventDelegate mMenuClick;
 
         public PresenterTests()
@@ -28,15 +30,16 @@ namespace Tests
             Directory.CreateDirectory(mFolder);
             TdrProperties.ServerConnected = false;
             new MainModel();
-            MainMenuModel model = new MainMenuModel();
+            mModel = new MainMenuModel();
             mData = new FormattedDataModel();
             new ClientConnectionModel();
 
             mView.SetupAllProperties();
             mView.Object.MaxRecords = "1000";
             mView.Setup(v => v.SubscribeOpenFile(It.IsAny<ObjectDelegate>())).Callback<ObjectDelegate>(listener => mOpenFile = listener);
+            mView.Setup(v => v.SubscribeOpenTdr(It.IsAny<ObjectDelegate>())).Callback<ObjectDelegate>(listener => mOpenTdr = listener);
             mView.Setup(v => v.SubscribeMenuClickEvent(It.IsAny<EventDelegate>())).Callback<EventDelegate>(listener => mMenuClick = listener);
-            new MainMenuPresenter(model, mView.Object);
+            new MainMenuPresenter(mModel, mView.Object);
         }
 
         public void Dispose()
@@ -67,6 +70,19 @@ namespace Tests
             mMenuClick();
             Assert.False(mView.Object.ExportGraphToCsvEnabled);
             Assert.False(mView.Object.Print12LeadEcgEnabled);
+        }
+
+        [Fact]
+        public void OpenTdr_AFileWithAnUpperCaseExtensionIsRead_AndItsFolderRemembered()
+        {
+            string fileName = Path.Combine(mFolder, "LOG.TDR");
+            File.WriteAllBytes(fileName, ModelTests.CaseRecords().SelectMany(r => r).ToArray());
+
+            mOpenTdr(fileName);
+
+            Assert.Equal(3, mData.GetRecordList().Count);
+            Assert.Equal(TdrProperties.ProcessingModeEnum.BinaryRecord, mView.Object.DataRecordMode);
+            Assert.Equal(mFolder, mModel.LastTdrFolder);
         }
     }
 }
