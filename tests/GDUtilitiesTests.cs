@@ -483,9 +483,9 @@ namespace Tests
                 Assert.Throws<Exception>(() => GDDB.CondOpenConn(ref missing, ref wasOpen)).Message);
 
             var conn = new SqlConnection();
-            GDDB.CondCloseConn(ref conn, false);
-            Assert.NotNull(conn);
             GDDB.CondCloseConn(ref conn, true);
+            Assert.NotNull(conn);
+            GDDB.CondCloseConn(ref conn, false);
             Assert.Null(conn);
         }
     }
