@@ -297,6 +297,32 @@ namespace Tests
         }
 
         [Fact]
+        public void MacAddressIsEmptyWhenNbtstatFindsNoHost()
+        {
+            string bin = Path.Combine(_dir, "bin");
+            Directory.CreateDirectory(bin);
+            string script = Path.Combine(bin, "nbtstat");
+            File.WriteAllText(script, "#!/bin/sh\necho 'Host not found.'\n");
+            Process.Start(new ProcessStartInfo("chmod", "+x \"" + script + "\"") { UseShellExecute = false }).WaitForExit();
+            string oldPath = Environment.GetEnvironmentVariable("PATH");
+            Environment.SetEnvironmentVariable("PATH", bin + Path.PathSeparator + oldPath);
+            try
+            {
+                Assert.Equal("", new GetMacAddressFromIPAddress().GetMacAddress("127.0.0.1"));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("PATH", oldPath);
+            }
+        }
+
+        [Fact]
+        public void StrongPasswordNeedsTheRequiredCountOfNonLetters()
+        {
+            Assert.False(GDUtil.IsStrongPass("abcdefg1", 8, 2));
+        }
+
+        [Fact]
         public void ValidatorsAcceptWellFormedInputOnly()
         {
             Assert.True(GDUtil.ValidatePhoneNumberSyntax("+1 (555) 123-4567 x 120"));
