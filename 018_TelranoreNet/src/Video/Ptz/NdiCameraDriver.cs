@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Specialized;
+using System.Linq;
 using System.Runtime.InteropServices;
 using NewTek;
 using NewTek.NDI;
@@ -116,12 +117,13 @@ namespace Telranor.eNet.Video.Ptz
             if (source == null || source.Uri == null || string.IsNullOrEmpty(_cameraId))
                 return false;
 
-            // This is a case-insensitive substring match on the host. If several hosts match, the
-            // last one announced wins, because Connect drops the current receiver.
-            if (source.Uri.Host.ToLower().Contains(_cameraId.ToLower()))
-                return true;      
+            // This is a case-insensitive substring match on the host. A host that is the id itself
+            // wins: while one is listed, id "cam1" does not match host "cam10".
+            if (source.Uri.Host.Equals(_cameraId, StringComparison.OrdinalIgnoreCase))
+                return true;
 
-            return false;
+            return source.Uri.Host.IndexOf(_cameraId, StringComparison.OrdinalIgnoreCase) >= 0
+                && _finder?.Sources.Any(s => s.Uri != null && s.Uri.Host.Equals(_cameraId, StringComparison.OrdinalIgnoreCase)) != true;
         }
 
 
