@@ -48,7 +48,7 @@ namespace Telranor.eNet.Video.Windows
             Owner = System.Windows.Application.Current.MainWindow;
             WindowStartupLocation = System.Windows.WindowStartupLocation.CenterOwner;
             // Owner is the main window, so the Closing handler can hand focus back to it.
-            Closing += (object sender, System.ComponentModel.CancelEventArgs args) => { Owner.Focus(); };
+            Closing += (object sender, System.ComponentModel.CancelEventArgs args) => { StopAutoAnswerTimer(); Owner.Focus(); };
         }
 
         void Window_Loaded(object sender, RoutedEventArgs e)
