@@ -326,6 +326,11 @@ namespace Telranor.eNet.Video.Contacts
                 return;
             }
 
+            PickDevice(device);
+        }
+
+        private void PickDevice(Device device)
+        {
             // A destination entry that is not selected opens its entry window instead of being
             // added. The typed values come back through the Entered* handlers.
             if (device.Id == -1000 && !device.IsDeviceSelected)
@@ -361,9 +366,10 @@ namespace Telranor.eNet.Video.Contacts
                 return;
             }
 
-            // Detaching the click handler keeps further clicks from adding more contacts while the
-            // window fades out.
+            // Detaching the click and Enter handlers keeps further clicks or Enter presses from
+            // adding more contacts while the window fades out.
             _availableDevicesDataGrid.MouseLeftButtonUp -= _availableDestinationsDataGrid_MouseLeftButtonUp;
+            _searchTextBox.KeyDown -= _searchTextBox_KeyDown;
 
             // One contact is made per phone number and per email address. The bare device is added
             // only when both lists are null.
@@ -682,11 +688,8 @@ namespace Telranor.eNet.Video.Contacts
                 return;
             }
 
-            Device onlyDevice = devices.First();
-            // The single match goes straight to ContactsSelected in every mode, conference mode
-            // included.
-            _contacts.Add(Contact.From(onlyDevice));
-            ContactsSelected?.Invoke(_contacts, Mode == ContactMenuMode.SingleAudioCall);
+            // The single match is picked the same way a click picks it.
+            PickDevice(devices.First());
         }
     }
 
