@@ -64,6 +64,7 @@ public class VideoService : IVideoService
     /// A single timer serves as the ring timeout for both incoming and outgoing calls.
     /// </summary>
     private readonly ITimer _zoomCallNotificationTimer = new Timer();
+    private bool _isSmsOrEmailCall;
 
     // ********************** PROPERTIES
 
@@ -349,6 +350,8 @@ public class VideoService : IVideoService
             // requests start it for incoming ones. Answer, reject, busy and either hang-up stop
             // it.
             case ZoomVideoCallStatus.ZoomMeetingStarted:
+                StartZoomCallNotificationTimer(true, _isSmsOrEmailCall);
+                break;
             case ZoomVideoCallStatus.IncomingVideoCallRequest:
             case ZoomVideoCallStatus.IncomingVideoCallRequestWhileInCall:
                 StartZoomCallNotificationTimer(true);
@@ -797,6 +800,7 @@ public class VideoService : IVideoService
         PlaySound(SoundType.RingOut);
 
         var isSmsOrEmailCall = ContactsContainSmsOrEmailDestinations(contacts);
+        _isSmsOrEmailCall = isSmsOrEmailCall;
         // For SMS or email calls the timeout comes from server settings. A value of zero or less
         // starts no timer, so such a call never times out here.
         StartZoomCallNotificationTimer(true, isSmsOrEmailCall);
