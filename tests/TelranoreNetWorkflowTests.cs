@@ -99,8 +99,9 @@ namespace Tests
                 ClientId = "B", TypeName = "Chat", SubTypeName = "Send", ControlName = "Team", Text = "hello", IsPrivate = true,
                 Destinations = new List<EventDestination> { new EventDestination { DeviceId = 12 } }
             };
+            var notificationEvent = new NotificationEvent { TypeName = "Notification", Text = "Stroke alert", Destinations = new List<EventDestination>(), IsCriticalAlert = true };
 
-            var json = JsonConvert.SerializeObject(new List<CaseEvent> { fieldValueEvent, chatEvent }, Settings);
+            var json = JsonConvert.SerializeObject(new List<CaseEvent> { fieldValueEvent, chatEvent, notificationEvent }, Settings);
 
             var written = JArray.Parse(json);
             Assert.Equal("Weight", (string)written[0]["details"]["fieldName"]);
@@ -117,6 +118,7 @@ namespace Tests
             Assert.Equal("Team", readChat.ControlName);
             Assert.True(readChat.IsPrivate);
             Assert.Equal(12, readChat.Destinations.Single().DeviceId);
+            Assert.True(Assert.IsType<NotificationEvent>(read[2]).IsCriticalAlert);
         }
 
         [Fact]
