@@ -117,7 +117,7 @@ namespace XmlDomain
                 XElement last = new XElement(XNameLastBreath);
                 // The timestamp keeps only hundredths of a second, so ticks beyond that are lost
                 // on a round trip. For example, 12:00:00.123 is written as .12.
-                last.Add(new XElement(XNameTime, dobj.LastBreathDateTime.ToString("yyyy-MM-ddTHH:mm:ss.ff")));
+                last.Add(new XElement(XNameTime, dobj.LastBreathDateTime.ToString("yyyy-MM-ddTHH:mm:ss.ff", CultureInfo.InvariantCulture)));
                 last.Add(new XElement(XNameHrVal, dobj.LastBreathHrValue.ToString()));
                 last.Add(new XElement(XNameHrRange, dobj.LastBreathHrRange.ToString()));
                 last.Add(new XElement(XNameSpo2Val, dobj.LastBreathSpo2Value.ToString()));
@@ -126,7 +126,7 @@ namespace XmlDomain
                 root.Add(last);
 
                 XElement alarm = new XElement(XNameAlarm);
-                alarm.Add(new XElement(XNameTime, dobj.AlarmBreathDateTime.ToString("yyyy-MM-ddTHH:mm:ss.ff")));
+                alarm.Add(new XElement(XNameTime, dobj.AlarmBreathDateTime.ToString("yyyy-MM-ddTHH:mm:ss.ff", CultureInfo.InvariantCulture)));
                 alarm.Add(new XElement(XNameHrVal, dobj.AlarmBreathHrValue.ToString()));
                 alarm.Add(new XElement(XNameHrRange, dobj.AlarmBreathHrRange.ToString()));
                 alarm.Add(new XElement(XNameSpo2Val, dobj.AlarmBreathSpo2Value.ToString()));
@@ -136,7 +136,7 @@ namespace XmlDomain
 
 
                 XElement resume = new XElement(XNameResume);
-                resume.Add(new XElement(XNameTime, dobj.ResumeBreathDateTime.ToString("yyyy-MM-ddTHH:mm:ss.ff")));
+                resume.Add(new XElement(XNameTime, dobj.ResumeBreathDateTime.ToString("yyyy-MM-ddTHH:mm:ss.ff", CultureInfo.InvariantCulture)));
                 resume.Add(new XElement(XNameHrVal, dobj.ResumeBreathHrValue.ToString()));
                 resume.Add(new XElement(XNameHrRange, dobj.ResumeBreathHrRange.ToString()));
                 resume.Add(new XElement(XNameSpo2Val, dobj.ResumeBreathSpo2Value.ToString()));
