@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Xml.Linq;
 using DataTransfer;
 using Domain;
@@ -153,6 +154,102 @@ namespace Tests
             Assert.NotNull(back);
             Assert.True(mediaInfo.HasExceptions);
             Assert.Equal("SN-4711", back.DeviceSerialNumber);
+        }
+
+        [Fact]
+        public void Version3AlarmLimits_ToXmlAndBack_KeepsSpCoAndSpMet()
+        {
+            var mediaInfo = NewMediaInfo();
+            var limits = new AlarmLimits { Header = Header(RecordId.AlarmLimits), SpCoULimEnabled = 1, SpMetLLimChanged = 1 };
+            limits.Header.RecordVersion = 3;
+
+            AlarmLimits back = AlarmLimitsXmlMapper.FromXml(AlarmLimitsXmlMapper.ToXml(limits, mediaInfo), mediaInfo);
+
+            Assert.Equal((byte)1, back.SpCoULimEnabled);
+            Assert.Equal((byte)1, back.SpMetLLimChanged);
+        }
+
+        [Fact]
+        public void ContinuousWaveform_ToXmlAndBack_KeepsHeaderData_InBothLayouts()
+        {
+            var ecg = new WaveformDataElement(null) { DataChannelUnitType = 1, Samples = new WaveformDataRecord[0] };
+            var wave = new ContinuousWaveform { Header = Header(RecordId.ContinuousWaveform), HeaderData1 = 10, HeaderData2 = 20, HeaderData3 = 30, WaveformCount = 1, WaveformOffset = new uint[1], Waveforms = new[] { ecg } };
+            ecg.Container = wave;
+            try
+            {
+                foreach (bool alternate in new[] { false, true })
+                {
+                    TdrProperties.AlternateContinWaveXml = alternate;
+                    var mediaInfo = NewMediaInfo();
+
+                    ContinuousWaveform back = ContinuousWaveformXmlMapper.FromXml(ContinuousWaveformXmlMapper.ToXml(wave, mediaInfo), mediaInfo);
+
+                    Assert.Equal(new ushort[] { 10, 20, 30 }, new[] { back.HeaderData1, back.HeaderData2, back.HeaderData3 });
+                }
+            }
+            finally
+            {
+                TdrProperties.AlternateContinWaveXml = false;
+            }
+        }
+
+        [Fact]
+        public void StandardHeader_WithoutMediaInfo_ToXmlAndBack()
+        {
+            StandardHeader back = StandardHeaderXmlMapper.FromXml(StandardHeaderXmlMapper.ToXml(Header(RecordId.TrendEvent), null, null), null);
+
+            Assert.Equal(new DateTime(2024, 5, 6, 7, 8, 9), back.LocalDateTime);
+            Assert.Equal(123456789UL, back.MillisecondMarker);
+        }
+
+        [Fact]
+        public void Base64WaveRec_ToXmlAndBack_KeepsSamplesAndStatus()
+        {
+            var mediaInfo = NewMediaInfo();
+            var element = new WaveformDataElement(new ContinuousWaveform { Header = Header(RecordId.ContinuousWaveform) }) { DataChannelUnitType = 1, NumberOfDataRecords = 2 };
+            element.Samples = new[] { new WaveformDataRecord(), new WaveformDataRecord() };
+            element.Samples[0].Data.Data24 = -5;
+            element.Samples[1].Data.Data24 = 1234;
+            element.Samples[1].Data.Status24 = 1;
+            TdrProperties.XmlWaveFormat = TdrProperties.XmlWaveFormatEnum.Base64;
+
+            WaveformDataElement back = WaveRecXmlMapper.FromXmlToWaveformDataElement(WaveRecXmlMapper.ToXml(element), element.Container, null, mediaInfo);
+
+            Assert.Equal((ushort)2, back.NumberOfDataRecords);
+            Assert.Equal(new short[] { -5, 1234 }, new[] { back.Samples[0].Data.Data24, back.Samples[1].Data.Data24 });
+            Assert.Equal(new byte[] { 0, 1 }, new[] { back.Samples[0].Data.Status24, back.Samples[1].Data.Status24 });
+        }
+
+        [Fact]
+        public void WrittenUnderAnotherCulture_ReadsBackTheSameValues()
+        {
+            var mediaInfo = NewMediaInfo();
+            var container = new ContinuousWaveform { Header = Header(RecordId.ContinuousWaveform) };
+            var setting = new WaveformDataElement(container) { DataChannelUnitType = 1, Units = 5, ResponseFilterLow = 50, ResponseFilterHigh = 40, TraceScaleLow = 10 };
+            var trend = new TrendDataElement(container) { LocalNibpTime = new DateTime(2024, 5, 6, 7, 8, 9) };
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            WaveformDataElement settingBack;
+            TrendDataElement trendBack;
+            try
+            {
+                CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+                XElement settingXml = WaveSettingXmlMapper.ToXml(setting);
+                CultureInfo.CurrentCulture = new CultureInfo("th-TH");
+                XElement trendXml = TrendDataElementXmlMapper.ToXml(trend);
+                CultureInfo.CurrentCulture = new CultureInfo("en-US");
+                settingBack = WaveSettingXmlMapper.FromXml(settingXml, container, null, mediaInfo);
+                trendBack = TrendDataElementXmlMapper.FromXml(trendXml, mediaInfo, container);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
+
+            Assert.False(mediaInfo.HasExceptions);
+            Assert.Equal((byte)5, settingBack.Units);
+            Assert.Equal((byte)50, settingBack.ResponseFilterLow);
+            Assert.Equal((short)10, settingBack.TraceScaleLow);
+            Assert.Equal(trend.LocalNibpTime, trendBack.LocalNibpTime);
         }
     }
 }
