@@ -139,8 +139,8 @@ namespace TdrDomain
             {
                 dobj.Header = header;
                 ushort recordVersion = header.RecordVersion;
-                // Versions above 5 are reported and the local copy is set to 1. The layout choices
-                // below still test the header's own version.
+                // Versions above 5 are reported and the local copy is set to 1, which the layout
+                // choices below test.
                 if (recordVersion > 5)
                 {
                     mediaRecord.AddException(new ApplicationException(string.Format("Record version ({0}) greater than current record version. Record version 1 assumed.", recordVersion)));
@@ -166,7 +166,7 @@ namespace TdrDomain
                 dobj.TotalPacerTime = ConversionUtil.GetUint(buf, iPlusPlus(ref index, TdrBase.ByteCountUint32));
                 // These version tests must stay in step with ToBinary and ByteCount, or the
                 // patient offset shifts.
-                if (dobj.Header.RecordVersion > 3)
+                if (recordVersion > 3)
                 {
                     dobj.SerialNumber = ConversionUtil.GetUnicodeString(buf, iPlusPlus(ref index, 44), 22);
                     dobj.SoftwareVersion = ConversionUtil.GetUnicodeString(buf, iPlusPlus(ref index, 32), 16);
@@ -174,7 +174,7 @@ namespace TdrDomain
                     dobj.UnitId = ConversionUtil.GetUnicodeString(buf, iPlusPlus(ref index, 44), 22);
                     dobj.LastTreatmentTimeStamp = ConversionUtil.GetUint(buf, iPlusPlus(ref index, TdrBase.ByteCountUint32));
                 }
-                else if (dobj.Header.RecordVersion > 1)
+                else if (recordVersion > 1)
                 {
                     dobj.SerialNumber = ConversionUtil.GetUnicodeString(buf, iPlusPlus(ref index, 40), 20);
                     dobj.SoftwareVersion = ConversionUtil.GetUnicodeString(buf, iPlusPlus(ref index, 32), 16);
