@@ -205,8 +205,8 @@ namespace TdrDomain
                 dobj.Header = header;
 
                 UInt16 count = dobj.Header.RecordVersion;
-                // A version above 6 is reported and the Unique Case ID and label are read with the
-                // version 1 layout. The encryption branch below reads the header version directly.
+                // A version above 6 is reported and the whole body is read with the version 1
+                // layout.
                 if (count > 6)
                 {
                     mediaRecord.AddException(new ApplicationException(
@@ -238,7 +238,7 @@ namespace TdrDomain
 
                 // The version 3 and later branch reads 4 bytes and earlier versions read 20,
                 // matching the ToBinary branches.
-                if (((DomainDataRecord)dobj).Header.RecordVersion > 2)
+                if (count > 2)
                 {
                     dobj.EncryptionType = ConversionUtil.GetUint(buf, iPlusPlus(ref actualOffset, 4));
                 }
