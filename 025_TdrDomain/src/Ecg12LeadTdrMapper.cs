@@ -740,8 +740,8 @@ namespace TdrDomain
         public static int ByteCount(Ecg12Lead dobj)
         {
             int count = 0;
-            // Unknown versions, including anything above 11, fall back to the 92-byte version 1
-            // layout.
+            // Versions above 11 are sized as version 11, whose layout they are written and read
+            // with; other unknown versions fall back to the 92-byte version 1 layout.
             switch (dobj.Header.RecordVersion)
             {
                 case 11:
@@ -775,7 +775,7 @@ namespace TdrDomain
                     count = ByteCount_v2;
                     break;
                 default:
-                    count = ByteCount_v1;
+                    count = dobj.Header.RecordVersion > 11 ? ByteCount_v11 : ByteCount_v1;
                     break;
             }
             return count;
