@@ -369,6 +369,73 @@ namespace Tests
         }
 
         /// <summary>
+        /// Record versions other than the current one that the readers take, and the FRAM record:
+        /// each is written and read with one layout and sized to it.
+        /// </summary>
+        [Fact]
+        public void OtherRecordVersionsComeBackByteForByte()
+        {
+            Action<DomainDataRecord> v(ushort version) => r => r.Header.RecordVersion = version;
+            AssertRoundTrips(
+                R(new CaseSummary(), RecordId.CaseSummary, v(5)),
+                R(new DeviceConfiguration(), RecordId.DeviceConfiguration, v(3)),
+                R(new Ecg12LeadDisclosure(), RecordId.Ecg12LeadDisclosure, v(4)),
+                R(new Ecg12Lead(), RecordId.Ecg12Lead, v(6)),
+                R(new SystemCounters(), RecordId.SystemCounters, v(3)),
+                R(new SystemLog(), RecordId.SystemLog, v(3)),
+                R(new TrendEvent(), RecordId.TrendEvent, v(8)),
+                R(new SnapshotReport(2), RecordId.SnapshotReport, r => { v(12)(r); WaveformsAtTheEnd((SnapshotReport)r); }),
+                R(new FRAM(), RecordId.FRAM, r => { ((FRAM)r).RecordVersion = 1; ((FRAM)r).RecordCount = 2; ((FRAM)r).StartOfOpenSpace = 900; }));
+        }
+
+        /// <summary>
+        /// A version 6 new case record has the version 5 layout: it is read without a length error
+        /// and keeps exactly its own bytes.
+        /// </summary>
+        [Fact]
+        public void NewCaseOfVersion6ReadsWithTheVersion5Layout()
+        {
+            NewCase newCase = new NewCase();
+            newCase.Header = new StandardHeader();
+            newCase.Header.RecordId = RecordId.NewCase;
+            newCase.Header.RecordVersion = 5;
+            newCase.UniqueCaseId = "CASE-6";
+            byte[] record = NewCaseTdrMapper.ToBinary(newCase);
+            StandardHeader header = StandardHeaderTdrMapper.FromBinary(record, 0);
+            header.RecordVersion = 6;
+            MediaRecord mediaRecord = new MediaRecord();
+
+            NewCase read = NewCaseTdrMapper.FromBinary(header, record, StandardHeader.ByteCount, mediaRecord);
+            Assert.Empty(mediaRecord.Exceptions);
+            Assert.Equal("CASE-6", read.UniqueCaseId);
+            Assert.Equal(record.Skip(StandardHeader.ByteCount), read.OriginalBinary);
+        }
+
+        /// <summary>
+        /// Samples written with either difference compression are read back as they were.
+        /// </summary>
+        [Fact]
+        public void CompressedWaveformSamplesReadBackAsWritten()
+        {
+            ContinuousWaveform container = new ContinuousWaveform(1);
+            container.Header = new StandardHeader();
+            container.Header.RecordVersion = ContinuousWaveform.CurrentRecordVersion;
+            short[] values = { 100, 97, 220, 100, 60 };
+            foreach (byte compression in new[] { WaveformDataElement.CompressionAmplitude, WaveformDataElement.CompressionAmplitudeTenBit })
+            {
+                WaveformDataElement element = new WaveformDataElement(container);
+                element.Compression = compression;
+                element.NumberOfDataRecords = (ushort)values.Length;
+                element.Samples = values.Select((value, i) => { WaveformDataRecord sample = new WaveformDataRecord(); sample.Data.Data24 = value; sample.Data.Status24 = (byte)(i % 2); return sample; }).ToArray();
+                List<Exception> exceptions = new List<Exception>();
+
+                WaveformDataElement read = WaveformDataElementTdrMapper.FromBinary(WaveformDataElementTdrMapper.ToBinary(element, ref exceptions), 0, container, new MediaRecord());
+                Assert.Equal(values, read.Samples.Select(sample => sample.Data.Data24));
+                Assert.Equal(element.Samples.Select(sample => sample.Data.Status24), read.Samples.Select(sample => sample.Data.Status24));
+            }
+        }
+
+        /// <summary>
         /// Text longer than its fixed-width field is cut to it; shorter text is padded with zeros
         /// and read back as written.
         /// </summary>
