@@ -264,7 +264,9 @@ namespace XmlDomain
                                 }
                             }
                         }
-                        if (xSamples == null || samples.Count > 0)
+                        // Samples decoded from Base64 alone keep their count and their status.
+                        bool base64SamplesOnly = xSamples != null && samples.Count == 0;
+                        if (!base64SamplesOnly)
                         {
                             dobj.NumberOfDataRecords = nSamples;
                             // ToArray never returns null, so the null branch below is not reached from
@@ -320,9 +322,8 @@ namespace XmlDomain
                                 }
                             }
                         }
-                        // else create status samples that are inactive; Base64 samples keep
-                        // the status they carry
-                        else if (xSamples == null || samples.Count > 0)
+                        // else create status samples that are inactive
+                        else if (!base64SamplesOnly)
                         {
                             for (int i = 0; i < dobj.Samples.Length; i++)
                             {
