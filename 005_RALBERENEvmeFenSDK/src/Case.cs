@@ -240,9 +240,9 @@ namespace RALBEREN.EvmeFen.SDK
                     parser.ParseCaseProgress -= OnProgress;
 
                     parser.ParseWaveformsProgress += p => OnProgress(progress, 4, p);
-                    string runNumber2;
+                    string waveformsRunNumber;
                     IEcgData[] waveforms;
-                    parser.ParseWaveforms(this.zolFilePath, startSector, numberOfSectors, out defibConfig, out waveforms, out runNumber2);
+                    parser.ParseWaveforms(this.zolFilePath, startSector, numberOfSectors, out defibConfig, out waveforms, out waveformsRunNumber);
                     parser.ParseWaveformsProgress -= OnProgress;
 
                     DefibConfig = defibConfig;

@@ -154,19 +154,19 @@ public class CaseReviewDetails : ICaseReviewDetails
 			throw new ArgumentNullException("doc");
 		}
 		// FieldData and CWFData are created when the document has none yet.
-		XElement vizRecord = doc.Element("FieldData");
-		if (vizRecord == null)
+		XElement fieldData = doc.Element("FieldData");
+		if (fieldData == null)
 		{
-			vizRecord = new XElement("FieldData");
-			doc.Add(vizRecord);
+			fieldData = new XElement("FieldData");
+			doc.Add(fieldData);
 		}
-		XElement gcsElement = vizRecord.Element("CWFData");
-		if (gcsElement == null)
+		XElement cwfData = fieldData.Element("CWFData");
+		if (cwfData == null)
 		{
-			gcsElement = new XElement("CWFData");
-			vizRecord.Add(gcsElement);
+			cwfData = new XElement("CWFData");
+			fieldData.Add(cwfData);
 		}
-		XElement caseTags = gcsElement.Element("CaseTags");
+		XElement caseTags = cwfData.Element("CaseTags");
 		// Each child element is removed and rebuilt so that repeated saves never leave duplicates
 		// or stale values in CWFData.
 		if (caseTags != null)
@@ -179,43 +179,43 @@ public class CaseReviewDetails : ICaseReviewDetails
 		if (this.CaseTags != null)
 		{
 			XElement caseTagsElement = new XElement("CaseTags");
-			gcsElement.Add(caseTagsElement);
+			cwfData.Add(caseTagsElement);
 			foreach (string caseTag in this.CaseTags)
 			{
 				XmlHelper.AddChild<string>(caseTagsElement, "CaseTag", caseTag);
 			}
 		}
-		XElement caseType = gcsElement.Element("CaseType");
+		XElement caseType = cwfData.Element("CaseType");
 		if (caseType != null)
 		{
 			caseType.Remove();
 		}
 		// CaseType is written as the integer value of the enum matched by its Guid, and FromXml
 		// converts that text back to the Guid.
-		XmlHelper.AddChild<int>(gcsElement, "CaseType", Convert.ToInt32(EnumUtils.GetEnumFromGuid<RALBEREN.EvmeFen.SDK.CaseType>(this.CaseType)));
-		XElement parsedCaseDetailKey = gcsElement.Element("ParsedCaseDetailKey");
+		XmlHelper.AddChild<int>(cwfData, "CaseType", Convert.ToInt32(EnumUtils.GetEnumFromGuid<RALBEREN.EvmeFen.SDK.CaseType>(this.CaseType)));
+		XElement parsedCaseDetailKey = cwfData.Element("ParsedCaseDetailKey");
 		if (parsedCaseDetailKey != null)
 		{
 			parsedCaseDetailKey.Remove();
 		}
 		if (this.ParsedCaseDetailKey.HasValue)
 		{
-			XmlHelper.AddChild<Guid?>(gcsElement, "ParsedCaseDetailKey", this.ParsedCaseDetailKey);
+			XmlHelper.AddChild<Guid?>(cwfData, "ParsedCaseDetailKey", this.ParsedCaseDetailKey);
 		}
-		XElement hasBeenReviewed = gcsElement.Element("HasBeenReviewed");
+		XElement hasBeenReviewed = cwfData.Element("HasBeenReviewed");
 		if (hasBeenReviewed != null)
 		{
 			hasBeenReviewed.Remove();
 		}
-		XmlHelper.AddChild<string>(gcsElement, "HasBeenReviewed", (this.HasBeenReviewed ? "Yes" : "No"));
-		XElement cwfFileKey = gcsElement.Element("CwfFileKey");
+		XmlHelper.AddChild<string>(cwfData, "HasBeenReviewed", (this.HasBeenReviewed ? "Yes" : "No"));
+		XElement cwfFileKey = cwfData.Element("CwfFileKey");
 		if (cwfFileKey != null)
 		{
 			cwfFileKey.Remove();
 		}
 		if (this.CwfFileKey.HasValue)
 		{
-			XmlHelper.AddChild<Guid?>(gcsElement, "CwfFileKey", this.CwfFileKey);
+			XmlHelper.AddChild<Guid?>(cwfData, "CwfFileKey", this.CwfFileKey);
 		}
 	}
 
@@ -228,17 +228,17 @@ public class CaseReviewDetails : ICaseReviewDetails
 		// ResetFields only restores CaseType to Unset; tags, keys and the reviewed flag keep any
 		// earlier values when FromXml runs on the same instance.
 		this.ResetFields();
-		XElement vizRecord = doc.Element("FieldData");
-		if (vizRecord == null)
+		XElement fieldData = doc.Element("FieldData");
+		if (fieldData == null)
 		{
 			return;
 		}
-		XElement gcsElement = vizRecord.Element("CWFData");
-		if (gcsElement == null)
+		XElement cwfData = fieldData.Element("CWFData");
+		if (cwfData == null)
 		{
 			return;
 		}
-		XElement caseTags = gcsElement.Element("CaseTags");
+		XElement caseTags = cwfData.Element("CaseTags");
 		if (caseTags != null)
 		{
 			this.CaseTags = new List<string>();
@@ -249,24 +249,24 @@ public class CaseReviewDetails : ICaseReviewDetails
 				this.CaseTags.Add(caseTag.Value);
 			}
 		}
-		XElement caseType = gcsElement.Element("CaseType");
+		XElement caseType = cwfData.Element("CaseType");
 		if (caseType != null && caseType.Value != string.Empty)
 		{
             this.CaseType = EnumUtils.Guid(EnumUtils.ConvertToEnum<RALBEREN.EvmeFen.SDK.CaseType>(caseType.Value));
 		}
-		XElement parsedCaseDetailKey = gcsElement.Element("ParsedCaseDetailKey");
+		XElement parsedCaseDetailKey = cwfData.Element("ParsedCaseDetailKey");
 		if (parsedCaseDetailKey != null && parsedCaseDetailKey.Value != string.Empty)
 		{
 			this.ParsedCaseDetailKey = new Guid?(new Guid(parsedCaseDetailKey.Value));
 		}
-		XElement hasBeenReviewed = gcsElement.Element("HasBeenReviewed");
+		XElement hasBeenReviewed = cwfData.Element("HasBeenReviewed");
 		// Only the exact text "Yes" counts as reviewed; a missing element or any other value
 		// leaves the flag unchanged.
 		if (hasBeenReviewed != null && hasBeenReviewed.Value == "Yes")
 		{
 			this.HasBeenReviewed = true;
 		}
-		XElement cwfFileKey = gcsElement.Element("CwfFileKey");
+		XElement cwfFileKey = cwfData.Element("CwfFileKey");
 		if (cwfFileKey != null && cwfFileKey.Value != string.Empty)
 		{
 			this.CwfFileKey = new Guid?(new Guid(cwfFileKey.Value));

@@ -653,14 +653,14 @@ namespace RALBEREN.EvmeFen.SDK
 			var ventilationParent = element.Element(ELEMENT_VENTILATION_PARENT);
 			if (ventilationParent != null)
 			{
-				// The same out variable b is reused for each list, and each result is copied to
+				// The same out variable parsed is reused for each list, and each result is copied to
 				// its flag right after the call that produced it.
-				Etco2Ventilations         = ParseVentilations(ventilationParent, ELEMENT_CAPNOGRAPHY_EVENTS, out var b);
-				Etco2VentilationsParsed   = b;
-				PadsImpedanceVentilations = ParseVentilations(ventilationParent, ELEMENT_PADS_IMPEDANCE_EVENTS, out b);
-				PadsImpedanceVentilationsParsed = b;
-				EcgImpedanceVentilations  = ParseVentilations(ventilationParent, ELEMENT_ECG_IMPEDANCE_EVENTS, out b);
-				EcgImpedanceVentilationsParsed = b;
+				Etco2Ventilations         = ParseVentilations(ventilationParent, ELEMENT_CAPNOGRAPHY_EVENTS, out var parsed);
+				Etco2VentilationsParsed   = parsed;
+				PadsImpedanceVentilations = ParseVentilations(ventilationParent, ELEMENT_PADS_IMPEDANCE_EVENTS, out parsed);
+				PadsImpedanceVentilationsParsed = parsed;
+				EcgImpedanceVentilations  = ParseVentilations(ventilationParent, ELEMENT_ECG_IMPEDANCE_EVENTS, out parsed);
+				EcgImpedanceVentilationsParsed = parsed;
 			}
 		}
 
@@ -794,8 +794,8 @@ namespace RALBEREN.EvmeFen.SDK
 						default:
 							return -1;
 					}
-				case CprPeriodsMode expression:
-					switch (expression)
+				case CprPeriodsMode periodsMode:
+					switch (periodsMode)
 					{
 						case CprPeriodsMode.Automatic:
 							return SQLITE_CPR_PERIODSMODE_AUTOMATIC;
@@ -853,9 +853,9 @@ namespace RALBEREN.EvmeFen.SDK
 		/// <summary>
 		/// Unknown codes, including the -1 written for None, read back as None.
 		/// </summary>
-		private static CprOrigin ParseCprOrigin(int periods)
+		private static CprOrigin ParseCprOrigin(int origin)
 		{
-			switch (periods)
+			switch (origin)
 			{
 				case SQLITE_CPR_PERIODSORIGIN_POWERON:
 					return CprOrigin.PowerOn;

@@ -75,8 +75,8 @@ namespace RALBEREN.EvmeFen.SDK
 				// Attachments throws here rather than in the validity check.
 				foreach (Stream attachment in mailRequest.Attachments)
 				{
-					var data = new ContentType ("application/octet-stream");
-					msg.Attachments.Add (new Attachment (attachment, data));
+					var contentType = new ContentType ("application/octet-stream");
+					msg.Attachments.Add (new Attachment (attachment, contentType));
 				}
 
 				// The attachment streams are read here, so they must stay open and positioned at

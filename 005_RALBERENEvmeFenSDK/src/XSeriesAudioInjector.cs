@@ -21,10 +21,10 @@ namespace RALBEREN.EvmeFen.SDK
 
 				if (inputJson is Stream)
 				{
-					using (Stream s = (Stream)inputJson)
-					using (FileStream output2 = File.OpenWrite(tempPlainText))
+					using (Stream jsonStream = (Stream)inputJson)
+					using (FileStream plainTextWriter = File.OpenWrite(tempPlainText))
 					{
-						s.CopyTo(output2);
+						jsonStream.CopyTo(plainTextWriter);
 					}
 				}
 				else if (inputJson is string)
@@ -213,15 +213,15 @@ namespace RALBEREN.EvmeFen.SDK
 			// report output must use the same extension.
 			var extension = VerifyPath.Extension(originalFile, new[] { ZolExtension, TempFileExtensionSuffix }, null);
 
-			var f1 = new FileInfo(fullDisclosureFile);
-			if (f1.Extension != extension)
+			var fullDisclosureInfo = new FileInfo(fullDisclosureFile);
+			if (fullDisclosureInfo.Extension != extension)
 			{
-				throw new ArgumentException("Output should match the type of the input. Original: " + f1.Extension + "; Output: " + extension + ".", fullDisclosureFile);
+				throw new ArgumentException("Output should match the type of the input. Original: " + fullDisclosureInfo.Extension + "; Output: " + extension + ".", fullDisclosureFile);
 			}
-			var f2 = new FileInfo(audioFile);
-			if (f2.Extension != OggVorbisExtension)
+			var audioInfo = new FileInfo(audioFile);
+			if (audioInfo.Extension != OggVorbisExtension)
 			{
-				throw new ArgumentException("Output should be OGG Vorbis. Output was " + f2.Extension + ".", audioFile);
+				throw new ArgumentException("Output should be OGG Vorbis. Output was " + audioInfo.Extension + ".", audioFile);
 			}
 
 			string tempFileToConvert = originalFile;
@@ -239,7 +239,7 @@ namespace RALBEREN.EvmeFen.SDK
 							// the finally block deletes it only when the name has changed.
 							tempFileToConvert = SafeFileOperations.GetTempFileNameWithExtension(TempFileExtensionSuffix);
 							File.WriteAllBytes(tempFileToConvert, zrs);
-							ConvertToJson2(tempFileToConvert, temporaryZrsFile, audioFile);
+							SplitAudioToFiles(tempFileToConvert, temporaryZrsFile, audioFile);
 							// The new .zol copies Info from the source so that only the report
 							// data differs.
 							new ZolParser(fullDisclosureFile) { Info = zol.Info }.AddDefibData(temporaryZrsFile);
@@ -254,7 +254,7 @@ namespace RALBEREN.EvmeFen.SDK
 						}
 						break;
 					case TempFileExtensionSuffix:
-						ConvertToJson2(tempFileToConvert, fullDisclosureFile, audioFile);
+						SplitAudioToFiles(tempFileToConvert, fullDisclosureFile, audioFile);
 						break;
 				}
 			}
@@ -262,18 +262,18 @@ namespace RALBEREN.EvmeFen.SDK
 			{
 				// An output that came out empty, whether from failure or from missing data, is
 				// deleted instead of being left behind.
-				if (f2.Length == 0)
+				if (audioInfo.Length == 0)
 				{
 					SafeFileOperations.SilentDelete(audioFile);
 				}
-				if (f1.Length == 0)
+				if (fullDisclosureInfo.Length == 0)
 				{
 					SafeFileOperations.SilentDelete(fullDisclosureFile);
 				}
 			}
 		}
 
-		private static void ConvertToJson2(string originalFile, string fullDisclosureFile, string audioFile)
+		private static void SplitAudioToFiles(string originalFile, string fullDisclosureFile, string audioFile)
 		{
 			using (var inStream = File.OpenRead(originalFile))
 			using (var fullDisclosureStream = File.Create(fullDisclosureFile))
