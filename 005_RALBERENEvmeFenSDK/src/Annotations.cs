@@ -121,7 +121,7 @@ namespace RALBEREN.EvmeFen.SDK
             ToXml(doc);
 
             // Assigning Info is the step that writes the updated document back to the file.
-            zolParser.Info = (string)doc.ToString();
+            zolParser.Info = doc.ToString();
         }
 
         /// <summary>

@@ -61,8 +61,7 @@ namespace RALBEREN.EvmeFen.SDK
 
          // The type code is read from an attribute and cast without a range check, so an unknown
          // number still loads; a missing attribute throws.
-         var _eventType = (EnumHipaaEventType)int.Parse( node.Attribute( XML_PARAMETER_KEY ).Value );
-         EventType = _eventType;
+         EventType = (EnumHipaaEventType)int.Parse( node.Attribute( XML_PARAMETER_KEY ).Value );
 
          Username = XmlHelper.TextValue<string>( node, XML_PARAMETER_USER );
          Details = XmlHelper.TextValue<string>( node, XML_PARAMETER_DETAILS );

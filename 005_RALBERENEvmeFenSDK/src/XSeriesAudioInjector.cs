@@ -148,8 +148,7 @@ namespace RALBEREN.EvmeFen.SDK
 							writer.Write("\"");
 
 							// Copy the rest of the report
-							string remainder = reader.ReadToEnd();
-							writer.Write(remainder);
+							writer.Write(reader.ReadToEnd());
 						}
 					}
 				}
