@@ -571,7 +571,7 @@ namespace RALBEREN.EvmeFen.SDK
 			var element = new XElement(elementName);
 			foreach (var entry in entries)
 			{
-				// M13063 ANNOT:0039f9e5 - In Cpr times, milliseconds have no significance.
+				// In Cpr times, milliseconds have no significance.
 				var startSeconds  = entry.Start.TotalSeconds.ToString("0");
 				var lengthSeconds = entry.Length.TotalSeconds.ToString("0");
 				element.Add(new XElement(ELEMENT_PERIOD,
