@@ -318,22 +318,22 @@ namespace RALBEREN.EvmeFen.Utils
 		/// Replace the arr RawData with the concatenation of pre-silenced audio from the RawSegments
 		/// Overlapping audio is truncated
 		/// </summary>
-		/// <param name="e">JSON Text</param>
+		/// <param name="json">JSON Text</param>
 		/// <param name="audioFile">The audio filename</param>
 		/// <returns>JSON text with audio segments consolidated to a single channel/stream</returns>
-		private static string InjectAudioIntoRootObjectNode(this string e, string audioFile)
+		private static string InjectAudioIntoRootObjectNode(this string json, string audioFile)
 		{
 			var tempFiles = new List<string>();
 			try
 			{
 
-				var root = e.ToJObject();
+				var root = json.ToJObject();
 
 				// Check if it is a full disclosure report with an Array Element structure (Grid as root)
 				if (root.SelectToken(JsonConstants.GridRootNode) == null)
 				{
 					// Text without the Grid root is returned unchanged.
-					return e;
+					return json;
 				}
 
 				// Replace RawData elements
@@ -508,12 +508,12 @@ namespace RALBEREN.EvmeFen.Utils
 		}
 
 
-		private static void ReplaceJsonPropertyContentsOfListNGrid(this JProperty p, string nodeName)
+		private static void ReplaceJsonPropertyContentsOfListNGrid(this JProperty property, string nodeName)
 		{
-			if (p == null)
+			if (property == null)
 				return;
 
-			var delim = p.Value[nodeName];
+			var delim = property.Value[nodeName];
 			if (delim == null)
 				return;
 

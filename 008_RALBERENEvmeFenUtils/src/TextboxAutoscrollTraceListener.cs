@@ -20,7 +20,7 @@ namespace RALBEREN.EvmeFen.Utils
 
 		public TextBoxTraceListener TextBoxTrace => _textBoxTraceListener;
 
-		private void InitializeComponent(TextBoxTraceListener textBoxTraceListener)
+		private void SetTextBoxTraceListener(TextBoxTraceListener textBoxTraceListener)
 		{
 			_textBoxTraceListener = textBoxTraceListener;
 		}
@@ -29,9 +29,9 @@ namespace RALBEREN.EvmeFen.Utils
 		/// Load handler. The listener is created only once the control loads, so TextBoxTrace is
 		/// null before then.
 		/// </summary>
-		private void InitializeComponent(object sender, EventArgs e)
+		private void TextboxAutoscrollTraceListener_Load(object sender, EventArgs e)
 		{
-			InitializeComponent(new TextBoxTraceListener(textBox));
+			SetTextBoxTraceListener(new TextBoxTraceListener(textBox));
 		}
 
 		protected override void Dispose(bool disposing)
@@ -78,7 +78,7 @@ namespace RALBEREN.EvmeFen.Utils
 			this.Controls.Add(this.textBox);
 			this.Name = "TextBoxAutoScroll";
 			this.Size = new System.Drawing.Size(200, 200);
-			this.Load += new System.EventHandler(this.InitializeComponent);
+			this.Load += new System.EventHandler(this.TextboxAutoscrollTraceListener_Load);
 			this.ResumeLayout(false);
 			this.PerformLayout();
 		}

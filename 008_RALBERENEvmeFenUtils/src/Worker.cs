@@ -118,7 +118,7 @@ namespace RALBEREN.EvmeFen.Utils
             // The loop starts on a pool thread at once and blocks on Initialize or Exit, so events
             // and handles must be configured before signalling, and swapping a handle after the
             // wait starts has no effect on it.
-            ThreadPool.QueueUserWorkItem(THREAD_STASH);
+            ThreadPool.QueueUserWorkItem(WorkerThreadProcedure);
         }
 
         #endregion
@@ -221,7 +221,7 @@ namespace RALBEREN.EvmeFen.Utils
             if (stateChanged == null)
                 return;
 
-            // Handlers run on the worker thread; an exception here escapes THREAD_STASH on a pool
+            // Handlers run on the worker thread; an exception here escapes WorkerThreadProcedure on a pool
             // thread.
             stateChanged.Invoke(old, state);
         }
@@ -248,7 +248,7 @@ namespace RALBEREN.EvmeFen.Utils
         /// Worker thread procedure, runs on the thread pool.
         /// </summary>
         /// <param name="state"></param>
-        private void THREAD_STASH(object state)
+        private void WorkerThreadProcedure(object state)
         {
             // Worker Initialize Wait for Signal, an Exit signal goes straight to Final
             if (WaitHandle.WaitAny(new WaitHandle[] { Exit, Initialize }) == 1)
