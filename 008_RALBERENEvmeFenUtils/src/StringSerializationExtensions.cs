@@ -298,8 +298,7 @@ namespace RALBEREN.EvmeFen.Utils
 							writer.WriteStartObject();
 
 							writer.WritePropertyName(XMapper.FDAudioDataTag);
-							var base64 = Convert.ToBase64String(stitchedAudio);
-							writer.WriteValue(base64);
+							writer.WriteValue(Convert.ToBase64String(stitchedAudio));
 
 							writer.WriteEndObject();
 						}
@@ -396,8 +395,7 @@ namespace RALBEREN.EvmeFen.Utils
 							if (count++ > 0)
 								writer.WriteRaw(JsonConstants.CloseClosePropertyOpenOpen);
 
-							var strVal = jObject.Name;
-							switch (strVal)
+							switch (jObject.Name)
 							{
 								case JsonConstants.RepeatedText:
 									var id = token.ToString().Replace(JsonConstants.RText, JsonConstants.TextReplacement);
@@ -464,8 +462,7 @@ namespace RALBEREN.EvmeFen.Utils
 							writer.WriteRaw(JsonConstants.CloseClosePropertyOpenOpen);
 
 							writer.WritePropertyName(XMapper.FDAudioDataTag);
-							var base64 = Convert.ToBase64String(stitched);
-							writer.WriteValue(base64);
+							writer.WriteValue(Convert.ToBase64String(stitched));
 						}
 					}
 
