@@ -902,7 +902,7 @@ namespace Telranor.eNet.Messenger
                 SaveRefreshTokenLocally(_midatraService.GetRefreshToken);
                 if (_midatraService.AuthenticateResponse.MfaType == VelnoTor.Authentication.MfaType.None)
                 {
-                    if (_midatraService.AuthenticateResponse.LoginType != 3 /*child*/ && string.IsNullOrEmpty(user.AccessToken) && !string.IsNullOrEmpty(_midatraService.AuthenticateResponse.Token))
+                    if (_midatraService.AuthenticateResponse.LoginType != (int)LoginType.Child && string.IsNullOrEmpty(user.AccessToken) && !string.IsNullOrEmpty(_midatraService.AuthenticateResponse.Token))
                     {
                         // This path means logging in 1-pass using credentails
                         user.AccessToken = _midatraService.AuthenticateResponse.Token;
@@ -1037,7 +1037,7 @@ namespace Telranor.eNet.Messenger
             await _midatraService.UpdateDeviceInfo(updateRequest);
 
             _signedInDevice = MidatraAuthenticateResponseToDevice(_midatraService.AuthenticateResponse);
-            if (_midatraService.AuthenticateResponse.LoginType != 3)
+            if (_midatraService.AuthenticateResponse.LoginType != (int)LoginType.Child)
             {
                 if (_midatraService.AuthenticateResponse.AllowedFileExtensions != null)
                 {
