@@ -401,7 +401,7 @@ namespace Telranor.eNet.Workflow.Controls
             {
                 _attachmentPopupWindow = new AttachmentPopupWindow(_isEnabled)
                 {
-                    Owner = (Window)_templateControl.CaseWindow,
+                    Owner = _templateControl.CaseWindow,
                     Position = clickPoint
                 };
                 _attachmentPopupWindow.OnOpenButtonClicked += _attachmentPopupWindow_OnOpenButtonClicked;

@@ -488,7 +488,7 @@ namespace Telranor.eNet.Workflow.Controls
             {
                 _printingPrompt = new PromptWindow();
 
-                _printingPrompt.Owner = (Window)_templateControl.CaseWindow;
+                _printingPrompt.Owner = _templateControl.CaseWindow;
                 _printingPrompt.Title = "Printing";
                 _printingPrompt.MinWidth = 400;
                 _printingPrompt.Text = "Printing in progress...";
