@@ -244,7 +244,7 @@ namespace Telranor.eNet.PatientDataImport
             // These casts rely on the lists created above being List instances. Initialising
             // FormFields or QueryAnswers with another IReadOnlyList type would make them throw.
             var keyValuePairs = (List<ExtractedData.FormField>)result.FormFields;
-            var value = (List<ExtractedData.QueryAnswer>)result.QueryAnswers;
+            var queryAnswers = (List<ExtractedData.QueryAnswer>)result.QueryAnswers;
 
             // Only KEY entities are iterated. VALUE blocks are reached through each key's VALUE
             // relationships and are never visited on their own.
@@ -354,7 +354,7 @@ namespace Telranor.eNet.PatientDataImport
                             if (!blockById.TryGetValue(aid, out var ansBlock))
                                 continue;
 
-                            value.Add(new ExtractedData.QueryAnswer
+                            queryAnswers.Add(new ExtractedData.QueryAnswer
                             {
                                 PageNumber = queryPage,
                                 QueryText = qText,
@@ -374,7 +374,7 @@ namespace Telranor.eNet.PatientDataImport
                 {
                     // The result's own page, or 1, is used unless a linked QUERY block supplies a
                     // page.
-                    int avail = qr.Page ?? 1;
+                    int queryPage = qr.Page ?? 1;
                     string text = qr.Text;
                     string qText = null;
                     string alias = null;
@@ -389,15 +389,15 @@ namespace Telranor.eNet.PatientDataImport
                             {
                                 qText = candidate.Query.Text;
                                 alias = candidate.Query.Alias;
-                                avail = candidate.Page ?? avail;
+                                queryPage = candidate.Page ?? queryPage;
                                 break;
                             }
                         }
                     }
 
-                    value.Add(new ExtractedData.QueryAnswer
+                    queryAnswers.Add(new ExtractedData.QueryAnswer
                     {
-                        PageNumber = avail,
+                        PageNumber = queryPage,
                         QueryText = qText,
                         Alias = alias,
                         Answer = text,
