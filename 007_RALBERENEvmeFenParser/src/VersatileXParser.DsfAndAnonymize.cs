@@ -471,9 +471,9 @@ namespace RALBEREN.EvmeFen.Parser
 
                         break;
                     case System.Xml.XmlNodeType.Text:
-                        // Elements named in amt have their text written as an empty string. The
+                        // Elements named in BlankedElementNames have their text written as an empty string. The
                         // element itself is kept.
-                        var removeValue = amt.Contains(currentName);
+                        var removeValue = BlankedElementNames.Contains(currentName);
 
                         if (currentName != null)
                         {
@@ -506,7 +506,7 @@ namespace RALBEREN.EvmeFen.Parser
                             else
                             {
                                 // Text of other elements is copied unchanged unless the name is in
-                                // amt.
+                                // BlankedElementNames.
                                 xAnonymizedElement.WriteString(removeValue ? string.Empty : xElement.Value);
                             }
                         }
@@ -595,7 +595,7 @@ namespace RALBEREN.EvmeFen.Parser
 
                         // Only string tokens are blanked. Numbers, booleans and nulls under listed
                         // names are copied as they are.
-                        jsonWriter.WriteValue(amt.Contains(currentName)
+                        jsonWriter.WriteValue(BlankedElementNames.Contains(currentName)
                             ? string.Empty
                             : jsonReader.Value);
 

@@ -227,7 +227,7 @@ namespace RALBEREN.EvmeFen.Parser
                     case StandardHeaderConstants.ElementTypePrequelAnalysis:
                         // These three element types share one handler, which receives the element
                         // name to tell them apart.
-                        amo.Parse(elementName, objectValue, parseResults);
+                        VseParser.Parse(elementName, objectValue, parseResults);
                         break;
                     case StandardHeaderConstants.ElementTypeString:
                         // String elements are handed back as their raw string value to the string
@@ -692,8 +692,8 @@ namespace RALBEREN.EvmeFen.Parser
             return DefibType.XSeries; // Some value will need to be returned
         }
 
-        public List<string> AcuteStemiTargetStrings => this.amq;
+        public List<string> AcuteStemiTargetStrings => this.acuteStemiTargetStrings;
 
-        internal static List<string> StemiTargetStrings => VersatileXParser.amr;
+        internal static List<string> StemiTargetStrings => VersatileXParser.stemiTargetStrings;
     }
 }

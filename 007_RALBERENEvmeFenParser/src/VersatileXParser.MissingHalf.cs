@@ -36,13 +36,13 @@ namespace RALBEREN.EvmeFen.Parser
         /// STEMI target statements and the element names that anonymizing blanks are hidden
         /// strings of the missing half; they stay undecoded, so the lists are empty.
         /// </summary>
-        private readonly List<string> amq = new List<string>();
+        private readonly List<string> acuteStemiTargetStrings = new List<string>();
 
-        private static readonly List<string> amr = new List<string>();
+        private static readonly List<string> stemiTargetStrings = new List<string>();
 
-        private static readonly List<string> amt = new List<string>();
+        private static readonly List<string> BlankedElementNames = new List<string>();
 
-        private VseElementParser amo => new VseElementParser(this);
+        private VseElementParser VseParser => new VseElementParser(this);
 
         /// <summary>
         /// Handles the VSE, VSE-D and prequel-analysis elements, whose layout is in none of the
