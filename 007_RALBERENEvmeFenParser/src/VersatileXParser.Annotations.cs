@@ -22,24 +22,24 @@ namespace RALBEREN.EvmeFen.Parser
         #region Parsing
 
         /// <summary>
-        /// Turns one annotation element into zero or more typed events on br. The element's event
-        /// code selects a case. Most cases add one event stamped with br.Second and br.Millisecond.
+        /// Turns one annotation element into zero or more typed events on parseResults. The element's event
+        /// code selects a case. Most cases add one event stamped with parseResults.Second and parseResults.Millisecond.
         /// Some also update the per-file InternalData state that later events read. Codes that are
         /// unknown or deliberately dropped go to IgnoreEvent and do not throw.
         /// </summary>
-        internal virtual void ParseAnnotationEvtElement(ReaderObject re, ParseResults br)
+        internal virtual void ParseAnnotationEvtElement(ReaderObject reader, ParseResults parseResults)
         {
             // The text field is read as optional. It is only used in the diagnostic line written
             // after the switch.
-            string textA = re.Value<string>(eg(-2013781118), false);  
+            string textA = reader.Value<string>(eg(-2013781118), false);  
 
             // The event code is read as required, since every branch below depends on it.
-            int eventCodeA = re.Value<int>(eg(-2013781099), true);  
+            int eventCodeA = reader.Value<int>(eg(-2013781099), true);  
 
             // The "as" cast yields null if the entry is missing or of another type. Cases that
             // read or write internalData (power, battery, sync, IBP zero, ResQ pump) need an
             // InternalData to be stored here before parsing starts.
-            var internalData = br.InternalData[eg(-2013778075)] as InternalData;  
+            var internalData = parseResults.InternalData[eg(-2013778075)] as InternalData;  
             switch (eventCodeA)
             {
                 #region LogMessages
@@ -48,7 +48,7 @@ namespace RALBEREN.EvmeFen.Parser
                     {
                         // A power-up code is always reported as a cold start. The element carries
                         // no other start type that is read here.
-                        AddEvent(br, new EventPowerOn(br.Second, br.Millisecond, PowerUpType.ColdStart));
+                        AddEvent(parseResults, new EventPowerOn(parseResults.Second, parseResults.Millisecond, PowerUpType.ColdStart));
                         break;
                     }
 
@@ -60,7 +60,7 @@ namespace RALBEREN.EvmeFen.Parser
                         internalData.BatteryStatus = BatteryStatus.LowBattery;
                         // Each power status event is a full snapshot of AC and battery state, not
                         // a delta. The AC value comes from whichever AC code was seen last.
-                        AddEvent(br, new EventPowerStatus(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventPowerStatus(parseResults.Second, parseResults.Millisecond,
                                                           internalData.AcStatus, //show the ac status
                                                           internalData.BatteryStatus));
                         break;
@@ -69,7 +69,7 @@ namespace RALBEREN.EvmeFen.Parser
                 // Shutdown warn: 3 = LOG_SHUTDOWN_PENDING
                 case (int)XidCode.ShutdownWarning:
                     {
-                        AddEvent(br, new EventDefibState(br.Second, br.Millisecond, DefibState.ShutdownWarn));
+                        AddEvent(parseResults, new EventDefibState(parseResults.Second, parseResults.Millisecond, DefibState.ShutdownWarn));
                         break;
                     }
 
@@ -79,7 +79,7 @@ namespace RALBEREN.EvmeFen.Parser
                         // AC state is kept across elements. Later battery events repeat this value
                         // until another AC code changes it.
                         internalData.AcStatus = AcStatus.Connected;
-                        AddEvent(br, new EventPowerStatus(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventPowerStatus(parseResults.Second, parseResults.Millisecond,
                                                           internalData.AcStatus,
                                                           internalData.BatteryStatus));
                         break;
@@ -89,7 +89,7 @@ namespace RALBEREN.EvmeFen.Parser
                 case (int)XidCode.LogBatteryPower:
                     {
                         internalData.AcStatus = AcStatus.NotConnected;
-                        AddEvent(br, new EventPowerStatus(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventPowerStatus(parseResults.Second, parseResults.Millisecond,
                                                           internalData.AcStatus,
                                                           internalData.BatteryStatus));
                         break;
@@ -102,7 +102,7 @@ namespace RALBEREN.EvmeFen.Parser
                         // this element. Swapping the two lines would report the previous battery
                         // status.
                         internalData.BatteryStatus = BatteryStatus.In;
-                        AddEvent(br, new EventPowerStatus(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventPowerStatus(parseResults.Second, parseResults.Millisecond,
                                                           internalData.AcStatus,
                                                           internalData.BatteryStatus));
                         break;
@@ -110,7 +110,7 @@ namespace RALBEREN.EvmeFen.Parser
                 case (int)XidCode.BatteryRemoved:
                     {
                         internalData.BatteryStatus = BatteryStatus.NotIn;
-                        AddEvent(br, new EventPowerStatus(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventPowerStatus(parseResults.Second, parseResults.Millisecond,
                                                           internalData.AcStatus,
                                                           internalData.BatteryStatus));
                         break;
@@ -120,7 +120,7 @@ namespace RALBEREN.EvmeFen.Parser
                 case (int)XidCode.BatterySystemError:
                     {
                         internalData.BatteryStatus = BatteryStatus.Fault;
-                        AddEvent(br, new EventPowerStatus(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventPowerStatus(parseResults.Second, parseResults.Millisecond,
                                                           internalData.AcStatus,
                                                           internalData.BatteryStatus));
                         break;
@@ -130,7 +130,7 @@ namespace RALBEREN.EvmeFen.Parser
                 case (int)XidCode.BatteryCalibrationRequired:
                     {
                         internalData.BatteryStatus = BatteryStatus.CalibrationRequired;
-                        AddEvent(br, new EventPowerStatus(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventPowerStatus(parseResults.Second, parseResults.Millisecond,
                                                           internalData.AcStatus,
                                                           internalData.BatteryStatus));
                         break;
@@ -140,7 +140,7 @@ namespace RALBEREN.EvmeFen.Parser
                 case (int)XidCode.BatteryI2CError:
                     {
                         internalData.BatteryStatus = BatteryStatus.CommunicationFailure;
-                        AddEvent(br, new EventPowerStatus(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventPowerStatus(parseResults.Second, parseResults.Millisecond,
                                                           internalData.AcStatus,
                                                           internalData.BatteryStatus)); 
                         break;
@@ -150,7 +150,7 @@ namespace RALBEREN.EvmeFen.Parser
                 case (int)XidCode.BatterySelfTestFailure:
                     {
                         internalData.BatteryStatus = BatteryStatus.SelfTestFailure;
-                        AddEvent(br, new EventPowerStatus(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventPowerStatus(parseResults.Second, parseResults.Millisecond,
                                                           internalData.AcStatus,
                                                           internalData.BatteryStatus));
                         break;
@@ -160,35 +160,35 @@ namespace RALBEREN.EvmeFen.Parser
                 // untouched.
                 case (int)XidCode.DefibServiceLogCleared:
                     {
-                        AddEvent(br, new EventDefibState(br.Second, br.Millisecond, DefibState.ServiceLogCleared));
+                        AddEvent(parseResults, new EventDefibState(parseResults.Second, parseResults.Millisecond, DefibState.ServiceLogCleared));
                         break;
                     }
 
                 // Mode: 11 = LOG_PATIENT_MODE_NEW
                 case (int)XidCode.PatientModeNew:
                     {
-                        AddEvent(br, new EventPatientMode(br.Second, br.Millisecond, PatientMode.New));
+                        AddEvent(parseResults, new EventPatientMode(parseResults.Second, parseResults.Millisecond, PatientMode.New));
                         break;
                     }
 
                 // Mode: 364 = LOG_PATIENT_MODE_ADULT
                 case (int)XidCode.PatientModeAdult:
                     {
-                        AddEvent(br, new EventPatientMode(br.Second, br.Millisecond, PatientMode.Adult));
+                        AddEvent(parseResults, new EventPatientMode(parseResults.Second, parseResults.Millisecond, PatientMode.Adult));
                         break;
                     }
 
                 // Mode: 366 = LOG_PATIENT_MODE_NEONATE
                 case (int)XidCode.PatientModeNeonate:
                     {
-                        AddEvent(br, new EventPatientMode(br.Second, br.Millisecond,PatientMode.Neonate));
+                        AddEvent(parseResults, new EventPatientMode(parseResults.Second, parseResults.Millisecond,PatientMode.Neonate));
                         break;
                     }
 
                 // Mode: 365 = LOG_PATIENT_MODE_PEDIATRIC
                 case (int)XidCode.PatientModePediatric:
                     {
-                        AddEvent(br, new EventPatientMode(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventPatientMode(parseResults.Second, parseResults.Millisecond,
                                                           PatientMode.Pediatric));
                         break;
                     }
@@ -196,7 +196,7 @@ namespace RALBEREN.EvmeFen.Parser
                 // Button: 16 = LOG_BUTTON_SHORT
                 case (int)XidCode.ButtonShort:
                     {
-                        AddEvent(br, new EventDefibState(br.Second, br.Millisecond, DefibState.ButtonShort));
+                        AddEvent(parseResults, new EventDefibState(parseResults.Second, parseResults.Millisecond, DefibState.ButtonShort));
                         break;
                     }
 
@@ -205,14 +205,14 @@ namespace RALBEREN.EvmeFen.Parser
                     {
                         // The key-stroke hang-up code is reported as a keypad self-test failure,
                         // not as a button event.
-                        AddEvent(br, new EventDefibState(br.Second, br.Millisecond, DefibState.KeypadSelfTestFailure));
+                        AddEvent(parseResults, new EventDefibState(parseResults.Second, parseResults.Millisecond, DefibState.KeypadSelfTestFailure));
                         break;
                     }
 
                 // State: 17 = LOG_PARAM_DEFAULT_RESTORE
                 case (int)XidCode.AllParameterDefaultsRestored:
                     {
-                        AddEvent(br, new EventDefibState(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventDefibState(parseResults.Second, parseResults.Millisecond,
                                                          DefibState.AllParameterDefaultsRestored));
                         break;
                     }
@@ -220,7 +220,7 @@ namespace RALBEREN.EvmeFen.Parser
                 // State: 18 = LOG_SINGLE_PARAM_DEFAULT_RESTORE
                 case (int)XidCode.ParameterDefaultsRestored:
                     {
-                        AddEvent(br, new EventDefibState(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventDefibState(parseResults.Second, parseResults.Millisecond,
                                                          DefibState.ParameterDefaultRestored));
                         break;
                     }
@@ -228,203 +228,203 @@ namespace RALBEREN.EvmeFen.Parser
                 // State: 19 = LOG_NEW_TIME_CLOCK
                 case (int)XidCode.TimeChanged:
                     {
-                        AddEvent(br, new EventDefibState(br.Second, br.Millisecond, DefibState.TimeChange));
+                        AddEvent(parseResults, new EventDefibState(parseResults.Second, parseResults.Millisecond, DefibState.TimeChange));
                         break;
                     }
 
                 // State: 20 = LOG_TIME_CLOCK_RESET
                 case (int)XidCode.TimeReset:
                     {
-                        AddEvent(br, new EventDefibState(br.Second, br.Millisecond, DefibState.TimeReset));
+                        AddEvent(parseResults, new EventDefibState(parseResults.Second, parseResults.Millisecond, DefibState.TimeReset));
                         break;
                     }
 
                 // State: 21 = LOG_PARAM_SET
                 case (int)XidCode.ParameterUpdate:
                     {
-                        AddEvent(br, new EventDefibState(br.Second, br.Millisecond, DefibState.ParameterUpdate));
+                        AddEvent(parseResults, new EventDefibState(parseResults.Second, parseResults.Millisecond, DefibState.ParameterUpdate));
                         break;
                     }
 
                 // State: 22 = LOG_REMOTE_CMD_REJECTED
                 case (int)XidCode.RemoteCmdRejected:
                     {
-                        AddEvent(br, new EventDefibState(br.Second, br.Millisecond, DefibState.CommandFailure));
+                        AddEvent(parseResults, new EventDefibState(parseResults.Second, parseResults.Millisecond, DefibState.CommandFailure));
                         break;
                     }
 
                 // State: 23 = LOG_EXT_MEMORY_FULL
                 case (int)XidCode.ExtendedMemoryFull:
                     {
-                        AddEvent(br, new EventDefibState(br.Second, br.Millisecond, DefibState.LogFull));
+                        AddEvent(parseResults, new EventDefibState(parseResults.Second, parseResults.Millisecond, DefibState.LogFull));
                         break;
                     }
 
                 // State: 24 = LOG_ERASE_BOARD_DONE
                 case (int)XidCode.LogBoardCleared:
                     {
-                        AddEvent(br, new EventDefibState(br.Second, br.Millisecond, DefibState.LogCleared));
+                        AddEvent(parseResults, new EventDefibState(parseResults.Second, parseResults.Millisecond, DefibState.LogCleared));
                         break;
                     }
 
                 // State: 334 = LOG_XFER_START
                 case (int)XidCode.LogTransferBegin:
                     {
-                        AddEvent(br, new EventDefibState(br.Second, br.Millisecond, DefibState.LogTransferBegin));
+                        AddEvent(parseResults, new EventDefibState(parseResults.Second, parseResults.Millisecond, DefibState.LogTransferBegin));
                         break;
                     }
 
 				// State: 335 = LOG_DATA_TRANSFERRED
                 case (int)XidCode.LogTransferred:
                     {
-                        AddEvent(br, new EventDefibState(br.Second, br.Millisecond, DefibState.LogTransferred));
+                        AddEvent(parseResults, new EventDefibState(parseResults.Second, parseResults.Millisecond, DefibState.LogTransferred));
                         break;
                     }
 
 				// State: 368 = LOG_XFER_FAILED
                 case (int)XidCode.LogTransferFailed:
                     {
-                        AddEvent(br, new EventDefibState(br.Second, br.Millisecond, DefibState.LogTransferFailed));
+                        AddEvent(parseResults, new EventDefibState(parseResults.Second, parseResults.Millisecond, DefibState.LogTransferFailed));
                         break;
                     }
 
                 // State: 25 = PTR_OFFLINE
                 case (int)XidCode.PrinterOffline:
                     {
-                        AddEvent(br, new EventDefibState(br.Second, br.Millisecond, DefibState.PrinterOffline));
+                        AddEvent(parseResults, new EventDefibState(parseResults.Second, parseResults.Millisecond, DefibState.PrinterOffline));
                         break;
                     }
 
                 // State: 373 = LOG_PRINTER_DISABLED
                 case (int)XidCode.PrinterDisabled:
                     {
-                        AddEvent(br, new EventDefibState(br.Second, br.Millisecond, DefibState.PrinterDisabled));
+                        AddEvent(parseResults, new EventDefibState(parseResults.Second, parseResults.Millisecond, DefibState.PrinterDisabled));
                         break;
                     }
 
                 // State: 26 = PTR_NO_PAPER
                 case (int)XidCode.PrinterNoPaper:
                     {
-                        AddEvent(br, new EventDefibState(br.Second, br.Millisecond, DefibState.PrinterNoPaper));
+                        AddEvent(parseResults, new EventDefibState(parseResults.Second, parseResults.Millisecond, DefibState.PrinterNoPaper));
                         break;
                     }
 
 				// State: 27 = PTR_PLATEN_OPEN
                 case (int)XidCode.PrinterPlatenOpen:
                     {
-                        AddEvent(br, new EventDefibState(br.Second, br.Millisecond, DefibState.PrinterPlatenOpen));
+                        AddEvent(parseResults, new EventDefibState(parseResults.Second, parseResults.Millisecond, DefibState.PrinterPlatenOpen));
                         break;
                     }
 
 				// State: 321 = FLASH_PARAM_MISMATCH
                 case (int)XidCode.FlashParameterMismatch:
                     {
-                        AddEvent(br, new EventDefibState(br.Second, br.Millisecond, DefibState.FlashParameterMismatch));
+                        AddEvent(parseResults, new EventDefibState(parseResults.Second, parseResults.Millisecond, DefibState.FlashParameterMismatch));
                         break;
                     }
 
 				// State: 322 = SELFTEST_PASS
                 case (int)XidCode.SelfTestPassed:
                     {
-                        AddEvent(br, new EventDefibState(br.Second, br.Millisecond, DefibState.SelfTestPassed));
+                        AddEvent(parseResults, new EventDefibState(parseResults.Second, parseResults.Millisecond, DefibState.SelfTestPassed));
                         break;
                     }
 
 				// State: 323 = SELFTEST_FAIL
                 case (int)XidCode.SelfTestFailed:
                     {
-                        AddEvent(br, new EventDefibState(br.Second, br.Millisecond, DefibState.SelfTestFailed));
+                        AddEvent(parseResults, new EventDefibState(parseResults.Second, parseResults.Millisecond, DefibState.SelfTestFailed));
                         break;
                     }
 
 				// State: 336 = AUDIO_CODEC_FAILURE
                 case (int)XidCode.AudioCodecFailure:
                     {
-                        AddEvent(br, new EventDefibState(br.Second, br.Millisecond, DefibState.AudioCodecFailure));
+                        AddEvent(parseResults, new EventDefibState(parseResults.Second, parseResults.Millisecond, DefibState.AudioCodecFailure));
                         break;
                     }
 
 				// State: 337 = RTC_SET_FAILURE
                 case (int)XidCode.RtcSetFailure:
                     {
-                        AddEvent(br, new EventDefibState(br.Second, br.Millisecond, DefibState.RtcSetFailure));
+                        AddEvent(parseResults, new EventDefibState(parseResults.Second, parseResults.Millisecond, DefibState.RtcSetFailure));
                         break;
                     }
 
 				// State: 341 = PRINTER_SELF_TEST_FAIL
                 case (int)XidCode.PrinterSelfTestFailure:
                     {
-                        AddEvent(br, new EventDefibState(br.Second, br.Millisecond, DefibState.PrinterSelfTestFailure));
+                        AddEvent(parseResults, new EventDefibState(parseResults.Second, parseResults.Millisecond, DefibState.PrinterSelfTestFailure));
                         break;
                     }
 
 				// State: 351 = OSCILLATOR_DRIFT
                 case (int)XidCode.OscillatorDrift:
                     {
-                        AddEvent(br, new EventDefibState(br.Second, br.Millisecond, DefibState.OscillatorDrift));
+                        AddEvent(parseResults, new EventDefibState(parseResults.Second, parseResults.Millisecond, DefibState.OscillatorDrift));
                         break;
                     }
 
 				// State: 369 = LOG_LAST_POWER_OFF_EVENTS
                 case (int)XidCode.LogLastPowerOffEvents:
                     {
-                        AddEvent(br, new EventDefibState(br.Second, br.Millisecond, DefibState.LastPowerOffEvents));
+                        AddEvent(parseResults, new EventDefibState(parseResults.Second, parseResults.Millisecond, DefibState.LastPowerOffEvents));
                         break;
                     }
 
 				// Power: 370 = LOG_FALSE_POWER_OFF
                 case (int)XidCode.FalseOffState:
                     {
-                        AddEvent(br, new EventDefibState(br.Second, br.Millisecond, DefibState.FalsePowerOffSwitch));
+                        AddEvent(parseResults, new EventDefibState(parseResults.Second, parseResults.Millisecond, DefibState.FalsePowerOffSwitch));
                         break;
                     }
 
                 // Power: 371 = LOG_FALSE_POWER_FAIL
                 case (int)XidCode.FalsePowerFailureSignal:
                     {
-                        AddEvent(br, new EventDefibState(br.Second, br.Millisecond, DefibState.FalsePowerFailureSignal));
+                        AddEvent(parseResults, new EventDefibState(parseResults.Second, parseResults.Millisecond, DefibState.FalsePowerFailureSignal));
                         break;
                     }
 
 				// State: 382 = LOG_FRAM_FAILURE
                 case (int)XidCode.LogFramFailure:
                     {
-                        AddEvent(br, new EventDefibState(br.Second, br.Millisecond, DefibState.FramFailure));
+                        AddEvent(parseResults, new EventDefibState(parseResults.Second, parseResults.Millisecond, DefibState.FramFailure));
                         break;
                     }
 
                 // RecorderMode: 28 = LOG_RECORDER_ON
                 case (int)XidCode.RecorderOn:
                     {
-                        AddEvent(br, new EventRecorderMode(br.Second, br.Millisecond, RecorderMode.On));
+                        AddEvent(parseResults, new EventRecorderMode(parseResults.Second, parseResults.Millisecond, RecorderMode.On));
                         break;
                     }
 
                 // RecorderMode: 29 = LOG_RECORDER_OFF
                 case (int)XidCode.RecorderOff:
                     {
-                        AddEvent(br, new EventRecorderMode(br.Second, br.Millisecond, RecorderMode.Off));
+                        AddEvent(parseResults, new EventRecorderMode(parseResults.Second, parseResults.Millisecond, RecorderMode.Off));
                         break;
                     }
 
                 // RecorderMode: 30 = LOG_RECORDER_FAIL
                 case (int)XidCode.RecorderFail:
                     {
-                        AddEvent(br, new EventRecorderMode(br.Second, br.Millisecond, RecorderMode.Failure));
+                        AddEvent(parseResults, new EventRecorderMode(parseResults.Second, parseResults.Millisecond, RecorderMode.Failure));
                         break;
                     }
 
                 // Patient Impedance: 31 = LOG_LA_LL_LEAD_IMP_FAULT, 32 = LOG_LA_LL_LEAD_GOOD
                 case (int)XidCode.PadImpedanceOutOfRange:
                     {
-                        AddEvent(br, new EventImpedanceFault(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventImpedanceFault(parseResults.Second, parseResults.Millisecond,
                                                              true,
                                                              ImpedanceFaultSource.Pads));
                         break;
                     }
                 case (int)XidCode.PadImpedanceInRange:
                     {
-                        AddEvent(br, new EventImpedanceFault(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventImpedanceFault(parseResults.Second, parseResults.Millisecond,
                                                              false,
                                                              ImpedanceFaultSource.Pads));
                         break;
@@ -433,14 +433,14 @@ namespace RALBEREN.EvmeFen.Parser
                 // Patient Impedance: 33 = LOG_LA_LL_LEAD_IMP_FAULT, 34 = LOG_LA_LL_LEAD_GOOD
                 case (int)XidCode.EcgLaLlImpedanceOutOfRange:
                     {
-                        AddEvent(br, new EventImpedanceFault(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventImpedanceFault(parseResults.Second, parseResults.Millisecond,
                                                              true,
                                                              ImpedanceFaultSource.EcgMultiLead));
                         break;
                     }
                 case (int)XidCode.EcgLaLlImpedanceInRange:
                     {
-                        AddEvent(br, new EventImpedanceFault(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventImpedanceFault(parseResults.Second, parseResults.Millisecond,
                                                              false,
                                                              ImpedanceFaultSource.EcgMultiLead));
                         break;
@@ -452,10 +452,10 @@ namespace RALBEREN.EvmeFen.Parser
                         // The cable type is read from an optional field and mapped through
                         // GetEcgCableId. The same field name serves both cable codes. This case
                         // tags the result as a defibrillation cable.
-                        int ecgCableTypeA = re.Value<int>(eg(-2013771636), false);
+                        int ecgCableTypeA = reader.Value<int>(eg(-2013771636), false);
                         var ecgCableTypeE = GetEcgCableId(ecgCableTypeA);
                         
-                        AddEvent(br, new EventEcgCableId(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventEcgCableId(parseResults.Second, parseResults.Millisecond,
                                                          ecgCableTypeE, CableType.Defib));
                         break;
                     }
@@ -466,10 +466,10 @@ namespace RALBEREN.EvmeFen.Parser
                     {
                         // Same field and mapping as the previous case. Here the result is tagged
                         // as an ECG cable.
-                        int ecgCableD = re.Value<int>(eg(-2013771636), false);
+                        int ecgCableD = reader.Value<int>(eg(-2013771636), false);
                         var ecgCableType = GetEcgCableId(ecgCableD);
                         
-                        AddEvent(br, new EventEcgCableId(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventEcgCableId(parseResults.Second, parseResults.Millisecond,
                                                          ecgCableType, CableType.Ecg));
                         break;
                     }
@@ -491,14 +491,14 @@ namespace RALBEREN.EvmeFen.Parser
                         // Fault and good codes for the same source are paired. true marks the
                         // fault starting and false marks it clearing, so review can pair them into
                         // intervals.
-                        AddEvent(br, new EventImpedanceFault(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventImpedanceFault(parseResults.Second, parseResults.Millisecond,
                                                              true,
                                                              ImpedanceFaultSource.RespirationImpedance));
                         break;
                     }
                 case (int)XidCode.RespirationImpedanceInRange:
                     {
-                        AddEvent(br, new EventImpedanceFault(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventImpedanceFault(parseResults.Second, parseResults.Millisecond,
                                                              false,
                                                              ImpedanceFaultSource.RespirationImpedance));
                         break;
@@ -507,14 +507,14 @@ namespace RALBEREN.EvmeFen.Parser
                 // Wrn status: 41 = LOG_WRN_CMP_IMP_FAULT, 42 = LOG_WRN_CMP_IMP_GOOD
                 case (int)XidCode.RespirationImpedanceLeadOutOfRange:
                     {
-                        AddEvent(br, new EventImpedanceFault(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventImpedanceFault(parseResults.Second, parseResults.Millisecond,
                                                               true,
                                                               ImpedanceFaultSource.RespirationImpedanceLead));
                         break;
                     }
                 case (int)XidCode.RespirationImpedanceLeadInRange:
                     {
-                        AddEvent(br, new EventImpedanceFault(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventImpedanceFault(parseResults.Second, parseResults.Millisecond,
                                                               false,
                                                               ImpedanceFaultSource.RespirationImpedanceLead));
                         break;
@@ -526,7 +526,7 @@ namespace RALBEREN.EvmeFen.Parser
                     {
                         // A lead change is a component status on impedance respiration, not an
                         // impedance fault. It therefore has no true/false pairing.
-                        AddEvent(br, new EventComponentStatus(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventComponentStatus(parseResults.Second, parseResults.Millisecond,
                                                               Component.ImpedanceRespiration,
                                                               ComponentStatus.LeadChange));
                         break;
@@ -538,7 +538,7 @@ namespace RALBEREN.EvmeFen.Parser
                         // Impedance self-test results are electrode events for a single-lead ECG
                         // on the X-Series platform. The status and impedance values differ per
                         // case.
-                        AddEvent(br, new EventElectrode(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventElectrode(parseResults.Second, parseResults.Millisecond,
                                                         ComponentStatus.ImpedanceShort,
                                                         ElectrodeType.EcgSingleLead,
                                                         PatientImpedance.Short,
@@ -549,7 +549,7 @@ namespace RALBEREN.EvmeFen.Parser
                 // Hardware: 325 = IMPEDANCE_SELFTEST_NOT_CAL
                 case (int)XidCode.ImpedanceState_NotCalibrated:
                     {
-                        AddEvent(br, new EventElectrode(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventElectrode(parseResults.Second, parseResults.Millisecond,
                                                         ComponentStatus.ImpedanceNotCalibrated,
                                                         ElectrodeType.EcgSingleLead,
                                                         PatientImpedance.NotCalibrated,
@@ -560,7 +560,7 @@ namespace RALBEREN.EvmeFen.Parser
                 // Hardware: 326 = IMPEDANCE_SELFTEST_FAIL = OPTION_LA_LL_CAL_FAILURE
                 case (int)XidCode.ImpedanceState_InternalFailure:
                     {
-                        AddEvent(br, new EventElectrode(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventElectrode(parseResults.Second, parseResults.Millisecond,
                                                         ComponentStatus.Failure,
                                                         ElectrodeType.EcgSingleLead,
                                                         PatientImpedance.InternalFailure,
@@ -570,7 +570,7 @@ namespace RALBEREN.EvmeFen.Parser
 
                 case (int)XidCode.LogEcgSelfTestFailUcInCal:
                     {
-                        AddEvent(br, new EventDefibState(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventDefibState(parseResults.Second, parseResults.Millisecond,
                                                          DefibState.EcgSelfTestFailed));
                         break;
                     }
@@ -582,7 +582,7 @@ namespace RALBEREN.EvmeFen.Parser
                     {
                         // Per-electrode fault codes only ever report the fault as present (true).
                         // No matching clear code is handled for these electrodes.
-                        AddEvent(br, new EventImpedanceFault(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventImpedanceFault(parseResults.Second, parseResults.Millisecond,
                                                              true,
                                                              ImpedanceFaultSource.LA));
                         break;
@@ -591,7 +591,7 @@ namespace RALBEREN.EvmeFen.Parser
                 // Hardware: 679 = LOG_LA_LL_FAULT
                 case (int)XidCode.SingleEcgLeadLlFault:
                     {
-                        AddEvent(br, new EventImpedanceFault(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventImpedanceFault(parseResults.Second, parseResults.Millisecond,
                                                              true,
                                                              ImpedanceFaultSource.LL));
                         break;
@@ -600,7 +600,7 @@ namespace RALBEREN.EvmeFen.Parser
                 // Hardware: 680 = LOG_LA_LL_FAULT
                 case (int)XidCode.SingleEcgLeadRaFault:
                     {
-                        AddEvent(br, new EventImpedanceFault(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventImpedanceFault(parseResults.Second, parseResults.Millisecond,
                                                              true,
                                                              ImpedanceFaultSource.RA));
                         break;
@@ -609,7 +609,7 @@ namespace RALBEREN.EvmeFen.Parser
                 // Hardware: 681 = LOG_LA_LL_FAULT
                 case (int)XidCode.SingleEcgLeadV1Fault:
                     {
-                        AddEvent(br, new EventImpedanceFault(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventImpedanceFault(parseResults.Second, parseResults.Millisecond,
                                                      true,
                                                      ImpedanceFaultSource.V1));
                         break;
@@ -618,7 +618,7 @@ namespace RALBEREN.EvmeFen.Parser
                 // Hardware: 682 = LOG_LA_LL_FAULT
                 case (int)XidCode.SingleEcgLeadV2Fault:
                     {
-                        AddEvent(br, new EventImpedanceFault(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventImpedanceFault(parseResults.Second, parseResults.Millisecond,
                                                      true,
                                                      ImpedanceFaultSource.V2));
                         break;
@@ -627,7 +627,7 @@ namespace RALBEREN.EvmeFen.Parser
                 // Hardware: 683 = LOG_LA_LL_FAULT
                 case (int)XidCode.SingleEcgLeadV3Fault:
                     {
-                        AddEvent(br, new EventImpedanceFault(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventImpedanceFault(parseResults.Second, parseResults.Millisecond,
                                                      true,
                                                      ImpedanceFaultSource.V3));
                         break;
@@ -636,7 +636,7 @@ namespace RALBEREN.EvmeFen.Parser
                 // Hardware: 684 = LOG_LA_LL_FAULT
                 case (int)XidCode.SingleEcgLeadV4Fault:
                     {
-                        AddEvent(br, new EventImpedanceFault(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventImpedanceFault(parseResults.Second, parseResults.Millisecond,
                                                          true,
                                                          ImpedanceFaultSource.V4));
                         break;
@@ -645,7 +645,7 @@ namespace RALBEREN.EvmeFen.Parser
                 // Hardware: 685 = LOG_LA_LL_FAULT
                 case (int)XidCode.SingleEcgLeadV5Fault:
                     {
-                        AddEvent(br, new EventImpedanceFault(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventImpedanceFault(parseResults.Second, parseResults.Millisecond,
                                                              true,
                                                              ImpedanceFaultSource.V5));
                         break;
@@ -654,7 +654,7 @@ namespace RALBEREN.EvmeFen.Parser
                 // Hardware: 686 = LOG_LA_LL_FAULT
                 case (int)XidCode.SingleEcgLeadV6Fault:
                     {
-                        AddEvent(br, new EventImpedanceFault(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventImpedanceFault(parseResults.Second, parseResults.Millisecond,
                                                              true,
                                                              ImpedanceFaultSource.V6));
                         break;
@@ -663,7 +663,7 @@ namespace RALBEREN.EvmeFen.Parser
                 // Hardware: 687 = LOG_LA_LL_FAULT
                 case (int)XidCode.SingleEcgLeadC1Fault:
                     {
-                        AddEvent(br, new EventImpedanceFault(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventImpedanceFault(parseResults.Second, parseResults.Millisecond,
                                                              true,
                                                              ImpedanceFaultSource.C1));
                         break;
@@ -672,7 +672,7 @@ namespace RALBEREN.EvmeFen.Parser
                 // Hardware: 689 = LOG_LA_LL_FAULT
                 case (int)XidCode.SingleEcgLeadC2Fault:
                     {
-                        AddEvent(br, new EventImpedanceFault(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventImpedanceFault(parseResults.Second, parseResults.Millisecond,
                                                              true,
                                                              ImpedanceFaultSource.C2));
                         break;
@@ -681,7 +681,7 @@ namespace RALBEREN.EvmeFen.Parser
                 // Hardware: 690 = LOG_LA_LL_FAULT
                 case (int)XidCode.SingleEcgLeadC3Fault:
                     {
-                        AddEvent(br, new EventImpedanceFault(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventImpedanceFault(parseResults.Second, parseResults.Millisecond,
                                                              true,
                                                              ImpedanceFaultSource.C3));
                         break;
@@ -690,7 +690,7 @@ namespace RALBEREN.EvmeFen.Parser
                 // Hardware: 691 = LOG_LA_LL_FAULT
                 case (int)XidCode.SingleEcgLeadC4Fault:
                     {
-                        AddEvent(br, new EventImpedanceFault(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventImpedanceFault(parseResults.Second, parseResults.Millisecond,
                                                              true,
                                                              ImpedanceFaultSource.C4));
                         break;
@@ -699,7 +699,7 @@ namespace RALBEREN.EvmeFen.Parser
                 // Hardware: 692 = LOG_LA_LL_FAULT
                 case (int)XidCode.SingleEcgLeadC5Fault:
                     {
-                        AddEvent(br, new EventImpedanceFault(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventImpedanceFault(parseResults.Second, parseResults.Millisecond,
                              true,
                              ImpedanceFaultSource.C5));
                         break;
@@ -708,7 +708,7 @@ namespace RALBEREN.EvmeFen.Parser
                 // Hardware: 693 = LOG_LA_LL_FAULT
                 case (int)XidCode.SingleEcgLeadC6Fault:
                     {
-                        AddEvent(br, new EventImpedanceFault(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventImpedanceFault(parseResults.Second, parseResults.Millisecond,
                                                              true,
                                                              ImpedanceFaultSource.C6));
                         break;
@@ -724,7 +724,7 @@ namespace RALBEREN.EvmeFen.Parser
                     {
                         // The electrode codes in this region also report only the fault as
                         // present. Each one names its own impedance source.
-                        AddEvent(br, new EventImpedanceFault(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventImpedanceFault(parseResults.Second, parseResults.Millisecond,
                                                              true,
                                                              ImpedanceFaultSource.V));
                         break;
@@ -734,7 +734,7 @@ namespace RALBEREN.EvmeFen.Parser
                 case (int)XidCode.EegElectrodeC:
                     {
 
-                        AddEvent(br, new EventImpedanceFault(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventImpedanceFault(parseResults.Second, parseResults.Millisecond,
                                                              true,
                                                              ImpedanceFaultSource.C));
                         break;
@@ -743,7 +743,7 @@ namespace RALBEREN.EvmeFen.Parser
                 // Hardware: 702 = LOG_L_FAULT = 679
                 case (int)XidCode.EegElectrodeL:
                     {
-                        AddEvent(br, new EventImpedanceFault(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventImpedanceFault(parseResults.Second, parseResults.Millisecond,
                                                              true,
                                                              ImpedanceFaultSource.L));
                         break;
@@ -752,7 +752,7 @@ namespace RALBEREN.EvmeFen.Parser
                 // Hardware: 703 = LOG_F_FAULT = 680
                 case (int)XidCode.EegElectrodeF:
                     {
-                        AddEvent(br, new EventImpedanceFault(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventImpedanceFault(parseResults.Second, parseResults.Millisecond,
                                                              true,
                                                              ImpedanceFaultSource.F));
                         break;
@@ -761,7 +761,7 @@ namespace RALBEREN.EvmeFen.Parser
                 // Hardware: 704 = LOG_R_FAULT = 678
                 case (int)XidCode.EegElectrodeR:
                     {
-                        AddEvent(br, new EventImpedanceFault(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventImpedanceFault(parseResults.Second, parseResults.Millisecond,
                                                              true,
                                                              ImpedanceFaultSource.R));
                         break;
@@ -771,7 +771,7 @@ namespace RALBEREN.EvmeFen.Parser
                 // Hardware: 44 = LOG_TEMP_HALTED_FAIL
                 case (int)XidCode.TempHaltedFail:
                     {
-                        AddEvent(br, new EventComponentStatus(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventComponentStatus(parseResults.Second, parseResults.Millisecond,
                                                               Component.Temperature,
                                                               ComponentStatus.Failure));
                         break;
@@ -799,14 +799,14 @@ namespace RALBEREN.EvmeFen.Parser
                     {
                         // A probe reported as not connected is mapped to a Short status on that
                         // probe.
-                        AddEvent(br, new EventComponentStatus(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventComponentStatus(parseResults.Second, parseResults.Millisecond,
                                                               Component.TemperatureProbe1,
                                                               ComponentStatus.Short));
                         break;
                     }
                 case (int)XidCode.Probe2NotConnected:
                     {
-                        AddEvent(br, new EventComponentStatus(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventComponentStatus(parseResults.Second, parseResults.Millisecond,
                                                               Component.TemperatureProbe2,
                                                               ComponentStatus.Short));
                         break;
@@ -815,14 +815,14 @@ namespace RALBEREN.EvmeFen.Parser
                 
                 case (int)XidCode.Probe1Failure:
                     {
-                        AddEvent(br, new EventComponentStatus(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventComponentStatus(parseResults.Second, parseResults.Millisecond,
                                                               Component.TemperatureProbe1,
                                                               ComponentStatus.Failure));
                         break;
                     }
                 case (int)XidCode.Probe2Failure:
                     {
-                        AddEvent(br, new EventComponentStatus(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventComponentStatus(parseResults.Second, parseResults.Millisecond,
                                                               Component.TemperatureProbe2,
                                                               ComponentStatus.Failure));
                         break;
@@ -830,14 +830,14 @@ namespace RALBEREN.EvmeFen.Parser
 
                 case (int)XidCode.TempProbe1Removed:
                     {
-                        AddEvent(br, new EventComponentStatus(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventComponentStatus(parseResults.Second, parseResults.Millisecond,
                                                               Component.TemperatureProbe1,
                                                               ComponentStatus.Disconnected));
                         break;
                     }
                 case (int)XidCode.TempProbe1Connected:
                     {
-                        AddEvent(br, new EventComponentStatus(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventComponentStatus(parseResults.Second, parseResults.Millisecond,
                                                               Component.TemperatureProbe1,
                                                               ComponentStatus.Connected));
                         break;
@@ -850,7 +850,7 @@ namespace RALBEREN.EvmeFen.Parser
                     {
                         // This maps to NotConnected, which is a different status from the Short
                         // used for the probe-false codes above.
-                        AddEvent(br, new EventComponentStatus(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventComponentStatus(parseResults.Second, parseResults.Millisecond,
                                                                Component.TemperatureProbe1,
                                                                ComponentStatus.NotConnected));
                         break;
@@ -858,14 +858,14 @@ namespace RALBEREN.EvmeFen.Parser
 
                case (int)XidCode.TempProbe2Removed:
                     {
-                        AddEvent(br, new EventComponentStatus(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventComponentStatus(parseResults.Second, parseResults.Millisecond,
                                                               Component.TemperatureProbe2,
                                                               ComponentStatus.Disconnected));
                         break;
                     }
                 case (int)XidCode.TempProbe2Connected:
                     {
-                        AddEvent(br, new EventComponentStatus(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventComponentStatus(parseResults.Second, parseResults.Millisecond,
                                                               Component.TemperatureProbe2,
                                                               ComponentStatus.Connected));
                         break;
@@ -874,7 +874,7 @@ namespace RALBEREN.EvmeFen.Parser
                 // this is quite confusing as the underlying xid is LOG_TMP2_PROBE_MISSING (not the same as PROBE_NOT_CONNECTED)
                 case (int)XidCode.TempProbe2NotConnected:
                     {
-                        AddEvent(br, new EventComponentStatus(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventComponentStatus(parseResults.Second, parseResults.Millisecond,
                             Component.TemperatureProbe2,
                             ComponentStatus.NotConnected));
                         break;
@@ -883,7 +883,7 @@ namespace RALBEREN.EvmeFen.Parser
                  // Hardware: 347 = TEMPERATURE_SELFTEST_FAIL. The actual XID: TEMPERATURE_INTERNAL_FAILURE,  OPTION_TEMP_INT_FAILURE
                  case (int)XidCode.TemperatureSelfTestFail:
                     {
-                        AddEvent(br, new EventComponentStatus(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventComponentStatus(parseResults.Second, parseResults.Millisecond,
                                                               Component.Temperature,
                                                               ComponentStatus.SelfTestFailure));
                         break;
@@ -892,7 +892,7 @@ namespace RALBEREN.EvmeFen.Parser
                 
                 case (int)XidCode.IBPFailure:
                     {
-                        AddEvent(br, new EventComponentStatus(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventComponentStatus(parseResults.Second, parseResults.Millisecond,
                                                               Component.Ibp,
                                                               ComponentStatus.Failure));
                         break;
@@ -919,7 +919,7 @@ namespace RALBEREN.EvmeFen.Parser
                 // handling.
                 case (int)XidCode.IBPChannel1False:
                     {
-                        AddEvent(br, new EventComponentStatus(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventComponentStatus(parseResults.Second, parseResults.Millisecond,
                                                               Component.Ibp1,
                                                               ComponentStatus.Short));
                         break;
@@ -927,7 +927,7 @@ namespace RALBEREN.EvmeFen.Parser
 
                 case (int)XidCode.IBPChannel2False:
                     {
-                        AddEvent(br, new EventComponentStatus(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventComponentStatus(parseResults.Second, parseResults.Millisecond,
                                                               Component.Ibp2,
                                                               ComponentStatus.Short));
                         break;
@@ -935,7 +935,7 @@ namespace RALBEREN.EvmeFen.Parser
                 
                 case (int)XidCode.IBPChannel3False:
                     {
-                        AddEvent(br, new EventComponentStatus(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventComponentStatus(parseResults.Second, parseResults.Millisecond,
                                                               Component.Ibp3,
                                                               ComponentStatus.Short));
                         break;
@@ -943,7 +943,7 @@ namespace RALBEREN.EvmeFen.Parser
 
                 case (int)XidCode.IBPChannel1Fail:
                     {
-                        AddEvent(br, new EventComponentStatus(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventComponentStatus(parseResults.Second, parseResults.Millisecond,
                                                               Component.Ibp1,
                                                               ComponentStatus.CircuitFailure));
                         break;
@@ -951,7 +951,7 @@ namespace RALBEREN.EvmeFen.Parser
 
                 case (int)XidCode.IBPChannel2Fail:
                     {
-                        AddEvent(br, new EventComponentStatus(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventComponentStatus(parseResults.Second, parseResults.Millisecond,
                                                               Component.Ibp2,
                                                               ComponentStatus.CircuitFailure));
                         break;
@@ -959,7 +959,7 @@ namespace RALBEREN.EvmeFen.Parser
 
                 case (int)XidCode.IBPChannel3Fail:
                     {
-                        AddEvent(br, new EventComponentStatus(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventComponentStatus(parseResults.Second, parseResults.Millisecond,
                                                               Component.Ibp3,
                                                               ComponentStatus.CircuitFailure));
                         break;
@@ -973,7 +973,7 @@ namespace RALBEREN.EvmeFen.Parser
 
                         // The channel argument is zero-based (0, 1, 2 for leads 1 to 3), while the
                         // stored status is indexed by the LeadType value.
-                        AddEvent(br, new EventIbpZero(br.Second, br.Millisecond, ZeroStatus.Zeroed, 0));
+                        AddEvent(parseResults, new EventIbpZero(parseResults.Second, parseResults.Millisecond, ZeroStatus.Zeroed, 0));
                         break;
                     }
 
@@ -982,7 +982,7 @@ namespace RALBEREN.EvmeFen.Parser
                         internalData.InvasiveBloodPressureZeroStatuses[(short)LeadType.II] = ZeroStatus.Zeroed;
                         
                         // Channel index 1 here corresponds to Lead2.
-                        AddEvent(br, new EventIbpZero(br.Second, br.Millisecond, ZeroStatus.Zeroed, 1));
+                        AddEvent(parseResults, new EventIbpZero(parseResults.Second, parseResults.Millisecond, ZeroStatus.Zeroed, 1));
                         break;
                     }
 
@@ -991,13 +991,13 @@ namespace RALBEREN.EvmeFen.Parser
                         internalData.InvasiveBloodPressureZeroStatuses[(short)LeadType.III] = ZeroStatus.Zeroed;
                         
                         // Channel index 2 here corresponds to Lead3.
-                        AddEvent(br, new EventIbpZero(br.Second, br.Millisecond, ZeroStatus.Zeroed, 2));
+                        AddEvent(parseResults, new EventIbpZero(parseResults.Second, parseResults.Millisecond, ZeroStatus.Zeroed, 2));
                         break;
                     }
 
                 case (int)XidCode.IBPChannel1Disconnected:
                     {
-                        AddEvent(br, new EventComponentStatus(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventComponentStatus(parseResults.Second, parseResults.Millisecond,
                                                               Component.Ibp1,
                                                               ComponentStatus.Disconnected));
                         break;
@@ -1005,7 +1005,7 @@ namespace RALBEREN.EvmeFen.Parser
 
                 case (int)XidCode.IBPChannel1Connected:
                     {
-                        AddEvent(br, new EventComponentStatus(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventComponentStatus(parseResults.Second, parseResults.Millisecond,
                                                               Component.Ibp1,
                                                               ComponentStatus.Connected));
                         break;
@@ -1013,7 +1013,7 @@ namespace RALBEREN.EvmeFen.Parser
 
                 case (int)XidCode.IBPChannel1NotConnected:
                     {
-                        AddEvent(br, new EventComponentStatus(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventComponentStatus(parseResults.Second, parseResults.Millisecond,
                                                               Component.Ibp1,
                                                               ComponentStatus.NotConnected));
                         break;
@@ -1021,7 +1021,7 @@ namespace RALBEREN.EvmeFen.Parser
 
                 case (int)XidCode.IBPChannel2Disconnected:
                     {
-                        AddEvent(br, new EventComponentStatus(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventComponentStatus(parseResults.Second, parseResults.Millisecond,
                                                               Component.Ibp2,
                                                               ComponentStatus.Disconnected));
                         break;
@@ -1029,7 +1029,7 @@ namespace RALBEREN.EvmeFen.Parser
 
                 case (int)XidCode.IBPChannel2Connected:
                     {
-                        AddEvent(br, new EventComponentStatus(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventComponentStatus(parseResults.Second, parseResults.Millisecond,
                                                               Component.Ibp2,
                                                               ComponentStatus.Connected));
                         break;
@@ -1037,7 +1037,7 @@ namespace RALBEREN.EvmeFen.Parser
 
                 case (int)XidCode.IBPChannel2NotConnected:
                     {
-                        AddEvent(br, new EventComponentStatus(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventComponentStatus(parseResults.Second, parseResults.Millisecond,
                                                               Component.Ibp2,
                                                               ComponentStatus.NotConnected));
                         break;
@@ -1045,7 +1045,7 @@ namespace RALBEREN.EvmeFen.Parser
 
                 case (int)XidCode.IBPChannel3Disconnected:
                     {
-                        AddEvent(br, new EventComponentStatus(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventComponentStatus(parseResults.Second, parseResults.Millisecond,
                                                               Component.Ibp3,
                                                               ComponentStatus.Disconnected));
                         break;
@@ -1053,7 +1053,7 @@ namespace RALBEREN.EvmeFen.Parser
 
                 case (int)XidCode.IBPChannel3Connected:
                     {
-                        AddEvent(br, new EventComponentStatus(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventComponentStatus(parseResults.Second, parseResults.Millisecond,
                                                               Component.Ibp3,
                                                               ComponentStatus.Connected));
                         break;
@@ -1061,7 +1061,7 @@ namespace RALBEREN.EvmeFen.Parser
 
                 case (int)XidCode.IBPChannel3NotConnected:
                     {
-                        AddEvent(br, new EventComponentStatus(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventComponentStatus(parseResults.Second, parseResults.Millisecond,
                                                               Component.Ibp3,
                                                               ComponentStatus.NotConnected));
                         break;
@@ -1070,7 +1070,7 @@ namespace RALBEREN.EvmeFen.Parser
                 // Hardware: 346 = IBP_SELFTEST_FAIL
                 case (int)XidCode.IbpSelfTestFail:
                     {
-                        AddEvent(br, new EventComponentStatus(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventComponentStatus(parseResults.Second, parseResults.Millisecond,
                                                               Component.Ibp,
                                                               ComponentStatus.SelfTestFailure));
                         break;
@@ -1081,63 +1081,63 @@ namespace RALBEREN.EvmeFen.Parser
                 // The same VOID XIDs though...
                 case (int)XidCode.NIBPMesssageModeOn:
                     {
-                        AddEvent(br, new EventNibpMode(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventNibpMode(parseResults.Second, parseResults.Millisecond,
                                                        NibpMode.On));
                         break;
                     }
 
                 case (int)XidCode.NIBPMessageModeOff:
                     {
-                        AddEvent(br, new EventNibpMode(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventNibpMode(parseResults.Second, parseResults.Millisecond,
                                                        NibpMode.Off));
                         break;
                     }
 
                 case (int)XidCode.NIBPMessageModeFail:
                     {
-                        AddEvent(br, new EventNibpMode(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventNibpMode(parseResults.Second, parseResults.Millisecond,
                                                        NibpMode.Failure));
                         break;
                     }
 
                 case (int)XidCode.NIBPMessageModeCommunicationError:
                     {
-                        AddEvent(br, new EventNibpMode(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventNibpMode(parseResults.Second, parseResults.Millisecond,
                                                        NibpMode.CommunicationsFailure));
                         break;
                     }
 
                 case (int)XidCode.NIBPMessageModeReading:
                     {
-                        AddEvent(br, new EventNibpMode(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventNibpMode(parseResults.Second, parseResults.Millisecond,
                                                        NibpMode.Reading));
                         break;
                     }
 
                 case (int)XidCode.NIBPMessageModeReadingPending:
                     {
-                        AddEvent(br, new EventNibpMode(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventNibpMode(parseResults.Second, parseResults.Millisecond,
                                                        NibpMode.ReadingPending));
                         break;
                     }
 
                 case (int)XidCode.NIBPMessageModeReadingStarted:
                     {
-                        AddEvent(br, new EventNibpMode(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventNibpMode(parseResults.Second, parseResults.Millisecond,
                                                        NibpMode.ReadingStarted));
                         break;
                     }
 
                 case (int)XidCode.NIBPMessageModeReadingStopped:
                     {
-                        AddEvent(br, new EventNibpMode(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventNibpMode(parseResults.Second, parseResults.Millisecond,
                                                        NibpMode.ReadingStopped));
                         break;
                     }
                 
                 case (int)XidCode.NIBPMessageModeLowCompressorVoltage:
                     {
-                        AddEvent(br, new EventNibpMode(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventNibpMode(parseResults.Second, parseResults.Millisecond,
                                                        NibpMode.LowVoltage));
                         break;
                     }
@@ -1167,77 +1167,77 @@ namespace RALBEREN.EvmeFen.Parser
 
                 case (int)XidCode.NIBPMessageModeCalibrationCheckToDo:
                     {
-                        AddEvent(br, new EventNibpMode(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventNibpMode(parseResults.Second, parseResults.Millisecond,
                                                        NibpMode.CalibrationCheck));
                         break;
                     }
                     
                 case (int)XidCode.NIBPMessageModeDeviceStatus:
                     {
-                        AddEvent(br, new EventNibpMode(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventNibpMode(parseResults.Second, parseResults.Millisecond,
                                                        NibpMode.DeviceStatus));
                         break;
                     }
 
                 case (int)XidCode.NIBPMessageModeCuffBlock:
                     {
-                        AddEvent(br, new EventNibpMode(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventNibpMode(parseResults.Second, parseResults.Millisecond,
                                                        NibpMode.CuffBlock));
                         break;
                     }
 
                 case (int)XidCode.NIBPMessageModeOverPressure:
                     {
-                        AddEvent(br, new EventNibpMode(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventNibpMode(parseResults.Second, parseResults.Millisecond,
                                                        NibpMode.OverPressure));
                         break;
                     }
 
                 case (int)XidCode.NIBPMessageModeAirLeak:
                     {
-                        AddEvent(br, new EventNibpMode(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventNibpMode(parseResults.Second, parseResults.Millisecond,
                                                        NibpMode.AirLeak));
                         break;
                     }
 
                 case (int)XidCode.NIBPMessageModeHostError:
                     {
-                        AddEvent(br, new EventNibpMode(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventNibpMode(parseResults.Second, parseResults.Millisecond,
                                                        NibpMode.HostError));
                         break;
                     }
 
                 case (int)XidCode.NIBPMessageModeWeakPulse:
                     {
-                        AddEvent(br, new EventNibpMode(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventNibpMode(parseResults.Second, parseResults.Millisecond,
                                                        NibpMode.WeakPulse));
                         break;
                     }
 
                 case (int)XidCode.NIBPMessageModeEquipmentCheck:
                     {
-                        AddEvent(br, new EventNibpMode(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventNibpMode(parseResults.Second, parseResults.Millisecond,
                                                        NibpMode.EquipmentCheck));
                         break;
                     }
 
                 case (int)XidCode.NIBPMessageModeAmbientTempOutOfRange:
                     {
-                        AddEvent(br, new EventNibpMode(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventNibpMode(parseResults.Second, parseResults.Millisecond,
                                                        NibpMode.AmbientTemperatureOutOfRange));
                         break;
                     }
 
                 case (int)XidCode.NIBPMessageModeArtifact:
                     {
-                        AddEvent(br, new EventNibpMode(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventNibpMode(parseResults.Second, parseResults.Millisecond,
                                                        NibpMode.Artifact));
                         break;
                     }
 
                 case (int)XidCode.NIBPMessageModeNeonateDetected:
                     {
-                        AddEvent(br, new EventNibpMode(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventNibpMode(parseResults.Second, parseResults.Millisecond,
                                                        NibpMode.NeonateDetected));
                         break;
                     }
@@ -1253,7 +1253,7 @@ namespace RALBEREN.EvmeFen.Parser
                 // Hardware: 344 = NIBP_SELFTEST_FAIL
                 case (int)XidCode.NibpSelfTestFail:
                     {
-                        AddEvent(br, new EventNibpMode(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventNibpMode(parseResults.Second, parseResults.Millisecond,
                                                        NibpMode.SelfTestFailure));
                         break;
                     }
@@ -1261,14 +1261,14 @@ namespace RALBEREN.EvmeFen.Parser
                 // Hardware: 379 = NIBP_CALIBRATION_CHECK_DONE
                 case (int)XidCode.NIBPMessageModeCalibrationCheckDone:
                     {
-                        AddEvent(br, new EventNibpMode(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventNibpMode(parseResults.Second, parseResults.Millisecond,
                                                        NibpMode.CalibrationCheckComplete));
                         break;
                     }
                 // SpO2 Status: 132 = LOG_SPO2_ON, 133 = LOG_SPO2_OFF
                 case (int)XidCode.SpO2On:
                     {
-                        AddEvent(br, new EventComponentStatus(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventComponentStatus(parseResults.Second, parseResults.Millisecond,
                             Component.Spo2,
                             ComponentStatus.On));
                         break;
@@ -1276,7 +1276,7 @@ namespace RALBEREN.EvmeFen.Parser
 
                 case (int)XidCode.SpO2Off:
                     {
-                        AddEvent(br, new EventComponentStatus(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventComponentStatus(parseResults.Second, parseResults.Millisecond,
                             Component.Spo2,
                             ComponentStatus.Off));
                         break;
@@ -1285,7 +1285,7 @@ namespace RALBEREN.EvmeFen.Parser
                 // SpO2 Status: 134 = LOG_SPO2_FAIL = LOG_SPO2_HW_FAIL
                 case (int)XidCode.SpO2Failure:
                     {
-                        AddEvent(br, new EventComponentStatus(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventComponentStatus(parseResults.Second, parseResults.Millisecond,
                             Component.Spo2,
                             ComponentStatus.Failure));
                         break;
@@ -1294,7 +1294,7 @@ namespace RALBEREN.EvmeFen.Parser
                 // SpO2 Status: 135 = LOG_SPO2_COMM_FAIL
                 case (int)XidCode.SpO2CommunicationsFailure:
                     {
-                        AddEvent(br, new EventComponentStatus(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventComponentStatus(parseResults.Second, parseResults.Millisecond,
                             Component.Spo2,
                             ComponentStatus.CommunicationsFailure));
                         break;
@@ -1303,7 +1303,7 @@ namespace RALBEREN.EvmeFen.Parser
                 // SpO2 Status: 145 = LOG_SPO2_SELFTEST_FAIL
                 case (int)XidCode.SpO2SelfTestFailure:
                     {
-                        AddEvent(br, new EventComponentStatus(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventComponentStatus(parseResults.Second, parseResults.Millisecond,
                             Component.Spo2,
                             ComponentStatus.SelfTestFailure));
                         break;
@@ -1312,7 +1312,7 @@ namespace RALBEREN.EvmeFen.Parser
                 // SpO2 Status: 136 = LOG_SPO2_NOISE_CHECK_SENSOR
                 case (int)XidCode.SpO2SensorFailure:
                     {
-                        AddEvent(br, new EventComponentStatus(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventComponentStatus(parseResults.Second, parseResults.Millisecond,
                             Component.Spo2,
                             ComponentStatus.SensorFailure));
                         break;
@@ -1321,7 +1321,7 @@ namespace RALBEREN.EvmeFen.Parser
                 // SpO2 Status: 137 = LOG_SPO2_WRONG_SENSOR
                 case (int)XidCode.SpO2ProbeCheck:
                 {
-                    AddEvent(br, new EventComponentStatus(br.Second, br.Millisecond,
+                    AddEvent(parseResults, new EventComponentStatus(parseResults.Second, parseResults.Millisecond,
                         Component.Spo2,
                         ComponentStatus.CheckProbe));
                         break;
@@ -1330,21 +1330,21 @@ namespace RALBEREN.EvmeFen.Parser
                 // SpO2 Status: 138 = LOG_SPO2_DISCONNECTED_SENSOR, 139 = LOG_SPO2_NEW_SENSOR, 140 = LOG_SPO2_NO_SENSOR
                 case (int) XidCode.SpO2SensorDisconnected:
                     {
-                        AddEvent(br, new EventComponentStatus(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventComponentStatus(parseResults.Second, parseResults.Millisecond,
                             Component.Spo2,
                             ComponentStatus.Disconnected));
                         break;
                     }
                 case (int)XidCode.SpO2ValidDisposableSensorConnected:
                     {
-                        AddEvent(br, new EventComponentStatus(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventComponentStatus(parseResults.Second, parseResults.Millisecond,
                             Component.Spo2,
                             ComponentStatus.Connected));
                         break;
                     }
                 case (int)XidCode.SpO2SensorNotConnected:
                     {
-                        AddEvent(br, new EventComponentStatus(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventComponentStatus(parseResults.Second, parseResults.Millisecond,
                                                               Component.Spo2,
                                                               ComponentStatus.NotConnected));
                         break;
@@ -1371,7 +1371,7 @@ namespace RALBEREN.EvmeFen.Parser
                  // Hardware: 146 = LOG_SPO2_DIAG
                  case (int)XidCode.SpO2DiagnosticCode:
                     {
-                        AddEvent(br, new EventComponentStatus(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventComponentStatus(parseResults.Second, parseResults.Millisecond,
                                                               Component.Spo2,
                                                               ComponentStatus.DiagnosticCode));
                         break;
@@ -1379,7 +1379,7 @@ namespace RALBEREN.EvmeFen.Parser
 
                  case (int)XidCode.Spo2WrongSensor:
                      {
-                         AddEvent(br, new EventComponentStatus(br.Second, br.Millisecond,
+                         AddEvent(parseResults, new EventComponentStatus(parseResults.Second, parseResults.Millisecond,
                                                                Component.Spo2,
                                                                ComponentStatus.WrongSensor));
                          break;
@@ -1387,7 +1387,7 @@ namespace RALBEREN.EvmeFen.Parser
                 // OPTION_SPCO_LICENSE	LOG_SPO2_NO_SPCO_LIC		
                  case (int)XidCode.OptionSpcoLicence:
                     {
-                         AddEvent(br, new EventComponentStatus(br.Second, br.Millisecond,
+                         AddEvent(parseResults, new EventComponentStatus(parseResults.Second, parseResults.Millisecond,
                                                                Component.SpCo,
                                                                ComponentStatus.LicenseNotInstalled));
                          break;
@@ -1396,7 +1396,7 @@ namespace RALBEREN.EvmeFen.Parser
                  // OPTION_SPMET_LICENSE, LOG_SPO2_NO_SPMET_LIC
                  case (int)XidCode.OptionSpmetLicence:
                     {
-                        AddEvent(br, new EventComponentStatus(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventComponentStatus(parseResults.Second, parseResults.Millisecond,
                                                               Component.SpMet,
                                                               ComponentStatus.LicenseNotInstalled));
                         break;
@@ -1406,7 +1406,7 @@ namespace RALBEREN.EvmeFen.Parser
                 case (int)XidCode.LogSpo2Baro:
                     {
                         // This code is reported as SpO2 calibrating.
-                        AddEvent(br, new EventComponentStatus(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventComponentStatus(parseResults.Second, parseResults.Millisecond,
                                                               Component.Spo2,
                                                               ComponentStatus.Calibrating));
                         break;
@@ -1415,7 +1415,7 @@ namespace RALBEREN.EvmeFen.Parser
                  // Hardware: 407 = LOG_SPO2_CABLE_FAILURE
                  case (int)XidCode.SpO2CableFailure:
                     {
-                        AddEvent(br, new EventComponentStatus(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventComponentStatus(parseResults.Second, parseResults.Millisecond,
                                                               Component.Spo2,
                                                               ComponentStatus.CableFailure));
                         break;
@@ -1424,7 +1424,7 @@ namespace RALBEREN.EvmeFen.Parser
                 // Signal IQ: 408 = LOG_SPO2_LP_OFF
                 case (int)XidCode.SpO2LowPerfusionOff:
                     {
-                        AddEvent(br, new EventComponentStatus(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventComponentStatus(parseResults.Second, parseResults.Millisecond,
                                                               Component.Spo2,
                                                               ComponentStatus.LowPerfusion));
                         break;
@@ -1434,7 +1434,7 @@ namespace RALBEREN.EvmeFen.Parser
                  case (int)XidCode.BarometricPressureRange:
                     {
                         // This code is reported as SpO2 in factory mode.
-                        AddEvent(br, new EventComponentStatus(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventComponentStatus(parseResults.Second, parseResults.Millisecond,
                                                               Component.Spo2,
                                                               ComponentStatus.InFactoryMode));
                         break;
@@ -1444,7 +1444,7 @@ namespace RALBEREN.EvmeFen.Parser
                 case (int)XidCode.SpotCheckFail_UnsupportedProbeType:
                     {
                         // The unsupported-probe spot check is attributed to SpMet, not to SpO2.
-                        AddEvent(br, new EventComponentStatus(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventComponentStatus(parseResults.Second, parseResults.Millisecond,
                                                               Component.SpMet,
                                                               ComponentStatus.NotSupportedBySensor));
                         break;
@@ -1452,7 +1452,7 @@ namespace RALBEREN.EvmeFen.Parser
 
                 case (int)XidCode.Spo2ProbeLifeTimeExpired:
                 {
-                    AddEvent(br, new EventComponentStatus(br.Second, br.Millisecond,
+                    AddEvent(parseResults, new EventComponentStatus(parseResults.Second, parseResults.Millisecond,
                         Component.Spo2,
                         ComponentStatus.CableLifeExpired));
                     break;
@@ -1460,7 +1460,7 @@ namespace RALBEREN.EvmeFen.Parser
 
                 case (int)XidCode.CapnoOn:
                     {
-                        AddEvent(br, new EventComponentStatus(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventComponentStatus(parseResults.Second, parseResults.Millisecond,
                                                               Component.Co2,
                                                               ComponentStatus.On));
                         break;
@@ -1468,7 +1468,7 @@ namespace RALBEREN.EvmeFen.Parser
 
                 case (int)XidCode.CapnoOff:
                     {
-                        AddEvent(br, new EventComponentStatus(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventComponentStatus(parseResults.Second, parseResults.Millisecond,
                                                               Component.Co2,
                                                               ComponentStatus.Off));
                         break;
@@ -1476,7 +1476,7 @@ namespace RALBEREN.EvmeFen.Parser
 
                 case (int)XidCode.CapnoFail:
                     {
-                        AddEvent(br, new EventComponentStatus(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventComponentStatus(parseResults.Second, parseResults.Millisecond,
                                                               Component.Co2,
                                                               ComponentStatus.Failure));
                         break;
@@ -1484,7 +1484,7 @@ namespace RALBEREN.EvmeFen.Parser
 
                 case (int)XidCode.CapnoCommFail:
                     {
-                        AddEvent(br, new EventComponentStatus(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventComponentStatus(parseResults.Second, parseResults.Millisecond,
                                                               Component.Co2,
                                                               ComponentStatus.CommunicationsFailure));
                         break;
@@ -1492,7 +1492,7 @@ namespace RALBEREN.EvmeFen.Parser
 
                 case (int)XidCode.CapnoBaroRng:
                     {
-                        AddEvent(br, new EventComponentStatus(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventComponentStatus(parseResults.Second, parseResults.Millisecond,
                                                               Component.Co2,
                                                               ComponentStatus.BarometricPressRng));
                         break;
@@ -1500,7 +1500,7 @@ namespace RALBEREN.EvmeFen.Parser
 
                 case (int)XidCode.CapnoCalWarn:
                     {
-                        AddEvent(br, new EventComponentStatus(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventComponentStatus(parseResults.Second, parseResults.Millisecond,
                                                               Component.Co2,
                                                               ComponentStatus.CalibrationReminder));
                         break;
@@ -1508,7 +1508,7 @@ namespace RALBEREN.EvmeFen.Parser
 
                 case (int)XidCode.CapnoCalReq:
                     {
-                        AddEvent(br, new EventComponentStatus(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventComponentStatus(parseResults.Second, parseResults.Millisecond,
                                                               Component.Co2,
                                                               ComponentStatus.CalibrationRequired));
                         break;
@@ -1516,7 +1516,7 @@ namespace RALBEREN.EvmeFen.Parser
 
                 case (int)XidCode.CapnoCheckFlow:
                     {
-                        AddEvent(br, new EventComponentStatus(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventComponentStatus(parseResults.Second, parseResults.Millisecond,
                                                               Component.Co2,
                                                               ComponentStatus.CheckFlow));
                         break;
@@ -1524,7 +1524,7 @@ namespace RALBEREN.EvmeFen.Parser
 
                 case (int)XidCode.CapnoGasInputOcc:
                     {
-                        AddEvent(br, new EventComponentStatus(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventComponentStatus(parseResults.Second, parseResults.Millisecond,
                                                               Component.Co2,
                                                               ComponentStatus.GasInputOcclusion));
                         break;
@@ -1532,7 +1532,7 @@ namespace RALBEREN.EvmeFen.Parser
 
                 case (int)XidCode.CapnoMaintWarn:
                     {
-                        AddEvent(br, new EventComponentStatus(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventComponentStatus(parseResults.Second, parseResults.Millisecond,
                                                               Component.Co2,
                                                               ComponentStatus.MaintenanceReminder));
                         break;
@@ -1540,7 +1540,7 @@ namespace RALBEREN.EvmeFen.Parser
 
                 case (int)XidCode.CapnoMaintReq:
                     {
-                        AddEvent(br, new EventComponentStatus(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventComponentStatus(parseResults.Second, parseResults.Millisecond,
                                                               Component.Co2,
                                                               ComponentStatus.MaintenanceRequired));
                         break;
@@ -1548,7 +1548,7 @@ namespace RALBEREN.EvmeFen.Parser
 
                 case (int)XidCode.CapnoNoFilter:
                     {
-                        AddEvent(br, new EventComponentStatus(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventComponentStatus(parseResults.Second, parseResults.Millisecond,
                                                               Component.Co2,
                                                               ComponentStatus.NoFilter));
                         break;
@@ -1556,7 +1556,7 @@ namespace RALBEREN.EvmeFen.Parser
 
                 case (int)XidCode.CapnoPurging:
                     {
-                        AddEvent(br, new EventComponentStatus(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventComponentStatus(parseResults.Second, parseResults.Millisecond,
                                                               Component.Co2,
                                                               ComponentStatus.PurgingInProcess));
                         break;
@@ -1564,7 +1564,7 @@ namespace RALBEREN.EvmeFen.Parser
 
                 case (int)XidCode.CapnoSfmInprogress:
                     {
-                        AddEvent(br, new EventComponentStatus(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventComponentStatus(parseResults.Second, parseResults.Millisecond,
                                                               Component.Co2,
                                                               ComponentStatus.SfmInProgress));
                         break;
@@ -1572,7 +1572,7 @@ namespace RALBEREN.EvmeFen.Parser
 
                 case (int)XidCode.CapnoServiceCode:
                     {
-                        AddEvent(br, new EventComponentStatus(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventComponentStatus(parseResults.Second, parseResults.Millisecond,
                                                               Component.Co2,
                                                               ComponentStatus.ServiceCode));
                         break;
@@ -1580,7 +1580,7 @@ namespace RALBEREN.EvmeFen.Parser
 
                 case (int)XidCode.CapnoCalSuccess:
                     {
-                        AddEvent(br, new EventComponentStatus(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventComponentStatus(parseResults.Second, parseResults.Millisecond,
                                                               Component.Co2,
                                                               ComponentStatus.CalibrationSuccessful));
                         break;
@@ -1588,7 +1588,7 @@ namespace RALBEREN.EvmeFen.Parser
                     
                 case (int)XidCode.CapnoCalFail:
                     {
-                        AddEvent(br, new EventComponentStatus(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventComponentStatus(parseResults.Second, parseResults.Millisecond,
                                                               Component.Co2,
                                                               ComponentStatus.CalibrationFailed));
                         break;
@@ -1596,14 +1596,14 @@ namespace RALBEREN.EvmeFen.Parser
 
                 case (int)XidCode.CapnoCheckCalSuccess:
                     {
-                        AddEvent(br, new EventComponentStatus(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventComponentStatus(parseResults.Second, parseResults.Millisecond,
                             Component.Co2, ComponentStatus.CheckCalibrationSuccessful));
                         break;
                     }
 
                 case (int)XidCode.CapnoCheckCalFail:
                 {
-                    AddEvent(br, new EventComponentStatus(br.Second, br.Millisecond,
+                    AddEvent(parseResults, new EventComponentStatus(parseResults.Second, parseResults.Millisecond,
                         Component.Co2, ComponentStatus.CheckCalibrationFailed));
                     break;
                 }
@@ -1622,7 +1622,7 @@ namespace RALBEREN.EvmeFen.Parser
                 case (int)XidCode.CapnoNoBreathTimeout:
 
                     {
-                        AddEvent(br, new EventComponentStatus(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventComponentStatus(parseResults.Second, parseResults.Millisecond,
                                                               Component.Co2,
                                                               ComponentStatus.NoBreathTimeOut));
                         break;
@@ -1630,7 +1630,7 @@ namespace RALBEREN.EvmeFen.Parser
 
                 case (int)XidCode.CapnoNoBreathNrTckt:
                     {
-                        AddEvent(br, new EventComponentStatus(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventComponentStatus(parseResults.Second, parseResults.Millisecond,
                                                               Component.Co2,
                                                               ComponentStatus.NoBreathNrTckt));
                         break;
@@ -1638,7 +1638,7 @@ namespace RALBEREN.EvmeFen.Parser
 
                 case (int)XidCode.CapnoNoBreathRTckt:
                     {
-                        AddEvent(br, new EventComponentStatus(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventComponentStatus(parseResults.Second, parseResults.Millisecond,
                                                               Component.Co2,
                                                               ComponentStatus.NoBreathRTckt));
                         break;
@@ -1646,7 +1646,7 @@ namespace RALBEREN.EvmeFen.Parser
 
                 case (int)XidCode.LogCapnoSelfTestFail:
                     {
-                        AddEvent(br, new EventComponentStatus(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventComponentStatus(parseResults.Second, parseResults.Millisecond,
                             Component.Co2, 
                             ComponentStatus.SelfTestFailure));
                         break;
@@ -1673,41 +1673,41 @@ namespace RALBEREN.EvmeFen.Parser
                 // The request and the proceed codes map to two different device states.
                 case (int)XidCode.POWER_OFF_REQUEST:
                     {
-                        AddEvent(br, new EventDefibState(br.Second, br.Millisecond, DefibState.On));
+                        AddEvent(parseResults, new EventDefibState(parseResults.Second, parseResults.Millisecond, DefibState.On));
                         break;
                     }
 
                 case (int)XidCode.POWER_OFF_PROCEED:
                     {
-                        AddEvent(br, new EventDefibState(br.Second, br.Millisecond, DefibState.Off));
+                        AddEvent(parseResults, new EventDefibState(parseResults.Second, parseResults.Millisecond, DefibState.Off));
                         break;
                     }
 
                 // LOG_PACER_OFF
                 case (int)XidCode.PacerFail:
                     {
-                        AddEvent(br, new EventPace(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventPace(parseResults.Second, parseResults.Millisecond,
                                                     PacerState.Failure));
                         break;
                     }
 
                 case (int)XidCode.Failure:
                     {
-                        AddEvent(br, new EventDefibState(br.Second, br.Millisecond, DefibState.Failure));
+                        AddEvent(parseResults, new EventDefibState(parseResults.Second, parseResults.Millisecond, DefibState.Failure));
                         break;
                     }
 
                 // FAULT_VOLTAGE_CAP_LEAKAGE
                 case (int)XidCode.OPTION_CAP_LEAK_DETECT:
                     {
-                        AddEvent(br, new EventDefibState(br.Second, br.Millisecond, DefibState.CapLeakage));
+                        AddEvent(parseResults, new EventDefibState(parseResults.Second, parseResults.Millisecond, DefibState.CapLeakage));
                         break;
                     }
 
                 // FAULT_CHARGE_TIMEOUT
                 case (int)XidCode.FaultChargeTimeout:
                     {
-                        AddEvent(br, new EventDefibState(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventDefibState(parseResults.Second, parseResults.Millisecond,
                                                          DefibState.ChargeTimeoutFail));
                         break;
                     }
@@ -1715,27 +1715,27 @@ namespace RALBEREN.EvmeFen.Parser
                 // FAULT_CHARGE_CABLES_CONNECTED
                 case (int)XidCode.FaultChargeCablesConnected:
                     {
-                        AddEvent(br, new EventDefibState(br.Second, br.Millisecond, DefibState.CableFault));
+                        AddEvent(parseResults, new EventDefibState(parseResults.Second, parseResults.Millisecond, DefibState.CableFault));
                         break;
                     }
 
                 case (int)XidCode.FaultPadsLeadFault:
                     {
-                        AddEvent(br, new EventDefibState(br.Second, br.Millisecond, DefibState.PadsLeadFault));
+                        AddEvent(parseResults, new EventDefibState(parseResults.Second, parseResults.Millisecond, DefibState.PadsLeadFault));
                         break;
                     }
 
                 // LOG_CAL_CONSTANTS_NOT_READ_SUPERCAP
                 case (int)XidCode.LogCalConstNotReadSupercap:
                     {
-                        AddEvent(br, new EventDefibState(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventDefibState(parseResults.Second, parseResults.Millisecond,
                                                          DefibState.DefaultCalibration));
                         break;
                     }
 
                 case (int)XidCode.FaultLeadShort:
                     {
-                        AddEvent(br, new EventDefibState(br.Second, br.Millisecond, DefibState.LeadShort));
+                        AddEvent(parseResults, new EventDefibState(parseResults.Second, parseResults.Millisecond, DefibState.LeadShort));
                         break;
                     }
                     
@@ -1744,7 +1744,7 @@ namespace RALBEREN.EvmeFen.Parser
                     {
                         // The event carries its own value, so it may be added before the state is
                         // stored. Later code reads internalData.SyncState for the current mode.
-                        AddEvent(br, new EventSyncMode(br.Second, br.Millisecond, SyncState.Enabled));
+                        AddEvent(parseResults, new EventSyncMode(parseResults.Second, parseResults.Millisecond, SyncState.Enabled));
 
                         internalData.SyncState = SyncState.Enabled;
 
@@ -1754,7 +1754,7 @@ namespace RALBEREN.EvmeFen.Parser
                 // OPTION_SYNC_OFF = 283
                 case (int)XidCode.OptionSyncOff:
                     {
-                        AddEvent(br, new EventSyncMode(br.Second, br.Millisecond, SyncState.Disabled));
+                        AddEvent(parseResults, new EventSyncMode(parseResults.Second, parseResults.Millisecond, SyncState.Disabled));
 
                         internalData.SyncState = SyncState.Disabled;
 
@@ -1763,7 +1763,7 @@ namespace RALBEREN.EvmeFen.Parser
                 // Failure is stored as the sync state as well, not only reported as an event.
                 case (int)XidCode.OptionSyncFail:
                     {
-                        AddEvent(br, new EventSyncMode(br.Second, br.Millisecond, SyncState.Failure));
+                        AddEvent(parseResults, new EventSyncMode(parseResults.Second, parseResults.Millisecond, SyncState.Failure));
 
                         internalData.SyncState = SyncState.Failure;
 
@@ -1773,7 +1773,7 @@ namespace RALBEREN.EvmeFen.Parser
                 // LOG_ENERGY_SELECT
                 case (int)XidCode.DefibEnergySelect:
                     {
-                        AddEvent(br, new EventDefibState(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventDefibState(parseResults.Second, parseResults.Millisecond,
                                                          DefibState.EnergySelected));
                         break;
                     }
@@ -1781,21 +1781,21 @@ namespace RALBEREN.EvmeFen.Parser
                 // OPTION_CHARGE_START
                 case (int)XidCode.OptionChargeStart:
                     {
-                        AddEvent(br, new EventDefibState(br.Second, br.Millisecond, DefibState.Charge));
+                        AddEvent(parseResults, new EventDefibState(parseResults.Second, parseResults.Millisecond, DefibState.Charge));
                         break;
                     }
 
                 // FAULT_CHRG_CABLE_FAULT
                 case (int)XidCode.OptionChargeCableFault:
                     {
-                        AddEvent(br, new EventDefibState(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventDefibState(parseResults.Second, parseResults.Millisecond,
                                                          DefibState.ChargeLeadFault));
                         break;
                     }
 
                 case (int)XidCode.FaultChargeCabelShort:
                     {
-                        AddEvent(br, new EventDefibState(br.Second, br.Millisecond, DefibState.ChargeLeadShort));
+                        AddEvent(parseResults, new EventDefibState(parseResults.Second, parseResults.Millisecond, DefibState.ChargeLeadShort));
 
                         break;
                     }
@@ -1803,7 +1803,7 @@ namespace RALBEREN.EvmeFen.Parser
                 // FAULT_CHARGE_FAIL
                 case (int)XidCode.FaultChargeFail:
                     {
-                        AddEvent(br, new EventDefibState(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventDefibState(parseResults.Second, parseResults.Millisecond,
                                                          DefibState.FatalChargeError));
                         break;
                     }
@@ -1812,61 +1812,61 @@ namespace RALBEREN.EvmeFen.Parser
                 // FAULT_CHARGE_FAIL
                 case (int)XidCode.FaultChargeLowLevel:
                     {
-                        AddEvent(br, new EventDefibState(br.Second, br.Millisecond, DefibState.ChargeError));
+                        AddEvent(parseResults, new EventDefibState(parseResults.Second, parseResults.Millisecond, DefibState.ChargeError));
                         break;
                     }
 
                 case (int)XidCode.FaultChargeError:
                     {
-                        AddEvent(br, new EventDefibState(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventDefibState(parseResults.Second, parseResults.Millisecond,
                             DefibState.ChargeFailure));
                         break;
                     }
 
                 case (int)XidCode.FaultChargeLowBattery:
                     {
-                        AddEvent(br, new EventDefibState(br.Second, br.Millisecond, DefibState.LowBattery));
+                        AddEvent(parseResults, new EventDefibState(parseResults.Second, parseResults.Millisecond, DefibState.LowBattery));
                         break;
                     }
 
                 case (int)XidCode.FaultDischargeTemp:
                     {
-                        AddEvent(br, new EventDefibState(br.Second, br.Millisecond, DefibState.DischargeTemp));
+                        AddEvent(parseResults, new EventDefibState(parseResults.Second, parseResults.Millisecond, DefibState.DischargeTemp));
                         break;
                     }
 
                 // OPTION_CHARGE_EOC
                 case (int)XidCode.OptionChargeEoc:
                     {
-                        AddEvent(br, new EventDefibState(br.Second, br.Millisecond, DefibState.Charged));
+                        AddEvent(parseResults, new EventDefibState(parseResults.Second, parseResults.Millisecond, DefibState.Charged));
                         break;
                     }
 
                 // OPTION_CHARGED_FIRE
                 case (int)XidCode.OptionChargedFire:
                     {
-                        AddEvent(br, new EventDefibState(br.Second, br.Millisecond, DefibState.ChargedReleaseShockButton));
+                        AddEvent(parseResults, new EventDefibState(parseResults.Second, parseResults.Millisecond, DefibState.ChargedReleaseShockButton));
                         break;
                     }
 
                 // FAULT_CHRG_CABLE_FAULT
                 case (int)XidCode.OptionChargedCableFault:
                     {
-                        AddEvent(br, new EventDefibState(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventDefibState(parseResults.Second, parseResults.Millisecond,
                                                          DefibState.ChargedLeadFault));
                         break;
                     }
 
                 case (int)XidCode.OptionChargedCableShort:
                     {
-                        AddEvent(br, new EventDefibState(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventDefibState(parseResults.Second, parseResults.Millisecond,
                             DefibState.ChargedLeadShort));
                         break;
                     }
 
                 case (int)XidCode.OptionChargedCable:
                     {
-                        AddEvent(br, new EventDefibState(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventDefibState(parseResults.Second, parseResults.Millisecond,
                             DefibState.ChargedUnfaulted));
                         break;
                     }
@@ -1874,14 +1874,14 @@ namespace RALBEREN.EvmeFen.Parser
                 // LOG_CHARGED_CABLE_FAULTED
                 case (int)XidCode.LogChargedCableFaulted:
                     {
-                        AddEvent(br, new EventDefibState(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventDefibState(parseResults.Second, parseResults.Millisecond,
                                                          DefibState.ChargedLeadFaulted));
                         break;
                     }
 
                 case (int)XidCode.LogChargedCableShorted:
                     {
-                        AddEvent(br, new EventDefibState(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventDefibState(parseResults.Second, parseResults.Millisecond,
                             DefibState.ChargedLeadShorted));
                         break;
                     }
@@ -1889,7 +1889,7 @@ namespace RALBEREN.EvmeFen.Parser
                 // FAULT_SELFTEST_WARNING 
                 case (int)XidCode.OptionAutoDisarmWarning:
                     {
-                        AddEvent(br, new EventDefibState(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventDefibState(parseResults.Second, parseResults.Millisecond,
                             DefibState.AutoDisarmWarning));
                         break;
                     }
@@ -1897,7 +1897,7 @@ namespace RALBEREN.EvmeFen.Parser
                 //OPTION_AUTO_DISARM_TIMEOUT
                 case (int)XidCode.OptionAutoDisarmTimeout:
                     {
-                        AddEvent(br, new EventDefibState(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventDefibState(parseResults.Second, parseResults.Millisecond,
                             DefibState.AutoDisarm));
                         break;
                     }
@@ -1905,7 +1905,7 @@ namespace RALBEREN.EvmeFen.Parser
                 // FAULT_CHARGE_INTERRUPTED 
                 case (int)XidCode.OptionUserDisamr:
                     {
-                        AddEvent(br, new EventDefibState(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventDefibState(parseResults.Second, parseResults.Millisecond,
                                                          DefibState.UserDisarm));
                         break;
                     }
@@ -1913,7 +1913,7 @@ namespace RALBEREN.EvmeFen.Parser
                 // OPTION_CHARGE_CMD_ABORT
                 case (int)XidCode.OptionChargeCmdAbort:
                     {
-                        AddEvent(br, new EventDefibState(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventDefibState(parseResults.Second, parseResults.Millisecond,
                                                          DefibState.DisarmCableFault));
                         break;
                     }
@@ -1922,7 +1922,7 @@ namespace RALBEREN.EvmeFen.Parser
                     {
                         // A disarm caused by a new energy selection is reported as its own state,
                         // separate from a user disarm.
-                        AddEvent(br, new EventDefibState(br.Second, br.Millisecond, DefibState.DisarmDuetoNewEnergySelection));
+                        AddEvent(parseResults, new EventDefibState(parseResults.Second, parseResults.Millisecond, DefibState.DisarmDuetoNewEnergySelection));
 
                         break;
                     }
@@ -1930,14 +1930,14 @@ namespace RALBEREN.EvmeFen.Parser
                 // OPTION_FIRE_START
                 case (int)XidCode.OptionFireStart:
                     {
-                        AddEvent(br, new EventDefibState(br.Second, br.Millisecond, DefibState.Fired));
+                        AddEvent(parseResults, new EventDefibState(parseResults.Second, parseResults.Millisecond, DefibState.Fired));
                         break;
                     }
 
                 // FP_FIRE_PRESS
                 case (int)XidCode.FPFirePress:
                     {
-                        AddEvent(br, new EventDefibState(br.Second, br.Millisecond, DefibState.FpFirePress));
+                        AddEvent(parseResults, new EventDefibState(parseResults.Second, parseResults.Millisecond, DefibState.FpFirePress));
 
                         break;
                     }
@@ -1945,21 +1945,21 @@ namespace RALBEREN.EvmeFen.Parser
                 // PD_RESET
                 case (int)XidCode.PDReset:
                     {
-                        AddEvent(br, new EventDefibState(br.Second, br.Millisecond, DefibState.PdReset));
+                        AddEvent(parseResults, new EventDefibState(parseResults.Second, parseResults.Millisecond, DefibState.PdReset));
 
                         break;
                     }
 
                 case (int)XidCode.OutShortTestPass:
                     {
-                        AddEvent(br, new EventDefibState(br.Second, br.Millisecond, DefibState.ShortTestPassed));
+                        AddEvent(parseResults, new EventDefibState(parseResults.Second, parseResults.Millisecond, DefibState.ShortTestPassed));
 
                         break;
                     }
 
                 case (int)XidCode.OutputShortTestFailw:
                     {
-                        AddEvent(br, new EventDefibState(br.Second, br.Millisecond, DefibState.ShortTestFailed));
+                        AddEvent(parseResults, new EventDefibState(parseResults.Second, parseResults.Millisecond, DefibState.ShortTestFailed));
 
                         break;
                     }
@@ -1967,14 +1967,14 @@ namespace RALBEREN.EvmeFen.Parser
                 // PD_SELFTEST_FAIL
                 case (int)XidCode.PdSelfTestFail:
                     {
-                        AddEvent(br, new EventDefibState(br.Second, br.Millisecond, DefibState.SelfTestFailed));
+                        AddEvent(parseResults, new EventDefibState(parseResults.Second, parseResults.Millisecond, DefibState.SelfTestFailed));
 
                         break;
                     }
 
                 case (int)XidCode.LogPacerSelfTestFail:
                     {
-                        AddEvent(br, new EventDefibState(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventDefibState(parseResults.Second, parseResults.Millisecond,
                                                          DefibState.PacerSelfTestFailed));
 
                         break;
@@ -1982,14 +1982,14 @@ namespace RALBEREN.EvmeFen.Parser
 
                 case (int)XidCode.OptionPacingDefaultCalibration:
                     {
-                        AddEvent(br, new EventDefibState(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventDefibState(parseResults.Second, parseResults.Millisecond,
                             DefibState.PacerUsingDefaultCalibration));
                         break;
                     }
 
                 case (int)XidCode.FaultIncompatiblePdVersion:
                     {
-                        AddEvent(br, new EventDefibState(br.Second, br.Millisecond, DefibState.IncompatiblePdVersion));
+                        AddEvent(parseResults, new EventDefibState(parseResults.Second, parseResults.Millisecond, DefibState.IncompatiblePdVersion));
 
                         break;
                     }
@@ -1997,14 +1997,14 @@ namespace RALBEREN.EvmeFen.Parser
                 // OPTION_PACING_OFF
                 case (int)XidCode.OptionPacingOff:
                     {
-                        AddEvent(br, new EventPace(br.Second, br.Millisecond, PacerState.Off));
+                        AddEvent(parseResults, new EventPace(parseResults.Second, parseResults.Millisecond, PacerState.Off));
                         break;
                     }
 
                 // FAULT_PACE_FAILURE
                 case (int)XidCode.FaultPaceFailure:
                     {
-                        AddEvent(br, new EventPace(br.Second, br.Millisecond, PacerState.Failure));
+                        AddEvent(parseResults, new EventPace(parseResults.Second, parseResults.Millisecond, PacerState.Failure));
                         break;
                     }
 
@@ -2013,13 +2013,13 @@ namespace RALBEREN.EvmeFen.Parser
                     {
                         // The Adjustment state event is added first so it precedes any pulse state
                         // change that the element's pulse data triggers.
-                        var stateA = new EventPace(br.Second, br.Millisecond, PacerState.Adjustment);
+                        var stateA = new EventPace(parseResults.Second, parseResults.Millisecond, PacerState.Adjustment);
 
-                        AddEvent(br, stateA);
+                        AddEvent(parseResults, stateA);
 
                         // The pulse data is read from this same element and is applied as a pacing
                         // start.
-                        ChangePacerPulseState(br, ReadPacerPulseData(re), PACER_EVENT_TYPE.OPTION_PACING_START);
+                        ChangePacerPulseState(parseResults, ReadPacerPulseData(reader), PACER_EVENT_TYPE.OPTION_PACING_START);
 
                         break;
                     }
@@ -2027,104 +2027,104 @@ namespace RALBEREN.EvmeFen.Parser
                 // OPTION_PC_NO_PAUSE_MODE
                 case (int)XidCode.OptionPcNoPauseMode:
                     {
-                        var stateA = new EventPace(br.Second, br.Millisecond, PacerState.Paused);
-                        AddEvent(br, stateA);
+                        var stateA = new EventPace(parseResults.Second, parseResults.Millisecond, PacerState.Paused);
+                        AddEvent(parseResults, stateA);
                         break;
                     }
 
                 case (int)XidCode.FaultPacerPausedLeadFault:
                     {
-                        AddEvent(br, new EventPace(br.Second, br.Millisecond, PacerState.PausedLeadFault));
+                        AddEvent(parseResults, new EventPace(parseResults.Second, parseResults.Millisecond, PacerState.PausedLeadFault));
                         break;
                     }
 
                 case (int)XidCode.FaultPacerPausedLeadShort:
                     {
-                        AddEvent(br, new EventPace(br.Second, br.Millisecond, PacerState.PausedLeadShort));
+                        AddEvent(parseResults, new EventPace(parseResults.Second, parseResults.Millisecond, PacerState.PausedLeadShort));
                         break;
                     }
 
                 case (int)XidCode.FaultPacerPausedEcgFault:
                     {
-                        AddEvent(br, new EventPace(br.Second, br.Millisecond, PacerState.PausedEcgFault));
+                        AddEvent(parseResults, new EventPace(parseResults.Second, parseResults.Millisecond, PacerState.PausedEcgFault));
                         break;
                     }
 
                 case (int)XidCode.FaultCableFaultWhenPacing:
                     {
-                        AddEvent(br, new EventPace(br.Second, br.Millisecond, PacerState.CableFaultWhenPacing));
+                        AddEvent(parseResults, new EventPace(parseResults.Second, parseResults.Millisecond, PacerState.CableFaultWhenPacing));
                         break;
                     }
 
                 // FAULT_PACER_CABLE_FAULT
                 case (int)XidCode.FaultPacerCableFault:
                     {
-                        var eventA = new EventPace(br.Second, br.Millisecond, PacerState.PadsCableFault);
+                        var eventA = new EventPace(parseResults.Second, parseResults.Millisecond, PacerState.PadsCableFault);
                             
-                        AddEvent(br, eventA);
+                        AddEvent(parseResults, eventA);
                         break;
                     }
  
                 // FAULT_RECORD_LEAD_FAULT
                 case (int)XidCode.FaultRecordPacerLeadFault:
                     {
-                        var eventA = new EventPace(br.Second, br.Millisecond, PacerState.PadsLeadFault);
+                        var eventA = new EventPace(parseResults.Second, parseResults.Millisecond, PacerState.PadsLeadFault);
 
-                        AddEvent(br, eventA);
+                        AddEvent(parseResults, eventA);
                         break;
                     }
 
                 case (int)XidCode.FaultRecordPacerLeadShort:
                     {
-                        var eventA = new EventPace(br.Second, br.Millisecond, PacerState.PadsLeadShort);
+                        var eventA = new EventPace(parseResults.Second, parseResults.Millisecond, PacerState.PadsLeadShort);
 
-                        AddEvent(br, eventA);
+                        AddEvent(parseResults, eventA);
                         break;
                     }
 
                 // FAULT_RECORD_ECG_FAULT
                 case (int)XidCode.FaultRecordPacerEcgFault:
                     {
-                        var eventA = new EventPace(br.Second, br.Millisecond, PacerState.EcgLeadFault);
+                        var eventA = new EventPace(parseResults.Second, parseResults.Millisecond, PacerState.EcgLeadFault);
 
-                        AddEvent(br, eventA);
+                        AddEvent(parseResults, eventA);
                         break;
                     }
 
                 // FAULT_PACE_CLEARED_RECORD
                 case (int)XidCode.OptionPaceClearedRecord:
                     {
-                        var eventA = new EventPace(br.Second, br.Millisecond, PacerState.Unfaulted);
+                        var eventA = new EventPace(parseResults.Second, parseResults.Millisecond, PacerState.Unfaulted);
 
-                        AddEvent(br, eventA);
+                        AddEvent(parseResults, eventA);
                         break;
                     }
 
                 case (int)XidCode.FaultPaceClearedOnFaultfree:
                     {
-                        var eventA = new EventPace(br.Second, br.Millisecond, PacerState.FaultCleared);
+                        var eventA = new EventPace(parseResults.Second, parseResults.Millisecond, PacerState.FaultCleared);
 
-                        AddEvent(br, eventA);
+                        AddEvent(parseResults, eventA);
                         break;
                     }
 
                 case (int)XidCode.FaultPaceClearedOnFaultfreeEcg:
                     {
-                        var eventA = new EventPace(br.Second, br.Millisecond, PacerState.FaultClearedEcg);
+                        var eventA = new EventPace(parseResults.Second, parseResults.Millisecond, PacerState.FaultClearedEcg);
 
-                        AddEvent(br, eventA);
+                        AddEvent(parseResults, eventA);
                         break;
                     }
 
                 // OPTION_PACING_START
                 case (int)XidCode.OptionPacingStart:
                     {
-                        var stateA = new EventPace(br.Second, br.Millisecond, PacerState.EnterPacing);
+                        var stateA = new EventPace(parseResults.Second, parseResults.Millisecond, PacerState.EnterPacing);
 
-                        AddEvent(br, stateA);
+                        AddEvent(parseResults, stateA);
                         // Start of pacing updates the pulse state after the EnterPacing event has
                         // been added.
-                        ChangePacerPulseState(br, ReadPacerPulseData(re), PACER_EVENT_TYPE.OPTION_PACING_START);
+                        ChangePacerPulseState(parseResults, ReadPacerPulseData(reader), PACER_EVENT_TYPE.OPTION_PACING_START);
                         break;
                     }
 
@@ -2132,26 +2132,26 @@ namespace RALBEREN.EvmeFen.Parser
                 // OPTION_PACING_R_WAVE_LEAD_FAULT
                 case (int)XidCode.OptionPacerRWaveLeadFault:
                     {
-                        var eventA = new EventPace(br.Second, br.Millisecond, PacerState.EnterPacingLeadFault);
+                        var eventA = new EventPace(parseResults.Second, parseResults.Millisecond, PacerState.EnterPacingLeadFault);
 
-                        AddEvent(br, eventA);
+                        AddEvent(parseResults, eventA);
                         
                         // R-wave fault variants update the pulse state with the fault type rather
                         // than the plain start type.
-                        ChangePacerPulseState(br, ReadPacerPulseData(re), PACER_EVENT_TYPE.OPTION_PACING_R_WAVE_FAULT);
+                        ChangePacerPulseState(parseResults, ReadPacerPulseData(reader), PACER_EVENT_TYPE.OPTION_PACING_R_WAVE_FAULT);
                         break;
                     }
 
               
                 case (int)XidCode.OptionPacerCabelFailure:
                     {
-                          var eventA = new EventPace(br.Second, br.Millisecond, PacerState.EnterPacingLeadShort);
+                          var eventA = new EventPace(parseResults.Second, parseResults.Millisecond, PacerState.EnterPacingLeadShort);
 
-                        AddEvent(br, eventA);
+                        AddEvent(parseResults, eventA);
                         
                         // The cable failure code uses the same R-wave fault pulse update as the
                         // lead fault case.
-                        ChangePacerPulseState(br, ReadPacerPulseData(re), PACER_EVENT_TYPE.OPTION_PACING_R_WAVE_FAULT);
+                        ChangePacerPulseState(parseResults, ReadPacerPulseData(reader), PACER_EVENT_TYPE.OPTION_PACING_R_WAVE_FAULT);
                         break;
                     }
  
@@ -2159,37 +2159,37 @@ namespace RALBEREN.EvmeFen.Parser
                 // OPTION_PACING_R_WAVE_ECG_FAULT
                 case (int)XidCode.OptionPacingRWaveEcgFault:
                     {
-                        var eventA = new EventPace(br.Second, br.Millisecond, PacerState.EnterPacingEcgFault);
+                        var eventA = new EventPace(parseResults.Second, parseResults.Millisecond, PacerState.EnterPacingEcgFault);
 
-                        AddEvent(br, eventA);
+                        AddEvent(parseResults, eventA);
                         
-                        ChangePacerPulseState(br, ReadPacerPulseData(re), PACER_EVENT_TYPE.OPTION_PACING_R_WAVE_FAULT);
+                        ChangePacerPulseState(parseResults, ReadPacerPulseData(reader), PACER_EVENT_TYPE.OPTION_PACING_R_WAVE_FAULT);
                         break;
                     }
 
                 // FAULT_PACE_CLEARED_ADJUST
                 case (int)XidCode.OptionPaceClearedAdjust:
                     {
-                        var eventA = new EventPace(br.Second, br.Millisecond, PacerState.PacingUnfaulted);
+                        var eventA = new EventPace(parseResults.Second, parseResults.Millisecond, PacerState.PacingUnfaulted);
 
-                        AddEvent(br, eventA);
+                        AddEvent(parseResults, eventA);
                         break;
                     }
 
                 case (int)XidCode.OptionPaceClearedAdjustEcg:
                     {
-                        var eventA = new EventPace(br.Second, br.Millisecond, PacerState.PacingEcgUnfaulted);
+                        var eventA = new EventPace(parseResults.Second, parseResults.Millisecond, PacerState.PacingEcgUnfaulted);
 
-                        AddEvent(br, eventA);
+                        AddEvent(parseResults, eventA);
 
                         break;
                     }
 
                 case (int)XidCode.FaultPacerAdjustEcg:
                     {
-                        var eventA = new EventPace(br.Second, br.Millisecond, PacerState.PacingEcgFault);
+                        var eventA = new EventPace(parseResults.Second, parseResults.Millisecond, PacerState.PacingEcgFault);
 
-                        AddEvent(br, eventA);
+                        AddEvent(parseResults, eventA);
                         
                         break;
                     }
@@ -2197,18 +2197,18 @@ namespace RALBEREN.EvmeFen.Parser
                 // FAULT_PACER_ADJUST_PAD
                 case (int)XidCode.FaultPacerAdjustPad:
                     {
-                        var eventA = new EventPace(br.Second, br.Millisecond, PacerState.PacingLeadFault);
+                        var eventA = new EventPace(parseResults.Second, parseResults.Millisecond, PacerState.PacingLeadFault);
 
-                        AddEvent(br, eventA);
+                        AddEvent(parseResults, eventA);
                         
                         break;
                     }
 
                 case (int)XidCode.FaultPacerAdjustCableShort:
                     {
-                        var eventA = new EventPace(br.Second, br.Millisecond, PacerState.PacingLeadShort);
+                        var eventA = new EventPace(parseResults.Second, parseResults.Millisecond, PacerState.PacingLeadShort);
 
-                        AddEvent(br, eventA);
+                        AddEvent(parseResults, eventA);
                         
                         break;
                     }
@@ -2216,85 +2216,85 @@ namespace RALBEREN.EvmeFen.Parser
                 // FAULT_PACER_ADJUST_CURRENT
                 case (int)XidCode.FaultPacerAdjustCurrent:
                     {
-                        AddEvent(br, new EventPace(br.Second, br.Millisecond, PacerState.CurrentFault));
+                        AddEvent(parseResults, new EventPace(parseResults.Second, parseResults.Millisecond, PacerState.CurrentFault));
                         break;
                     }
 
                 // Pacer: 339
                 case (int)XidCode.PacerSelfTestFail:
                     {
-                        AddEvent(br, new EventPace(br.Second, br.Millisecond, PacerState.SelfTestFailed));
+                        AddEvent(parseResults, new EventPace(parseResults.Second, parseResults.Millisecond, PacerState.SelfTestFailed));
                         break;
                     }
 
                 // Pacer: 378
                 case (int)XidCode.FaultPacerOutputOutOfRange:
                     {
-                        AddEvent(br, new EventPace(br.Second, br.Millisecond, PacerState.OutputOutOfRange));
+                        AddEvent(parseResults, new EventPace(parseResults.Second, parseResults.Millisecond, PacerState.OutputOutOfRange));
                         break;
                     }
 
                 // Alarm buttons: 317, 318
                 case (int)XidCode.AlarmSilenced:
                     {
-                        AddEvent(br, new EventAlarmButtonStatus(br.Second, br.Millisecond, AlarmButtonStatus.Silenced));
+                        AddEvent(parseResults, new EventAlarmButtonStatus(parseResults.Second, parseResults.Millisecond, AlarmButtonStatus.Silenced));
                         break;
                     }
 
                 case (int)XidCode.AlarmSuspended:
                     {
-                        AddEvent(br, new EventAlarmButtonStatus(br.Second, br.Millisecond, AlarmButtonStatus.Suspended));
+                        AddEvent(parseResults, new EventAlarmButtonStatus(parseResults.Second, parseResults.Millisecond, AlarmButtonStatus.Suspended));
                         break;
                     }
 
                 // System mode: 410 - 413
                 case (int)XidCode.SystemModeAed:
                     {
-                        AddEvent(br, new EventSystemMode(br.Second, br.Millisecond, SystemMode.AedMode));
+                        AddEvent(parseResults, new EventSystemMode(parseResults.Second, parseResults.Millisecond, SystemMode.AedMode));
                         break;
                     }
 
                 case (int)XidCode.SystemModeManual:
                     {
-                        AddEvent(br, new EventSystemMode(br.Second, br.Millisecond, SystemMode.ManualMode));
+                        AddEvent(parseResults, new EventSystemMode(parseResults.Second, parseResults.Millisecond, SystemMode.ManualMode));
                         break;
                     }
 
                 case (int)XidCode.RescueProtocolStart:
                     {
-                        AddEvent(br, new EventSystemMode(br.Second, br.Millisecond, SystemMode.RescueProtocol));
+                        AddEvent(parseResults, new EventSystemMode(parseResults.Second, parseResults.Millisecond, SystemMode.RescueProtocol));
                         break;
                     }
 
                 case (int)XidCode.RescueProtocolExit:
                     {
-                        AddEvent(br, new EventSystemMode(br.Second, br.Millisecond, SystemMode.ExitRescueProtocol));
+                        AddEvent(parseResults, new EventSystemMode(parseResults.Second, parseResults.Millisecond, SystemMode.ExitRescueProtocol));
                         break;
                     }
 
                 // AED: 414 - 540
                 case (int)XidCode.AedPaused:
                     {
-                        AddEvent(br, new EventDefibState(br.Second, br.Millisecond, DefibState.AedPaused));
+                        AddEvent(parseResults, new EventDefibState(parseResults.Second, parseResults.Millisecond, DefibState.AedPaused));
                         break;
                     }
 
                 case (int)XidCode.AedAttachPads:
                     {
                         // Analysis prompts use the generic Event type with no payload.
-                        AddEvent(br, new Event(br.Second, br.Millisecond, EventType.AnalysisAttachPads, null));
+                        AddEvent(parseResults, new Event(parseResults.Second, parseResults.Millisecond, EventType.AnalysisAttachPads, null));
                         break;
                     }
 
                 case (int)XidCode.AedAnalysisStarted:
                     {
-                        AddEvent(br, new Event(br.Second, br.Millisecond, EventType.AnalysisStarted, null));
+                        AddEvent(parseResults, new Event(parseResults.Second, parseResults.Millisecond, EventType.AnalysisStarted, null));
                         break;
                     }
 
                 case (int)XidCode.AedShockAdvised:
                     {
-                        AddEvent(br, new Event(br.Second, br.Millisecond, EventType.AnalysisShockAdvised, null));
+                        AddEvent(parseResults, new Event(parseResults.Second, parseResults.Millisecond, EventType.AnalysisShockAdvised, null));
                         break;
                     }
 
@@ -2302,163 +2302,163 @@ namespace RALBEREN.EvmeFen.Parser
                     {
                         // A charge during AED operation uses the same Charge state as a manual
                         // charge, so both look the same downstream.
-                        AddEvent(br, new EventDefibState(br.Second, br.Millisecond, DefibState.Charge));
+                        AddEvent(parseResults, new EventDefibState(parseResults.Second, parseResults.Millisecond, DefibState.Charge));
                         break;
                     }
 
                 case (int)XidCode.AedCharged:
                     {
-                        AddEvent(br, new EventDefibState(br.Second, br.Millisecond, DefibState.Charged));
+                        AddEvent(parseResults, new EventDefibState(parseResults.Second, parseResults.Millisecond, DefibState.Charged));
                         break;
                     }
 
                 case (int)XidCode.AedShockDelivered:
                     {
-                        AddEvent(br, new Event(br.Second, br.Millisecond, EventType.ShockDelivered, null));
+                        AddEvent(parseResults, new Event(parseResults.Second, parseResults.Millisecond, EventType.ShockDelivered, null));
                         break;
                     }
 
                 case (int)XidCode.AedNoShockAdvised:
                     {
-                        AddEvent(br, new Event(br.Second, br.Millisecond, EventType.AnalysisNoShockAdvised, null));
+                        AddEvent(parseResults, new Event(parseResults.Second, parseResults.Millisecond, EventType.AnalysisNoShockAdvised, null));
                         break;
                     }
 
                 case (int)XidCode.AedIfNoPulsePerformCpr:
                     {
-                        AddEvent(br, new Event(br.Second, br.Millisecond, EventType.AnalysisIfNoPulsePerformCpr, null));
+                        AddEvent(parseResults, new Event(parseResults.Second, parseResults.Millisecond, EventType.AnalysisIfNoPulsePerformCpr, null));
                         break;
                     }
 
                 case (int)XidCode.AedPerformCpr:
                     {
-                        AddEvent(br, new Event(br.Second, br.Millisecond, EventType.AnalysisPerformCpr, null));
+                        AddEvent(parseResults, new Event(parseResults.Second, parseResults.Millisecond, EventType.AnalysisPerformCpr, null));
                         break;
                     }
 
                 case (int)XidCode.AedStopCpr:
                     {
-                        AddEvent(br, new Event(br.Second, br.Millisecond, EventType.AnalysisStopCpr, null));
+                        AddEvent(parseResults, new Event(parseResults.Second, parseResults.Millisecond, EventType.AnalysisStopCpr, null));
                         break;
                     }
 
                 case (int)XidCode.AedCheckPads:
                     {
-                        AddEvent(br, new Event(br.Second, br.Millisecond, EventType.AnalysisCheckPads, null));
+                        AddEvent(parseResults, new Event(parseResults.Second, parseResults.Millisecond, EventType.AnalysisCheckPads, null));
                         break;
                     }
 
                 case (int)XidCode.AedCheckPatient:
                     {
-                        AddEvent(br, new Event(br.Second, br.Millisecond, EventType.AnalysisCheckPatient, null));
+                        AddEvent(parseResults, new Event(parseResults.Second, parseResults.Millisecond, EventType.AnalysisCheckPatient, null));
                         break;
                     }
 
                 case (int)XidCode.AedUsePads:
                     {
-                        AddEvent(br, new Event(br.Second, br.Millisecond, EventType.AnalysisUsePads, null));
+                        AddEvent(parseResults, new Event(parseResults.Second, parseResults.Millisecond, EventType.AnalysisUsePads, null));
                         break;
                     }
 
                 case (int)XidCode.AedCableFault:
                     {
-                        AddEvent(br, new EventDefibState(br.Second, br.Millisecond, DefibState.CableFault));
+                        AddEvent(parseResults, new EventDefibState(parseResults.Second, parseResults.Millisecond, DefibState.CableFault));
                         break;
                     }
 
                 case (int)XidCode.AedDisarmed:
                     {
-                        AddEvent(br, new EventDefibState(br.Second, br.Millisecond, DefibState.Disarmed));
+                        AddEvent(parseResults, new EventDefibState(parseResults.Second, parseResults.Millisecond, DefibState.Disarmed));
                         break;
                     }
 
                 case (int)XidCode.AedNoisyEcg:
                     {
-                        AddEvent(br, new Event(br.Second, br.Millisecond, EventType.AnalysisNoisyEcg, null));
+                        AddEvent(parseResults, new Event(parseResults.Second, parseResults.Millisecond, EventType.AnalysisNoisyEcg, null));
                         break;
                     }
 
                 case (int)XidCode.AedAnalysisHalted:
                     {
-                        AddEvent(br, new Event(br.Second, br.Millisecond, EventType.AnalysisHalt, null));
+                        AddEvent(parseResults, new Event(parseResults.Second, parseResults.Millisecond, EventType.AnalysisHalt, null));
                         break;
                     }
 
                 case (int)XidCode.AedPresentingRhythm:
                     {
-                        AddEvent(br, new EventDefibState(br.Second, br.Millisecond, DefibState.PresentingRhythm));
+                        AddEvent(parseResults, new EventDefibState(parseResults.Second, parseResults.Millisecond, DefibState.PresentingRhythm));
                         break;
                     }
 
                 case (int)XidCode.AedMonitoringLeadII:
                     {
-                        AddEvent(br, new EventDefibState(br.Second, br.Millisecond, DefibState.MonitoringLeadIi));
+                        AddEvent(parseResults, new EventDefibState(parseResults.Second, parseResults.Millisecond, DefibState.MonitoringLeadIi));
                         break;
                     }
 
                 case (int)XidCode.AdvisoryAnalyzing:
                     {
-                        AddEvent(br, new Event(br.Second, br.Millisecond, EventType.AdvisoryAnalyzing, null));
+                        AddEvent(parseResults, new Event(parseResults.Second, parseResults.Millisecond, EventType.AdvisoryAnalyzing, null));
                         break;
                     }
 
                 case (int)XidCode.AdvisoryShockAdvised:
                     {
-                        AddEvent(br, new Event(br.Second, br.Millisecond, EventType.AdvisoryShockAdvised, null));
+                        AddEvent(parseResults, new Event(parseResults.Second, parseResults.Millisecond, EventType.AdvisoryShockAdvised, null));
                         break;
                     }
 
                 case (int)XidCode.AdvisoryNoShockAdvised:
                     {
-                        AddEvent(br, new Event(br.Second, br.Millisecond, EventType.AdvisoryNoShockAdvised, null));
+                        AddEvent(parseResults, new Event(parseResults.Second, parseResults.Millisecond, EventType.AdvisoryNoShockAdvised, null));
                         break;
                     }
 
                 case (int)XidCode.AdvisoryNoisyEcg:
                     {
-                        AddEvent(br, new Event(br.Second, br.Millisecond, EventType.AdvisoryNoisyEcg, null));
+                        AddEvent(parseResults, new Event(parseResults.Second, parseResults.Millisecond, EventType.AdvisoryNoisyEcg, null));
                         break;
                     }
 
                 case (int)XidCode.AdvisoryAnalysisHalted:
                     {
-                        AddEvent(br, new Event(br.Second, br.Millisecond, EventType.AdvisoryAnalysisHalted, null));
+                        AddEvent(parseResults, new Event(parseResults.Second, parseResults.Millisecond, EventType.AdvisoryAnalysisHalted, null));
                         break;
                     }
 
                 case (int)XidCode.AedShortDetected:
                     {
-                        AddEvent(br, new EventDefibState(br.Second, br.Millisecond, DefibState.ShortDetected));
+                        AddEvent(parseResults, new EventDefibState(parseResults.Second, parseResults.Millisecond, DefibState.ShortDetected));
                         break;
                     }
 
                 case (int)XidCode.AedTestCharging:
                     {
-                        AddEvent(br, new EventDefibState(br.Second, br.Millisecond, DefibState.TestCharging));
+                        AddEvent(parseResults, new EventDefibState(parseResults.Second, parseResults.Millisecond, DefibState.TestCharging));
                         break;
                     }
 
                 case (int)XidCode.AedTestCharged:
                     {
-                        AddEvent(br, new EventDefibState(br.Second, br.Millisecond, DefibState.TestCharged));
+                        AddEvent(parseResults, new EventDefibState(parseResults.Second, parseResults.Millisecond, DefibState.TestCharged));
                         break;
                     }
 
                 case (int)XidCode.AedTestPassed:
                     {
-                        AddEvent(br, new EventDefibState(br.Second, br.Millisecond, DefibState.TestPassed));
+                        AddEvent(parseResults, new EventDefibState(parseResults.Second, parseResults.Millisecond, DefibState.TestPassed));
                         break;
                     }
 
                 case (int)XidCode.AedTestFailed:
                     {
-                        AddEvent(br, new EventDefibState(br.Second, br.Millisecond, DefibState.TestFailed));
+                        AddEvent(parseResults, new EventDefibState(parseResults.Second, parseResults.Millisecond, DefibState.TestFailed));
                         break;
                     }
 
                 case (int)XidCode.AedFailure:
                     {
-                        AddEvent(br, new EventDefibState(br.Second, br.Millisecond, DefibState.Failure));
+                        AddEvent(parseResults, new EventDefibState(parseResults.Second, parseResults.Millisecond, DefibState.Failure));
                         break;
                     }
 
@@ -2482,7 +2482,7 @@ namespace RALBEREN.EvmeFen.Parser
                 // FAULT_SC_CP_TEMP_HIGH
                 case (int)XidCode.FaultScCpTempHigh:
                     {
-                        AddEvent(br, new EventDefibState(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventDefibState(parseResults.Second, parseResults.Millisecond,
                             DefibState.CpSelfTestFailure));
 
                         break;
@@ -2491,7 +2491,7 @@ namespace RALBEREN.EvmeFen.Parser
                 // FAULT_INCOMPATIBLE_CP_VERSION
                 case (int)XidCode.FaultIncompatibleCpVersion:
                     {
-                        AddEvent(br, new EventDefibState(br.Second, br.Millisecond,
+                        AddEvent(parseResults, new EventDefibState(parseResults.Second, parseResults.Millisecond,
                             DefibState.IncompatibleCpVersion));
 
                         break;
@@ -2501,8 +2501,8 @@ namespace RALBEREN.EvmeFen.Parser
                     {
                         // The pump start time is kept as an offset from the start of the log. For
                         // example, 125 s and 300 ms gives 00:02:05.300.
-                        internalData.ResQPumpStart = new TimeSpan(0, 0, 0, br.Second, br.Millisecond);
-                        AddEvent(br, new Event(br.Second, br.Millisecond, EventType.ResQPumpStart, null));
+                        internalData.ResQPumpStart = new TimeSpan(0, 0, 0, parseResults.Second, parseResults.Millisecond);
+                        AddEvent(parseResults, new Event(parseResults.Second, parseResults.Millisecond, EventType.ResQPumpStart, null));
                         break;
                     }
                     
@@ -2510,21 +2510,21 @@ namespace RALBEREN.EvmeFen.Parser
                     {
                         // The stop offset is stored the same way, so the pump duration is the stop
                         // offset minus the start offset.
-                        internalData.ResQPumpStop = new TimeSpan(0, 0, 0, br.Second, br.Millisecond);
-                        AddEvent(br, new Event(br.Second, br.Millisecond, EventType.ResQPumpStop, null));
+                        internalData.ResQPumpStop = new TimeSpan(0, 0, 0, parseResults.Second, parseResults.Millisecond);
+                        AddEvent(parseResults, new Event(parseResults.Second, parseResults.Millisecond, EventType.ResQPumpStop, null));
                         break;
                     }
 
                 //Event receoved from the Autopulse
                 case (int)XidCode.OptionAutoPulseStart:
                     {
-                        AddEvent(br, new Event(br.Second, br.Millisecond, EventType.AutoPulseStart, null));
+                        AddEvent(parseResults, new Event(parseResults.Second, parseResults.Millisecond, EventType.AutoPulseStart, null));
                         break;
                     }
 
                 case (int)XidCode.OptionAutoPulseStop:
                     {
-                        AddEvent(br, new Event(br.Second, br.Millisecond, EventType.AutoPulseStop, null));
+                        AddEvent(parseResults, new Event(parseResults.Second, parseResults.Millisecond, EventType.AutoPulseStop, null));
                         break;
                     }
 
@@ -2533,25 +2533,25 @@ namespace RALBEREN.EvmeFen.Parser
                         // Ventilation codes are handed on to the AccuVent parser, keyed by the
                         // enum member name. Renaming a member changes the key that parser
                         // receives.
-                        AccuMonitorParser.Parse(XidCode.AccuVentCableConnected.ToString(), re, br);
+                        AccuMonitorParser.Parse(XidCode.AccuVentCableConnected.ToString(), reader, parseResults);
                         break;
                     }
 
                 case (int)XidCode.AccuVentCableDisconnected:
                     {
-                        AccuMonitorParser.Parse(XidCode.AccuVentCableDisconnected.ToString(), re, br);
+                        AccuMonitorParser.Parse(XidCode.AccuVentCableDisconnected.ToString(), reader, parseResults);
                         break;
                     }
 
                 case (int)XidCode.BvmBreathRateTargetSet:
                     {
-                        AccuMonitorParser.Parse(XidCode.BvmBreathRateTargetSet.ToString(), re, br);
+                        AccuMonitorParser.Parse(XidCode.BvmBreathRateTargetSet.ToString(), reader, parseResults);
                         break;
                     }
 
                 case (int)XidCode.BvmVolumeTargetSet:
                     {
-                        AccuMonitorParser.Parse(XidCode.BvmVolumeTargetSet.ToString(), re, br);
+                        AccuMonitorParser.Parse(XidCode.BvmVolumeTargetSet.ToString(), reader, parseResults);
                         break;
                     }
                 
