@@ -461,13 +461,13 @@ namespace RALBEREN.EvmeFen.Parser
 			}
 		}
 
-		private void ParseEcgEvtElement(ReaderObject j, ParseResults parseResults, ICollection<IDataSample> samples,
+		private void ParseEcgEvtElement(ReaderObject element, ParseResults parseResults, ICollection<IDataSample> samples,
 			TimeSpan sampleTime, TimeSpan elapsedTimeSpan, double channelMultiplier, LeadType leadType)
 		{
 			// WAVEFORM_STATE must hold at least as many entries as WAVEFORM. Each sample i reads
 			// state i, and a shorter state list throws ArgumentOutOfRangeException.
-			var milliVolts = j.ValueArray<int>("WAVEFORM").ToList();
-			var channelValue = j.ValueArray<int>("WAVEFORM_STATE").ToList();
+			var milliVolts = element.ValueArray<int>("WAVEFORM").ToList();
+			var channelValue = element.ValueArray<int>("WAVEFORM_STATE").ToList();
 			var absoluteTimeSpan = elapsedTimeSpan;
 
 			var internalData = parseResults.InternalData[DictionaryKey.InternalData] as InternalData;
@@ -525,11 +525,11 @@ namespace RALBEREN.EvmeFen.Parser
             DumpDataStats(milliVolts, channelValue);
         }
 
-		private void ParseEtco2EvtElement(ReaderObject j, ICollection<IDataSample> samples, ICollection<IVentilation> ventilations,
+		private void ParseEtco2EvtElement(ReaderObject element, ICollection<IDataSample> samples, ICollection<IVentilation> ventilations,
 			 TimeSpan sampleTime, TimeSpan valueTimeSpan, double channelMultiplier, Co2Units units)
 		{
-			var etco2Values = j.ValueArray<int>("WAVEFORM").ToList();
-			var channelValue = j.ValueArray<int>("WAVEFORM_STATE").ToList();
+			var etco2Values = element.ValueArray<int>("WAVEFORM").ToList();
+			var channelValue = element.ValueArray<int>("WAVEFORM_STATE").ToList();
 			var absoluteTimeSpan = valueTimeSpan;
 
 			for (var i = 0; i < etco2Values.Count; i++)
@@ -561,11 +561,11 @@ namespace RALBEREN.EvmeFen.Parser
             DumpDataStats(etco2Values, channelValue);
         }
 
-		private void ParseSpo2EvtElement(ReaderObject j, ICollection<IDataSample> samples,
+		private void ParseSpo2EvtElement(ReaderObject element, ICollection<IDataSample> samples,
             TimeSpan sampleTime, TimeSpan valueTimeSpan, double channelMultiplier)
 		{
-            var spo2Values = j.ValueArray<int>("WAVEFORM").ToList();
-            var channelStates = j.ValueArray<int>("WAVEFORM_STATE").ToList();
+            var spo2Values = element.ValueArray<int>("WAVEFORM").ToList();
+            var channelStates = element.ValueArray<int>("WAVEFORM_STATE").ToList();
 			var absoluteTimeSpan = valueTimeSpan;
 
 			for (var i = 0; i < spo2Values.Count; i++)
@@ -581,14 +581,14 @@ namespace RALBEREN.EvmeFen.Parser
             DumpDataStats(spo2Values, channelStates);
         }
 
-		private void ParseIbpEvtElement(ReaderObject j, ICollection<IDataSample> samples, TimeSpan sampleTime, TimeSpan elapsedTimeSpan, double channelMultiplier, PressureUnits units, int channelId, short label)
+		private void ParseIbpEvtElement(ReaderObject element, ICollection<IDataSample> samples, TimeSpan sampleTime, TimeSpan elapsedTimeSpan, double channelMultiplier, PressureUnits units, int channelId, short label)
 		{
 			// The IBP label comes from the PHYSIO_INFO channel id, which is -1 when that element
 			// is absent, together with the 1-3 slot passed in by the case.
 			var ibpLabel = ParseHighlightsIbpLabel(channelId, label);
 
-			var milliVolts = j.ValueArray<int>("WAVEFORM").ToList();
-			var channelValue = j.ValueArray<int>("WAVEFORM_STATE").ToList();
+			var milliVolts = element.ValueArray<int>("WAVEFORM").ToList();
+			var channelValue = element.ValueArray<int>("WAVEFORM_STATE").ToList();
 			var absoluteTimeSpan = elapsedTimeSpan;
 
 			for (var i = 0; i < milliVolts.Count; i++)
@@ -615,11 +615,11 @@ namespace RALBEREN.EvmeFen.Parser
             DiagnosticsWriteLine("Parser> States: {0}", states.Count);
         }
 
-        private void ParseImpedanceEvtElement(ReaderObject j, ICollection<IDataSample> samples, ICollection<IVentilation> ventilations,
+        private void ParseImpedanceEvtElement(ReaderObject element, ICollection<IDataSample> samples, ICollection<IVentilation> ventilations,
 		    TimeSpan sampleTime, TimeSpan elapsedTimeSpan, double channelMultiplier)
 		{
-			var waveformData = j.ValueArray<int>("WAVEFORM").ToList();
-			var channelValue = j.ValueArray<int>("WAVEFORM_STATE").ToList();
+			var waveformData = element.ValueArray<int>("WAVEFORM").ToList();
+			var channelValue = element.ValueArray<int>("WAVEFORM_STATE").ToList();
 			var absoluteTimeSpan = elapsedTimeSpan;
 
 			for (var i = 0; i < waveformData.Count; i++)
@@ -648,10 +648,10 @@ namespace RALBEREN.EvmeFen.Parser
         /// <summary>
         /// Parses the raw impedance evt element.
         /// </summary>
-        private void ParseRawImpedanceEvtElement(ReaderObject j, ICollection<ImpedanceSample> samples, TimeSpan sampleTime, TimeSpan elapsedTimeSpan, double channelMultiplier)
+        private void ParseRawImpedanceEvtElement(ReaderObject element, ICollection<ImpedanceSample> samples, TimeSpan sampleTime, TimeSpan elapsedTimeSpan, double channelMultiplier)
         {
-            var rawImpedanceSamples = j.ValueArray<int>("WAVEFORM").ToList();
-            var channelValue = j.ValueArray<int>("WAVEFORM_STATE").ToList();
+            var rawImpedanceSamples = element.ValueArray<int>("WAVEFORM").ToList();
+            var channelValue = element.ValueArray<int>("WAVEFORM_STATE").ToList();
             var absoluteTimeSpan = elapsedTimeSpan;
 
             for (var i = 0; i < rawImpedanceSamples.Count; i++)
