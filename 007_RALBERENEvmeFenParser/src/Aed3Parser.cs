@@ -24,7 +24,7 @@ namespace RALBEREN.EvmeFen.Parser
     ]
     public class Aed3Parser : AedParser
     {
-        private SpeexConverter fz;
+        private SpeexConverter speexConverter;
 
 
         public Aed3Parser()
@@ -397,8 +397,8 @@ namespace RALBEREN.EvmeFen.Parser
             {
                 // The converter is created once and reused. Its ByteStreamSize keeps growing
                 // across blocks, and the realignment above depends on that total.
-                if (null == this.fz)
-                    this.fz = new SpeexConverter();
+                if (null == this.speexConverter)
+                    this.speexConverter = new SpeexConverter();
 
 
                 // There several sources of delay between the time stamp of the ATRK
@@ -425,8 +425,8 @@ namespace RALBEREN.EvmeFen.Parser
                 var bytesPerSample                  = SpeexConverter.BytesPerSample;
                 // Milliseconds become samples. For example, at 8000 samples per second, 10000 ms
                 // gives 80000 samples.
-                var presumedBlockStartSampleCount   = presumedBlockStartTimeMillis * fz.SampleRate / 1000.0;
-                var actualBlockStartSampleCount     = fz.ByteStreamSize / bytesPerSample;
+                var presumedBlockStartSampleCount   = presumedBlockStartTimeMillis * speexConverter.SampleRate / 1000.0;
+                var actualBlockStartSampleCount     = speexConverter.ByteStreamSize / bytesPerSample;
 
                 // This is the gap, in samples, between where this block should start and how much
                 // audio the file already holds. If the file is already ahead, the value is
@@ -435,9 +435,9 @@ namespace RALBEREN.EvmeFen.Parser
                 // Silence is padded in only when the file is behind by more than 18 WAV frames'
                 // worth of bytes. Smaller drift is left alone, so jitter between blocks does not
                 // add gaps.
-                if ((realignmentTimeSamples * bytesPerSample) > fz.WavFrameSize * 18)
+                if ((realignmentTimeSamples * bytesPerSample) > speexConverter.WavFrameSize * 18)
                 {
-                    fz.WriteSilenceToWavAlaw(wavFileOut, (Int32)realignmentTimeSamples);
+                    speexConverter.WriteSilenceToWavAlaw(wavFileOut, (Int32)realignmentTimeSamples);
 
                     base.DiagnosticsWriteLine(
                         i.eg(-2013787319),
@@ -445,8 +445,8 @@ namespace RALBEREN.EvmeFen.Parser
                         br.BaseStream.Position,
                         parseResults.ElapsedTime.TotalSeconds,
                         string.Format(i.eg(-2013787810),
-                            realignmentTimeSamples, realignmentTimeSamples / fz.SampleRate,
-                            parseResults.ElapsedTime, fz.ByteStreamSize));
+                            realignmentTimeSamples, realignmentTimeSamples / speexConverter.SampleRate,
+                            parseResults.ElapsedTime, speexConverter.ByteStreamSize));
                 }
 
 
@@ -454,24 +454,24 @@ namespace RALBEREN.EvmeFen.Parser
                 // bytesRead, so the final seek uses the bytes actually consumed.
                 for (var frameIndex = 0; frameIndex < 3; frameIndex++)
                 {
-                    var speexFrame = br.ReadBytes(fz.SpeexFrameSize);
+                    var speexFrame = br.ReadBytes(speexConverter.SpeexFrameSize);
                     bytesRead += speexFrame.Length;
 
 
                     // An incomplete frame is not decoded, so a truncated block adds no partial
                     // audio.
-                    if (speexFrame.Length != fz.SpeexFrameSize)
+                    if (speexFrame.Length != speexConverter.SpeexFrameSize)
                         continue;
 
                     // The decoder takes ints, so each byte is widened to its value from 0 to 255.
-                    fz.DecodeFrameToWavAlaw(Array.ConvertAll<byte, int>(speexFrame, b => b), wavFileOut);
+                    speexConverter.DecodeFrameToWavAlaw(Array.ConvertAll<byte, int>(speexFrame, b => b), wavFileOut);
                     base.DiagnosticsWriteLine(
                         i.eg(-2013787319),
                         i.eg(-2013787786),
                         br.BaseStream.Position,
                         parseResults.ElapsedTime.TotalSeconds,
                         string.Format(i.eg(-2013787680),
-                            fz.ByteStreamSize));
+                            speexConverter.ByteStreamSize));
                 }
             }
 

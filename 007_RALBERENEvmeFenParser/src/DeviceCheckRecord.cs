@@ -12,7 +12,7 @@ namespace RALBEREN.EvmeFen.Parser
 
         // These values are populated from device logistics file
         [NonSerialized]
-        private DefibLogisticsInfo rd;
+        private DefibLogisticsInfo _LogisticsInfo;
 
         private byte[] _RawData;
         private string _DeviceSerialNumber;
@@ -140,12 +140,12 @@ namespace RALBEREN.EvmeFen.Parser
         public void SetLogisticsInfo(string Location, string ServiceStatus,
             bool RalberenServiceLoaner, DateTime DateSentForService)
         {
-            rd = new DefibLogisticsInfo(Location, ServiceStatus, RalberenServiceLoaner, DateSentForService);
+            _LogisticsInfo = new DefibLogisticsInfo(Location, ServiceStatus, RalberenServiceLoaner, DateSentForService);
         }
 
         public void SetLogisticsInfoNull()
         {
-            rd = null;
+            _LogisticsInfo = null;
         }
         #endregion
 
@@ -161,7 +161,7 @@ namespace RALBEREN.EvmeFen.Parser
         #region Public Properties
         public DefibLogisticsInfo LogisticsInfo
         {
-            get { return rd; }
+            get { return _LogisticsInfo; }
         }
 
         /// <summary>

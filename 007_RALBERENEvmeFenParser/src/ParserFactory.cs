@@ -332,34 +332,34 @@ namespace RALBEREN.EvmeFen.Parser
                         // discarded.
                         _ = reader.Input;
 
-                        var toq = reader.Read();
+                        var item = reader.Read();
 
                         // The queue is entered even when the first read returns null, as long as
                         // the root is "!ZOLLmedical". If the queue then holds only null, the loop
                         // ends after one pass and the result is XSeries.
-                        if (toq != null || reader.Root == "!ZOLLmedical")
+                        if (item != null || reader.Root == "!ZOLLmedical")
                         {
-                            ioQueue.Enqueue(toq);
+                            ioQueue.Enqueue(item);
                             while (ioQueue.Any())
                             {
-                                var ob = ioQueue.Dequeue() as ReaderObject;
-                                if (ob != null)
+                                var record = ioQueue.Dequeue() as ReaderObject;
+                                if (record != null)
                                 {
-                                    var name = ob.First().Key;
-                                    var ey = ob.First().Value as ReaderObject;
+                                    var name = record.First().Key;
+                                    var content = record.First().Value as ReaderObject;
                                     if (name == "complex-data")
                                     {
                                         // Break ends the scan at the first "complex-data" entry,
                                         // so any later entries are never read.
-                                        underlyingXsys = ey.Value<int>("underlying-System", false);
+                                        underlyingXsys = content.Value<int>("underlying-System", false);
                                         break;
                                     }
                                 }
 
-                                toq = reader.Read();
-                                if (toq != null)
+                                item = reader.Read();
+                                if (item != null)
                                 {
-                                    ioQueue.Enqueue(toq);
+                                    ioQueue.Enqueue(item);
                                 }
                             }
 

@@ -4,7 +4,7 @@ namespace RALBEREN.EvmeFen.Parser.AedG5Parser_implementation
 {
     internal class BitReader
     {
-        private uint b;
+        private uint bits;
         private int size;
 
         /// <summary>
@@ -12,7 +12,7 @@ namespace RALBEREN.EvmeFen.Parser.AedG5Parser_implementation
         /// </summary>
         public BitReader(ushort bitmask)
         {
-            b = (uint)bitmask;
+            bits = (uint)bitmask;
             size = 16;
         }
 
@@ -21,7 +21,7 @@ namespace RALBEREN.EvmeFen.Parser.AedG5Parser_implementation
             if (offset >= size || offset < 0)
                 throw new ArgumentOutOfRangeException(i.eg(-2013789358));
 
-            return (((b >> offset) & 1) == 1);
+            return (((bits >> offset) & 1) == 1);
         }
 
         /// <summary>
