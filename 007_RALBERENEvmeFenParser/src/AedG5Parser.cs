@@ -538,7 +538,7 @@ namespace RALBEREN.EvmeFen.Parser
                 vitals.Add(new VitalCprCompression
                                         ((int)cpr.ElapsedTime.TotalSeconds, cpr.ElapsedTime.Milliseconds,
                                         (float)compressionsDepth, //depth
-                                        (short)compressionsRate, //rate
+                                        compressionsRate, //rate
                                         (float)compressionsFraction, // fraction
                                         CompressionType.AhaCpr )); // type
             }

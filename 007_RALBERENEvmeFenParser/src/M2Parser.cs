@@ -70,7 +70,7 @@ namespace RALBEREN.EvmeFen.Parser
          var internalData = new InternalData();
          var channelNdx = 0;
          //init scalars
-         var maxChannelType = (short)Enum.GetValues(typeof(ChannelType)).Cast<short>().Max();
+         var maxChannelType = Enum.GetValues(typeof(ChannelType)).Cast<short>().Max();
          var npsu = ScalarType.NanovoltsPerStoredUnit;
          // One entry is added per value up to the largest ChannelType value, so the fixed indices
          // below, up to 251, must not exceed that maximum or the assignments throw.

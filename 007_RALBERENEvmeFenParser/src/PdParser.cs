@@ -113,7 +113,7 @@ namespace RALBEREN.EvmeFen.Parser
                             else
                             {
                                 consecutive = 0;
-                                this.SyncUp(br, (byte) control);
+                                this.SyncUp(br, control);
                             }
 
                             // Progress is only raised when the whole percent value rises, which

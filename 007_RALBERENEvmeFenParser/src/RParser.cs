@@ -1868,7 +1868,7 @@ namespace RALBEREN.EvmeFen.Parser
 			byteCount += ReadPayloadSizeAndTimestamp(binaryReader, ref fileInfo, out payloadSize);
 			if (payloadSize == 0 || IsCorrupt(binaryReader, payloadSize)) return byteCount;
 
-			byte val = (byte)binaryReader.ReadByte();
+			byte val = binaryReader.ReadByte();
 			byteCount++;
 
 			if (fileInfo.Events != null)
@@ -1889,7 +1889,7 @@ namespace RALBEREN.EvmeFen.Parser
 			byteCount += ReadPayloadSizeAndTimestamp(binaryReader, ref fileInfo, out payloadSize);
 			if (payloadSize == 0 || IsCorrupt(binaryReader, payloadSize)) return byteCount;
 
-			byte val = (byte)binaryReader.ReadByte();
+			byte val = binaryReader.ReadByte();
 			byteCount++;
 
 			if (fileInfo.Events != null)
@@ -2175,7 +2175,7 @@ namespace RALBEREN.EvmeFen.Parser
 			int payloadSize;
 			byteCount += ReadPayloadSizeAndTimestamp(binaryReader, ref fileInfo, out payloadSize); if (payloadSize == 0 || IsCorrupt(binaryReader, payloadSize)) return byteCount;
 
-			byte lead = (byte)binaryReader.ReadByte();
+			byte lead = binaryReader.ReadByte();
 			byteCount++;
 
 			fileInfo.Lead = LeadType.Unknown;

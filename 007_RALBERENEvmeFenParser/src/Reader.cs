@@ -98,7 +98,7 @@ namespace RALBEREN.EvmeFen.Parser
                     sniffer = new XmlReader(reader, sourceWasString);
                     break;
                 case 0x7b: //{
-                    sniffer = new JsonReader((TextReader)reader, sourceWasString, skipFirstByte);
+                    sniffer = new JsonReader(reader, sourceWasString, skipFirstByte);
                     break;
             }
 

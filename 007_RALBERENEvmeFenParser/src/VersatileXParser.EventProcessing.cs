@@ -116,7 +116,7 @@ namespace RALBEREN.EvmeFen.Parser
 					return;
 				}
 
-				var waveformType = GetWaveFormType((short)codedBaseECGLead);
+				var waveformType = GetWaveFormType(codedBaseECGLead);
 				if (waveformType.Equals(WaveformType.Unknown))
 				{
 					RaiseLogInfoEvent($"{nameof(ProcessSnapshotTransmitWaveformElement)}::Unkown channel with ID {codedBaseECGLead}. Unable to process waveform sample.", LogLevel.Error);

@@ -152,7 +152,7 @@ namespace RALBEREN.EvmeFen.Parser
 
                 // The sub-objects under the SpO2 object carry no state of their own. The SpO2
                 // state is copied in so that ParseHighlightsTrend does not treat them as Off.
-                var spCoInternalTrendData = ParseHighlightsTrendObject((ReaderObject)spo2Object.ValueObject(tag), parseResults, vitalType);
+                var spCoInternalTrendData = ParseHighlightsTrendObject(spo2Object.ValueObject(tag), parseResults, vitalType);
                 spCoInternalTrendData.CurrentChannelState = dataChannelState;
 
                 ParseHighlightsTrend(spCoInternalTrendData, (int)internalData.HighAlarmLimit(alarmType), internalData.GetChannelMultiplier((short)ChannelType.NumericSpCo), out valueStatus, out reading, out alarm);
@@ -173,7 +173,7 @@ namespace RALBEREN.EvmeFen.Parser
 
                 DiagnosticsWrite(vitalType + " ", new object[] { });
 
-                var spMetInternalTrendData = ParseHighlightsTrendObject((ReaderObject)spo2Object.ValueObject(tag), parseResults, vitalType);
+                var spMetInternalTrendData = ParseHighlightsTrendObject(spo2Object.ValueObject(tag), parseResults, vitalType);
                 spMetInternalTrendData.CurrentChannelState = dataChannelState;
 
                 ParseHighlightsTrend(spMetInternalTrendData, (int)internalData.HighAlarmLimit(alarmType), internalData.GetChannelMultiplier((short)ChannelType.NumericSpMet), out valueStatus, out reading, out alarm);
@@ -194,7 +194,7 @@ namespace RALBEREN.EvmeFen.Parser
 
                 DiagnosticsWrite(vitalType + " ", new object[] { });
 
-                var spHbInternalTrendData = ParseHighlightsTrendObject((ReaderObject)spo2Object.ValueObject(tag), parseResults, vitalType);
+                var spHbInternalTrendData = ParseHighlightsTrendObject(spo2Object.ValueObject(tag), parseResults, vitalType);
                 spHbInternalTrendData.CurrentChannelState = dataChannelState;
 
                 ParseHighlightsTrend(spHbInternalTrendData, (int)internalData.HighAlarmLimit(alarmType), internalData.GetChannelMultiplier((short)ChannelType.NumericSpHb), out valueStatus, out reading, out alarm);
@@ -215,7 +215,7 @@ namespace RALBEREN.EvmeFen.Parser
 
                 DiagnosticsWrite(vitalType + " ", new object[] { });
 
-                var spOcInternalTrendData = ParseHighlightsTrendObject((ReaderObject)spo2Object.ValueObject(tag), parseResults, vitalType);
+                var spOcInternalTrendData = ParseHighlightsTrendObject(spo2Object.ValueObject(tag), parseResults, vitalType);
                 spOcInternalTrendData.CurrentChannelState = dataChannelState;
 
                 ParseHighlightsTrend(spOcInternalTrendData, (int)internalData.HighAlarmLimit(alarmType), internalData.GetChannelMultiplier((short)ChannelType.NumericSpOc), out valueStatus, out reading, out alarm);
@@ -238,7 +238,7 @@ namespace RALBEREN.EvmeFen.Parser
 
                 // This local name repeats the SpCo block's name, but the value here is the
                 // perfusion index entry.
-                var spOcInternalTrendData = ParseHighlightsTrendObject((ReaderObject)spo2Object.ValueObject(tag), parseResults, vitalType);
+                var spOcInternalTrendData = ParseHighlightsTrendObject(spo2Object.ValueObject(tag), parseResults, vitalType);
                 spOcInternalTrendData.CurrentChannelState = dataChannelState;
 
                 ParseHighlightsTrend(spOcInternalTrendData, (int)internalData.HighAlarmLimit(alarmType), internalData.GetChannelMultiplier((short)ChannelType.NumericPi), out valueStatus, out reading, out alarm);
@@ -259,7 +259,7 @@ namespace RALBEREN.EvmeFen.Parser
 
                 DiagnosticsWrite(vitalType + " ", new object[] { });
 
-                var spOcInternalTrendData = ParseHighlightsTrendObject((ReaderObject)spo2Object.ValueObject(tag), parseResults, vitalType);
+                var spOcInternalTrendData = ParseHighlightsTrendObject(spo2Object.ValueObject(tag), parseResults, vitalType);
                 spOcInternalTrendData.CurrentChannelState = dataChannelState;
 
                 ParseHighlightsTrend(spOcInternalTrendData, (int)internalData.HighAlarmLimit(alarmType), internalData.GetChannelMultiplier((short)ChannelType.NumericPvi), out valueStatus, out reading, out alarm);

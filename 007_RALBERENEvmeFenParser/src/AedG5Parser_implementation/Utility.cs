@@ -22,7 +22,7 @@ namespace RALBEREN.EvmeFen.Parser.AedG5Parser_implementation
                 {
                     break;
                 }
-                mask = (int)mask >> 1;
+                mask = mask >> 1;
             }
 
             return ret >> counter;
@@ -38,7 +38,7 @@ namespace RALBEREN.EvmeFen.Parser.AedG5Parser_implementation
                 {
                     break;
                 }
-                mask = (int)mask >> 1;
+                mask = mask >> 1;
             }
 
             return counter;
