@@ -958,8 +958,7 @@ namespace RALBEREN.EvmeFen.Parser
 				:
 				string.Format("{0} R Case-{1}({2}).xsx", defibConfig.Recorded.ToString("yyyy-MM-ddTHH-mm-ss"), defibConfig.SerialNumber, patientId);
 
-			var f = SafeFileOperations.SafeMove(tempFileName, fullString, directory);
-			return f;
+			return SafeFileOperations.SafeMove(tempFileName, fullString, directory);
 		}
 
 		#region Header Block
