@@ -190,7 +190,7 @@ namespace RALBEREN.EvmeFen.Parser
         public List<IVentilation> ImpedanceRespirationVentilations { get; set; }
 
         /// <summary>
-        /// Used to turn off the ElapsedTime property's high water marking code that modifies the DefibConfig.Length as new ElapsedTimes are set.  (TFS #73319)
+        /// Used to turn off the ElapsedTime property's high water marking code that modifies the DefibConfig.Length as new ElapsedTimes are set.
         /// </summary>
         public bool SuppressHighWaterMode { get; set; }
 
