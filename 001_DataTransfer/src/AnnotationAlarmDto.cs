@@ -188,11 +188,11 @@ namespace DataTransfer
         /// </summary>
         private string AlarmDisplay(short alarmNumber)
         {
-            short wholeNumber = AnnotationAlarm.ScaleFactor > 0 ? (short)(alarmNumber / AnnotationAlarm.ScaleFactor) : (short)(alarmNumber);
+            short wholeNumber = AnnotationAlarm.ScaleFactor > 0 ? (short)(alarmNumber / AnnotationAlarm.ScaleFactor) : alarmNumber;
             // The remainder is zero padded to the digits of the scale. With ScaleFactor 100, 1205 shows as
             // "12.05". A negative value carries its sign in front, for
             // example -25 with factor 10 shows "-2.5". ScaleFactor 1 prints no fraction.
-            string value = AnnotationAlarm.ScaleFactor > 1 ? "." + Math.Abs((int)(alarmNumber % AnnotationAlarm.ScaleFactor)).ToString().PadLeft((AnnotationAlarm.ScaleFactor - 1).ToString().Length, '0') : "";
+            string value = AnnotationAlarm.ScaleFactor > 1 ? "." + Math.Abs(alarmNumber % AnnotationAlarm.ScaleFactor).ToString().PadLeft((AnnotationAlarm.ScaleFactor - 1).ToString().Length, '0') : "";
             string sign = AnnotationAlarm.ScaleFactor > 1 && alarmNumber < 0 ? "-" : "";
             return string.Format("{0}{1}{2} {3}", sign, sign.Length > 0 ? Math.Abs((int)wholeNumber) : wholeNumber, value, DisplayUnits((ushort)AnnotationAlarm.Units));
         }

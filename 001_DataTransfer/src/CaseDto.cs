@@ -78,7 +78,7 @@ namespace DataTransfer
                     foreach (DomainDataRecord dr in mCase.DataRecords)
                     {
                         DtoDataRecord dto = DtoObjectFactory.GetDtoObject(dr);
-                        dto.RecordNumber = (uint)recordNumber;
+                        dto.RecordNumber = recordNumber;
                         mDataRecords.Add(recordNumber++, dto);
                     }
                 }

@@ -292,8 +292,8 @@ namespace DataTransfer
                             // it is held in seconds.
                             sb.Append(String.Format("{0},", Header.ElapsedTime * 1000 + millisecondOffset));
                             sb.Append(String.Format("{0},", Header.MillisecondMarker + (ulong)millisecondOffset));
-                            sb.Append(String.Format("{0},", CprAccelerationWave.DataRecords[i].GetShort((int)j) / amplitudeScalar));
-                            sb.Append(String.Format("{0},", CprAccelerationWave.DataRecords[i].DataStatus((int)j)));
+                            sb.Append(String.Format("{0},", CprAccelerationWave.DataRecords[i].GetShort(j) / amplitudeScalar));
+                            sb.Append(String.Format("{0},", CprAccelerationWave.DataRecords[i].DataStatus(j)));
                         }
                         else
                         {

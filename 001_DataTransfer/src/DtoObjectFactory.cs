@@ -200,7 +200,7 @@ namespace DataTransfer
             // the record type and whose value is the record body; an empty object makes First null
             // and fails here.
             string parentName = ((((JProperty)jobj.First).Name));
-            string firstChild = ((JToken)jobj.First.First).ToString();
+            string firstChild = jobj.First.First.ToString();
             // The whole JSON is also converted to XML up front, for the unknown-record fallback
             // and for OriginalXml; this conversion runs for every record type, even ones
             // deserialized directly from JSON.

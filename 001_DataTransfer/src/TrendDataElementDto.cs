@@ -178,13 +178,13 @@ namespace DataTransfer
                 // Value2 and Value3 pair with these unit codes in that order.
                 units = (ushort)202; // mmHg display units
                 displayAttributes.Add(new DisplayAttribute("ETCO2", 4,
-                    "CO2 mmHg", ChannelDisplayValue((ushort)units, TrendDataElement.Etco2Value1, TrendDataElement.Etco2DataFlags)));
+                    "CO2 mmHg", ChannelDisplayValue(units, TrendDataElement.Etco2Value1, TrendDataElement.Etco2DataFlags)));
                 units = (ushort)40; // kPa display units
                 displayAttributes.Add(new DisplayAttribute("ETCO2", 5,
-                    "CO2 kPa", ChannelDisplayValue((ushort)units, TrendDataElement.Etco2Value2, TrendDataElement.Etco2DataFlags)));
+                    "CO2 kPa", ChannelDisplayValue(units, TrendDataElement.Etco2Value2, TrendDataElement.Etco2DataFlags)));
                 units = (ushort)41; // Percent display units
                 displayAttributes.Add(new DisplayAttribute("ETCO2", 6,
-                    "CO2 %", ChannelDisplayValue((ushort)units, TrendDataElement.Etco2Value3, TrendDataElement.Etco2DataFlags)));
+                    "CO2 %", ChannelDisplayValue(units, TrendDataElement.Etco2Value3, TrendDataElement.Etco2DataFlags)));
             }
             if (TrendDataElement.Fico2ChannelState != 1)
             {
@@ -196,13 +196,13 @@ namespace DataTransfer
                     "Alarming", YesNo(TrendDataElement.Fico2Alarming)));
                 units = (ushort)202; // mmHg display units
                 displayAttributes.Add(new DisplayAttribute("FICO2", 4,
-                    "CO2 mmHg", ChannelDisplayValue((ushort)units, TrendDataElement.Fico2Value1, TrendDataElement.Fico2DataFlags)));
+                    "CO2 mmHg", ChannelDisplayValue(units, TrendDataElement.Fico2Value1, TrendDataElement.Fico2DataFlags)));
                 units = (ushort)40; // kPa display units
                 displayAttributes.Add(new DisplayAttribute("FICO2", 5,
-                    "CO2 kPa", ChannelDisplayValue((ushort)units, TrendDataElement.Fico2Value2, TrendDataElement.Fico2DataFlags)));
+                    "CO2 kPa", ChannelDisplayValue(units, TrendDataElement.Fico2Value2, TrendDataElement.Fico2DataFlags)));
                 units = (ushort)41; // Percent display units
                 displayAttributes.Add(new DisplayAttribute("FICO2", 6,
-                    "CO2 %", ChannelDisplayValue((ushort)units, TrendDataElement.Fico2Value3, TrendDataElement.Fico2DataFlags)));
+                    "CO2 %", ChannelDisplayValue(units, TrendDataElement.Fico2Value3, TrendDataElement.Fico2DataFlags)));
             }
 
             int displayOrder;
@@ -454,7 +454,7 @@ namespace DataTransfer
                 // Order 4 is left unused in this group, and the same gap appears in the
                 // V5-and-later layout.
                 displayAttributes.Add(new DisplayAttribute("SpO2", 5,
-                    "SpO2 %", ChannelDisplayValue((ushort)units, TrendDataElement.Spo2SaturationValue, TrendDataElement.Spo2DataFlags)));
+                    "SpO2 %", ChannelDisplayValue(units, TrendDataElement.Spo2SaturationValue, TrendDataElement.Spo2DataFlags)));
             }
             if (TrendDataElement.RespChannelState != 1)
             {
@@ -500,10 +500,10 @@ namespace DataTransfer
                 // Value1 is stored in Fahrenheit and Value2 in Celsius, and both are shown.
                 units = 250; // Fahrenheit
                 displayAttributes.Add(new DisplayAttribute("Temperature 1", 5, 
-                    "Temperature °F", ChannelDisplayValue((ushort)units, TrendDataElement.Temperature1Value1, TrendDataElement.Temperature1DataFlags)));
+                    "Temperature °F", ChannelDisplayValue(units, TrendDataElement.Temperature1Value1, TrendDataElement.Temperature1DataFlags)));
                 units = 251; // Celsius
                 displayAttributes.Add(new DisplayAttribute("Temperature 1", 6,
-                    "Temperature °C", ChannelDisplayValue((ushort)units, TrendDataElement.Temperature1Value2, TrendDataElement.Temperature1DataFlags)));
+                    "Temperature °C", ChannelDisplayValue(units, TrendDataElement.Temperature1Value2, TrendDataElement.Temperature1DataFlags)));
             }
             if (TrendDataElement.Temperature2ChannelState != 1)
             {
@@ -517,10 +517,10 @@ namespace DataTransfer
                     "Alarming", YesNo(TrendDataElement.Temperature2Alarming)));
                 units = 250; // Fahrenheit
                 displayAttributes.Add(new DisplayAttribute("Temperature 2", 5,
-                    "Temperature °F", ChannelDisplayValue((ushort)units, TrendDataElement.Temperature2Value1, TrendDataElement.Temperature2DataFlags)));
+                    "Temperature °F", ChannelDisplayValue(units, TrendDataElement.Temperature2Value1, TrendDataElement.Temperature2DataFlags)));
                 units = 251; // Celsius
                 displayAttributes.Add(new DisplayAttribute("Temperature 2", 6,
-                    "Temperature °C", ChannelDisplayValue((ushort)units, TrendDataElement.Temperature2Value2, TrendDataElement.Temperature2DataFlags)));
+                    "Temperature °C", ChannelDisplayValue(units, TrendDataElement.Temperature2Value2, TrendDataElement.Temperature2DataFlags)));
             }
             if (TrendDataElement.TemperatureDeltaChannelState != 1)
             {
@@ -533,11 +533,11 @@ namespace DataTransfer
                     "Alarming", YesNo(TrendDataElement.TemperatureDeltaAlarming)));
                 units = 250; // Fahrenheit
                 displayAttributes.Add(new DisplayAttribute("Temperature Delta", 5,
-                    "Temperature °F", ChannelDisplayValue((ushort)units, 
+                    "Temperature °F", ChannelDisplayValue(units, 
                           TrendDataElement.TemperatureDeltaValue1, TrendDataElement.TemperatureDeltaDataFlags)));
                 units = 251; // Celsius
                 displayAttributes.Add(new DisplayAttribute("Temperature Delta", 6,
-                    "Temperature °C", ChannelDisplayValue((ushort)units, 
+                    "Temperature °C", ChannelDisplayValue(units, 
                           TrendDataElement.TemperatureDeltaValue2, TrendDataElement.TemperatureDeltaDataFlags)));
             }
             return displayAttributes;
@@ -584,7 +584,7 @@ namespace DataTransfer
                     "Alarming", YesNo(TrendDataElement.Etco2Alarming)));
                 displayAttributes.Add(new DisplayAttribute("ETCO2", 4,
                     "Value", 
-                     ChannelDisplayValue((ushort)displayUnits, TrendDataElement.Etco2Value1, TrendDataElement.Etco2DataFlags, 
+                     ChannelDisplayValue(displayUnits, TrendDataElement.Etco2Value1, TrendDataElement.Etco2DataFlags, 
                                          TrendDataElement.Co2OriginalDisplayUnits, multiplyBy)));
             }
             if (TrendDataElement.Fico2ChannelState != 1)
@@ -597,7 +597,7 @@ namespace DataTransfer
                     "Alarming", YesNo(TrendDataElement.Fico2Alarming)));
                 displayAttributes.Add(new DisplayAttribute("FICO2", 4,
                     "Value",
-                     ChannelDisplayValue((ushort)displayUnits, TrendDataElement.Fico2Value1, TrendDataElement.Fico2DataFlags,
+                     ChannelDisplayValue(displayUnits, TrendDataElement.Fico2Value1, TrendDataElement.Fico2DataFlags,
                                          TrendDataElement.Co2OriginalDisplayUnits, multiplyBy)));
                 if (TrendDataElementTdrMapper.DataElementVersion(TrendDataElement.Container) > 6)
                     displayAttributes.Add(new DisplayAttribute("FICO2", 5,
@@ -647,15 +647,15 @@ namespace DataTransfer
                 if (TrendDataElement.NibpOriginalDisplayUnits == 2) // kPa 
                     multiplyBy = 1; 
                 displayAttributes.Add(new DisplayAttribute("NIBP", displayOrder,
-                    "Systolic", ChannelDisplayValue((ushort)displayUnits, TrendDataElement.NibpSystolicValue1,
+                    "Systolic", ChannelDisplayValue(displayUnits, TrendDataElement.NibpSystolicValue1,
                          TrendDataElement.NibpSystolicDataFlags, TrendDataElement.NibpOriginalDisplayUnits, multiplyBy)));
                 displayAttributes.Add(new DisplayAttribute("NIBP", displayOrder+2,
-                    "Diastolic", ChannelDisplayValue((ushort)displayUnits, TrendDataElement.NibpDiastolicValue1,
+                    "Diastolic", ChannelDisplayValue(displayUnits, TrendDataElement.NibpDiastolicValue1,
                          TrendDataElement.NibpDiastolicDataFlags, TrendDataElement.NibpOriginalDisplayUnits, multiplyBy)));
                 // Only mmHg/kPa pair slots +0, +2 and +4 are used, because one value per reading
                 // now replaces the pair. The resulting gaps are intended.
                 displayAttributes.Add(new DisplayAttribute("NIBP", displayOrder + 4,
-                    "MAP", ChannelDisplayValue((ushort)displayUnits, TrendDataElement.NibpMapValue1,
+                    "MAP", ChannelDisplayValue(displayUnits, TrendDataElement.NibpMapValue1,
                          TrendDataElement.NibpMapDataFlags, TrendDataElement.NibpOriginalDisplayUnits, multiplyBy)));
             }
 
@@ -690,13 +690,13 @@ namespace DataTransfer
                 if (TrendDataElement.IbpOriginalDisplayUnits == 2) // kPa 
                     multiplyBy = 1; 
                 displayAttributes.Add(new DisplayAttribute("IBP 1", displayOrder,
-                    "Systolic", ChannelDisplayValue((ushort)displayUnits, TrendDataElement.Ibp1SystolicValue1,
+                    "Systolic", ChannelDisplayValue(displayUnits, TrendDataElement.Ibp1SystolicValue1,
                          TrendDataElement.Ibp1SystolicDataFlags, TrendDataElement.IbpOriginalDisplayUnits, multiplyBy)));
                 displayAttributes.Add(new DisplayAttribute("IBP 1", displayOrder + 2,
-                    "Diastolic", ChannelDisplayValue((ushort)displayUnits, TrendDataElement.Ibp1DiastolicValue1,
+                    "Diastolic", ChannelDisplayValue(displayUnits, TrendDataElement.Ibp1DiastolicValue1,
                          TrendDataElement.Ibp1DiastolicDataFlags, TrendDataElement.IbpOriginalDisplayUnits, multiplyBy)));
                 displayAttributes.Add(new DisplayAttribute("IBP 1", displayOrder + 4,
-                    "MAP", ChannelDisplayValue((ushort)displayUnits, TrendDataElement.Ibp1MapValue1,
+                    "MAP", ChannelDisplayValue(displayUnits, TrendDataElement.Ibp1MapValue1,
                          TrendDataElement.Ibp1MapDataFlags, TrendDataElement.IbpOriginalDisplayUnits, multiplyBy)));
             }
             if (TrendDataElement.Ibp2ChannelState != 1)
@@ -730,13 +730,13 @@ namespace DataTransfer
                 if (TrendDataElement.IbpOriginalDisplayUnits == 2) // kPa 
                     multiplyBy = 1; 
                 displayAttributes.Add(new DisplayAttribute("IBP 2", displayOrder,
-                    "Systolic", ChannelDisplayValue((ushort)displayUnits, TrendDataElement.Ibp2SystolicValue1,
+                    "Systolic", ChannelDisplayValue(displayUnits, TrendDataElement.Ibp2SystolicValue1,
                                                         TrendDataElement.Ibp2SystolicDataFlags, TrendDataElement.IbpOriginalDisplayUnits, multiplyBy)));
                 displayAttributes.Add(new DisplayAttribute("IBP 2", displayOrder + 2,
-                    "Diastolic", ChannelDisplayValue((ushort)displayUnits, TrendDataElement.Ibp2DiastolicValue1,
+                    "Diastolic", ChannelDisplayValue(displayUnits, TrendDataElement.Ibp2DiastolicValue1,
                          TrendDataElement.Ibp2DiastolicDataFlags, TrendDataElement.IbpOriginalDisplayUnits, multiplyBy)));
                 displayAttributes.Add(new DisplayAttribute("IBP 2", displayOrder + 4,
-                    "MAP", ChannelDisplayValue((ushort)displayUnits, TrendDataElement.Ibp2MapValue1,
+                    "MAP", ChannelDisplayValue(displayUnits, TrendDataElement.Ibp2MapValue1,
                          TrendDataElement.Ibp2MapDataFlags, TrendDataElement.IbpOriginalDisplayUnits, multiplyBy)));
             }
             if (TrendDataElement.Ibp3ChannelState != 1)
@@ -770,13 +770,13 @@ namespace DataTransfer
                 if (TrendDataElement.IbpOriginalDisplayUnits == 2) // kPa 
                     multiplyBy = 1; 
                 displayAttributes.Add(new DisplayAttribute("IBP 3", displayOrder,
-                    "Systolic", ChannelDisplayValue((ushort)displayUnits, TrendDataElement.Ibp3SystolicValue1,
+                    "Systolic", ChannelDisplayValue(displayUnits, TrendDataElement.Ibp3SystolicValue1,
                                                         TrendDataElement.Ibp3SystolicDataFlags, TrendDataElement.IbpOriginalDisplayUnits, multiplyBy)));
                 displayAttributes.Add(new DisplayAttribute("IBP 3", displayOrder + 2,
-                    "Diastolic", ChannelDisplayValue((ushort)displayUnits, TrendDataElement.Ibp3DiastolicValue1,
+                    "Diastolic", ChannelDisplayValue(displayUnits, TrendDataElement.Ibp3DiastolicValue1,
                          TrendDataElement.Ibp3DiastolicDataFlags, TrendDataElement.IbpOriginalDisplayUnits, multiplyBy)));
                 displayAttributes.Add(new DisplayAttribute("IBP 3", displayOrder + 4,
-                    "MAP", ChannelDisplayValue((ushort)displayUnits, TrendDataElement.Ibp3MapValue1,
+                    "MAP", ChannelDisplayValue(displayUnits, TrendDataElement.Ibp3MapValue1,
                          TrendDataElement.Ibp3MapDataFlags, TrendDataElement.IbpOriginalDisplayUnits, multiplyBy)));
             }
             if (TrendDataElement.Spo2ChannelState != 1)
@@ -870,7 +870,7 @@ namespace DataTransfer
                     "Alarming", YesNo(TrendDataElement.Temperature1Alarming)));
                 displayAttributes.Add(new DisplayAttribute("Temperature 1", 5,
                     "Value", 
-                     ChannelDisplayValue((ushort)dataChannel, TrendDataElement.Temperature1Value1, TrendDataElement.Temperature1DataFlags,
+                     ChannelDisplayValue(dataChannel, TrendDataElement.Temperature1Value1, TrendDataElement.Temperature1DataFlags,
                                          TrendDataElement.TemperatureOriginalDisplayUnits)));
             }
             if (TrendDataElement.Temperature2ChannelState != 1)
@@ -885,7 +885,7 @@ namespace DataTransfer
                     "Alarming", YesNo(TrendDataElement.Temperature2Alarming)));
                 displayAttributes.Add(new DisplayAttribute("Temperature 2", 5,
                     "Value", 
-                     ChannelDisplayValue((ushort)dataChannel, TrendDataElement.Temperature2Value1, TrendDataElement.Temperature2DataFlags,
+                     ChannelDisplayValue(dataChannel, TrendDataElement.Temperature2Value1, TrendDataElement.Temperature2DataFlags,
                                          TrendDataElement.TemperatureOriginalDisplayUnits)));
             }
             if (TrendDataElement.TemperatureDeltaChannelState != 1)
@@ -898,7 +898,7 @@ namespace DataTransfer
                     "Alarming", YesNo(TrendDataElement.TemperatureDeltaAlarming)));
                 displayAttributes.Add(new DisplayAttribute("Temperature Delta", 5,
                     "Value", 
-                     ChannelDisplayValue((ushort)dataChannel, TrendDataElement.TemperatureDeltaValue1, TrendDataElement.TemperatureDeltaDataFlags,
+                     ChannelDisplayValue(dataChannel, TrendDataElement.TemperatureDeltaValue1, TrendDataElement.TemperatureDeltaDataFlags,
                                          TrendDataElement.TemperatureOriginalDisplayUnits)));
             }
             return displayAttributes;
