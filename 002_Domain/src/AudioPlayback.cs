@@ -17,7 +17,7 @@ namespace Domain
         /// </summary>
         public AudioPlayback(ulong elapsedTime, string audioInputFile, string audioPlaybackFile)
         {
-            this.ElapsedTimeStartMs = (UInt64)elapsedTime;
+            this.ElapsedTimeStartMs = elapsedTime;
             this.AudioInputFile = audioInputFile;
             this.AudioPlaybackFile = audioPlaybackFile;
         }

@@ -298,12 +298,12 @@ namespace Domain
                 if (Waveforms[waveNumber].Units == 1)
                 {
                     // CC wave
-                    result = (uint)(channelData.ContainsKey(DataChannelUnitType.ChannelIdIbpCc) ? channelData[DataChannelUnitType.ChannelIdIbpCc].Scalar : 10);
+                    result = channelData.ContainsKey(DataChannelUnitType.ChannelIdIbpCc) ? channelData[DataChannelUnitType.ChannelIdIbpCc].Scalar : 10;
                 }
                 else
                 {
                     // mmHg wave
-                    result = (uint)(channelData.ContainsKey(key) ? channelData[key].Scalar : 1);
+                    result = channelData.ContainsKey(key) ? channelData[key].Scalar : 1;
                 }
             }
             else if (key == DataChannelUnitType.ChannelIdEtCo2)
@@ -312,20 +312,20 @@ namespace Domain
                 // if units is defined
                 if (Waveforms[waveNumber].Units == 1)
                 {
-                    result = (uint)(channelData.ContainsKey(DataChannelUnitType.ChannelIdEtCo2Perc) ? channelData[DataChannelUnitType.ChannelIdEtCo2Perc].Scalar : 100);
+                    result = channelData.ContainsKey(DataChannelUnitType.ChannelIdEtCo2Perc) ? channelData[DataChannelUnitType.ChannelIdEtCo2Perc].Scalar : 100;
                 }
                 else if (Waveforms[waveNumber].Units == 5)
                 {
-                    result = (uint)(channelData.ContainsKey(DataChannelUnitType.ChannelIdEtCo2Kpa) ? channelData[DataChannelUnitType.ChannelIdEtCo2Kpa].Scalar : 100);
+                    result = channelData.ContainsKey(DataChannelUnitType.ChannelIdEtCo2Kpa) ? channelData[DataChannelUnitType.ChannelIdEtCo2Kpa].Scalar : 100;
                 }
                 else
                 {
-                    result = (uint)(channelData.ContainsKey(key) ? channelData[key].Scalar : 1);
+                    result = channelData.ContainsKey(key) ? channelData[key].Scalar : 1;
                 }               
             }
             else
             {
-                result = (uint)(channelData.ContainsKey(key) ? channelData[key].Scalar : 1);
+                result = channelData.ContainsKey(key) ? channelData[key].Scalar : 1;
             }
 
             return result;

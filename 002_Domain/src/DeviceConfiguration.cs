@@ -140,7 +140,7 @@ namespace Domain
             {
                 // Each mask used to clear a bit is the 32-bit complement of that bit; when adding
                 // an option, change the pair together. Example: 0x1 with 0xFFFFFFFE.
-                OptionConfiguration = (UInt32)(value ? OptionConfiguration | 0x00000001 : OptionConfiguration & 0xFFFFFFFE);
+                OptionConfiguration = value ? OptionConfiguration | 0x00000001 : OptionConfiguration & 0xFFFFFFFE;
             }
         }
         #endregion OptionConfigDefibEcg1Lead
@@ -155,7 +155,7 @@ namespace Domain
             }
             set
             {
-                OptionConfiguration = (UInt32)(value ? OptionConfiguration | 0x00000002 : OptionConfiguration & 0xFFFFFFFD);
+                OptionConfiguration = value ? OptionConfiguration | 0x00000002 : OptionConfiguration & 0xFFFFFFFD;
             }
         }
         #endregion OptionConfigEcg3or5Lead
@@ -170,7 +170,7 @@ namespace Domain
             }
             set
             {
-                OptionConfiguration = (UInt32)(value ? OptionConfiguration | 0x00000004 : OptionConfiguration & 0xFFFFFFFB);
+                OptionConfiguration = value ? OptionConfiguration | 0x00000004 : OptionConfiguration & 0xFFFFFFFB;
             }
         }
         #endregion OptionConfigEcg12Lead
@@ -185,7 +185,7 @@ namespace Domain
             }
             set
             {
-                OptionConfiguration = (UInt32)(value ? OptionConfiguration | 0x00000008 : OptionConfiguration & 0xFFFFFFF7);
+                OptionConfiguration = value ? OptionConfiguration | 0x00000008 : OptionConfiguration & 0xFFFFFFF7;
             }
         }
         #endregion OptionConfigImpResp
@@ -200,7 +200,7 @@ namespace Domain
             }
             set
             {
-                OptionConfiguration = (UInt32)(value ? OptionConfiguration | 0x00000010 : OptionConfiguration & 0xFFFFFFEF);
+                OptionConfiguration = value ? OptionConfiguration | 0x00000010 : OptionConfiguration & 0xFFFFFFEF;
             }
         }
         #endregion OptionConfigSpO2
@@ -215,7 +215,7 @@ namespace Domain
             }
             set
             {
-                OptionConfiguration = (UInt32)(value ? OptionConfiguration | 0x00000020 : OptionConfiguration & 0xFFFFFFDF);
+                OptionConfiguration = value ? OptionConfiguration | 0x00000020 : OptionConfiguration & 0xFFFFFFDF;
             }
         }
         #endregion OptionConfigTemp
@@ -230,7 +230,7 @@ namespace Domain
             }
             set
             {
-                OptionConfiguration = (UInt32)(value ? OptionConfiguration | 0x00000040 : OptionConfiguration & 0xFFFFFFBF);
+                OptionConfiguration = value ? OptionConfiguration | 0x00000040 : OptionConfiguration & 0xFFFFFFBF;
             }
         }
         #endregion OptionConfigIbp2
@@ -245,7 +245,7 @@ namespace Domain
             }
             set
             {
-                OptionConfiguration = (UInt32)(value ? OptionConfiguration | 0x00000080 : OptionConfiguration & 0xFFFFFF7F);
+                OptionConfiguration = value ? OptionConfiguration | 0x00000080 : OptionConfiguration & 0xFFFFFF7F;
             }
         }
         #endregion OptionConfigIbp3
@@ -261,7 +261,7 @@ namespace Domain
             set
             {
                 // Bit 8. Example: OptionConfiguration 0x103 with false gives 0x003.
-                OptionConfiguration = (UInt32)(value ? OptionConfiguration | 0x00000100 : OptionConfiguration & 0xFFFFFEFF);
+                OptionConfiguration = value ? OptionConfiguration | 0x00000100 : OptionConfiguration & 0xFFFFFEFF;
             }
         }
         #endregion OptionConfigNibp
@@ -276,7 +276,7 @@ namespace Domain
             }
             set
             {
-                OptionConfiguration = (UInt32)(value ? OptionConfiguration | 0x00000200 : OptionConfiguration & 0xFFFFFDFF);
+                OptionConfiguration = value ? OptionConfiguration | 0x00000200 : OptionConfiguration & 0xFFFFFDFF;
             }
         }
         #endregion OptionConfigCo2
@@ -291,7 +291,7 @@ namespace Domain
             }
             set
             {
-                OptionConfiguration = (UInt32)(value ? OptionConfiguration | 0x00000400 : OptionConfiguration & 0xFFFFFBFF);
+                OptionConfiguration = value ? OptionConfiguration | 0x00000400 : OptionConfiguration & 0xFFFFFBFF;
             }
         }
         #endregion OptionConfigDefibPaceWPaddleEcg
@@ -306,7 +306,7 @@ namespace Domain
             }
             set
             {
-                OptionConfiguration = (UInt32)(value ? OptionConfiguration | 0x00000800 : OptionConfiguration & 0xFFFFF7FF);
+                OptionConfiguration = value ? OptionConfiguration | 0x00000800 : OptionConfiguration & 0xFFFFF7FF;
             }
         }
         #endregion OptionConfigSaed
@@ -321,7 +321,7 @@ namespace Domain
             }
             set
             {
-                OptionConfiguration = (UInt32)(value ? OptionConfiguration | 0x00001000 : OptionConfiguration & 0xFFFFEFFF);
+                OptionConfiguration = value ? OptionConfiguration | 0x00001000 : OptionConfiguration & 0xFFFFEFFF;
             }
         }
         #endregion OptionConfigPrt
@@ -336,7 +336,7 @@ namespace Domain
             }
             set
             {
-                OptionConfiguration = (UInt32)(value ? OptionConfiguration | 0x00002000 : OptionConfiguration & 0xFFFFDFFF);
+                OptionConfiguration = value ? OptionConfiguration | 0x00002000 : OptionConfiguration & 0xFFFFDFFF;
             }
         }
         #endregion OptionConfigWifiConn
@@ -351,7 +351,7 @@ namespace Domain
             }
             set
             {
-                OptionConfiguration = (UInt32)(value ? OptionConfiguration | 0x00004000 : OptionConfiguration & 0xFFFFBFFF);
+                OptionConfiguration = value ? OptionConfiguration | 0x00004000 : OptionConfiguration & 0xFFFFBFFF;
             }
         }
         #endregion OptionConfigBtConn
@@ -366,7 +366,7 @@ namespace Domain
             }
             set
             {
-                OptionConfiguration = (UInt32)(value ? OptionConfiguration | 0x00008000 : OptionConfiguration & 0xFFFF7FFF);
+                OptionConfiguration = value ? OptionConfiguration | 0x00008000 : OptionConfiguration & 0xFFFF7FFF;
             }
         }
         #endregion OptionConfigExtDisp
@@ -382,7 +382,7 @@ namespace Domain
             set
             {
                 // Bits 16-19 lie above the low 16 bits, so the masks need all eight hex digits.
-                OptionConfiguration = (UInt32)(value ? OptionConfiguration | 0x00010000 : OptionConfiguration & 0xFFFEFFFF);
+                OptionConfiguration = value ? OptionConfiguration | 0x00010000 : OptionConfiguration & 0xFFFEFFFF;
             }
         }
         #endregion OptionConfigEcg1LeadAnalysis
@@ -397,7 +397,7 @@ namespace Domain
             }
             set
             {
-                OptionConfiguration = (UInt32)(value ? OptionConfiguration | 0x00020000 : OptionConfiguration & 0xFFFDFFFF);
+                OptionConfiguration = value ? OptionConfiguration | 0x00020000 : OptionConfiguration & 0xFFFDFFFF;
             }
         }
         #endregion OptionConfigEcg12LeadAnalysis
@@ -412,7 +412,7 @@ namespace Domain
             }
             set
             {
-                OptionConfiguration = (UInt32)(value ? OptionConfiguration | 0x00040000 : OptionConfiguration & 0xFFFBFFFF);
+                OptionConfiguration = value ? OptionConfiguration | 0x00040000 : OptionConfiguration & 0xFFFBFFFF;
             }
         }
         #endregion OptionConfigEcgLtaMon
@@ -427,7 +427,7 @@ namespace Domain
             }
             set
             {
-                OptionConfiguration = (UInt32)(value ? OptionConfiguration | 0x00080000 : OptionConfiguration & 0xFFF7FFFF);
+                OptionConfiguration = value ? OptionConfiguration | 0x00080000 : OptionConfiguration & 0xFFF7FFFF;
             }
         }
         #endregion OptionConfigEcgStSegMon

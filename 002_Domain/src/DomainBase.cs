@@ -106,7 +106,7 @@ namespace Domain
         {
             ushort seconds = (ushort)(secCount % 60);
             ushort minutes = (ushort)((secCount / 60) % 60);
-            uint hours = (uint)(secCount / (60 * 60));
+            uint hours = secCount / (60 * 60);
 
             return String.Format("{0}:{1:D2}:{2:D2} ({3} sec)", hours, minutes, seconds, secCount);
         }

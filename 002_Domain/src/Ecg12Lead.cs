@@ -396,7 +396,7 @@ namespace Domain
                 else
                     return Ecg12Lead.CableIdUnknownUshort;
             }
-            return (ushort)Ecg12Lead.CableIdUnknownUshort;
+            return Ecg12Lead.CableIdUnknownUshort;
         }
         #endregion
 

@@ -75,7 +75,7 @@ namespace Domain
         /// <summary>
         /// Same step as GetDateTime, but counted from the channel's start in milliseconds.
         /// </summary>
-        public UInt64 GetMilliseconds(int index) { return (UInt64)(mStartMillisecond + (UInt64)((long)index * 1000 / (mSampleRate / 100))); }
+        public UInt64 GetMilliseconds(int index) { return mStartMillisecond + (UInt64)((long)index * 1000 / (mSampleRate / 100)); }
 
         public short GetShort(int index)
         {
