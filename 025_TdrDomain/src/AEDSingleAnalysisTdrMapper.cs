@@ -30,7 +30,7 @@ namespace TdrDomain
             StandardHeaderTdrMapper.ToBinary(dobj.Header, ref buf, offset);
             // The header length field is replaced with the size computed from the segment count.
             // Both branches then write the segments and the result in the same way.
-            Buffer.BlockCopy(ConversionUtil.GetBytes(TotalByteCount(dobj)), 0, buf, (int)(offset), 4);
+            Buffer.BlockCopy(ConversionUtil.GetBytes(TotalByteCount(dobj)), 0, buf, offset, 4);
             int iOffset = offset + StandardHeaderTdrMapper.TotalByteCount();
 
             if (dobj.OriginalBinary != null)

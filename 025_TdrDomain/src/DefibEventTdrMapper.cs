@@ -51,7 +51,7 @@ namespace TdrDomain
             StandardHeaderTdrMapper.ToBinary(dobj.Header, ref buf, offset);
             // This must come after the header write, or the header mapper would overwrite the
             // corrected length.
-            Buffer.BlockCopy(ConversionUtil.GetBytes(TotalByteCount()), 0, buf, (int)(offset), 4);
+            Buffer.BlockCopy(ConversionUtil.GetBytes(TotalByteCount()), 0, buf, offset, 4);
             int iOffset = offset + StandardHeaderTdrMapper.TotalByteCount();
 
             // When the raw body bytes were kept from a read, they are written back unchanged so

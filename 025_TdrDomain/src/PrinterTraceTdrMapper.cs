@@ -76,7 +76,7 @@ namespace TdrDomain
 
                 dobj.Header = header;
 
-                if ((uint)dobj.Header.Length != TotalByteCount(dobj))
+                if (dobj.Header.Length != TotalByteCount(dobj))
                 {
                     mediaRecord.AddException(new ApplicationException(String.Format("Specified record length ({0}) for {1}, does not match expected length ({2}).", dobj.Header.Length, dobj.DisplayName, TotalByteCount(dobj))));
                 }

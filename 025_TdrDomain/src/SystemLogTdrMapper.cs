@@ -66,8 +66,8 @@ namespace TdrDomain
                 Buffer.BlockCopy(ConversionUtil.GetBytes(dobj.Line), 0, buf, packetOffset + 140, 2);
 
                 // Only the low byte of each debug value is kept.
-                buf[packetOffset + 142] = (byte)dobj.Debug1;
-                buf[packetOffset + 143] = (byte)dobj.Debug2;
+                buf[packetOffset + 142] = dobj.Debug1;
+                buf[packetOffset + 143] = dobj.Debug2;
 
                 // Reads version from the header, so the trailing 4 bytes are written only when the
                 // header says the record carries them.

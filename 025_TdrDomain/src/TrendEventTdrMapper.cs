@@ -40,7 +40,7 @@ namespace TdrDomain
         public static void ToBinary(TrendEvent dobj, ref byte[] buf, int offset)
         {
             StandardHeaderTdrMapper.ToBinary(dobj.Header, ref buf, offset);
-            Buffer.BlockCopy(ConversionUtil.GetBytes(TotalByteCount(dobj)), 0, buf, (int)(offset), 4);
+            Buffer.BlockCopy(ConversionUtil.GetBytes(TotalByteCount(dobj)), 0, buf, offset, 4);
             int iOffset = offset + StandardHeaderTdrMapper.TotalByteCount();
 
             if (dobj.OriginalBinary != null)
