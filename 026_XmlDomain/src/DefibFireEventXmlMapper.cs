@@ -160,7 +160,7 @@ namespace XmlDomain
             dobj.XidCode = UInt32.Parse(GetValue(xml, "XidCode", "0"), System.Globalization.NumberStyles.HexNumber);
 
             dobj.DeviceEventCode = UInt32.Parse(GetValue(xml, XNameEventCode, "0"));
-            dobj.TreatmentSummary = (UInt16)(GetBoolValue(xml, XNameTreatmentSummary, false) ? (ushort)1 : (ushort)0);
+            dobj.TreatmentSummary = GetBoolValue(xml, XNameTreatmentSummary, false) ? (ushort)1 : (ushort)0;
             dobj.ShockCounter = UInt16.Parse(GetValue(xml, XNameShockCounter, "0"));
             dobj.InitialCurrent = UInt16.Parse(GetValue(xml, XNamePatientCurrent, "0"));
             dobj.SelectedEnergyLevel = UInt16.Parse(GetValue(xml, XNameSelectedEnergyLevel, "0"));

@@ -267,22 +267,22 @@ namespace XmlDomain
             switch ((Ecg12Lead.NotchEnum)notchSetting)
             {
                 case Ecg12Lead.NotchEnum.Notch60Hz:
-                    setting = (int)NotchSetting60Hz;
+                    setting = NotchSetting60Hz;
                     break;
                 case Ecg12Lead.NotchEnum.Notch50Hz:
-                    setting = (int)NotchSetting50Hz;
+                    setting = NotchSetting50Hz;
                     break;
                 case Ecg12Lead.NotchEnum.Notch60HzAlt:
-                    setting = (int)NotchSetting60Hz;
+                    setting = NotchSetting60Hz;
                     break;
                 case Ecg12Lead.NotchEnum.Notch50HzAlt:
-                    setting = (int)NotchSetting50Hz;
+                    setting = NotchSetting50Hz;
                     break;
                 case Ecg12Lead.NotchEnum.Off:
-                    setting = (int)NotchSettingOff;
+                    setting = NotchSettingOff;
                     break;
                 default:
-                    setting = (int)NotchSettingOff;
+                    setting = NotchSettingOff;
                     break;
             }
             return setting;

@@ -191,7 +191,7 @@ namespace XmlDomain
             dobj.XidCode = UInt32.Parse(GetValue(xml, "XidCode", "0"), System.Globalization.NumberStyles.HexNumber);
 
             dobj.DeviceEventCode = UInt32.Parse(GetValue(xml, XNameDeviceEventCode, "0"));
-            dobj.TreatmentSummary = (UInt16)(GetBoolValue(xml, XNameTreatmentSummary, false) ? (ushort)1 : (ushort)0);
+            dobj.TreatmentSummary = GetBoolValue(xml, XNameTreatmentSummary, false) ? (ushort)1 : (ushort)0;
 
             dobj.LastBreathTimeValid = UInt32.Parse(GetValue(xml, XNameLastBreathTimeValid, "0"));
 
