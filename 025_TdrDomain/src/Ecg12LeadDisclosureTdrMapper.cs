@@ -132,9 +132,9 @@ namespace TdrDomain
                 UInt16 recordVersion = header.RecordVersion;
 
                 // A length mismatch is recorded but not fatal, and parsing continues.
-                if (((DomainDataRecord)dobj).Header.Length != TotalByteCount(dobj))
+                if (dobj.Header.Length != TotalByteCount(dobj))
                     mediaRecord.AddException(new ApplicationException(String.Format("Specified record length ({0}) for {1}, does not match expected length ({2}).",
-                        dobj.Header.Length, ((DomainBase)dobj).DisplayName, TotalByteCount(dobj))));
+                        dobj.Header.Length, dobj.DisplayName, TotalByteCount(dobj))));
 
                 if (recordVersion > 2)
                     dobj.TwelveLeadId = ConversionUtil.GetAsciiString(buf, iPlusPlus(ref actualOffset, ByteCount_v3), ByteCount_v3);
@@ -245,7 +245,7 @@ namespace TdrDomain
             Int32 count = 0;
 
             // Versions above 3 are sized as version 3 (36 bytes), and version 0 as version 2 (24 bytes).
-            switch (((DomainDataRecord)dobj).Header.RecordVersion)
+            switch (dobj.Header.RecordVersion)
             {
                 case 3:
                     count = ByteCount_v3;
@@ -257,7 +257,7 @@ namespace TdrDomain
                     count = ByteCount_v1;
                     break;
                 default:
-                    count = ((DomainDataRecord)dobj).Header.RecordVersion > 3 ? ByteCount_v3 : ByteCount_v2;
+                    count = dobj.Header.RecordVersion > 3 ? ByteCount_v3 : ByteCount_v2;
                     break;
             }
 

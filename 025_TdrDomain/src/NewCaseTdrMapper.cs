@@ -128,9 +128,9 @@ namespace TdrDomain
 
             // Unique Case ID layout: version 5 and later use 36 ascii bytes, version 4 uses 24
             // ascii bytes, and versions 1 to 3 use 36 Unicode characters (72 bytes).
-            if (((DomainDataRecord)dobj).Header.RecordVersion > 4)
+            if (dobj.Header.RecordVersion > 4)
                 Buffer.BlockCopy(ConversionUtil.GetAsciiBytes(dobj.UniqueCaseId, 36), 0, buf, iPlusPlus(ref actualOffset, 36), 36);
-            else if (((DomainDataRecord)dobj).Header.RecordVersion > 3)
+            else if (dobj.Header.RecordVersion > 3)
                 Buffer.BlockCopy(ConversionUtil.GetAsciiBytes(dobj.UniqueCaseId, 24), 0, buf, iPlusPlus(ref actualOffset, 24), 24);
             else
                 Buffer.BlockCopy(ConversionUtil.GetUnicodeBytes(dobj.UniqueCaseId, 36), 0, buf, iPlusPlus(ref actualOffset, 72), 72);
@@ -218,9 +218,9 @@ namespace TdrDomain
 
                 // A length mismatch is only recorded, and parsing continues with the layout chosen
                 // by version.
-                if (((DomainDataRecord)dobj).Header.Length != TotalByteCount(dobj))
+                if (dobj.Header.Length != TotalByteCount(dobj))
                     mediaRecord.AddException(new ApplicationException(String.Format("Specified record length ({0}) for {1}, does not match expected length ({2}).",
-                        dobj.Header.Length, ((DomainBase)dobj).DisplayName, TotalByteCount(dobj))));
+                        dobj.Header.Length, dobj.DisplayName, TotalByteCount(dobj))));
 
                 int actualOffset = offset;
 
@@ -309,7 +309,7 @@ namespace TdrDomain
             // descriptors.
             int offset = BinaryDescriptor.TotalByteCount(ret);
 
-            if (((DomainDataRecord)dobj).Header.RecordVersion > 4)
+            if (dobj.Header.RecordVersion > 4)
                 ret.Add(BinaryDescriptor.GetDescriptorAscii(
                      TdrTitleUniqueCaseId,
                      buf,
@@ -317,7 +317,7 @@ namespace TdrDomain
                      36,
                      dobj.UniqueCaseId,
                      firstOccurrenceOffset));
-            else if (((DomainDataRecord)dobj).Header.RecordVersion > 3)
+            else if (dobj.Header.RecordVersion > 3)
                 ret.Add(BinaryDescriptor.GetDescriptorAscii(
                      TdrTitleUniqueCaseId,
                      buf,
@@ -417,7 +417,7 @@ namespace TdrDomain
             // Versions 0 and 7 and above fall back to the version 1 size, 72 * 2 + 4 + 16 = 164.
             // Version 6 uses the version 5 layout and size.
             // Version 2 is 132 bytes and version 3 is 116.
-            switch (((DomainDataRecord)dobj).Header.RecordVersion)
+            switch (dobj.Header.RecordVersion)
             {
                 case 6:
                 case 5:

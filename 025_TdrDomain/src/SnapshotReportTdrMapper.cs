@@ -238,7 +238,7 @@ namespace TdrDomain
             // The buffer is sized from the record's full length (header, locals, trend and every
             // waveform), passed through GetBinarySize. The two-argument overload then fills it
             // starting at offset 0.
-            byte[] buf = new byte[((DomainBase)dobj).GetBinarySize(TotalByteCount( dobj))];
+            byte[] buf = new byte[dobj.GetBinarySize(TotalByteCount( dobj))];
             dataExceptions = ToBinary(dobj, ref buf, 0);
             return buf;
         }
@@ -271,7 +271,7 @@ namespace TdrDomain
                     int offsetAfterTrend = BytesAfterTrend(dobj);
                     // Catch-all, copy everything during rebuild from original binary --
                     Buffer.BlockCopy(
-                        ((DomainBase)dobj).OriginalBinary, 0,
+                        dobj.OriginalBinary, 0,
                         buf, iPlusPlus(ref pos, ByteCount(dobj) - offsetAfterTrend),
                         ByteCount(dobj) - offsetAfterTrend);
 
@@ -285,14 +285,14 @@ namespace TdrDomain
                     // buffer it lands right after the trend, so it holds the waveform count,
                     // padding and any waveform offsets.
                     Buffer.BlockCopy(
-                        ((DomainBase)dobj).OriginalBinary, ByteCount(dobj) - offsetAfterTrend,
+                        dobj.OriginalBinary, ByteCount(dobj) - offsetAfterTrend,
                         buf, iPlusPlus(ref pos, offsetAfterTrend),
                         offsetAfterTrend);
 
                     // From version 2 on, waveform positions come from the stored offsets, not from
                     // the running position. They are used as direct indexes into buf, with no
                     // added base offset.
-                    if (((DomainDataRecord)dobj).Header.RecordVersion > 1)
+                    if (dobj.Header.RecordVersion > 1)
                     {
                         pos = (int) dobj.Waveform1Offset;
                     }
@@ -310,7 +310,7 @@ namespace TdrDomain
                         }
                         // Only four offsets exist, so for a fifth index pos is left unchanged.
                         // FromBinary never produces a count above 4.
-                        if (((DomainDataRecord)dobj).Header.RecordVersion > 1)
+                        if (dobj.Header.RecordVersion > 1)
                         {
                             switch (i)
                             {
@@ -347,12 +347,12 @@ namespace TdrDomain
                 // ASCII bytes, 9–10 use 24 ASCII bytes, and older versions use 36 UTF-16
                 // characters in 72 bytes. FromBinary and GetBinaryDescriptor must branch on the
                 // same thresholds, or every later field shifts.
-                if (((DomainDataRecord)dobj).Header.RecordVersion > 10)
+                if (dobj.Header.RecordVersion > 10)
                 {
                     // Snapshot ID Ascii
                     Buffer.BlockCopy(ConversionUtil.GetAsciiBytes(dobj.SnapshotId, 36), 0, buf, iPlusPlus(ref pos, 36), 36);
                 }
-                else if (((DomainDataRecord)dobj).Header.RecordVersion > 8)
+                else if (dobj.Header.RecordVersion > 8)
                 {
                     // Snapshot ID Ascii
                     Buffer.BlockCopy(ConversionUtil.GetAsciiBytes(dobj.SnapshotId, 24), 0, buf, iPlusPlus(ref pos, 24), 24);
@@ -374,7 +374,7 @@ namespace TdrDomain
                 // The Unique Case ID exists only from version 11. It sits between the Snapshot
                 // String and Header Data 1, so it is written in that order even though the
                 // byte-count constants list it last.
-                if (((DomainDataRecord)dobj).Header.RecordVersion > 10)
+                if (dobj.Header.RecordVersion > 10)
                 {
                     // Unique Case Id
                     Buffer.BlockCopy(ConversionUtil.GetAsciiBytes(dobj.UniqueCaseId, 36), 0, buf, iPlusPlus(ref pos, 36), 36);
@@ -390,7 +390,7 @@ namespace TdrDomain
                 // Version 6 adds four bytes here: ECG lead labels, notch setting and 2 padding
                 // bytes. They go before Pre-Event Sample Time, matching the order FromBinary
                 // reads.
-                if (((DomainDataRecord)dobj).Header.RecordVersion > 5)
+                if (dobj.Header.RecordVersion > 5)
                 {
                     // EcgLeadLabels
                     buf[iPlusPlus(ref pos, 1)] = dobj.EcgLeadLabels;
@@ -409,7 +409,7 @@ namespace TdrDomain
                 Buffer.BlockCopy(ConversionUtil.GetBytes(dobj.ChartSpeed), 0, buf, iPlusPlus(ref pos, 2), 2);
                 // Sync State and its padding byte exist from version 2. They are the last locals
                 // before the trend block.
-                if (((DomainDataRecord)dobj).Header.RecordVersion > 1)
+                if (dobj.Header.RecordVersion > 1)
                 {
                     // Sync State
                     buf[iPlusPlus(ref pos, 1)] = dobj.SyncState;
@@ -428,7 +428,7 @@ namespace TdrDomain
                 Buffer.BlockCopy(ConversionUtil.GetBytes(dobj.Padding3), 0, buf, iPlusPlus(ref pos, 2), 2);
 
                 // There's more data in the file to write from this point.
-                if (((DomainDataRecord)dobj).Header.RecordVersion > 1)
+                if (dobj.Header.RecordVersion > 1)
                 {
                     // Waveform 1 Offset
                     Buffer.BlockCopy(ConversionUtil.GetBytes(dobj.Waveform1Offset), 0, buf, iPlusPlus(ref pos, 4), 4);
@@ -441,7 +441,7 @@ namespace TdrDomain
 
                     // The fourth waveform offset exists only from version 7. Earlier versions
                     // carry three offsets, which fits their 16-byte after-trend size.
-                    if (((DomainDataRecord)dobj).Header.RecordVersion > 6)
+                    if (dobj.Header.RecordVersion > 6)
                     {
                         // Waveform 4 Offset
                         Buffer.BlockCopy(ConversionUtil.GetBytes(dobj.Waveform4Offset), 0, buf, iPlusPlus(ref pos, 4), 4);
@@ -467,7 +467,7 @@ namespace TdrDomain
                     }
                     // Same stepping rule as the rebuild path: stored offsets from version 2,
                     // back-to-back packing in version 1.
-                    if (((DomainDataRecord)dobj).Header.RecordVersion > 1)
+                    if (dobj.Header.RecordVersion > 1)
                     {
                         switch (i)
                         {
@@ -522,7 +522,7 @@ namespace TdrDomain
             report.OriginalBinarySize = buf.Length;
             try
             {
-                ((DomainDataRecord)report).Header = header;
+                report.Header = header;
                 ushort version = header.RecordVersion;
                 // A version above the highest handled value is reported and parsed with the
                 // version 1 layout. Versions 12 and below skip this check, and the branches below
@@ -648,7 +648,7 @@ namespace TdrDomain
                         // This check uses the header version, not the possibly clamped local
                         // version. For a clamped record, the stored offsets are used even though
                         // they were not read.
-                        if (((DomainDataRecord)report).Header.RecordVersion > 1)
+                        if (report.Header.RecordVersion > 1)
                         {
                             switch (i)
                             {
@@ -682,15 +682,15 @@ namespace TdrDomain
                     report.WaveformCount = 0;
                 }
 
-                ((DomainBase)report).OriginalBinary = new byte[ByteCount(report)];
+                report.OriginalBinary = new byte[ByteCount(report)];
                 int offsetAfterTrend = BytesAfterTrend(report);
                 // The first slice runs from the start of the locals up to the trend. For version
                 // 7, that is 136 minus 20, or 116 bytes.
-                Buffer.BlockCopy(buf, offset, ((DomainBase)report).OriginalBinary, 0, ByteCount(report) - offsetAfterTrend);
+                Buffer.BlockCopy(buf, offset, report.OriginalBinary, 0, ByteCount(report) - offsetAfterTrend);
                 // The second slice skips the trend in the source by adding its size. It is then
                 // placed directly after the first slice, so the trend leaves no gap in
                 // OriginalBinary.
-                Buffer.BlockCopy(buf, offset + (ByteCount(report) - offsetAfterTrend) +  TrendDataElementTdrMapper.TotalByteCount(report), ((DomainBase)report).OriginalBinary, ByteCount(report) - offsetAfterTrend, offsetAfterTrend);
+                Buffer.BlockCopy(buf, offset + (ByteCount(report) - offsetAfterTrend) +  TrendDataElementTdrMapper.TotalByteCount(report), report.OriginalBinary, ByteCount(report) - offsetAfterTrend, offsetAfterTrend);
             }
             catch (Exception ex)
             {
@@ -759,20 +759,20 @@ namespace TdrDomain
             byte[] buf = ToBinary(dobj, ref dataExceptions);
             // Header.ElapsedTime is used as the uid that tags every descriptor in this record,
             // including the trend and waveform entries.
-            uint uid = ((DomainDataRecord) dobj).Header.ElapsedTime;
-            List<BinaryDescriptor> descriptor = StandardHeaderTdrMapper.GetBinaryDescriptor(((DomainDataRecord)dobj).Header);
+            uint uid = dobj.Header.ElapsedTime;
+            List<BinaryDescriptor> descriptor = StandardHeaderTdrMapper.GetBinaryDescriptor(dobj.Header);
             // Field positions continue from the end of the header descriptors. This keeps
             // StartByte relative to the start of the whole record.
             int byteIdx = BinaryDescriptor.TotalByteCount(descriptor);
             descriptor.Add(BinaryDescriptor.GetDescriptor(TdrTitleXidTriggerCode, buf, iPlusPlus(ref byteIdx, 4), 4, dobj.DeviceEventCode, uid));
             // This uses the same Snapshot ID width branches as ToBinary and FromBinary: 36 ASCII
             // bytes, 24 ASCII bytes, or 72 Unicode bytes.
-            if (((DomainDataRecord)dobj).Header.RecordVersion > 10)
+            if (dobj.Header.RecordVersion > 10)
             {
                 // SnapshotId ascii
                 descriptor.Add(BinaryDescriptor.GetDescriptorAscii(TdrTitleSnapshotId, buf, iPlusPlus(ref byteIdx, 36), 36, dobj.SnapshotId, uid));
             }
-            else if (((DomainDataRecord)dobj).Header.RecordVersion > 8)
+            else if (dobj.Header.RecordVersion > 8)
             {
                 // SnapshotId ascii
                 descriptor.Add(BinaryDescriptor.GetDescriptorAscii(TdrTitleSnapshotId, buf, iPlusPlus(ref byteIdx, 24), 24, dobj.SnapshotId, uid));
@@ -786,14 +786,14 @@ namespace TdrDomain
             descriptor.Add(BinaryDescriptor.GetDescriptor(TdrTitleSnapshotType, buf, iPlusPlus(ref byteIdx, 1), 1, dobj.SnapshotType, uid));
             descriptor.Add(BinaryDescriptor.GetDescriptor(TdrTitlePatientMode, buf, iPlusPlus(ref byteIdx, 1), 1, dobj.PatientMode, uid));
             descriptor.Add(BinaryDescriptor.GetDescriptor(TdrTitleSnapshotString, buf, iPlusPlus(ref byteIdx, 20), 20, dobj.SnapshotString, uid));
-            if (((DomainDataRecord)dobj).Header.RecordVersion > 10)
+            if (dobj.Header.RecordVersion > 10)
             {
                 descriptor.Add(BinaryDescriptor.GetDescriptorAscii(TdrTitleUniqueCaseId, buf, iPlusPlus(ref byteIdx, 36), 36, dobj.UniqueCaseId, uid));
             }
             descriptor.Add(BinaryDescriptor.GetDescriptor(TdrTitleHeaderData1, buf, iPlusPlus(ref byteIdx, 2), 2, dobj.HeaderData1, uid));
             descriptor.Add(BinaryDescriptor.GetDescriptor(TdrTitleHeaderData2, buf, iPlusPlus(ref byteIdx, 2), 2, dobj.HeaderData2, uid));
             descriptor.Add(BinaryDescriptor.GetDescriptor(TdrTitleHeaderData3, buf, iPlusPlus(ref byteIdx, 2), 2, dobj.HeaderData3, uid));
-            if (((DomainDataRecord)dobj).Header.RecordVersion > 5)
+            if (dobj.Header.RecordVersion > 5)
             {
                 descriptor.Add(BinaryDescriptor.GetDescriptor(TdrTitleEcgLeadLabels, buf, iPlusPlus(ref byteIdx, 1), 1, dobj.EcgLeadLabels, uid));
                 descriptor.Add(BinaryDescriptor.GetDescriptor(TdrTitleNotchSetting, buf, iPlusPlus(ref byteIdx, 1), 1, dobj.NotchSetting, uid));
@@ -801,7 +801,7 @@ namespace TdrDomain
             }
             descriptor.Add(BinaryDescriptor.GetDescriptor(TdrTitlePreEventSampleTime, buf, iPlusPlus(ref byteIdx, 4), 4, dobj.PreEventSampleTime, uid));
             descriptor.Add(BinaryDescriptor.GetDescriptor(TdrTitleChartSpeed, buf, iPlusPlus(ref byteIdx, 2), 2, dobj.ChartSpeed, uid));
-            if (((DomainDataRecord)dobj).Header.RecordVersion > 1)
+            if (dobj.Header.RecordVersion > 1)
             {
                 descriptor.Add(BinaryDescriptor.GetDescriptor(TdrTitleSyncState, buf, iPlusPlus(ref byteIdx, 1), 1, dobj.SyncState, uid));
                 descriptor.Add(BinaryDescriptor.GetDescriptor(TdrTitlePadding, buf, iPlusPlus(ref byteIdx, 1), 1, dobj.Padding2, uid));
@@ -823,12 +823,12 @@ namespace TdrDomain
 
             descriptor.Add(BinaryDescriptor.GetDescriptor(TdrTitleWaveformCount, buf, iPlusPlus(ref byteIdx, 2), 2, dobj.WaveformCount, uid));
                        descriptor.Add(BinaryDescriptor.GetDescriptor(TdrTitlePadding, buf, iPlusPlus(ref byteIdx, 2), 2, dobj.Padding3, uid));
-            if (((DomainDataRecord)dobj).Header.RecordVersion > 1)
+            if (dobj.Header.RecordVersion > 1)
             {
                 descriptor.Add(BinaryDescriptor.GetDescriptor(TdrTitleWaveform1Offset, buf, iPlusPlus(ref byteIdx, 4), 4, dobj.Waveform1Offset, uid));
                 descriptor.Add(BinaryDescriptor.GetDescriptor(TdrTitleWaveform2Offset, buf, iPlusPlus(ref byteIdx, 4), 4, dobj.Waveform2Offset, uid));
                 descriptor.Add(BinaryDescriptor.GetDescriptor(TdrTitleWaveform3Offset, buf, iPlusPlus(ref byteIdx, 4), 4, dobj.Waveform3Offset, uid));
-                if (((DomainDataRecord)dobj).Header.RecordVersion > 6)
+                if (dobj.Header.RecordVersion > 6)
                 {
                     descriptor.Add(BinaryDescriptor.GetDescriptor(TdrTitleWaveform4Offset, buf, iPlusPlus(ref byteIdx, 4), 4, dobj.Waveform4Offset, uid));
                 }
@@ -872,7 +872,7 @@ namespace TdrDomain
 
                 // This stepping must match ToBinary, or descriptor positions will not line up with
                 // the bytes in buf.
-                if (((DomainDataRecord)dobj).Header.RecordVersion > 1)
+                if (dobj.Header.RecordVersion > 1)
                 {
                     switch (i)
                         {
@@ -912,7 +912,7 @@ namespace TdrDomain
             // the next line throws.
             var dobj = dobjBase as SnapshotReport;
             int[] offsets = new int[dobj.WaveformCount];
-            if (((DomainDataRecord)dobj).Header.RecordVersion > 1)
+            if (dobj.Header.RecordVersion > 1)
             {
                 // The length checks keep this safe when there are fewer than four waveforms. A
                 // count of 0 returns an empty array.
@@ -1031,7 +1031,7 @@ namespace TdrDomain
             // Versions group by layout. ByteCount_v11 works out to 136, the same as ByteCount_v7
             // (88 + 48), so version 11 sharing the v7 value gives the same size. Version 12 uses
             // the version 11 layout. Versions outside 2–12 fall back to the version 1 size of 114.
-            switch (((DomainDataRecord)dobj).Header.RecordVersion)
+            switch (dobj.Header.RecordVersion)
             {
                 case 12:
                 case 11:
@@ -1065,7 +1065,7 @@ namespace TdrDomain
             int byteCount = 0;
             // Versions 7 and up have 20 bytes after the trend: count, padding and four offsets.
             // Versions 2–6 have 16 bytes, and everything else has 4.
-            switch (((DomainDataRecord)dobj).Header.RecordVersion)
+            switch (dobj.Header.RecordVersion)
             {
                 case 12:
                 case 11:
@@ -1101,7 +1101,7 @@ namespace TdrDomain
             int byteOffset = 0;
             // From version 2, the position comes from the stored offset for waveNumber 0–3. Any
             // other number gives 0 before the record-count offset within the waveform is added.
-            if (((DomainDataRecord)dobj).Header.RecordVersion > 1)
+            if (dobj.Header.RecordVersion > 1)
             {
                 switch (waveNumber)
                 {
