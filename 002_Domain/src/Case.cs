@@ -86,7 +86,7 @@ namespace Domain
         {
             // Throws if the record number is already present.
             mDataRecords.Add(recordNumber, dataRecord);
-            if (dataRecord.Header.RecordId == 8)
+            if (dataRecord.Header.RecordId == RecordId.AnnotationEvent)
             {
                 AnnotationEvent ann = dataRecord as AnnotationEvent;
                 // Only annotation records with XidCode 1 or 24 are kept as start points; a second

@@ -77,7 +77,7 @@ namespace XmlDomain
 
                 // The record id is not stored in the XML, so the fixed id for this record type is
                 // set here.
-                dobj.Header.RecordId = 29;
+                dobj.Header.RecordId = Domain.RecordId.AEDSingleAnalysis;
                 dobj.Header.RecordVersion = byte.Parse(GetAttr(xml, "TdrRecVer", 1.ToString()));
 
                 //AED Segments

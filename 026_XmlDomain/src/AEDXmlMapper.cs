@@ -155,7 +155,7 @@ namespace XmlDomain
                 dobj.Header = StandardHeaderXmlMapper.FromXml(xml.Element(StandardHeaderXmlMapper.XNameStandardHeader), mediaInfo);
                 // The record id is fixed here rather than read from the XML, so a header value for
                 // it is overwritten.
-                dobj.Header.RecordId = (ushort)27;
+                dobj.Header.RecordId = (ushort)RecordId.AED;
                 // A missing attribute yields "01", giving version 1; a value above 255 fails
                 // byte.Parse and ends the read.
                 dobj.Header.RecordVersion = (ushort)byte.Parse(GetAttr(xml, "TdrRecVer", 1.ToString("00")));

@@ -356,7 +356,7 @@ namespace XmlDomain
 
             // RecordId is fixed at 20 for this layout and is set after the header is read, so it
             // overrides whatever the header mapper produced.
-            dobj.Header.RecordId = 20;
+            dobj.Header.RecordId = RecordId.AlarmLimits;
             // An absent TdrRecVer is taken as "3". A value that is not a byte (for example "256"
             // or "x") throws, and the remaining fields are left unread.
             dobj.Header.RecordVersion = (ushort) byte.Parse(GetAttr(xml, "TdrRecVer", "3"));

@@ -58,7 +58,7 @@ namespace XmlDomain
                     xml.Element(StandardHeaderXmlMapper.XNameStandardHeader), mediaInfo);
                 // The record id is not stored in XML, so the read always assigns 32 to this record
                 // type.
-                result.Header.RecordId = 32;
+                result.Header.RecordId = RecordId.CprAccelerationWave;
                 result.Header.RecordVersion = Byte.Parse(XmlBase.GetAttr(xml, "TdrRecVer", "5"));
                 result.Timestamp = XmlBase.GetUlongValue(xml, XNameTimestamp, 0, mediaInfo);
                 var wave = xml.Element("WaveRec");

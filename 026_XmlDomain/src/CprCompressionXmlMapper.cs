@@ -69,7 +69,7 @@ namespace XmlDomain
                     xml.Element(StandardHeaderXmlMapper.XNameStandardHeader), mediaInfo);
                 // The record id is not stored in XML, so the read always assigns 31 to this record
                 // type.
-                result.Header.RecordId = 31;
+                result.Header.RecordId = RecordId.CprCompression;
                 result.Header.RecordVersion = Byte.Parse(XmlBase.GetAttr(xml, "TdrRecVer", "5"));
                 // Each field defaults to 0 only when its element is missing. Text that does not
                 // fit the target type, such as a rate above 65535 or a flag above 255, throws, and

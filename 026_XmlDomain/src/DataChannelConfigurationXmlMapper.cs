@@ -108,7 +108,7 @@ namespace XmlDomain
         {
             dobj.Header = StandardHeaderXmlMapper.FromXml(xml.Element(StandardHeaderXmlMapper.XNameStandardHeader), mediaInfo);
             // Version 4 and later files carry no RecordId, so it is fixed at 2 here.
-            dobj.Header.RecordId = 2;
+            dobj.Header.RecordId = RecordId.DataChannelConfiguration;
             // byte.Parse limits the version to 0..255 before widening to ushort; a larger value
             // throws and is reported by FromXml.
             dobj.Header.RecordVersion = (ushort)byte.Parse(GetAttr(xml, "TdrRecVer", 1.ToString()));

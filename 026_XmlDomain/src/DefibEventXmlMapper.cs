@@ -121,7 +121,7 @@ namespace XmlDomain
                                                           mediaInfo);
             // The newer layout carries no record id, so the fixed id for a defibrillator event is
             // set here.
-            dobj.Header.RecordId = 10;
+            dobj.Header.RecordId = RecordId.DefibEvent;
             // A missing TdrRecVer attribute means record version 1; it is only written when
             // OptionalXml is on.
             dobj.Header.RecordVersion = byte.Parse(GetAttr(xml, "TdrRecVer", 1.ToString()));

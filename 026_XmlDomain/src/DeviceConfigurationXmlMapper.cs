@@ -221,7 +221,7 @@ namespace XmlDomain
             dobj.Header = StandardHeaderXmlMapper.FromXml(xml.Element(StandardHeaderXmlMapper.XNameStandardHeader),mediaInfo);
             // This record type is always re-tagged with RecordId 1, because the v4 layout does not
             // store the id.
-            dobj.Header.RecordId = 1;
+            dobj.Header.RecordId = RecordId.DeviceConfiguration;
             // The record version defaults to 2 when the TdrRecVer attribute was not written, which
             // is the case when optional XML was off.
             dobj.Header.RecordVersion = Byte.Parse(XmlBase.GetAttr(xml, "TdrRecVer", "2"));

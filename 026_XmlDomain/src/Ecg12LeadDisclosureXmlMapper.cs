@@ -84,7 +84,7 @@ namespace XmlDomain
 			// WARNING: Don't use "dobj.Header.Case" as we already have our own Case property.
 			dobj.Header = StandardHeaderXmlMapper.FromXml(xml.Element(StandardHeaderXmlMapper.XNameStandardHeader), mediaInfo);
 			// Version 4 files carry no record id, so it is fixed to 18 for this record type.
-			dobj.Header.RecordId = 18;
+			dobj.Header.RecordId = RecordId.Ecg12LeadDisclosure;
 
 			// Parsed as a byte, so a value above 255 or a non-number throws and is reported
 			// through mediaInfo.

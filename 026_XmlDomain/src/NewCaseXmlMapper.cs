@@ -74,7 +74,7 @@ namespace XmlDomain
             dobj.Header = StandardHeaderXmlMapper.FromXml(xml.Element(StandardHeaderXmlMapper.XNameStandardHeader), mediaInfo);
             // The element written by ToXml has no record id attribute, so the id is fixed at 4
             // here.
-            dobj.Header.RecordId = 4;
+            dobj.Header.RecordId = RecordId.NewCase;
             // TdrRecVer is written only when OptionalXml is on; without it the version is taken as
             // 5.
             dobj.Header.RecordVersion = byte.Parse(GetAttr(xml, "TdrRecVer", "5"));

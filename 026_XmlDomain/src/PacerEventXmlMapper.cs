@@ -105,7 +105,7 @@ namespace XmlDomain
         {
             dobj.Header = StandardHeaderXmlMapper.FromXml(xml.Element(StandardHeaderXmlMapper.XNameStandardHeader), mediaInfo);
             // The record id is fixed here; version 3 reads it from an attribute instead.
-            dobj.Header.RecordId = (ushort)9;
+            dobj.Header.RecordId = (ushort)RecordId.PacerEvent;
             dobj.Header.RecordVersion = (ushort)byte.Parse(GetAttr(xml, "TdrRecVer", 1.ToString("00")));
             dobj.XidCode = uint.Parse(GetValue(xml, "XidCode", "0"), NumberStyles.HexNumber);
             dobj.DeviceEventCode = uint.Parse(GetValue(xml, XNameDeviceEventCode, "0"));

@@ -167,7 +167,7 @@ namespace XmlDomain
 			// WARNING: Don't use "dobj.Header.Case" as we already have our own Case property.
 			dobj.Header = StandardHeaderXmlMapper.FromXml(xml.Element(StandardHeaderXmlMapper.XNameStandardHeader), mediaInfo);
 			// Version 4 files carry no record id, so it is fixed to 21 for this record type.
-			dobj.Header.RecordId = 21;
+			dobj.Header.RecordId = RecordId.SystemCounters;
 
 			// A missing attribute defaults to record version 2. Record versions only affect the
 			// version 3 reader below.

@@ -145,7 +145,7 @@ namespace XmlDomain
 
             // The record id is not stored in the newer layout; the fixed id for a system log is
             // set here, and a missing TdrRecVer means version 2.
-            dobj.Header.RecordId = 14;
+            dobj.Header.RecordId = RecordId.SystemLog;
             dobj.Header.RecordVersion = byte.Parse(GetAttr(xml, "TdrRecVer", 2.ToString()));
 
             dobj.TaskOfExecution = GetValue(xml, XNameTaskOfExecution, "");
