@@ -176,13 +176,13 @@ namespace DataTransfer
 
                 // In this version each CO2 reading is stored three times, once per unit. Value1,
                 // Value2 and Value3 pair with these unit codes in that order.
-                units = (ushort)202; // mmHg display units
+                units = DataChannelUnitType.IdCo2MmHgNum; // mmHg display units
                 displayAttributes.Add(new DisplayAttribute("ETCO2", 4,
                     "CO2 mmHg", ChannelDisplayValue(units, TrendDataElement.Etco2Value1, TrendDataElement.Etco2DataFlags)));
-                units = (ushort)40; // kPa display units
+                units = DataChannelUnitType.IdCo2KpaNum; // kPa display units
                 displayAttributes.Add(new DisplayAttribute("ETCO2", 5,
                     "CO2 kPa", ChannelDisplayValue(units, TrendDataElement.Etco2Value2, TrendDataElement.Etco2DataFlags)));
-                units = (ushort)41; // Percent display units
+                units = DataChannelUnitType.IdCo2PercentNum; // Percent display units
                 displayAttributes.Add(new DisplayAttribute("ETCO2", 6,
                     "CO2 %", ChannelDisplayValue(units, TrendDataElement.Etco2Value3, TrendDataElement.Etco2DataFlags)));
             }
@@ -194,13 +194,13 @@ namespace DataTransfer
                     "Data Flags", DataFlags(TrendDataElement.Fico2DataFlags)));
                 displayAttributes.Add(new DisplayAttribute("FICO2", 3,
                     "Alarming", YesNo(TrendDataElement.Fico2Alarming)));
-                units = (ushort)202; // mmHg display units
+                units = DataChannelUnitType.IdCo2MmHgNum; // mmHg display units
                 displayAttributes.Add(new DisplayAttribute("FICO2", 4,
                     "CO2 mmHg", ChannelDisplayValue(units, TrendDataElement.Fico2Value1, TrendDataElement.Fico2DataFlags)));
-                units = (ushort)40; // kPa display units
+                units = DataChannelUnitType.IdCo2KpaNum; // kPa display units
                 displayAttributes.Add(new DisplayAttribute("FICO2", 5,
                     "CO2 kPa", ChannelDisplayValue(units, TrendDataElement.Fico2Value2, TrendDataElement.Fico2DataFlags)));
-                units = (ushort)41; // Percent display units
+                units = DataChannelUnitType.IdCo2PercentNum; // Percent display units
                 displayAttributes.Add(new DisplayAttribute("FICO2", 6,
                     "CO2 %", ChannelDisplayValue(units, TrendDataElement.Fico2Value3, TrendDataElement.Fico2DataFlags)));
             }
@@ -450,7 +450,7 @@ namespace DataTransfer
                     "Data Flags", DataFlags(TrendDataElement.Spo2DataFlags)));
                 displayAttributes.Add(new DisplayAttribute("SpO2", 3,
                     "Alarming", YesNo(TrendDataElement.Spo2Alarming)));
-                units = (ushort)220; // Digital percentage
+                units = DataChannelUnitType.IdSpo2PlethNum; // Digital percentage
                 // Order 4 is left unused in this group, and the same gap appears in the
                 // V5-and-later layout.
                 displayAttributes.Add(new DisplayAttribute("SpO2", 5,
@@ -498,10 +498,10 @@ namespace DataTransfer
                 displayAttributes.Add(new DisplayAttribute("Temperature 1", 4,
                     "Alarming", YesNo(TrendDataElement.Temperature1Alarming)));
                 // Value1 is stored in Fahrenheit and Value2 in Celsius, and both are shown.
-                units = 250; // Fahrenheit
+                units = DataChannelUnitType.IdTemperatureFNum; // Fahrenheit
                 displayAttributes.Add(new DisplayAttribute("Temperature 1", 5, 
                     "Temperature °F", ChannelDisplayValue(units, TrendDataElement.Temperature1Value1, TrendDataElement.Temperature1DataFlags)));
-                units = 251; // Celsius
+                units = DataChannelUnitType.IdTemperatureCNum; // Celsius
                 displayAttributes.Add(new DisplayAttribute("Temperature 1", 6,
                     "Temperature °C", ChannelDisplayValue(units, TrendDataElement.Temperature1Value2, TrendDataElement.Temperature1DataFlags)));
             }
@@ -515,10 +515,10 @@ namespace DataTransfer
                     "Data Flags", DataFlags(TrendDataElement.Temperature2DataFlags)));
                 displayAttributes.Add(new DisplayAttribute("Temperature 2", 4,
                     "Alarming", YesNo(TrendDataElement.Temperature2Alarming)));
-                units = 250; // Fahrenheit
+                units = DataChannelUnitType.IdTemperatureFNum; // Fahrenheit
                 displayAttributes.Add(new DisplayAttribute("Temperature 2", 5,
                     "Temperature °F", ChannelDisplayValue(units, TrendDataElement.Temperature2Value1, TrendDataElement.Temperature2DataFlags)));
-                units = 251; // Celsius
+                units = DataChannelUnitType.IdTemperatureCNum; // Celsius
                 displayAttributes.Add(new DisplayAttribute("Temperature 2", 6,
                     "Temperature °C", ChannelDisplayValue(units, TrendDataElement.Temperature2Value2, TrendDataElement.Temperature2DataFlags)));
             }
@@ -531,11 +531,11 @@ namespace DataTransfer
                     "Data Flags", DataFlags(TrendDataElement.TemperatureDeltaDataFlags)));
                 displayAttributes.Add(new DisplayAttribute("Temperature Delta", 4,
                     "Alarming", YesNo(TrendDataElement.TemperatureDeltaAlarming)));
-                units = 250; // Fahrenheit
+                units = DataChannelUnitType.IdTemperatureFNum; // Fahrenheit
                 displayAttributes.Add(new DisplayAttribute("Temperature Delta", 5,
                     "Temperature °F", ChannelDisplayValue(units, 
                           TrendDataElement.TemperatureDeltaValue1, TrendDataElement.TemperatureDeltaDataFlags)));
-                units = 251; // Celsius
+                units = DataChannelUnitType.IdTemperatureCNum; // Celsius
                 displayAttributes.Add(new DisplayAttribute("Temperature Delta", 6,
                     "Temperature °C", ChannelDisplayValue(units, 
                           TrendDataElement.TemperatureDeltaValue2, TrendDataElement.TemperatureDeltaDataFlags)));
@@ -562,16 +562,16 @@ namespace DataTransfer
             // The mmHg default is used for any original-unit code other than 1 or 5. The same
             // units and multiplier apply to both CO2 channels. For example, with kPa a stored 53
             // prints as "5.3".
-            ushort displayUnits = 202; // mmHg
+            ushort displayUnits = DataChannelUnitType.IdCo2MmHgNum; // mmHg
             uint multiplyBy = 1;
-            if (TrendDataElement.Co2OriginalDisplayUnits == 1) // kPa
+            if (TrendDataElement.Co2OriginalDisplayUnits == Definitions.UnitsKpa) // kPa
             {
-                displayUnits = 40;
+                displayUnits = DataChannelUnitType.IdCo2KpaNum;
                 multiplyBy = 10;
             }
-            if (TrendDataElement.Co2OriginalDisplayUnits == 5) // %
+            if (TrendDataElement.Co2OriginalDisplayUnits == Definitions.UnitsPercent) // %
             {
-                displayUnits = 41;
+                displayUnits = DataChannelUnitType.IdCo2PercentNum;
                 multiplyBy = 10;
             }
             if (TrendDataElement.Etco2ChannelState != 1)
@@ -790,8 +790,8 @@ namespace DataTransfer
                 // A unit code of 5 is passed only to pick the label. Scaling comes from the
                 // channel table, or 1 if the channel is not configured.
                 displayAttributes.Add(new DisplayAttribute("SpO2", 5,
-                    "Value", ChannelDisplayValue((ushort)220, TrendDataElement.Spo2SaturationValue, 
-                                                  TrendDataElement.Spo2DataFlags, 5)));
+                    "Value", ChannelDisplayValue(DataChannelUnitType.IdSpo2PlethNum, TrendDataElement.Spo2SaturationValue, 
+                                                  TrendDataElement.Spo2DataFlags, Definitions.UnitsPercent)));
                 // The SpCO, SpMet and SpHb fields exist from version 6 and are shown only while
                 // SpO2 is on.
                 if (TrendDataElementTdrMapper.DataElementVersion(TrendDataElement.Container) > 5)
@@ -803,8 +803,8 @@ namespace DataTransfer
                     displayAttributes.Add(new DisplayAttribute("SpCo", 3,
                         "Alarming", YesNo(TrendDataElement.SpCoAlarming)));
                     displayAttributes.Add(new DisplayAttribute("SpCo", 5,
-                        "Value", ChannelDisplayValue((ushort)45, TrendDataElement.SpCoValue,
-                                                      TrendDataElement.SpCoDataFlags, 5)));
+                        "Value", ChannelDisplayValue(DataChannelUnitType.IdSpcoPercent, TrendDataElement.SpCoValue,
+                                                      TrendDataElement.SpCoDataFlags, Definitions.UnitsPercent)));
                     displayAttributes.Add(new DisplayAttribute("SpMet", 1,
                         "Monitoring", TrendDataElement.SpMetMonitoring.ToString()));
                     displayAttributes.Add(new DisplayAttribute("SpMet", 2,
@@ -812,15 +812,15 @@ namespace DataTransfer
                     displayAttributes.Add(new DisplayAttribute("SpMet", 3,
                         "Alarming", YesNo(TrendDataElement.SpMetAlarming)));
                     displayAttributes.Add(new DisplayAttribute("SpMet", 5,
-                        "Value", ChannelDisplayValue((ushort)44, TrendDataElement.SpMetValue,
-                                                      TrendDataElement.SpMetDataFlags, 5, 10)));
+                        "Value", ChannelDisplayValue(DataChannelUnitType.IdSpmetPercent, TrendDataElement.SpMetValue,
+                                                      TrendDataElement.SpMetDataFlags, Definitions.UnitsPercent, 10)));
                     displayAttributes.Add(new DisplayAttribute("SpHb", 1,
                         "Alarming", YesNo(TrendDataElement.SpHbAlarming)));
                     displayAttributes.Add(new DisplayAttribute("SpHb", 2,
                         "Data Flags", DataFlags(TrendDataElement.SpHbDataFlags)));
                     displayAttributes.Add(new DisplayAttribute("SpHb", 3,
-                        "Value", ChannelDisplayValue((ushort)46, TrendDataElement.SpHbValue,
-                                                      TrendDataElement.SpHbDataFlags, 5)));
+                        "Value", ChannelDisplayValue(DataChannelUnitType.IdSphbPercent, TrendDataElement.SpHbValue,
+                                                      TrendDataElement.SpHbDataFlags, Definitions.UnitsPercent)));
                 }
             }
             if (TrendDataElement.RespChannelState != 1)
@@ -837,7 +837,7 @@ namespace DataTransfer
                     "Alarming", YesNo(TrendDataElement.RespAlarming)));
                 displayAttributes.Add(new DisplayAttribute("Respiration", 7,
                     "Value", ChannelDisplayValue(TrendDataElement.RespValue,
-                                                       TrendDataElement.RespDataFlags, (ushort)11)));
+                                                       TrendDataElement.RespDataFlags, (ushort)Definitions.UnitsBreathsPerMin)));
             }
             if (TrendDataElement.HeartRateChannelState != 1)
             {
@@ -851,13 +851,13 @@ namespace DataTransfer
                     "Alarming", YesNo(TrendDataElement.HeartRateAlarming)));
                 displayAttributes.Add(new DisplayAttribute("Heart Rate", 5,
                     "Value", ChannelDisplayValue(TrendDataElement.HeartRateValue,
-                                                       TrendDataElement.HeartRateDataFlags, (ushort)10)));
+                                                       TrendDataElement.HeartRateDataFlags, (ushort)Definitions.UnitsBeatsPerMin)));
             }
             // All three temperature rows share this channel and the recorded original units, so a
             // change here affects them together.
-            ushort dataChannel = 250; // Fahrenheit unless Celsius is the 2nd display choice
-            if (TrendDataElement.TemperatureOriginalDisplayUnits == 3)
-                dataChannel = 251; // Celsius
+            ushort dataChannel = DataChannelUnitType.IdTemperatureFNum; // Fahrenheit unless Celsius is the 2nd display choice
+            if (TrendDataElement.TemperatureOriginalDisplayUnits == Definitions.UnitsCentigrade)
+                dataChannel = DataChannelUnitType.IdTemperatureCNum; // Celsius
             if (TrendDataElement.Temperature1ChannelState != 1)
             {
                 displayAttributes.Add(new DisplayAttribute("Temperature 1", 1,
@@ -1031,7 +1031,7 @@ namespace DataTransfer
                         byte scalarType = dataChannels[dataChannel].ScalarType;
                         // Only a configured channel whose ScalarType is 2 supplies its own Scalar.
                         // Every other scalar type falls back to the caller's defaultValue.
-                        multiplier = scalarType == 2
+                        multiplier = scalarType == DataChannel.ScalarTypeMultiplier
                                    ? dataChannels[dataChannel].Scalar
                                    : defaultValue;
                     }
