@@ -137,7 +137,7 @@ namespace DataTransfer
                 // side by side. With no element loaded, the result is an empty list instead of an
                 // exception.
                 if (TrendDataElement != null)
-                    if (TrendDataElementTdrMapper.DataElementVersion(TrendDataElement.Container) > 4)
+                    if (TrendDataElementTdrMapper.DataElementVersion(TrendDataElement.Container) > TdrConstants.TrendDataElement.TrendDataElementV4)
                         list = GetDisplayAttributesV5Plus();
                     else
                         list = GetDisplayAttributesV4Minus();
@@ -211,7 +211,7 @@ namespace DataTransfer
                 displayAttributes.Add(new DisplayAttribute("NIBP", 1,
                     "Original Display Units", DisplayUnits(TrendDataElement.NibpOriginalDisplayUnits)));
                 // The NIBP time field is only read for versions 2 and up.
-                if (TrendDataElementTdrMapper.DataElementVersion(TrendDataElement.Container) > 1)
+                if (TrendDataElementTdrMapper.DataElementVersion(TrendDataElement.Container) > TdrConstants.TrendDataElement.TrendDataElementV1)
                 {
                     if (TdrProperties.UseLocalTime)
                         displayAttributes.Add(new DisplayAttribute("NIBP", 2,
@@ -226,7 +226,7 @@ namespace DataTransfer
                 displayOrder = 3;
                 // The display format field exists only from version 4, so earlier versions start
                 // the flag rows at order 3.
-                if (TrendDataElementTdrMapper.DataElementVersion(TrendDataElement.Container) > 3)
+                if (TrendDataElementTdrMapper.DataElementVersion(TrendDataElement.Container) > TdrConstants.TrendDataElement.TrendDataElementV3)
                 {
                     displayAttributes.Add(new DisplayAttribute("NIBP", displayOrder++,
                         "Display Format", NibpDisplayFormat(TrendDataElement.NibpDisplayFormat)));
@@ -299,7 +299,7 @@ namespace DataTransfer
                 // The IBP ordering mirrors NIBP. Orders 1 and 2 are fixed, and version 4 inserts
                 // the format row plus one skipped slot.
                 displayOrder = 3;
-                if (TrendDataElementTdrMapper.DataElementVersion(TrendDataElement.Container) > 3)
+                if (TrendDataElementTdrMapper.DataElementVersion(TrendDataElement.Container) > TdrConstants.TrendDataElement.TrendDataElementV3)
                 {
                     displayAttributes.Add(new DisplayAttribute("IBP 1", displayOrder++,
                         "Display Format", IbpDisplayFormat(TrendDataElement.Ibp1DisplayFormat)));
@@ -349,7 +349,7 @@ namespace DataTransfer
                 displayAttributes.Add(new DisplayAttribute("IBP 2", 2,
                     "Source", IbpSourceLabel(TrendDataElement.Ibp2SourceLabel, "P2")));
                 displayOrder = 3;
-                if (TrendDataElementTdrMapper.DataElementVersion(TrendDataElement.Container) > 3)
+                if (TrendDataElementTdrMapper.DataElementVersion(TrendDataElement.Container) > TdrConstants.TrendDataElement.TrendDataElementV3)
                 {
                     displayAttributes.Add(new DisplayAttribute("IBP 2", displayOrder++,
                         "Display Format", IbpDisplayFormat(TrendDataElement.Ibp2DisplayFormat)));
@@ -399,7 +399,7 @@ namespace DataTransfer
                 displayAttributes.Add(new DisplayAttribute("IBP 3", 2,
                     "Source", IbpSourceLabel(TrendDataElement.Ibp3SourceLabel, "P3")));
                 displayOrder = 3;
-                if (TrendDataElementTdrMapper.DataElementVersion(TrendDataElement.Container) > 3)
+                if (TrendDataElementTdrMapper.DataElementVersion(TrendDataElement.Container) > TdrConstants.TrendDataElement.TrendDataElementV3)
                 {
                     displayAttributes.Add(new DisplayAttribute("IBP 3", displayOrder++,
                         "Display Format", IbpDisplayFormat(TrendDataElement.Ibp3DisplayFormat)));
@@ -555,7 +555,7 @@ namespace DataTransfer
             displayAttributes.Add(new DisplayAttribute("Trend Data", 1,
                 "Patient Mode", TrendDataElement.PatientMode.ToString()));
             // The LTA state and the FICO2 display flag exist only from version 7.
-            if (TrendDataElementTdrMapper.DataElementVersion(TrendDataElement.Container) > 6)
+            if (TrendDataElementTdrMapper.DataElementVersion(TrendDataElement.Container) > TdrConstants.TrendDataElement.TrendDataElementV6)
                 displayAttributes.Add(new DisplayAttribute("Trend Data", 2,
                     "LTA State", TrendDataElement.LtaState.ToString()));
 
@@ -599,7 +599,7 @@ namespace DataTransfer
                     "Value",
                      ChannelDisplayValue(displayUnits, TrendDataElement.Fico2Value1, TrendDataElement.Fico2DataFlags,
                                          TrendDataElement.Co2OriginalDisplayUnits, multiplyBy)));
-                if (TrendDataElementTdrMapper.DataElementVersion(TrendDataElement.Container) > 6)
+                if (TrendDataElementTdrMapper.DataElementVersion(TrendDataElement.Container) > TdrConstants.TrendDataElement.TrendDataElementV6)
                     displayAttributes.Add(new DisplayAttribute("FICO2", 5,
                         "Display FICO2", YesNo(TrendDataElement.Fico2Display)));
 
@@ -794,7 +794,7 @@ namespace DataTransfer
                                                   TrendDataElement.Spo2DataFlags, Definitions.UnitsPercent)));
                 // The SpCO, SpMet and SpHb fields exist from version 6 and are shown only while
                 // SpO2 is on.
-                if (TrendDataElementTdrMapper.DataElementVersion(TrendDataElement.Container) > 5)
+                if (TrendDataElementTdrMapper.DataElementVersion(TrendDataElement.Container) > TdrConstants.TrendDataElement.TrendDataElementV5)
                 {
                     displayAttributes.Add(new DisplayAttribute("SpCo", 1,
                         "Monitoring", TrendDataElement.SpCoMonitoring.ToString()));
