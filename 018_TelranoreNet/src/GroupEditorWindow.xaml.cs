@@ -22,7 +22,7 @@ namespace Telranor.eNet
       InitializeComponent();
       DataContext = this;
 
-      Icon = Globals.Settings.GetIcon() as ImageSource;
+      Icon = Globals.Settings.GetIcon();
       WindowStartupLocation = WindowStartupLocation.CenterScreen;
       ResizeMode = ResizeMode.NoResize;
     }

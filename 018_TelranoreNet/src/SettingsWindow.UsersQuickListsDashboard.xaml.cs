@@ -19,7 +19,7 @@ namespace Telranor.eNet
 
         private void _groupsDataGrid_MouseDoubleClick(object sender, MouseButtonEventArgs e)
         {
-            Device device = (Device)GetDoubleClickedDevice((DependencyObject)e.OriginalSource);
+            Device device = GetDoubleClickedDevice((DependencyObject)e.OriginalSource);
             if (device is not null)
             {
                 // Remove the device first so the follow-up check sees the facility's group without
