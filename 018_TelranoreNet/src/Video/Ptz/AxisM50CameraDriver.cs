@@ -204,8 +204,8 @@ namespace Telranor.eNet.Video.Ptz
             var y = (double)ypos * 3.6;
 
             // Casting truncates toward zero.
-            var z = (int)(x);
-            var w = (int)(y);
+            var cameraX = (int)(x);
+            var cameraY = (int)(y);
 
             // A zoom of zero or less is clamped to 1 to avoid dividing by zero. Integer division
             // then gives 10000 at z=1 and 50 at z=200.
@@ -213,7 +213,7 @@ namespace Telranor.eNet.Video.Ptz
                 appPoint.z = 1;
             var zoomInverse = 10000 / appPoint.z;
 
-            return (z, w, zoomInverse);
+            return (cameraX, cameraY, zoomInverse);
         }
 
     }

@@ -119,9 +119,9 @@ namespace Telranor.eNet.Video.Ptz
         {
             if (Opened != null)
             {
-                OpenedArgs x = new OpenedArgs();
-                x.Opened = (bool)e.Result;
-                Opened(x);
+                OpenedArgs args = new OpenedArgs();
+                args.Opened = (bool)e.Result;
+                Opened(args);
             }
         }
 

@@ -1042,14 +1042,14 @@ namespace Telranor.eNet.Telemetry.Ralberen.Control
 			if (ralberenLead.HasValue)
 			{
 				var twelveLead = ralberenLead.Value;
-				int index2 = 0;
+				int sampleIndex = 0;
 
 				foreach (var twelveLeadSample in ecgData)
 				{
 					// The cap of 1250 matters because with the 100-slot offset, the last write
 					// lands at 1349, the buffer's final slot. Raising the cap would index past the
 					// buffer. Extra samples are ignored, and missing ones leave 255.
-					if (index2 < 1250)
+					if (sampleIndex < 1250)
 					{
 						// The TwelveLeadType value is used directly as an index into Leads, so
 						// that array must be ordered by TwelveLeadType.
@@ -1076,9 +1076,9 @@ namespace Telranor.eNet.Telemetry.Ralberen.Control
 						// 964, which always fits the UInt16 slot.
 						sample = (int)(2048 * (1.0f - (((float)sample / 3000))));
 
-						_tlmFileLeadData.m_p12LeadBuffer[(index2 + index)] = (ushort)sample;
+						_tlmFileLeadData.m_p12LeadBuffer[(sampleIndex + index)] = (ushort)sample;
 					}
-					index2++;
+					sampleIndex++;
 				}
 			}
 		}
