@@ -1064,7 +1064,7 @@ namespace Telranor.eNet.Telemetry.Ralberen.Control
 						}
 						else
 						{
-							sample &= (Int32)0x000000ff;
+							sample &= 0x000000ff;
 						}
 
 						// Scales by 12.5 with integer truncation, so -10 gives -125000 / 1000 =
