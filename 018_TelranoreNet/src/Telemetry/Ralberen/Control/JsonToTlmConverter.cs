@@ -760,7 +760,7 @@ namespace Telranor.eNet.Telemetry.Ralberen.Control
             _tlmFileHeader.nType = (UInt32)TELEMETRY_TYPES.TT_TWELVE_LEAD;
             
             _tlmFileHeader.nUserFilterSetting = 0;
-            _tlmFileHeader.nFileVersion = 3;   /* 1250 sample (8bit) at 1 kHz */
+            _tlmFileHeader.nFileVersion = TWL_FILE_VERSION;   /* 1250 sample (8bit) at 1 kHz */
             _tlmFileHeader.nSourceDevice = 0;
 
             // Only the 0.25 to 40 Hz range gives RALBEREN_FORMAT_FILTERED. Every other range,
@@ -1029,7 +1029,7 @@ namespace Telranor.eNet.Telemetry.Ralberen.Control
 
                 sample = 0;
                 sample = (int)(2048 * (1.0f - (((float)sample / 3000))));
-                for (waveIndex = index; waveIndex < 100; waveIndex++)
+                for (waveIndex = index; waveIndex < CAL_PULSE_SAMPLES; waveIndex++)
                 {
                     _tlmFileLeadData.m_p12LeadBuffer[waveIndex] = (ushort)sample;
                 }
@@ -1049,7 +1049,7 @@ namespace Telranor.eNet.Telemetry.Ralberen.Control
 					// The cap of 1250 matters because with the 100-slot offset, the last write
 					// lands at 1349, the buffer's final slot. Raising the cap would index past the
 					// buffer. Extra samples are ignored, and missing ones leave 255.
-					if (sampleIndex < 1250)
+					if (sampleIndex < TOTAL_SAMPLES_PER_LEAD)
 					{
 						// The TwelveLeadType value is used directly as an index into Leads, so
 						// that array must be ordered by TwelveLeadType.
