@@ -31,12 +31,12 @@ namespace Telranor.eNet.Video.Ptz
                 // "|".
                 text = text.Replace("|", "");
 
-                string[] s = text.Split(IM_COMMAND_SEPARATOR);
+                string[] parts = text.Split(IM_COMMAND_SEPARATOR);
 
                 string idText = "";
-                if (s.Length > 0)
+                if (parts.Length > 0)
                 {
-                    idText = s[0];
+                    idText = parts[0];
                 }
 
                 try
@@ -55,9 +55,9 @@ namespace Telranor.eNet.Video.Ptz
 
                 // Element 0 is the id. For example, "|GotoPercentage;10;20;30|" gives arguments
                 // "10", "20" and "30".
-                for (int i = 1; i < s.Length; ++i)
+                for (int i = 1; i < parts.Length; ++i)
                 {
-                    command.Arguments.Add(s[i]);
+                    command.Arguments.Add(parts[i]);
                 }
             }
 

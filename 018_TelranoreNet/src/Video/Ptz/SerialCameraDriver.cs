@@ -1078,13 +1078,13 @@ namespace Telranor.eNet.Video.Ptz
             if (s.Length != 4)
                 s = "0000";
 
-            string s2 = "";
+            string zeroPadded = "";
             for (int i = 0; i < s.Length; i++)
             {
-                s2 += "0";
-                s2 += s[i];
+                zeroPadded += "0";
+                zeroPadded += s[i];
             }
-            return s2;
+            return zeroPadded;
         }
 
         /// <summary>
