@@ -476,8 +476,7 @@ namespace GDUtilities
             file.Close();
 
             // The 16-byte MD5 digest is returned as Base64, which is 24 characters, not hex.
-            string test2 = Convert.ToBase64String(retVal);
-            return test2;
+            return Convert.ToBase64String(retVal);
         }
 
         /// <summary>
@@ -491,8 +490,7 @@ namespace GDUtilities
                     System.Security.Cryptography.MD5 md5 = new System.Security.Cryptography.MD5CryptoServiceProvider();
                     byte[] retVal = md5.ComputeHash(fileStream);
 
-                    string test2 = Convert.ToBase64String(retVal);
-                    return test2;
+                    return Convert.ToBase64String(retVal);
                 }
         }
 
