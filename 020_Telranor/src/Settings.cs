@@ -109,8 +109,8 @@ namespace Telranor
             // how the default is chosen.
             try
             {
-                var doubleString = _xmlSettings.Element(settingName).Value;
-                return StringToBool(doubleString);
+                var stringValue = _xmlSettings.Element(settingName).Value;
+                return StringToBool(stringValue);
             }
             catch
             {
