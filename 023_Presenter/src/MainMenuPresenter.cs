@@ -303,7 +303,7 @@ namespace Presenter
 			try
 			{
 				// if the original XML is kept and the data came from an XML file, ask if we should save the original
-				string fileName1 = null;
+				string fileName = null;
 				bool saveOriginal = false;
 
 				// The user is asked only when both conditions hold. Otherwise the XML is always
@@ -315,14 +315,14 @@ namespace Presenter
 
 				// Demo and Fed3 sources get a name stamped with the current time. Otherwise a
 				// model FileNameNoExt of "log1" gives "log1.xml".
-				string fileName2 = Domain.TdrProperties.ProcessingMode == Domain.TdrProperties.ProcessingModeEnum.Demo ? String.Format("TwelveLeadReports-{0}.xml", DateTime.Now.ToString("yyyyMMdd-hhmmss")) :
+				string proposedFileName = Domain.TdrProperties.ProcessingMode == Domain.TdrProperties.ProcessingModeEnum.Demo ? String.Format("TwelveLeadReports-{0}.xml", DateTime.Now.ToString("yyyyMMdd-hhmmss")) :
 									(Domain.TdrProperties.CurrentSourceType == Domain.TdrProperties.TdrSourceType.Fed3 ? String.Format("Transmission-{0}.xml", DateTime.Now.ToString("yyyyMMdd-hhmmss")) : model.FileNameNoExt + ".xml");
 				// A null result means the dialog was cancelled, and nothing is saved.
-				fileName1 = view.GetSaveFileSelection("Save XML Data File", model.LastXmlFolder, view.XmlFileFilter, fileName2);
-				if (fileName1 != null)
+				fileName = view.GetSaveFileSelection("Save XML Data File", model.LastXmlFolder, view.XmlFileFilter, proposedFileName);
+				if (fileName != null)
 				{
-					model.LastXmlFolder = fileName1;
-					model.SaveXmlFile(fileName1, saveOriginal);
+					model.LastXmlFolder = fileName;
+					model.SaveXmlFile(fileName, saveOriginal);
 				}
 			}
 			catch (Exception ex)
@@ -341,11 +341,11 @@ namespace Presenter
 			{
 				// Colons are not allowed in Windows file names. A record named "Rec 12:30" gives
 				// "log1-Rec 12-30.xml".
-				string fileName1 = view.GetSaveFileSelection("Save XML Segment", model.LastXmlFolder, view.XmlFileFilter, String.Format("{0}-{1}.xml", model.FileNameNoExt, model.SelectedDataRecord.DisplayName.Replace(":", "-")));
-				if (fileName1 != null)
+				string fileName = view.GetSaveFileSelection("Save XML Segment", model.LastXmlFolder, view.XmlFileFilter, String.Format("{0}-{1}.xml", model.FileNameNoExt, model.SelectedDataRecord.DisplayName.Replace(":", "-")));
+				if (fileName != null)
 				{
-					model.LastXmlFolder = fileName1;
-					model.SaveXmlSegment(fileName1);
+					model.LastXmlFolder = fileName;
+					model.SaveXmlSegment(fileName);
 				}
 			}
 			catch (Exception ex)
