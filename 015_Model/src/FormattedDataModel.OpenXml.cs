@@ -978,7 +978,7 @@ namespace Model
                     openXmlFileEvent(mCaseList.Values.ToList());
                 }
             }
-            catch (Exception exception1)
+            catch (Exception ex)
             {
                 if (textReader != null)
                 {
@@ -987,7 +987,7 @@ namespace Model
 
                 // Load errors are shown in a dialog and not rethrown, so callers only see the
                 // returned count.
-                ModelHelper.DisplayErrorDialog(String.Format("Error opening JSON file {0}. File may not be a properly formatted JSON X Series log file. {1}", fileName, exception1.Message), "JSON File Open Error");
+                ModelHelper.DisplayErrorDialog(String.Format("Error opening JSON file {0}. File may not be a properly formatted JSON X Series log file. {1}", fileName, ex.Message), "JSON File Open Error");
             }
             
             // Returns the count from the last XML load, because this method never resets it.
