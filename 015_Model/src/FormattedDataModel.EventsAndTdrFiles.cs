@@ -251,8 +251,7 @@ namespace Model
       {
           get
           {
-              String audioWildCard = GetAudioFileForCase(CurrentCaseListId);
-              return audioWildCard;
+              return GetAudioFileForCase(CurrentCaseListId);
           }
       }
 
