@@ -567,7 +567,7 @@ namespace Model
 
             if (needNewList)
             {
-                IEnumerable<DtoDataRecord> recordList = from ddr in mDataRecordList.Values where (ddr.Header.RecordId == 26) && (ddr.Header.CaseListId == currentCase) orderby ddr.Header.DateTime select ddr;
+                IEnumerable<DtoDataRecord> recordList = from ddr in mDataRecordList.Values where (ddr.Header.RecordId == RecordId.ContinuousWaveform) && (ddr.Header.CaseListId == currentCase) orderby ddr.Header.DateTime select ddr;
                 if (recordList.Count() > 0)
                 {
                     // Keys are the elapsed time. When the first two records share an elapsed time,
@@ -635,7 +635,7 @@ namespace Model
             {
                 // Every matching record must have MediaRecord and Partition set, because they are
                 // read here without a null check. Repeated elapsed times make Add throw.
-                IEnumerable<DtoDataRecord> recordList = from ddr in mDataRecordList.Values where (ddr.Header.RecordId == 12) && (ddr.Header.CaseListId == currentCase) && (ddr.MediaRecord.Partition.PartitionName == "TrendLog") select ddr;
+                IEnumerable<DtoDataRecord> recordList = from ddr in mDataRecordList.Values where (ddr.Header.RecordId == RecordId.TrendEvent) && (ddr.Header.CaseListId == currentCase) && (ddr.MediaRecord.Partition.PartitionName == "TrendLog") select ddr;
                 foreach (DtoDataRecord ddr in recordList)
                 {
                     mCurrentTrends.Add(ddr.Header.ElapsedTime, ddr as TrendEventDto);

@@ -333,7 +333,7 @@ namespace Model
               {
                   // The record ID test comes first so that the cast to AnnotationEventDto only
                   // runs on records with ID 8.
-                  var audioEvents = mDataRecordList.Values.Where(ddr => ddr.Header.RecordId == 8 &&
+                  var audioEvents = mDataRecordList.Values.Where(ddr => ddr.Header.RecordId == RecordId.AnnotationEvent &&
                                                                         ddr.Header.CaseListId == currentCase &&
                                                                         ((AnnotationEventDto)ddr).AnnotationEvent.XidCode == (UInt32)Xids.Xid.AED_AUDIO)
                       .OrderBy(ddr => ddr.Header.ElapsedTime);
@@ -596,7 +596,7 @@ namespace Model
       /// </summary>
       private void getDeviceConfiguration()
       {
-          IEnumerable<DtoDataRecord> recordList = mDataRecordList.Values.Where<DtoDataRecord>(ddr => ddr.Header.RecordId == 1);
+          IEnumerable<DtoDataRecord> recordList = mDataRecordList.Values.Where<DtoDataRecord>(ddr => ddr.Header.RecordId == RecordId.DeviceConfiguration);
 
           if (recordList.Count() > 0)
           {
@@ -642,7 +642,7 @@ namespace Model
       {
           get
           {
-              IEnumerable<DtoDataRecord> counterList = mDataRecordList.Values.Where<DtoDataRecord>(ddr => ddr.Header.RecordId == 21);
+              IEnumerable<DtoDataRecord> counterList = mDataRecordList.Values.Where<DtoDataRecord>(ddr => ddr.Header.RecordId == RecordId.SystemCounters);
 
               if (counterList.Count() <= 0)
               {
@@ -656,7 +656,7 @@ namespace Model
       {
           get
           {
-              IEnumerable<DtoDataRecord> framList = mDataRecordList.Values.Where<DtoDataRecord>(ddr => ddr.Header.RecordId == 28);
+              IEnumerable<DtoDataRecord> framList = mDataRecordList.Values.Where<DtoDataRecord>(ddr => ddr.Header.RecordId == RecordId.FRAM);
 
               if (framList.Count() <= 0)
               {

@@ -267,21 +267,21 @@ namespace Model
             if (caw == null)
             {
                 // the selected record is a single analysis record. Get the waveform records immediately before
-                beforeWaveforms = GetRecordsBeforeMillisecond(single.AEDSingleAnalysis.Segments[0].StartTime, 26, single.Header.CaseListId);
+                beforeWaveforms = GetRecordsBeforeMillisecond(single.AEDSingleAnalysis.Segments[0].StartTime, RecordId.ContinuousWaveform, single.Header.CaseListId);
                 // The waveform to use for the ecg file is in the last record in the list.
                 caw = beforeWaveforms.LastOrDefault() as ContinuousWaveformDto;
 
                 // Get the single analysis records from the selected record forward. There should be three
-                singleAnalysisRecords = GetRecordsFromRecordNumber(single.RecordNumber, 29, single.Header.CaseListId).Take(3);
+                singleAnalysisRecords = GetRecordsFromRecordNumber(single.RecordNumber, RecordId.AEDSingleAnalysis, single.Header.CaseListId).Take(3);
             }
             else
             {
                 // the selected record is a waveform record. Get the single analysis records immediately after the waveform record
-                singleAnalysisRecords = GetRecordsFromRecordNumber(caw.RecordNumber,29,caw.Header.CaseListId).Take(3);
+                singleAnalysisRecords = GetRecordsFromRecordNumber(caw.RecordNumber,RecordId.AEDSingleAnalysis,caw.Header.CaseListId).Take(3);
             }
             // Get the three waveform records from the selected waveform record forward
             if (caw != null)
-                beforeWaveforms = GetRecordsFromRecordNumber(caw.RecordNumber, 26, caw.Header.CaseListId).Take(3);
+                beforeWaveforms = GetRecordsFromRecordNumber(caw.RecordNumber, RecordId.ContinuousWaveform, caw.Header.CaseListId).Take(3);
 
             // Create the three AED_Advisory files
             Stream fsEcg = caw != null ? new FileStream(fileName + ".ecg", FileMode.Create) : Stream.Null;
