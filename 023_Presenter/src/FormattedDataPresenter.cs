@@ -1362,7 +1362,7 @@ namespace Presenter
                     {
                         // don't display any 26 Case Starts
                         addRecord = mediaDto.Partition.PartitionName == "DisclosureLog" &&
-                        (filterObject as DtoDataRecord).Header.RecordId != 26;
+                        (filterObject as DtoDataRecord).Header.RecordId != RecordId.ContinuousWaveform;
                     }
                     else
                     {
@@ -1460,7 +1460,7 @@ namespace Presenter
                     // other than 26.
                     addRecord = (filterObject as DtoDataRecord).HasWaveData &&
                         wfDto.MediaRecord.Partition.PartitionName == "DisclosureLog" &&
-                        (filterObject as DtoDataRecord).Header.RecordId != 26;
+                        (filterObject as DtoDataRecord).Header.RecordId != RecordId.ContinuousWaveform;
                 }
             }
             return addRecord;
@@ -1497,7 +1497,7 @@ namespace Presenter
                 {
                     // The continuous tab holds only records with id 26, which the event and
                     // waveform tabs leave out.
-                    addRecord = (filterObject as DtoDataRecord).Header.RecordId == 26;
+                    addRecord = (filterObject as DtoDataRecord).Header.RecordId == RecordId.ContinuousWaveform;
                 }
             }
             return addRecord;
