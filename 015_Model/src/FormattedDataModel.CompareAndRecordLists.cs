@@ -552,7 +552,7 @@ namespace Model
             int currentCase = CurrentCaseListId;
             // The cached list is seen as belonging to the case of its first entry. An empty cache
             // counts as id -1, so a positive case id always leads to a rebuild.
-            int firstCaseListId = (mCurrentContinuous != null && mCurrentContinuous.Count != 0) ? ((DtoDataRecord)mCurrentContinuous.ElementAt(0).Value).Header.CaseListId : -1;
+            int firstCaseListId = (mCurrentContinuous != null && mCurrentContinuous.Count != 0) ? mCurrentContinuous.ElementAt(0).Value.Header.CaseListId : -1;
             // A case id of 0 or below never rebuilds, so the cached list for the earlier case is
             // returned unchanged.
             bool needNewList = (currentCase > 0 && currentCase != firstCaseListId && mDataRecordList != null);
@@ -621,7 +621,7 @@ namespace Model
         public SortedDictionary<uint, TrendEventDto> GetTrends()
         {
             int currentCase = CurrentCaseListId;
-            int firstCaseListId = (mCurrentTrends != null && mCurrentTrends.Count != 0) ? ((DtoDataRecord)mCurrentTrends.ElementAt(0).Value).Header.CaseListId : -1;
+            int firstCaseListId = (mCurrentTrends != null && mCurrentTrends.Count != 0) ? mCurrentTrends.ElementAt(0).Value.Header.CaseListId : -1;
             bool needNewList = (currentCase > 0 && currentCase != firstCaseListId && mDataRecordList != null);
 
             if ((mCurrentTrends == null) || needNewList)

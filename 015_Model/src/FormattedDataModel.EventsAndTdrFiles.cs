@@ -648,7 +648,7 @@ namespace Model
               {
                   return null;
               }
-              return (DtoDataRecord)counterList.ElementAt(0);
+              return counterList.ElementAt(0);
           }
       }
 
@@ -662,7 +662,7 @@ namespace Model
               {
                   return null;
               }
-              return (DtoDataRecord)framList.ElementAt(0);
+              return framList.ElementAt(0);
           }
       }
 

@@ -87,7 +87,7 @@ namespace Model
                             // = 122345000002. The counter keeps keys unique so
                             // SortedDictionary.Add never throws on equal times, as long as fewer
                             // than 10^6 records share one case.
-                            UInt64 elapsedTicks = (UInt64)seconds * 10000000000 + (UInt64)(dataRecord.Header.MillisecondMarker % 10000) * 1000000 + (UInt64)ticks++;
+                            UInt64 elapsedTicks = (UInt64)seconds * 10000000000 + (dataRecord.Header.MillisecondMarker % 10000) * 1000000 + (UInt64)ticks++;
                             sortCaseRecords.Add(elapsedTicks, dataRecord);
                         }
                     }

@@ -423,7 +423,7 @@ namespace Model
                     // For example, 12 s, marker 345 and index 7 give 120345000007. The index keeps
                     // keys unique, so events with equal time keep their input order. It must stay
                     // under 10^6, or it spills into the millisecond field.
-                    eventOrderKey = (((UInt64)elapsedSeconds) * 10000000000) + (((UInt64)record.Header.MillisecondMarker % 10000) * 1000000) + (UInt64)index++;
+                    eventOrderKey = (((UInt64)elapsedSeconds) * 10000000000) + ((record.Header.MillisecondMarker % 10000) * 1000000) + (UInt64)index++;
                     orderedEvents.Add(eventOrderKey, xmlEvent);
                 }
             }
