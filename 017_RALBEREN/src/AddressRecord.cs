@@ -18,9 +18,9 @@ internal sealed class AddressRecord : RALBEREN.EvmeFen.Transfer.DNSRecord {
         // A null Address writes nothing, so the record goes out with an empty payload.
         if (Address != null) {
             sbyte[] buffer = RALBEREN.EvmeFen.Transfer.SupportClass.ConvertToSbyteArray(Address.GetAddressBytes());
-            // When nw is 1, an IPv6 address is cut down to its last 4 bytes (offsets 12 to 15),
+            // When RecordType is 1, an IPv6 address is cut down to its last 4 bytes (offsets 12 to 15),
             // for example an IPv4-mapped ::ffff:a.b.c.d.
-            if (1 == nw) {
+            if (1 == RecordType) {
                 if (Address.AddressFamily != System.Net.Sockets.AddressFamily.InterNetwork) {
                     sbyte[] fullBuffer = buffer;
                     buffer = new sbyte[4];
@@ -39,7 +39,7 @@ internal sealed class AddressRecord : RALBEREN.EvmeFen.Transfer.DNSRecord {
                     }
                 }
             }
-            writer.go(buffer, 0, buffer.Length);
+            writer.WriteBytes(buffer, 0, buffer.Length);
         }
     }
     internal bool IsSameEntry(RALBEREN.EvmeFen.Transfer.DNSRecord other) {
@@ -47,7 +47,7 @@ internal sealed class AddressRecord : RALBEREN.EvmeFen.Transfer.DNSRecord {
     }
     internal bool HasSameName(RALBEREN.EvmeFen.Transfer.DNSRecord other) {
         // Names are compared case-insensitively by upper-casing both sides.
-        return nv.ToUpper().Equals(((AddressRecord)other).nv.ToUpper());
+        return Name.ToUpper().Equals(((AddressRecord)other).Name.ToUpper());
     }
     internal override bool IsEqualTo(RALBEREN.EvmeFen.Transfer.DNSRecord other) {
         // Returns false if this Address is null, for example after a failed raw parse.

@@ -6,7 +6,7 @@ internal static class ArrayHelper {
     /// <summary>
     /// True when the array holds at least one element.
     /// </summary>
-    internal static bool cl<T>(T[] values) {
+    internal static bool HasContent<T>(T[] values) {
         return values != null && values.Length > 0;
     }
 }

@@ -261,9 +261,9 @@ internal sealed class CatalogClient : RALBEREN.EvmeFen.Transfer.WebServiceClient
                     }
                 }
                 SetProgress(50);
-                // The merge is attempted only when audio came back and ArrayHelper.cl accepts the
+                // The merge is attempted only when audio came back and ArrayHelper.HasContent accepts the
                 // array. Otherwise the plain report is written.
-                if (audio != null && ArrayHelper.cl<byte>(audio)) {
+                if (audio != null && ArrayHelper.HasContent<byte>(audio)) {
                     try {
                         using (System.IO.MemoryStream merged = new System.IO.MemoryStream()) {
                             // The merged bytes go to a private stream first, so a failure in the

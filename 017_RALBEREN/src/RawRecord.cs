@@ -7,7 +7,7 @@ internal sealed class RawRecord : RALBEREN.EvmeFen.Transfer.DNSRecord {
         Data = data;
     }
     internal override void WriteTo(RecordWriter writer) {
-        writer.go(Data, 0, Data.Length);
+        writer.WriteBytes(Data, 0, Data.Length);
     }
     internal override bool IsEqualTo(RALBEREN.EvmeFen.Transfer.DNSRecord other) {
         RawRecord record = (RawRecord)other;

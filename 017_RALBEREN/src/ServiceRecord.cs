@@ -17,10 +17,10 @@ internal sealed class ServiceRecord : RALBEREN.EvmeFen.Transfer.DNSRecord {
     /// them back in the same order.
     /// </summary>
     internal override void WriteTo(RecordWriter writer) {
-        writer.gp(Priority);
-        writer.gp(Weight);
-        writer.gp(Port);
-        writer.go(Target);
+        writer.WriteUInt16(Priority);
+        writer.WriteUInt16(Weight);
+        writer.WriteUInt16(Port);
+        writer.WriteName(Target);
     }
     internal override bool IsEqualTo(RALBEREN.EvmeFen.Transfer.DNSRecord other) {
         // Both records must be ServiceRecord; the cast throws otherwise, and a null Target throws

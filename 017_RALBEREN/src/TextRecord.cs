@@ -11,7 +11,7 @@ internal sealed class TextRecord : RALBEREN.EvmeFen.Transfer.DNSRecord {
         return Text;
     }
     internal override void WriteTo(RecordWriter writer) {
-        writer.go(Text);
+        writer.WriteName(Text);
     }
     internal override bool IsEqualTo(RALBEREN.EvmeFen.Transfer.DNSRecord other) {
         // The cast assumes the caller compares only records of the same kind; any other type

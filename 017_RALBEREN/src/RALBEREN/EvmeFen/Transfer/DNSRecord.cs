@@ -10,12 +10,12 @@ namespace RALBEREN.EvmeFen.Transfer
         /// <summary>
         /// The record name.
         /// </summary>
-        internal string nv;
+        internal string Name;
 
         /// <summary>
         /// The record type (1 is an IPv4 address, 28 an IPv6 address).
         /// </summary>
-        internal int nw;
+        internal int RecordType;
 
         internal int RecordClass;
 
@@ -23,8 +23,8 @@ namespace RALBEREN.EvmeFen.Transfer
 
         protected DNSRecord(string name, int type, int recordClass, int ttl)
         {
-            nv = name;
-            nw = type;
+            Name = name;
+            RecordType = type;
             RecordClass = recordClass;
             Ttl = ttl;
         }
@@ -41,7 +41,7 @@ namespace RALBEREN.EvmeFen.Transfer
         /// </summary>
         protected string toString(string data)
         {
-            return string.Format("[{0} {1} type {2} class {3} ttl {4}] {5}", GetType().Name, nv, nw, RecordClass, Ttl, data);
+            return string.Format("[{0} {1} type {2} class {3} ttl {4}] {5}", GetType().Name, Name, RecordType, RecordClass, Ttl, data);
         }
     }
 }
@@ -54,7 +54,7 @@ internal sealed class RecordWriter
 {
     private readonly System.IO.MemoryStream _stream = new System.IO.MemoryStream();
 
-    internal void go(sbyte[] data, int offset, int length)
+    internal void WriteBytes(sbyte[] data, int offset, int length)
     {
         for (int index = offset; index < offset + length; index++)
         {
@@ -62,7 +62,7 @@ internal sealed class RecordWriter
         }
     }
 
-    internal void go(string name)
+    internal void WriteName(string name)
     {
         foreach (string label in name.Split(new[] { '.' }, System.StringSplitOptions.RemoveEmptyEntries))
         {
@@ -73,7 +73,7 @@ internal sealed class RecordWriter
         _stream.WriteByte(0);
     }
 
-    internal void gp(int value)
+    internal void WriteUInt16(int value)
     {
         _stream.WriteByte((byte)(value >> 8));
         _stream.WriteByte((byte)value);
