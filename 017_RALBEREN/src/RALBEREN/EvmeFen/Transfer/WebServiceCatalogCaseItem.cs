@@ -139,11 +139,11 @@ namespace RALBEREN.EvmeFen.Transfer
 						break;
 
 					case METADATA_KEY_NUMBER_SHOCKS:
-						_numberShocks = int.TryParse(value, out Int32 number1) ? (Int32?)number1 : null;
+						_numberShocks = int.TryParse(value, out Int32 shocks) ? (Int32?)shocks : null;
 						break;
 
 					case METADATA_KEY_NUMBER_12_LEADS:
-						_number12Leads = int.TryParse(value, out Int32 number2) ? (Int32?)number2 : null;
+						_number12Leads = int.TryParse(value, out Int32 twelveLeads) ? (Int32?)twelveLeads : null;
 						break;
 
 					// Status is kept as the raw string, including null.
