@@ -89,21 +89,21 @@ namespace RALBEREN.EvmeFen.Rendering
                     return null;
                 }
 
-                DateTime value = DateTime.UtcNow;
-                DateTime value2 = this.PatientDOB.Value;
-                int num = value.Year - value2.Year;
+                DateTime now = DateTime.UtcNow;
+                DateTime birthDate = this.PatientDOB.Value;
+                int age = now.Year - birthDate.Year;
                 // Step back one year if this year's birthday is still ahead. Example: born
                 // 2000-06-15 and today is 2024-03-01 gives 24 - 1 = 23. AddYears moves a 29
                 // February birth to 28 February in non-leap years. A future birth date gives a
                 // negative age.
-                if (value < value2.AddYears(num))
+                if (now < birthDate.AddYears(age))
                 {
-                    num--;
+                    age--;
                 }
 
                 // The invariant culture keeps the digits the same whatever the machine's regional
                 // settings.
-                return num.ToString(CultureInfo.InvariantCulture);
+                return age.ToString(CultureInfo.InvariantCulture);
             }
         }
 

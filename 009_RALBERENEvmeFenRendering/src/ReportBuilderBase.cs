@@ -94,36 +94,36 @@ namespace RALBEREN.EvmeFen.Rendering
             SetColumnWidths(new int[5]);
         }
 
-        public void AddProgress(Progress x)
+        public void AddProgress(Progress listener)
         {
             // Lock-free add: combine against the last seen value and retry if another thread
             // changed the field meanwhile, so no concurrent add or remove is lost.
-            Progress obj1 = progress;
-            Progress p0;
+            Progress current = progress;
+            Progress previous;
             do
             {
-                p0 = obj1;
-                Progress combined = (Progress)Delegate.Combine((Delegate)p0, (Delegate)x);
-                obj1 = System.Threading.Interlocked.CompareExchange<Progress>(ref progress, combined, p0);
+                previous = current;
+                Progress combined = (Progress)Delegate.Combine((Delegate)previous, (Delegate)listener);
+                current = System.Threading.Interlocked.CompareExchange<Progress>(ref progress, combined, previous);
             }
-            while (obj1 != p0);
+            while (current != previous);
         }
 
         /// <summary>
         /// Same compare-and-swap loop as AddProgress; removing a listener that was never added
         /// leaves the list unchanged.
         /// </summary>
-        public void RemoveProgress(Progress x)
+        public void RemoveProgress(Progress listener)
         {
-            Progress obj1 = progress;
-            Progress p0;
+            Progress current = progress;
+            Progress previous;
             do
             {
-                p0 = obj1;
-                Progress remaining = (Progress)Delegate.Remove((Delegate)p0, (Delegate)x);
-                obj1 = System.Threading.Interlocked.CompareExchange<Progress>(ref progress, remaining, p0);
+                previous = current;
+                Progress remaining = (Progress)Delegate.Remove((Delegate)previous, (Delegate)listener);
+                current = System.Threading.Interlocked.CompareExchange<Progress>(ref progress, remaining, previous);
             }
-            while (obj1 != p0);
+            while (current != previous);
         }
 
         protected int GetPageCount()
@@ -131,17 +131,17 @@ namespace RALBEREN.EvmeFen.Rendering
             return pageCount;
         }
 
-        protected void SetPageCount(int x)
+        protected void SetPageCount(int count)
         {
-            pageCount = x;
+            pageCount = count;
         }
 
-        protected void ReportProgress(int x)
+        protected void ReportProgress(int percent)
         {
-            ReportStepProgress(x, 1);
+            ReportStepProgress(percent, 1);
         }
 
-        protected void ReportStepProgress(int x, int y)
+        protected void ReportStepProgress(int percent, int step)
         {
             // Copy the delegate first so a listener removed on another thread between the null
             // check and the call cannot leave a null to invoke.
@@ -151,11 +151,11 @@ namespace RALBEREN.EvmeFen.Rendering
             // Each page is one step, so the 0–100 range is split into GetPageCount() equal slices;
             // with the default of 2 pages each slice is 50. A page count of zero makes this an
             // infinity, and the int cast then gives an unusable percentage.
-            double num = 100.0 / (double)GetPageCount();
-            // y is the 1-based step and x the percent done within it. With 2 pages, step 2 at 40%
+            double stepShare = 100.0 / (double)GetPageCount();
+            // step counts from 1, percent is the part done within it. With 2 pages, step 2 at 40%
             // gives 50 * 1 + 50 * 40 / 100 = 70.
-            double num2 = num * (double)(y - 1) + num * (double)x / 100.0;
-            handler((int)num2);
+            double overall = stepShare * (double)(step - 1) + stepShare * (double)percent / 100.0;
+            handler((int)overall);
         }
 
         protected Document GetDocument()

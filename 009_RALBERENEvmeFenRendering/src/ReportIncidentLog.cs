@@ -404,14 +404,14 @@ namespace RALBEREN.EvmeFen.Rendering
         /// Adds a row with the label followed by the value in bold in column 1. Column 0 stays
         /// empty so a merged icon cell can cover it.
         /// </summary>
-        private void Set(Table table, string value1, string value2)
+        private void Set(Table table, string label, string value)
         {
             Paragraph p = Add(table, _font5.Clone()).Cells[1].AddParagraph();
             p.Format.LineSpacing = 23;
             p.Format.LineSpacingRule = LineSpacingRule.AtLeast;
-            p.AddText(value1);
+            p.AddText(label);
             p.AddSpace(1);
-            p.AddFormattedText(value2, _font5_bold.Clone());
+            p.AddFormattedText(value, _font5_bold.Clone());
         }
 
         private Table GetDeviceDetailTable()

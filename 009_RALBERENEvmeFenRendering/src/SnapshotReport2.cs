@@ -308,10 +308,10 @@ namespace RALBEREN.EvmeFen.Rendering
         {
             // TotalSeconds is truncated here, so 14.9 s counts as 14 and falls in the under-15
             // band.
-            var length0 = (int)length.TotalSeconds;
-            if (length0 < 15)
+            var seconds = (int)length.TotalSeconds;
+            if (seconds < 15)
                 return 12;
-            if (length0 < 24)
+            if (seconds < 24)
                 return 15;
             return 18;
         }
@@ -320,12 +320,12 @@ namespace RALBEREN.EvmeFen.Rendering
         {
             // Width per second falls as the length grows. For example, 10 s at 88 gives 880, and
             // 30 s at 60 gives 1800.
-            var length0 = (int)length.TotalSeconds;
-            if (length0 < 9)
+            var seconds = (int)length.TotalSeconds;
+            if (seconds < 9)
                 return 95;
-            if (length0 < 15)
+            if (seconds < 15)
                 return 88;
-            if (length0 < 24)
+            if (seconds < 24)
                 return 80;
             return 60;
         }

@@ -276,25 +276,25 @@ namespace RALBEREN.EvmeFen.Rendering
             // value it started from.
             add
             {
-                Progress loadProgressHandler;
-                Progress i = _loadProgress;
+                Progress previous;
+                Progress current = _loadProgress;
                 do
                 {
-                    loadProgressHandler = i;
-                    Progress y = (Progress)Delegate.Combine(loadProgressHandler, value);
-                    i = System.Threading.Interlocked.CompareExchange(ref _loadProgress, y, loadProgressHandler);
-                } while (i != loadProgressHandler);
+                    previous = current;
+                    Progress combined = (Progress)Delegate.Combine(previous, value);
+                    current = System.Threading.Interlocked.CompareExchange(ref _loadProgress, combined, previous);
+                } while (current != previous);
             }
             remove
             {
-                Progress loadProgressHandler;
-                Progress i = _loadProgress;
+                Progress previous;
+                Progress current = _loadProgress;
                 do
                 {
-                    loadProgressHandler = i;
-                    Progress y = (Progress)Delegate.Remove(loadProgressHandler, value);
-                    i = System.Threading.Interlocked.CompareExchange(ref _loadProgress, y, loadProgressHandler);
-                } while (i != loadProgressHandler);
+                    previous = current;
+                    Progress remaining = (Progress)Delegate.Remove(previous, value);
+                    current = System.Threading.Interlocked.CompareExchange(ref _loadProgress, remaining, previous);
+                } while (current != previous);
             }
         }
 
