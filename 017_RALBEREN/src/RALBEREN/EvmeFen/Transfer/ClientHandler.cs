@@ -456,9 +456,9 @@ namespace RALBEREN.EvmeFen.Transfer
             }
             else
             {
-                bool b = mReceiveEventFlag.WaitOne(this.connectionTimeoutSeconds * 1000, false);
+                bool signalled = mReceiveEventFlag.WaitOne(this.connectionTimeoutSeconds * 1000, false);
 
-                if (!b)
+                if (!signalled)
                 {
                     ClientHandlerLogger.SendTimedOut(mSocket, responseBytes.Length);
                 }
@@ -851,7 +851,7 @@ namespace RALBEREN.EvmeFen.Transfer
         {
             ClientHandlerLogger.ProcessingPing(CustomerId, destinationType, Destination);
 
-            bool b = false;
+            bool loginValid = false;
 
             ZdrResponse.ErrorCodes headerErrorCode;
 
@@ -863,12 +863,12 @@ namespace RALBEREN.EvmeFen.Transfer
                 ValidateLoginResponse = new ZdrResponse(
                     ZdrResponse.Responses.PNG, headerErrorCode);
 
-                b = true;
+                loginValid = true;
             }
 
             SendResponse(ValidateLoginResponse);
 
-            return b;
+            return loginValid;
         }
         #endregion
     }
