@@ -205,8 +205,8 @@ namespace RALBEREN.EvmeFen.Rendering {
                 if ((this.CenterLines == null)) {
                     return true;
                 }
-                PlotLimitLineX x = this.CenterLines.FirstOrDefault();
-                return (x != null && x.Visible);
+                PlotLimitLineX firstLine = this.CenterLines.FirstOrDefault();
+                return (firstLine != null && firstLine.Visible);
             }
             set {
                 foreach (PlotLimitLineX x in this.CenterLines) {
@@ -382,18 +382,18 @@ namespace RALBEREN.EvmeFen.Rendering {
         }
         
         public bool IsLabelShown(string name) {
-            PlotLabelBase x = this.GraphControl.Labels[name];
-            return (x != null && ((PlotLayoutFill)(x)).ForeColor != System.Drawing.Color.White);
+            PlotLabelBase label = this.GraphControl.Labels[name];
+            return (label != null && ((PlotLayoutFill)(label)).ForeColor != System.Drawing.Color.White);
         }
         
         public void Clear() {
             // The centre lines are captured before the limits are cleared and then added back, so
             // Clear removes annotations and other limits but keeps the centre lines.
-            var s = this.CenterLines;
+            var centerLines = this.CenterLines;
             this.ClearWaveforms();
             this.GraphControl.Annotations.Clear();
             this.GraphControl.Limits.Clear();
-            s.ForEach(this.AddLimit);
+            centerLines.ForEach(this.AddLimit);
         }
 
         /// <summary>
@@ -581,8 +581,8 @@ namespace RALBEREN.EvmeFen.Rendering {
             }
         }
 
-        private void AddLimit(PlotLimitLineX x) {
-            GraphControl.Limits.Add(x);
+        private void AddLimit(PlotLimitLineX limit) {
+            GraphControl.Limits.Add(limit);
         }
 
         internal sealed partial class PlotCursor {

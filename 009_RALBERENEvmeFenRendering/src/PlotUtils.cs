@@ -417,11 +417,11 @@ namespace RALBEREN.EvmeFen.Rendering
             {
                 g.Clear(Color.White);
 
-                var x = 0;
+                var top = 0;
                 foreach (var image in images)
                 {
-                    g.DrawImage(image, new Rectangle(0, x, image.Width, image.Height));
-                    x += image.Height;
+                    g.DrawImage(image, new Rectangle(0, top, image.Width, image.Height));
+                    top += image.Height;
                 }
             }
             finally
