@@ -546,8 +546,8 @@ namespace RALBEREN.EvmeFen.Rendering
         private string GetDuration()
         {
             TimeSpan span = new TimeSpan(0, 0, GetCase().DefibConfig.Length);
-            int days = (int)span.TotalHours;
-            string hours = days.ToString("");
+            int wholeHours = (int)span.TotalHours;
+            string hours = wholeHours.ToString("");
             string minutes = ((span.Minutes > 0) ? (hours == string.Empty) ? span.Minutes.ToString() : span.Minutes.ToString("") : (hours == string.Empty) ? "" : "0");
             string seconds = ((span.Seconds > 0) ? (minutes == string.Empty) ? span.Seconds.ToString() : span.Seconds.ToString("") : (minutes == string.Empty) ? string.Empty : "0");
             return hours + Resources.ReportIncidentLog_DataTime_Hours + minutes + Resources.ReportIncidentLog_DataTime_Hours + seconds;
