@@ -40,7 +40,7 @@ namespace RALBEREN.EvmeFen.Parser
 
         private static readonly List<string> stemiTargetStrings = new List<string>();
 
-        private static readonly List<string> BlankedElementNames = new List<string>();
+        private static readonly List<string> blankedElementNames = new List<string>();
 
         private VseElementParser VseParser => new VseElementParser(this);
 

@@ -471,9 +471,9 @@ namespace RALBEREN.EvmeFen.Parser
 
                         break;
                     case System.Xml.XmlNodeType.Text:
-                        // Elements named in BlankedElementNames have their text written as an empty string. The
+                        // Elements named in blankedElementNames have their text written as an empty string. The
                         // element itself is kept.
-                        var removeValue = BlankedElementNames.Contains(currentName);
+                        var removeValue = blankedElementNames.Contains(currentName);
 
                         if (currentName != null)
                         {
@@ -506,7 +506,7 @@ namespace RALBEREN.EvmeFen.Parser
                             else
                             {
                                 // Text of other elements is copied unchanged unless the name is in
-                                // BlankedElementNames.
+                                // blankedElementNames.
                                 xAnonymizedElement.WriteString(removeValue ? string.Empty : xElement.Value);
                             }
                         }
@@ -595,7 +595,7 @@ namespace RALBEREN.EvmeFen.Parser
 
                         // Only string tokens are blanked. Numbers, booleans and nulls under listed
                         // names are copied as they are.
-                        jsonWriter.WriteValue(BlankedElementNames.Contains(currentName)
+                        jsonWriter.WriteValue(blankedElementNames.Contains(currentName)
                             ? string.Empty
                             : jsonReader.Value);
 
