@@ -366,7 +366,6 @@ namespace RALBEREN.EvmeFen.Parser
                 }
                 else
                 {
-                    // MULTI-538
                     // 1. calculate value
                     // 2. if no baseline, set it
                     // 3. subtract result by baseline

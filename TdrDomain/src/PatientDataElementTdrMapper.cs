@@ -296,11 +296,11 @@ namespace TdrDomain
                     switch (dobj.Header.RecordVersion)
                     {
                         case 3:
-                            // Var Bytes Probe model, No right pressure transducer channels          GOF-1024 - Expanded WardId/RoomNumber to handle up to 24
+                            // Var Bytes Probe model, No right pressure transducer channels          Expanded WardId/RoomNumber to handle up to 24
                             version = 3;
                             break;
                         case 2:
-                            // Fixed Log format of firmware model  GOF-189  Patient element does not handle location id 24
+                            // Fixed Log format of firmware model  Patient element does not handle location id 24
                             version = 2;
                             break;
                         default:

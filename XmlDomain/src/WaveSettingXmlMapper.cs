@@ -28,7 +28,7 @@ namespace XmlDomain
         public const short XmlCompressionUnknown = -1;
         public const short XmlCompressionNone = 0;
         public const short XmlCompressionAmplitude = 1;
-        public const short XmlCompressionAmplitudeTenBit = 2;    // OSI-003399: Add compression support for Ref=10bit-Amplitude
+        public const short XmlCompressionAmplitudeTenBit = 2;    // Add compression support for Ref=10bit-Amplitude
 
         /// <summary>
         /// see SCP_ECG_Research_Review_Data_Format.doc Section 2.2.4
@@ -94,7 +94,7 @@ namespace XmlDomain
         public static short XmlCompressionType(ushort compressionType)
         {
             // compression
-            // OSI-003399: Add compression support for Ref=10bit-Amplitude
+            // Add compression support for Ref=10bit-Amplitude
             short result = XmlCompressionUnknown;
             // Any code other than 0, 1 or 2 falls through to XmlCompressionUnknown (-1). On
             // reading, byte.Parse rejects "-1", so that value does not round-trip.

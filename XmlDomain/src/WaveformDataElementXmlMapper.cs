@@ -62,7 +62,7 @@ namespace XmlDomain
 
             if (TdrProperties.CompactDataFormat)
             {
-                // SCR-7378 add all of data string as a single element to save file space
+                // Add all of data string as a single element to save file space
                 // 070322 Use 20 per line when FormatXmlOutput, else all on a line
                 XElement dataElement = new XElement(XNameCompactDataRecord);
                 // Each sample becomes two space-separated decimal tokens, data then status. With
@@ -82,7 +82,7 @@ namespace XmlDomain
             {
                 for (int i = 0; i < dobj.NumberOfDataRecords; ++i)
                 {
-                    // SCR-7378 format this nicer 
+                    // Format this nicer 
                     XElement dataElement = new XElement(XNameDataRecord);
                     //070322 want the spaces, but no \n
                     dataElement.Add(String.Format(" {0} 0x{1:X2} ", dobj.Samples[i].Data.Data24, dobj.Samples[i].Data.Status24));

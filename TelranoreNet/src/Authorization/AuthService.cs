@@ -20,7 +20,7 @@ namespace Telranor.eNet.Authorization
     {
         private static readonly NLog.Logger _logger = LogManager.GetCurrentClassLogger();
 
-        //#2173 - Shape of a refined SSO error code: lowercase snake_case words joined by underscores (matching our
+        // Shape of a refined SSO error code: lowercase snake_case words joined by underscores (matching our
         //known refined codes like email_not_found and account_not_found). Only a code of this shape is put into the
         //displayed message; any other code (markup, scripting, overlong) falls through to the generic message.
         private static readonly System.Text.RegularExpressions.Regex ModernSsoErrorCodeShape =
@@ -194,7 +194,7 @@ namespace Telranor.eNet.Authorization
                 return;
             }
 
-            // #2129 Comment 5 — never idle-sign-out mid-trip.
+            // Never idle-sign-out mid-trip.
             if (OutboundTrip?.IsArrived == false)
             {
                 return;
@@ -428,7 +428,7 @@ namespace Telranor.eNet.Authorization
             }
         }
 
-        ///#2173 - Pure picker for the SSO failure display message, kept static and unit-friendly. Prefer the
+        /// Pure picker for the SSO failure display message, kept static and unit-friendly. Prefer the
         ///server-supplied description (error_description, or the legacy message key), then the bare error code
         ///(error) if it's a refined lowercase snake_case code (e.g. email_not_found, account_not_found), then a
         ///generic message.
@@ -663,7 +663,7 @@ namespace Telranor.eNet.Authorization
         }
 
         /// <summary>
-        /// #2058: When the refresh token has been revoked, clear the SSO session and cookies
+        /// When the refresh token has been revoked, clear the SSO session and cookies
         /// via the WebView2 clear-session page before showing the login window. This gives the
         /// next sign-in a clean start so the user can pick a different SSO user (or retry).
         /// </summary>
@@ -845,13 +845,13 @@ namespace Telranor.eNet.Authorization
 
         private void HandleNoRolePrompt(Device device, string username)
         {
-            //#2114 - Standard and parent logins both, check every login
+            // Standard and parent logins both, check every login
             if (device.LoginType != LoginType.Standard && device.LoginType != LoginType.Parent)
             {
                 return;
             }
 
-            //#2114 - Wait until the device's roles have finished loading before deciding, otherwise we'd prompt and then suppress a flag that was still in flight
+            // Wait until the device's roles have finished loading before deciding, otherwise we'd prompt and then suppress a flag that was still in flight
             if (!device.CaseRolesLoaded || string.IsNullOrWhiteSpace(username))
             {
                 return;
@@ -1043,7 +1043,7 @@ namespace Telranor.eNet.Authorization
             // Any logout drops a pending login callback.
             _loginCallback = null;
 
-            //#2047 - If account is not SSO based and thus uses username and password,
+            // If account is not SSO based and thus uses username and password,
             //remove AccessToken and RefreshToken (if there are any) since they are no
             //longer valid at this point and need to be cleared so that new AccessToken
             //and RefreshToken can be retrieved on next login from server. Also, when
@@ -1052,7 +1052,7 @@ namespace Telranor.eNet.Authorization
             //and RefreshToken
             if ((!account.User.IsSso) || (account.User.IsSso && clearToken))
             {
-                //#2159 - Also mark the user as explicitly token-cleared so ReAdd preserves the
+                // Also mark the user as explicitly token-cleared so ReAdd preserves the
                 //fresh tokens TransferClient is about to persist on its next login.
                 account.User.ClearTokenOnLogout = true;
                 account.User.AccessToken = string.Empty;

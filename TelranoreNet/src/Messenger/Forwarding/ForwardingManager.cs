@@ -140,7 +140,7 @@ namespace Telranor.eNet.Messenger.Forwarding {
             _pdfPrinterCapture.Stop();
         }
 
-        /// <summary>EBRGDM-709: tear down and restart folder monitors (e.g. after main-window Save), without restarting the forwarding-XML FileWatcher.</summary>
+        /// <summary>Tear down and restart folder monitors (e.g. after main-window Save), without restarting the forwarding-XML FileWatcher.</summary>
         public void ReapplyFolderMonitors( IEnumerable<FolderMonitor> effectiveFolderMonitors ) {
             // Before StartMonitoringFolder, or after StopMonitoringFolder, this is a no-op. Saving
             // settings therefore never starts monitoring on its own.
