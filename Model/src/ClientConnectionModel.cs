@@ -101,13 +101,17 @@ namespace Model {
 				saea.SetBuffer(rcvBuffer, 0, rcvBuffer.Length);
 				saea.Completed += new EventHandler<SocketAsyncEventArgs>(OnReceive);
 				// The receive loop is armed before success is reported, so data can reach
-				// OnReceive while listeners are still handling the success event.
-				mLocalSocket.ReceiveAsync(saea);
+				// OnReceive while listeners are still handling the success event. A receive that
+				// completes at once raises no Completed, so it is handled after success is reported.
+				bool receivePending = mLocalSocket.ReceiveAsync(saea);
 
 				ModelHelper.FormattedDataModel.Start12LeadClientConnection();
 				TdrProperties.ServerConnected = true;
 				if(connectSuccessEvent != null) {
 					connectSuccessEvent(new string[] { serverUrl, serverPort });
+				}
+				if(!receivePending) {
+					OnReceive(mLocalSocket, saea);
 				}
 			} catch(Exception exc) {
 				// Raises disconnectEvent even when the socket never connected.
@@ -161,7 +165,9 @@ namespace Model {
 				if(mLocalSocket.Connected) {
 					if(bReceive) {
 						e.Buffer.Initialize();
-						mLocalSocket.ReceiveAsync(e);
+						if(!mLocalSocket.ReceiveAsync(e)) {
+							OnReceive(sender, e);
+						}
 					}
 				}
 			}
