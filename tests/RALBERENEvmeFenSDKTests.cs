@@ -301,6 +301,20 @@ namespace Tests
         }
 
         [Fact]
+        public void CaseReviewDetailsLoadedAgainKeepNothingTheNewFileLacks()
+        {
+            var details = new CaseReviewDetails();
+            details.Load(MakeZol("full.zol", "<root><FieldData><CWFData><CaseTags><CaseTag>night</CaseTag></CaseTags><ParsedCaseDetailKey>" + Guid.NewGuid()
+                + "</ParsedCaseDetailKey><HasBeenReviewed>Yes</HasBeenReviewed><CwfFileKey>" + Guid.NewGuid() + "</CwfFileKey></CWFData></FieldData></root>"));
+            Assert.True(details.HasBeenReviewed);
+            details.Load(MakeZol("bare.zol", "<root><FieldData><CWFData /></FieldData></root>"));
+            Assert.Null(details.CaseTags);
+            Assert.Null(details.ParsedCaseDetailKey);
+            Assert.False(details.HasBeenReviewed);
+            Assert.Null(details.CwfFileKey);
+        }
+
+        [Fact]
         public void CprPerformanceTargetsIncludeTheirBoundsAndLeaveOpenEndsUnbounded()
         {
             var targets = new CprPerformanceTargets(5.0f, 6.0f, 100, 120);

@@ -123,6 +123,10 @@ public class CaseReviewDetails : ICaseReviewDetails
 	private void ResetFields()
 	{
         this.CaseType = EnumUtils.Guid(RALBEREN.EvmeFen.SDK.CaseType.Unset);
+		this._caseTags = null;
+		this._parsedCaseDetailKey = null;
+		this._hasBeenReviewed = false;
+		this._cwfFileKey = null;
 	}
 
 	public void Load(string zolFilePath)
@@ -225,8 +229,8 @@ public class CaseReviewDetails : ICaseReviewDetails
 		{
 			throw new ArgumentNullException("doc");
 		}
-		// ResetFields only restores CaseType to Unset; tags, keys and the reviewed flag keep any
-		// earlier values when FromXml runs on the same instance.
+		// ResetFields restores the case type, tags, keys and reviewed flag to their defaults, so a
+		// second FromXml on the same instance keeps nothing that the new document lacks.
 		this.ResetFields();
 		XElement fieldData = doc.Element("FieldData");
 		if (fieldData == null)
@@ -261,7 +265,7 @@ public class CaseReviewDetails : ICaseReviewDetails
 		}
 		XElement hasBeenReviewed = cwfData.Element("HasBeenReviewed");
 		// Only the exact text "Yes" counts as reviewed; a missing element or any other value
-		// leaves the flag unchanged.
+		// leaves the flag false.
 		if (hasBeenReviewed != null && hasBeenReviewed.Value == "Yes")
 		{
 			this.HasBeenReviewed = true;
