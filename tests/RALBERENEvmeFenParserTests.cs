@@ -261,6 +261,21 @@ namespace Tests
         }
 
         [Fact]
+        public void VersatileXParser_Parse_EndsAtTheEndOfAFileWithoutARecordedBlock()
+        {
+            foreach (var root in new[] { "Hook", "Real" })
+            {
+                var path = WriteFile(root + ".crd", Encoding.UTF8.GetBytes("<" + root + "><Note>x</Note></" + root + ">"));
+                var parser = (IDefibParserExtended)new ParserFactory().CreateParser(path);
+                var results = ParseResults.All;
+                var parse = System.Threading.Tasks.Task.Run(() => parser.Parse(path, ref results));
+                var ended = parse.Wait(TimeSpan.FromSeconds(10));
+                ((IDefibParser)parser).Cancel();
+                Assert.True(ended, root);
+            }
+        }
+
+        [Fact]
         public void M2Parser_Parse_FindsItsOwnParseData()
         {
             var m2 = "<logData><complex-data><underlying-System>3</underlying-System></complex-data></logData>";

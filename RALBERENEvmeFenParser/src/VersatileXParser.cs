@@ -259,6 +259,10 @@ namespace RALBEREN.EvmeFen.Parser
                                 while (!Cancelled && !recordStartTime.HasValue)
                                 {
                                     var rootObj = reader.Read() as ReaderObject;
+                                    if (rootObj == null)
+                                    {
+                                        break;
+                                    }
                                     pendingObjects.Enqueue(rootObj);
 
                                     if (rootObj != null && rootObj.ContainsKey("Recorded"))
@@ -279,6 +283,10 @@ namespace RALBEREN.EvmeFen.Parser
                                 while (!Cancelled && !recordStartTime.HasValue)
                                 {
                                     var rootObj = reader.Read() as ReaderObject;
+                                    if (rootObj == null)
+                                    {
+                                        break;
+                                    }
                                     pendingObjects.Enqueue(rootObj);
                                     if (rootObj != null && rootObj.ContainsKey("Recorded"))
                                     {
