@@ -120,13 +120,12 @@ namespace RALBEREN.EvmeFen.Parser
                 wasEnabledByDevice = enable.Value<bool>( i.eg( -2013775563 ), false );
             }
 
-            // A change is recorded only when the user flagged a disable or enable. The device
-            // flags then pick the state: Enabled if either device flag is set, Disabled if neither
-            // is, whether the user flag was the disable or the enable one. Device-only changes
-            // update nothing.
+            // A change is recorded only when the user flagged a disable or enable. The state is
+            // Enabled if the enable entry has either flag set, else Disabled, so a disable entry
+            // never turns an alarm on. Device-only changes update nothing.
             if( wasDisabledByUser | wasEnabledByUser )
             {
-                AlarmEnable setEnable = ( wasDisabledByDevice | wasEnabledByDevice ) ? AlarmEnable.Enabled : AlarmEnable.Disabled;
+                AlarmEnable setEnable = ( wasEnabledByUser | wasEnabledByDevice ) ? AlarmEnable.Enabled : AlarmEnable.Disabled;
                 data.SetAlarmEnabled( setEnable, kind, subKind );
                 // The limits are read back from InternalData rather than from this entry, so the
                 // event repeats whatever limits were last stored for this kind and sub-kind. The
