@@ -125,6 +125,7 @@ namespace Tests
             var status = new TaskCompletionSource<DeviceStatusChangedMessage>();
             var zoom = new TaskCompletionSource<ZoomMessage>();
             var logout = new TaskCompletionSource<LogoutUserMessage>();
+            var caseChanged = new TaskCompletionSource<CaseChangedMessage>();
             var seven = _pair.Seven;
             seven.ReceivedHandleAlertMessage = m => alert.TrySetResult(m);
             seven.ReceivedUploadLogsMessage = m => upload.TrySetResult(m);
@@ -132,6 +133,7 @@ namespace Tests
             seven.ReceivedDeviceStatusChangedMessage = m => status.TrySetResult(m);
             seven.ReceivedZoomMessage = m => zoom.TrySetResult(m);
             seven.ReceivedLogoutUserMessage = m => logout.TrySetResult(m);
+            seven.ReceivedCaseChangedMessage = m => caseChanged.TrySetResult(m);
             var eight = _pair.Eight;
 
             Assert.True(eight.SendMessageToDevices(new HandleAlertMessage { Action = "Ack", AlertType = "Case", ItemId = "12" }, Device.From(7, DeviceType.Dispatcher)));
@@ -142,6 +144,7 @@ namespace Tests
             // A VoIP message goes to the voip channel, since the credentials are the new key set.
             Assert.True(eight.SendMessageToDevices(new StartZoomVideoCallMessage { MeetingId = "99", MeetingPassword = "pw" }, Device.From(7, DeviceType.Apple)));
             Assert.True(eight.SendMessageToDevices(new LogoutUserMessage(), Device.From(7)));
+            Assert.True(eight.SendMessageToDevices(new CaseChangedMessage { CaseId = 5 }, Device.From(7)));
 
             var a = await Within(alert.Task, 10);
             Assert.Equal("HandleAlertMessage: Ack-Case-12", a.ToString());
@@ -156,6 +159,7 @@ namespace Tests
             Assert.Equal("pw", z.MeetingPassword);
             Assert.Equal(MessageType.StartZoomVideoCall, z.Type);
             Assert.Equal(8, (await Within(logout.Task, 10)).FromDeviceId);
+            Assert.Equal(5, (await Within(caseChanged.Task, 10)).CaseId);
         }
 
         [Fact]
