@@ -346,6 +346,17 @@ namespace Tests
             Assert.Equal(Worker.WorkerState.Final, Assert.Single(states));
         }
 
+        [Fact]
+        public void PinnedObjectsRemoveReleasesOnlyTheRemovedObject()
+        {
+            var pinned = new PinnedObjects();
+            byte[] first = pinned.Add(new byte[4]), second = pinned.Add(new byte[4]);
+            // The freed handle of the first must leave the list, or the next Remove reads it.
+            pinned.Remove(first);
+            pinned.Remove(second);
+            pinned.Clear();
+        }
+
         public class Row
         {
             public int Number { get; set; }

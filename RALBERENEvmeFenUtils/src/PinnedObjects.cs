@@ -60,8 +60,8 @@ namespace RALBEREN.EvmeFen.Utils
             // loop. Equals is used, so boxed value types that compare equal are freed too.
             foreach (GCHandle item in objects.Where( x => x.Target.Equals( pinnedObject ) ).ToList())
             {
-                item.Free();
                 objects.Remove( item );
+                item.Free();
             }
         }
 
