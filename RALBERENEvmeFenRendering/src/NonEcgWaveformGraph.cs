@@ -183,10 +183,10 @@ namespace RALBEREN.EvmeFen.Rendering
                     switch (defibConfig.Etco2)
                     {
                         case Co2Units.Mmhg: 
-                            useSamples = ConversionConstants.Etco2MmhgToKpa(samples); 
+                            useSamples = ConversionConstants.Etco2KpaToMmhg(samples); 
                             break;
                         case Co2Units.Kpa:
-                            useSamples = ConversionConstants.Etco2KpaToMmhg(samples); 
+                            useSamples = ConversionConstants.Etco2MmhgToKpa(samples); 
                             break;
                         case Co2Units.Percent:
                             useSamples = ConversionConstants.Etco2MmhgToPercent(samples); 
