@@ -277,6 +277,21 @@ namespace Tests
             Assert.False(File.Exists(second) || File.Exists(empty) || File.Exists(offline));
         }
 
+        [Fact]
+        public void MessageDatabaseRunsLaterTasksAfterOneThrows()
+        {
+            // Its constructor needs the WPF dispatcher, so the store is made bare and its pump run here.
+            var database = (MessageDatabase)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(MessageDatabase));
+            GC.SuppressFinalize(database);
+            bool ran = false;
+            var queue = new System.Collections.Concurrent.BlockingCollection<Action> { () => throw new InvalidDataException("unreadable row"), () => ran = true };
+            queue.CompleteAdding();
+            const System.Reflection.BindingFlags Private = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
+            typeof(MessageDatabase).GetField("_taskQue", Private).SetValue(database, queue);
+            typeof(MessageDatabase).GetMethod("TaskPump", Private).Invoke(database, null);
+            Assert.True(ran);
+        }
+
         private class ManualTimer : Telranor.eNet.Common.ITimer
         {
             public event TickHandler Tick;

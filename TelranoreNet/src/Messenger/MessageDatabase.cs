@@ -73,7 +73,15 @@ namespace Telranor.eNet.Messenger
 			foreach (Action task in _taskQue.GetConsumingEnumerable())
 			{
 				_logger.Log(LogLevel.Trace, $"Executing database task: {task.Method.Name}; {_taskQue.Count} tasks remaining");
-				task();
+				// A task that throws is logged and the pump goes on, so later tasks still run.
+				try
+				{
+					task();
+				}
+				catch (Exception ex)
+				{
+					_logger.Error(ex, $"Database task failed: {task.Method.Name}");
+				}
 			}
 		}
 
