@@ -208,7 +208,7 @@ namespace DirectX.Capture
         /// pdwLength is in/out: the buffer length in, and the length written or required out.
         /// </summary>
         [PreserveSig]
-        int SaveProfile([In] IWMProfile pIWMProfile, [In] string pwszProfile, ref int pdwLength);
+        int SaveProfile([In] IWMProfile pIWMProfile, [Out] StringBuilder pwszProfile, ref int pdwLength);
 
         [PreserveSig]
         int GetSystemProfileCount(out int pcProfiles);

@@ -62,7 +62,7 @@ namespace DirectX.Capture
 		new int LoadProfileByData([In] string pwszProfile, out IWMProfile ppProfile);
 
 		[PreserveSig]
-		new int SaveProfile([In] IWMProfile pIWMProfile, [In] string pwszProfile, ref int pdwLength);
+		new int SaveProfile([In] IWMProfile pIWMProfile, [Out] StringBuilder pwszProfile, ref int pdwLength);
 
 		[PreserveSig]
 		new int GetSystemProfileCount(out int pcProfiles);
