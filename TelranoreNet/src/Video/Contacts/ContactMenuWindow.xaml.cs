@@ -355,13 +355,22 @@ namespace Telranor.eNet.Video.Contacts
         }
 
         /// <summary>
-        /// In conference mode only the selection is toggled; phone numbers and email addresses are
-        /// not used.
+        /// In conference mode the selection is toggled, and typed phone numbers and email addresses
+        /// wait in _contacts (replacing those typed before for the entry) until the conference
+        /// starts. A typed SIP address is listed as a row of its own.
         /// </summary>
         private void AddContact(Device device, List<string> phoneNumbers = null, List<string> emailAddresses = null)
         {
             if (Mode == ContactMenuMode.ConferenceCall)
             {
+                if (!_devices.Contains(device))
+                {
+                    AddMenuItem(device);
+                }
+
+                _contacts.RemoveAll(c => c.DeviceId == device.Id);
+                _contacts.AddRange(phoneNumbers?.Select(p => Contact.From(device, p)) ?? new List<Contact>());
+                _contacts.AddRange(emailAddresses?.Select(a => Contact.From(device, emailAddress: a)) ?? new List<Contact>());
                 device.IsDeviceSelected = !device.IsDeviceSelected;
                 return;
             }
@@ -514,11 +523,19 @@ namespace Telranor.eNet.Video.Contacts
                 return;
             }
 
+            // Typed values of an entry that is no longer selected are dropped; a selected entry
+            // with typed values is called at those values alone.
+            _contacts.RemoveAll(c => !selectedDevices.Any(d => d.Id == c.DeviceId));
+            List<int> typedEntryIds = _contacts.Select(c => c.DeviceId).ToList();
+
             // Selections are cleared once copied, so the same device objects come up unselected in
             // a later menu.
             foreach (Device device in selectedDevices)
             {
-                _contacts.Add(Contact.From(device));
+                if (!typedEntryIds.Contains(device.Id))
+                {
+                    _contacts.Add(Contact.From(device));
+                }
                 device.IsDeviceSelected = false;
             }
 
