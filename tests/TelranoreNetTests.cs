@@ -97,6 +97,7 @@ namespace Tests
                 Assert.DoesNotContain("proxy secret", xml);
                 Assert.DoesNotContain("sip secret", xml);
                 Assert.DoesNotContain("aws secret", xml);
+                Assert.DoesNotContain("camera password", xml);
 
                 var loaded = new Settings();
                 loaded.Load();
@@ -176,13 +177,16 @@ namespace Tests
         {
             WithOwnSettingsFile(() =>
             {
+                // A camera password as older versions stored it, plain.
                 File.WriteAllText(Path.Combine(SettingsDirectory, "midaTraSettings.xml"),
-                    "<settings><tracking><gps_snap_buffer_size>9</gps_snap_buffer_size></tracking></settings>");
+                    "<settings><tracking><gps_snap_buffer_size>9</gps_snap_buffer_size></tracking>" +
+                    "<ptz><camera_password>plain camera</camera_password></ptz></settings>");
 
                 var settings = new Settings();
                 settings.Load();
 
                 Assert.Equal(9, settings.Tracking.GpsSnapBufferSize);
+                Assert.Equal("plain camera", settings.Ptz.CameraPassword);
                 Assert.False(File.Exists(Path.Combine(SettingsDirectory, "midaTraSettings.xml")));
             });
         }

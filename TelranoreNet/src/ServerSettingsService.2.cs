@@ -390,7 +390,8 @@ namespace Telranor.eNet
 					serializer.ContractResolver = new Newtonsoft.Json.Serialization.CamelCasePropertyNamesContractResolver();
 					serializer.Converters.Add(new Newtonsoft.Json.Converters.StringEnumConverter());
 
-					serializer.Serialize(file, settings);
+					// The monitor service password is written encrypted like the local secrets.
+					serializer.Serialize(file, settings.Select(s => s.Name == "corsium-password" && s.Value != null ? new VelnoTor.Settings.Setting { Name = s.Name, Value = new Crypto().EncryptText(s.Value) } : s));
 					_logger.Info("Saved server settings to file: " + settingsFilePath);
 				}
 			}
@@ -429,6 +430,8 @@ namespace Telranor.eNet
 				using (StreamReader r = File.OpenText(settingsFilePath))
 				{
 					var settings = (List<VelnoTor.Settings.Setting>)new JsonSerializer().Deserialize(r, typeof(List<VelnoTor.Settings.Setting>));
+					// A cache written before holds the password plain, and that value is kept.
+					settings?.FindAll(s => s.Name == "corsium-password").ForEach(s => s.Value = new Crypto().DecryptText(s.Value, s.Value));
 					_logger.Info("Loaded server settings from: " + settingsFilePath);
 					return settings;
 				}

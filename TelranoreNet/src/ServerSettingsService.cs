@@ -517,7 +517,8 @@ namespace Telranor.eNet
                     // in LoadSettingsFromFile reads them back.
                     serializer.ContractResolver = new CamelCasePropertyNamesContractResolver();
                     serializer.Converters.Add(new StringEnumConverter());
-                    serializer.Serialize(file, settings);
+                    // The monitor service password is written encrypted like the local secrets.
+                    serializer.Serialize(file, settings.Select(s => s.Name == "corsium-password" && s.Value != null ? new Setting { Name = s.Name, Value = new Crypto().EncryptText(s.Value) } : s));
                     _logger.Info($"Saved server settings to file: {filePath}");
                 }
             }
@@ -558,6 +559,8 @@ namespace Telranor.eNet
                 {
                     JsonSerializer serializer = new JsonSerializer();
                     var settings = (List<Setting>)serializer.Deserialize(file, typeof(List<Setting>));
+                    // A cache written before holds the password plain, and that value is kept.
+                    settings?.FindAll(s => s.Name == "corsium-password").ForEach(s => s.Value = new Crypto().DecryptText(s.Value, s.Value));
                     _logger.Info($"Loaded server settings from: {filePath}");
                     return settings;
                 }

@@ -285,6 +285,9 @@ namespace Telranor.eNet
             Ptz.CameraIp = _xmlSettings.GetSetting("ptz/camera_ip", Ptz.CameraIp);
             Ptz.CameraUsername = _xmlSettings.GetSetting("ptz/camera_username", Ptz.CameraUsername);
             Ptz.CameraPassword = _xmlSettings.GetSetting("ptz/camera_password", Ptz.CameraPassword);
+            // Encrypted like the other secrets; a file written before holds it plain, and that
+            // value is kept when it does not decrypt.
+            Ptz.CameraPassword = _crypto.DecryptText(Ptz.CameraPassword, Ptz.CameraPassword);
             Ptz.CameraModel = Ptz.StringToCameraModel(_xmlSettings.GetSetting("ptz/camera_model", ""));
             // Speed limits use literal defaults of 0 to 100, so a missing key resets them even if
             // the in-memory values differ.
@@ -615,7 +618,7 @@ namespace Telranor.eNet
             _xmlSettings.SetSetting("ptz/camera_id", Ptz.CameraId);
             _xmlSettings.SetSetting("ptz/camera_ip", Ptz.CameraIp);
             _xmlSettings.SetSetting("ptz/camera_username", Ptz.CameraUsername);
-            _xmlSettings.SetSetting("ptz/camera_password", Ptz.CameraPassword);
+            _xmlSettings.SetSetting("ptz/camera_password", _crypto.EncryptText(Ptz.CameraPassword));
             _xmlSettings.SetSetting("ptz/camera_model", Ptz.CameraModelToString(Ptz.CameraModel));
             _xmlSettings.SetSetting("ptz/min_pan_speed", Ptz.MinPanSpeed);
             _xmlSettings.SetSetting("ptz/max_pan_speed", Ptz.MaxPanSpeed);
