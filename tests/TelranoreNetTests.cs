@@ -155,6 +155,23 @@ namespace Tests
         }
 
         [Fact]
+        public void XmlSettingsAddSiblingsUpToTheIndex()
+        {
+            var path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".xml");
+            try
+            {
+                var xml = new Telranor.XmlSettings(path, "user_settings");
+                xml.SetSiblingSetting("users/user", "name", 2, "c");
+                Assert.Equal(3, xml.GetSiblingSettingCount("users/user"));
+                Assert.Equal("c", xml.GetSetting("users/user[3]/name", ""));
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
+
+        [Fact]
         public void SettingsLoadStopsAtAFlagThatIsNoBoolean()
         {
             WithOwnSettingsFile(() =>

@@ -214,6 +214,8 @@ namespace Telranor
         string siblingName = items[items.Length - 1];
         XmlNode parent = sibling.ParentNode;
         parent.InnerXml += "<" + siblingName + ">" + "</" + siblingName + ">";
+        // Rewriting InnerXml replaces the parent's children, so the next pass goes on from the new last one.
+        sibling = parent.LastChild;
         ++siblingCount;
       }
     }
