@@ -80,6 +80,13 @@ namespace Tests
             parser.Parse(unknown);
             Assert.Single(updates);
             Assert.Single(stops);
+
+            // The location tracker's message adds its id and type to its own fields, not the caller's.
+            var data = new Dictionary<string, string> { { "TripId", "43" } };
+            var location = new Telranor.eNet.SignalRLocationTracking.SendSignalrMessage(5, "Register", data);
+            Assert.Equal("5", location.Fields["MessageId"]);
+            Assert.Equal("Register", location.Fields["MessageType"]);
+            Assert.Single(data);
         }
 
         [Fact]

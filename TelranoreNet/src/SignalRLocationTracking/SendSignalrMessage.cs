@@ -29,8 +29,8 @@ namespace Telranor.eNet.SignalRLocationTracking
         }
 
         /// <summary>
-        /// Missing "MessageId" and "MessageType" keys are added to the passed-in dictionary, not to
-        /// Fields. This is because Fields is copied from that dictionary before the keys are added.
+        /// Missing "MessageId" and "MessageType" keys are added to Fields, a copy of the passed-in
+        /// dictionary, which stays as it was.
         /// </summary>
         public SendSignalrMessage(int _messageId, string _messageType, Dictionary<string, string> _data)
         {
@@ -42,12 +42,12 @@ namespace Telranor.eNet.SignalRLocationTracking
 
             if (!_data.ContainsKey("MessageId"))
             {
-                _data.Add("MessageId", _messageId.ToString());
+                this._fields.Add("MessageId", _messageId.ToString());
             }
 
             if (!_data.ContainsKey("MessageType"))
             {
-                _data.Add("MessageType", _messageType);
+                this._fields.Add("MessageType", _messageType);
             }
         }
     }
