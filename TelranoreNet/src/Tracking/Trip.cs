@@ -195,9 +195,9 @@ namespace Telranor.eNet.Tracking
                 SetEta(update.Eta);
             }
 
-            // Needs a logged-in account that has a device. Outbound means this client is the
+            // Without an auth service the trip is never outbound. Outbound means this client is the
             // ambulance on a trip that has both ends.
-            IsOutbound = AmbulanceDeviceId == _authService.LoggedInStandardOrParentAccount.Device.Id && !IsAmbulanceOnlyTrip && !IsHospitalOnlyTrip;
+            IsOutbound = AmbulanceDeviceId == _authService?.LoggedInStandardOrParentAccount.Device.Id && !IsAmbulanceOnlyTrip && !IsHospitalOnlyTrip;
             // Every applied update resets the staleness clock, even one without an ETA. SetEta
             // runs before this line, so its staleness check measures from the previous update.
             LastEtaUpdate = _timer.GetCurrentTime();
