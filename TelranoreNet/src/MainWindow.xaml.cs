@@ -1993,7 +1993,7 @@ namespace Telranor.eNet
             }
             else
             {
-                this.Dispatcher.Invoke(() => { BlinkHangUpButton(blink); });
+                this.Dispatcher.Invoke(() => { Telranor.Wpf.Button.SetIsBlinking(_alertButton, blink); });
             }
         }
 
