@@ -176,6 +176,10 @@ namespace RALBEREN.EvmeFen.Transfer
                 while (!EstablishConnectionToDevice() && !_cancelRead)
                     Thread.Sleep(100);
 
+                // If cancelled before a device connected, leave the file as it is
+                if (_cancelRead)
+                    return;
+
                 // Create the binary writer
                 using (BinaryWriter bw = new BinaryWriter(File.Open(filePath, FileMode.Create, FileAccess.Write)))
                 {
