@@ -159,7 +159,7 @@ namespace RALBEREN.EvmeFen.Rendering
       bool createSpOc = data.ContainsSpOc;
       bool createSpHb = data.ContainsSpHb;
       bool createPerfusionIndex = data.ContainsPerfusionIndex;
-      bool createPlethVariabilityIndex = data.ContainsSpMet;
+      bool createPlethVariabilityIndex = data.ContainsPlethVariabilityIndex;
       bool createNibp = data.ContainsNibp;
       bool createEtco2 = data.ContainsEtco2 || data.ContainsRespirationRate;
 
