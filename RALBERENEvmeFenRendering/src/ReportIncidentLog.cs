@@ -550,7 +550,7 @@ namespace RALBEREN.EvmeFen.Rendering
             string hours = wholeHours.ToString("");
             string minutes = ((span.Minutes > 0) ? (hours == string.Empty) ? span.Minutes.ToString() : span.Minutes.ToString("") : (hours == string.Empty) ? "" : "0");
             string seconds = ((span.Seconds > 0) ? (minutes == string.Empty) ? span.Seconds.ToString() : span.Seconds.ToString("") : (minutes == string.Empty) ? string.Empty : "0");
-            return hours + Resources.ReportIncidentLog_DataTime_Hours + minutes + Resources.ReportIncidentLog_DataTime_Hours + seconds;
+            return hours + Resources.ReportIncidentLog_DataTime_Hours + minutes + Resources.ReportIncidentLog_DataTime_Minutes + seconds + Resources.ReportIncidentLog_DataTime_Seconds;
         }
 
         private Table GetInitialTimelineTable()

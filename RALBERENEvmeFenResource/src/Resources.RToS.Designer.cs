@@ -1345,6 +1345,18 @@ namespace RALBEREN.EvmeFen.Resource {
             }
         }
 
+        public static string ReportIncidentLog_DataTime_Minutes {
+            get {
+                return ResourceManager.GetString("ReportIncidentLog_DataTime_Minutes", resourceCulture);
+            }
+        }
+
+        public static string ReportIncidentLog_DataTime_Seconds {
+            get {
+                return ResourceManager.GetString("ReportIncidentLog_DataTime_Seconds", resourceCulture);
+            }
+        }
+
         public static string ReportIncidentLog_FieldDisplayName {
             get {
                 return ResourceManager.GetString("ReportIncidentLog_FieldDisplayName", resourceCulture);
