@@ -438,6 +438,27 @@ namespace Tests
         }
 
         [Fact]
+        public void VersatileXParser_TemperatureTrend_WithOneProbeAddsItsVital()
+        {
+            // A trend whose temperature array holds channel 1 only; the element names are the
+            // part's hidden strings, which this build hands back undecoded.
+            var probe = (IDictionary<string, object>)NewParserObject("ReaderObject");
+            probe["-2013773415"] = 1;
+            var array = (IList<object>)NewParserObject("ReaderArray");
+            array.Add(probe);
+            var root = (IDictionary<string, object>)NewParserObject("ReaderObject");
+            root["-2013771097"] = array;
+            var parser = new VersatileXParser();
+            var data = Activator.CreateInstance(typeof(VersatileXParser).GetNestedType("InternalData", System.Reflection.BindingFlags.NonPublic), true);
+            var results = new ParseResults { Vitals = new List<IVital>() };
+
+            typeof(VersatileXParser).GetMethod("ProcessTemperatureInfo", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                .Invoke(parser, new[] { root, results, NewParserObject("Trend"), data });
+
+            Assert.Equal(VitalAlarm.None, Assert.IsAssignableFrom<IVitalTemperature>(Assert.Single(results.Vitals)).Temperature1Alarm);
+        }
+
+        [Fact]
         public void FromInterval_ThinsTheSecondsAndThePeriodicTrends()
         {
             var config = (IDefibConfig)NewParserObject("DefibConfig");

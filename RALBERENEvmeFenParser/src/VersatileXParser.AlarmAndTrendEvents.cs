@@ -831,7 +831,7 @@ namespace RALBEREN.EvmeFen.Parser
             Dictionary<Int16, InternalTrendData> internalDataList = new Dictionary<Int16, InternalTrendData>();
             Dictionary<int, TrendValueStatus> statusList = new Dictionary<int, TrendValueStatus>();
             Dictionary<int, double> valueList = new Dictionary<int, double>();
-            Dictionary<int, VitalAlarm> alarmList = new Dictionary<int, VitalAlarm>();
+            Dictionary<int, VitalAlarm> alarmList = new Dictionary<int, VitalAlarm> { { 1, VitalAlarm.None }, { 2, VitalAlarm.None }, { 3, VitalAlarm.None } };
 
             foreach( ReaderObject tempInfo in temperatureArray )
             {
@@ -844,7 +844,7 @@ namespace RALBEREN.EvmeFen.Parser
                 internalDataList.Add( key, ParseHighlightsTrendObject( tempInfo, results, VitalType.Temperature ) );
                 statusList.Add( key, TrendValueStatus.Unknown );
                 valueList.Add( key, 0.0 );
-                alarmList.Add( key, VitalAlarm.None );
+                alarmList[key] = VitalAlarm.None;
             }
 
             // True if at least one channel reports Installed, even when the others are absent or
@@ -903,9 +903,9 @@ namespace RALBEREN.EvmeFen.Parser
                 }
             }
             
-            // Indexes alarmList by 1, 2 and 3 directly, so a temperature array missing any of
-            // those channel keys throws KeyNotFoundException here. The event carries only channels
-            // one and two as values, while the delta channel contributes just its alarm state.
+            // alarmList holds channels 1, 2 and 3 from the start, so a channel missing from the
+            // temperature array gives no alarm. The event carries only channels one and two as
+            // values, while the delta channel contributes just its alarm state.
             AddVital( results, new VitalTemperature( results.Second, results.Millisecond, (float)trend.Temperature1, (float)trend.Temperature2, alarmList[1], alarmList[2], alarmList[3], trend.TemperatureUnits ) );
         }
 
