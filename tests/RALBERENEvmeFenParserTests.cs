@@ -411,7 +411,8 @@ namespace Tests
         {
             var json = "{\"Cases\":[" +
                        "{\"CaseInfo\":{\"UniqueCaseId\":\"case-1\",\"EventReport\":{\"DeviceTimestamp\":\"2020-05-01 10:00:00\",\"RelativeTimeMsecs\":0}}}," +
-                       "{\"PatientVitals\":{\"XidCode\":7,\"EventReport\":{\"DeviceTimestamp\":\"2020-05-01 11:30:00\",\"RelativeTimeMsecs\":5400000}}}" +
+                       "{\"PatientVitals\":{\"XidCode\":7,\"EventReport\":{\"DeviceTimestamp\":\"2020-05-01 11:30:00\",\"RelativeTimeMsecs\":5400000}}}," +
+                       "{\"CaseSummary\":{\"RecordedTime\":\"2020-05-01 10:00:00\",\"EventReport\":{\"DeviceTimestamp\":\"2020-05-01 11:45:00\",\"RelativeTimeMsecs\":6300000}}}" +
                        "]}";
             var path = WriteFile("hours.json", Encoding.UTF8.GetBytes(json));
             var outDir = Directory.CreateDirectory(Path.Combine(_dir, "hours")).FullName;
@@ -421,6 +422,10 @@ namespace Tests
             Assert.Equal(2, files.Length);
             var second = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(files[1]));
             Assert.Equal(1800000L, (long)second.SelectToken("$..PatientVitals.EventReport.RelativeTimeMsecs"));
+            // The case summary of the first, full hour spans that hour from its own start.
+            var first = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(files[0]));
+            Assert.Equal(3600000L, (long)first.SelectToken("$..CaseSummary.EventReport.RelativeTimeMsecs"));
+            Assert.Equal("2020-05-01 10:00:00", (string)first.SelectToken("$..CaseSummary.RecordedTime"));
             var other = WriteFile("other.json", Encoding.UTF8.GetBytes("{\"Other\":[]}"));
             Assert.Equal("Unsupported version of Full Disclosure input", Assert.ThrowsAny<Exception>(() => other.SplitFullDisclosure(outDir)).Message);
         }

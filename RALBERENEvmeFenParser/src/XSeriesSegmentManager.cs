@@ -223,9 +223,8 @@ namespace RALBEREN.EvmeFen.Parser
             var caseInfo = readerObject.ValueObject(topLevelKey);
             if (caseInfo == null) return;
 
-            // A start time one year ahead yields about minus one year of relative time for every
-            // segment except the last.
-            ForAllButLast(segment => segment.WriteCaseSummaryElement(readerObject, segment.SegmentStartTime.AddYears(1), segment.SegmentStartTime));
+            // Every segment except the last spans its whole hour, from its start to one hour later.
+            ForAllButLast(segment => segment.WriteCaseSummaryElement(readerObject, segment.SegmentStartTime, segment.SegmentStartTime.AddHours(1)));
             ForLast(segment =>
             {
                 segment.WriteCaseSummaryElement(readerObject, segment.SegmentStartTime, LastSystemOnTime);
