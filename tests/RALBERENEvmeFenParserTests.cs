@@ -326,6 +326,29 @@ namespace Tests
         }
 
         [Fact]
+        public void PdParser_ImageToFiles_NamesEachIncidentByItsOwnTimeInfo()
+        {
+            var bytes = new List<byte>(Header("PD 1600"));
+            bytes.AddRange(new byte[80]);
+            // Two incidents of card type 2, each a CARD_ID, a TIME_INFO (BCD second up to year)
+            // and a LEAD_MODE event.
+            foreach (var day in new byte[] { 0x21, 0x22 })
+            {
+                bytes.Add(0x01);
+                bytes.AddRange(new byte[] { 0x02, 4, 2, 0x00, 0x00, 0x10, day, 0x07, 0x19, 3, 1 });
+                bytes.Add(0x0E);
+                bytes.AddRange(new byte[] { 0x00, 0x30, 0x10, day, 0x07, 0x19 });
+                bytes.AddRange(new byte[] { 0x04, 0x03 });
+            }
+            bytes.AddRange(new byte[8]);
+            var outDir = Directory.CreateDirectory(Path.Combine(_dir, "timed")).FullName;
+
+            var files = new PdParser().ImageToFiles(WriteFile("timed.crd", bytes.ToArray()), outDir);
+
+            Assert.Equal(new[] { "2019.07.21_10.29.59_4.2.CRD", "2019.07.22_10.29.59_4.2.CRD" }, files.Select(Path.GetFileName));
+        }
+
+        [Fact]
         public void RParser_ImageToFiles_StartsACaseAtEachColdStart()
         {
             var path = WriteFile("image.lif", RSeriesCase(42, 20, 1505, cases: 2));

@@ -877,9 +877,8 @@ namespace RALBEREN.EvmeFen.Parser
                                                 ToSingleDigit(bytes[1]), ToSingleDigit(bytes[0]), 0);
 
                             time = time.AddSeconds(-1); // because the timestamp of the info is the next segment's
-                            // The scan keeps going after a TIME_INFO, so the last one before the
-                            // end of the stream is the one that wins.
-                            continue; // done, continue main-loop
+                            // The first TIME_INFO after the id is the one that counts.
+                            break; // done, exit main-loop
                         }
 
                         this.SyncUp(reader, control);
