@@ -205,7 +205,7 @@ namespace Tests
         }
 
         [Fact]
-        public void RemoteCameraControlSendsOneAxisPerMessageToTheChosenDevice()
+        public void RemoteCameraControlSendsOneAxisPerMessageAndSetsOrRecallsPresetsOnTheChosenDevice()
         {
             var pubNub = new Mock<IPubNubService>();
             var sent = new List<(Message message, List<Device> devices)>();
@@ -223,6 +223,7 @@ namespace Tests
             controller.UpPressed();
             controller.ZoomOutReleased();
             controller.PresetClicked(1, false);
+            controller.PresetClicked(2, true);
 
             Assert.All(sent, s => Assert.Equal((5, DeviceType.Monitor), (s.devices.Single().Id, s.devices.Single().Type)));
             var moves = sent.Take(3).Select(s => (MovePtzCameraMessage)s.message).ToList();
@@ -231,6 +232,9 @@ namespace Tests
             Assert.Equal(((float?)null, (float?)null, (float?)0f), (moves[2].PanSpeed, moves[2].TiltSpeed, moves[2].ZoomSpeed));
             var preset = (GoToPtzPresetMessage)sent[3].message;
             Assert.Equal((1, (float?)1f), (preset.Index, preset.Speed));
+
+            // A press in set mode asks the camera to store its position, not to go to the old one.
+            Assert.Equal(2, Assert.IsType<SetPtzPresetMessage>(sent[4].message).Index);
         }
 
         [Fact]

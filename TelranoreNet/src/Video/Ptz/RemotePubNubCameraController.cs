@@ -95,9 +95,16 @@ namespace Telranor.eNet.Video.Ptz
 
         public void PresetClicked(int presetIndex, bool set)
         {
-            // The preset is requested at full speed (1f).
-            SendMessage(new PubNubSdk.Messages.GoToPtzPresetMessage { Index = presetIndex, Speed = 1f });
-            
+            // With set true the camera stores its current position as the preset; otherwise it goes
+            // to the preset at full speed (1f).
+            if (set)
+            {
+                SendMessage(new PubNubSdk.Messages.SetPtzPresetMessage { Index = presetIndex });
+            }
+            else
+            {
+                SendMessage(new PubNubSdk.Messages.GoToPtzPresetMessage { Index = presetIndex, Speed = 1f });
+            }
         }
 
         public void GotoPercentage(int x, int y, int z)
