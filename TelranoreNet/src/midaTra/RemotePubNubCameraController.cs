@@ -96,12 +96,23 @@ namespace Telranor.eNet.midaTra
 
         public void PresetClicked(int presetIndex, bool set)
         {
-            // The set flag is ignored; this always recalls the preset at speed 1.
-            SendMessage(new GoToPtzPresetMessage()
+            // With set true the camera stores its current position as the preset; otherwise it
+            // recalls the preset at speed 1.
+            if (set)
             {
-                Index = presetIndex,
-                Speed = 1
-            });
+                SendMessage(new SetPtzPresetMessage()
+                {
+                    Index = presetIndex
+                });
+            }
+            else
+            {
+                SendMessage(new GoToPtzPresetMessage()
+                {
+                    Index = presetIndex,
+                    Speed = 1
+                });
+            }
         }
 
         public void GotoPercentage(int x, int y, int z)
