@@ -372,6 +372,23 @@ namespace Tests
             Assert.Equal("Annotation", searched);
         }
 
+        [Theory]
+        [InlineData(200UL, 700UL)]
+        [InlineData(500UL, 300UL)]
+        public void GetContinuousWaves_TwoWavesOfOneElapsedSecond_GetTheirOwnSecondsInOrder(ulong firstMarker, ulong secondMarker)
+        {
+            byte[][] waves = { WaveRecord(), WaveRecord() };
+            Buffer.BlockCopy(ConversionUtil.GetBytes(firstMarker), 0, waves[0], 20, 8);
+            Buffer.BlockCopy(ConversionUtil.GetBytes(secondMarker), 0, waves[1], 20, 8);
+            Assert.Equal(0, mMainMenu.OpenTdpFile(Tdp("waves.tdp", (Disclosure, CaseRecords().Concat(waves).ToArray()), (CaseIndex, new byte[0][]))));
+            SelectCase();
+
+            SortedDictionary<uint, ContinuousWaveformDto> keyed = mData.GetContinuousWaves();
+
+            Assert.Equal(new uint[] { 0, 1 }, keyed.Keys);
+            Assert.Equal(firstMarker, keyed[0].Header.MillisecondMarker);
+        }
+
         [Fact]
         public void SaveXmlFile_WritesCasesAndLogs_AndCopiesTheCaseAudio()
         {

@@ -593,19 +593,23 @@ namespace Model
                             {
                                 // If the first marker is higher than the second, it is taken as
                                 // having wrapped. The first record then gets the second marker
-                                // minus 2000 ms, so it sorts ahead. For example, markers of 500
-                                // and 300 give -1700 for the first record.
-                                millisec = (int)recordList.ElementAt(1).Header.MillisecondMarker - 2000;
+                                // minus 2000 ms, but not below 0, so it sorts ahead. For example,
+                                // markers of 500 and 300 give 0 for the first record.
+                                millisec = Math.Max(0, (int)recordList.ElementAt(1).Header.MillisecondMarker - 2000);
                             }
                             else
                             {
                                 millisec = (int)recordList.ElementAt(x).Header.MillisecondMarker;
                             }
                             TimeSpan timeSpan = new TimeSpan(0, 0, 0, 0, millisec);
-                            // The cast truncates to whole seconds, and a negative value wraps to a
-                            // very large uint. Two markers within the same second would collide on
-                            // Add.
+                            // The cast truncates to whole seconds. A record whose second is taken
+                            // already goes to the next free second, so markers 200 and 700 give 0
+                            // and 1.
                             uint addOneSec = (uint)timeSpan.TotalSeconds;
+                            while (mCurrentContinuous.ContainsKey(addOneSec))
+                            {
+                                addOneSec++;
+                            }
                             // The header's ElapsedTime is rewritten in place, so later readers see
                             // the derived seconds.
                             recordList.ElementAt(x).Header.ElapsedTime = addOneSec;
