@@ -891,19 +891,22 @@ namespace Telranor.eNet.Messenger
             if (processedAttachment == null)
                 return;
 
-            bool success;
-            if (processedAttachment.DeleteAttachmentSource)
-            {
-                success = MoveAttachmentToAttachmentDirectory(processedAttachment.Attachment, true, true);
-            }
-            else
-            {
-                success = CopyAttachmentToAttachmentDirectory(processedAttachment.Attachment, true, true);
-            }
+            // The source is copied and goes only once the stored copy is accepted: a rejected file stays
+            // where it was, and its stored copy is deleted.
+            string sourcePath = processedAttachment.Attachment.GetPath();
+            bool success = CopyAttachmentToAttachmentDirectory(processedAttachment.Attachment, true, true);
 
             if (success)
             {
                 success = ValidateAttachment(processedAttachment.Attachment);
+                if (!success)
+                {
+                    DeleteAttachment(processedAttachment.Attachment);
+                }
+                else if (processedAttachment.DeleteAttachmentSource)
+                {
+                    try { FilesClass.Delete(sourcePath); } catch (Exception exception) { _logger.Error(exception, "Error deleting attachment source [" + sourcePath + "]."); }
+                }
             }
             processedAttachment.Success = success;
 
