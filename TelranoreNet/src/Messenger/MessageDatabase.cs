@@ -172,7 +172,8 @@ namespace Telranor.eNet.Messenger
 			foreach (Message message in messages)
 			{
 				bool added = AddASingleMessage(message, reason);
-				if (!added)
+				// A message already stored has its id set and is passed over; only a failed insert stops the batch.
+				if (!added && message.Id < 0)
 					return false;
 			}
 
