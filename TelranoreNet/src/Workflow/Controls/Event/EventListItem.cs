@@ -137,10 +137,11 @@ namespace Telranor.eNet.Workflow.Controls.Event
             // from it. Expanding later removes only the suffix.
             titleTextBlock.Text = ParameterHelper.RemoveParameters(titleTextBlock.Text + TAP_TO_EXPAND_TEXT);
             IsGroupCollapsed = true;
+            // Marked handled before the await, while the event is still routing.
+            e.Handled = true;
             // Collapsed state is saved as a Set event carrying the current timestamp, so it
             // survives a reload.
             await _templateControl.CaseService.UpdateGroupCollapsedStateForEvent(ToCaseEvent(Enums.EventSubTypeId.Set, TimeStamp.GetValue()));
-            e.Handled = true;
         }
 
         private async void Expander_Expanded(object sender, RoutedEventArgs e)
@@ -152,8 +153,8 @@ namespace Telranor.eNet.Workflow.Controls.Event
             }
             titleTextBlock.Text = titleTextBlock.Text.Replace(TAP_TO_EXPAND_TEXT, "");
             IsGroupCollapsed = false;
-            await _templateControl.CaseService.UpdateGroupCollapsedStateForEvent(ToCaseEvent(Enums.EventSubTypeId.Set, TimeStamp.GetValue()));
             e.Handled = true;
+            await _templateControl.CaseService.UpdateGroupCollapsedStateForEvent(ToCaseEvent(Enums.EventSubTypeId.Set, TimeStamp.GetValue()));
         }
 
         /// <summary>
