@@ -255,11 +255,13 @@ namespace Tests
                 EventLogger logger = EventLogger.GetEventLogger();
                 logger.WriteEntry("case upload failed", EventLogEntryType.Warning);
 
-                Assert.Same(logger, EventLogger.GetEventLogger("Other"));
-                EventLogEntry entry = new EventLog("BraneZa").Entries.Cast<EventLogEntry>().Single();
-                Assert.Equal(typeof(GDUtilitiesTests).Assembly.GetName().Name, entry.Source);
-                Assert.Equal("case upload failed", entry.Message);
-                Assert.Equal(EventLogEntryType.Warning, entry.EntryType);
+                Assert.Same(logger, EventLogger.GetEventLogger());
+                // Another component asking for its own source writes under that source.
+                EventLogger.GetEventLogger("Other").WriteEntry("mail sent", EventLogEntryType.Information);
+                EventLogEntry[] entries = new EventLog("BraneZa").Entries.Cast<EventLogEntry>().ToArray();
+                Assert.Equal(new[] { typeof(GDUtilitiesTests).Assembly.GetName().Name, "Other" }, entries.Select(e => e.Source));
+                Assert.Equal("case upload failed", entries[0].Message);
+                Assert.Equal(EventLogEntryType.Warning, entries[0].EntryType);
             }
             finally
             {

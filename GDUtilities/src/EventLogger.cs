@@ -21,7 +21,8 @@ namespace GDUtilities
         /// <summary>
         /// Sets up the logger to be viewable under the Event Viewer under the setup
         /// "Application and Services" > "BraneZa"
-        /// Singleton class, only need one instance as its threaded to take in account of concurrency issues
+        /// Singleton class, one instance at a time, made again only when another source is asked for;
+        /// its threaded to take in account of concurrency issues
         /// </summary>
         private EventLogger ( string source )
         {
@@ -54,8 +55,8 @@ namespace GDUtilities
         {
             lock ( tlock ) // for thread safety
             {
-                //only need to instantiate this only once later do not instantiate again
-                if ( null == instance )
+                //instantiate again only when the source asked for is another one
+                if ( null == instance || instance.sourceName != Source )
                 {
                     instance = new EventLogger ( Source );
                 }
@@ -79,8 +80,8 @@ namespace GDUtilities
             
             lock ( tlock )  // for thread safety
             {
-                //only need to instantiate this once
-                if ( null == instance )
+                //instantiate again only when the calling assembly is another one
+                if ( null == instance || instance.sourceName != sourceName )
                 {
                     instance = new EventLogger ( sourceName );
                 }
