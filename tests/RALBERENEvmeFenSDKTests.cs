@@ -200,10 +200,22 @@ namespace Tests
                 Encoding.ASCII.GetBytes("{\"uniqueId\":\"device-1\",\"note\":\"kept\"}"));
 
             var output = new MemoryStream();
-            using (var input = File.OpenRead(zol))
+            var temp = Directory.CreateDirectory(Path.Combine(_dir, "temp")).FullName;
+            var oldTemp = RALBEREN.EvmeFen.Utils.SafeFileOperations.DefaultTempFolder;
+            RALBEREN.EvmeFen.Utils.SafeFileOperations.DefaultTempFolder = temp;
+            try
             {
-                new Anonymize().AnonymizeZolFile(input, output);
+                using (var input = File.OpenRead(zol))
+                {
+                    new Anonymize().AnonymizeZolFile(input, output);
+                }
             }
+            finally
+            {
+                RALBEREN.EvmeFen.Utils.SafeFileOperations.DefaultTempFolder = oldTemp;
+            }
+            // No temporary file stays behind, least of all the copy of the original.
+            Assert.Empty(Directory.GetFiles(temp));
 
             var anonymized = Path.Combine(_dir, "anonymized.zol");
             File.WriteAllBytes(anonymized, output.ToArray());

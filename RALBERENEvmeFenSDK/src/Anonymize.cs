@@ -51,12 +51,15 @@ namespace RALBEREN.EvmeFen.SDK
                 inputStream.CopyTo(anonymizeOutStream);
             }
 
-            // The temporary files are not deleted here.
             AnonymizeZolFile(tempZolFile, zolFilePath);
             using (var anonymizeOutStream = new FileStream(zolFilePath, FileMode.Open))
             {
                 anonymizeOutStream.CopyTo(outputStream);
             }
+
+            // Both temporary files go, the copy of the original data among them.
+            SafeFileOperations.SilentDelete(tempZolFile);
+            SafeFileOperations.SilentDelete(zolFilePath);
         }
 
         /// <summary>
