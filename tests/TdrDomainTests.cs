@@ -412,6 +412,27 @@ namespace Tests
         }
 
         /// <summary>
+        /// A version 2 analysis describes its statement length field once, so the fifteen
+        /// statements that follow it end at the end of the record.
+        /// </summary>
+        [Fact]
+        public void Version2AnalysisDescriptorsEndAtTheEndOfTheRecord()
+        {
+            Ecg12Lead ecg = new Ecg12Lead();
+            ecg.Header = new StandardHeader();
+            ecg.Header.RecordVersion = 6;
+            Ecg12LeadAnalysis analysis = new Ecg12LeadAnalysis(ecg);
+            analysis.MaxStatementLength = 140;
+            analysis.AnalysisStatementLength = 140;
+
+            List<BinaryDescriptor> list = Ecg12LeadAnalysisTdrMapper.GetBinaryDescriptor(analysis);
+            Assert.Single(list, d => d.RawTitle == Ecg12LeadAnalysisTdrMapper.TdrTitleAnalysisStatementLength);
+            BinaryDescriptor last = list.Last();
+            Assert.Equal("Analysis Statement 15", last.RawTitle);
+            Assert.Equal(Ecg12LeadAnalysisTdrMapper.ByteCount_v2, last.StartByte + last.ByteCount);
+        }
+
+        /// <summary>
         /// Samples written with either difference compression are read back as they were.
         /// </summary>
         [Fact]

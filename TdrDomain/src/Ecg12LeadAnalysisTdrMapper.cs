@@ -431,10 +431,11 @@ namespace TdrDomain
                 } // end for
 
             } else{
+                // AnalysisStatementLength ushort
+                list.Add(BinaryDescriptor.GetDescriptor(TdrTitleAnalysisStatementLength, buf, iPlusPlus(ref offset, 2), 2, dobj.MaxStatementLength, elapsedTime));
                 // AnalysisStatement string[15]
                 for (int l = 0; l < 15; l++)
                 {
-                    list.Add(BinaryDescriptor.GetDescriptor(TdrTitleAnalysisStatementLength, buf, iPlusPlus(ref offset, 2), 2, dobj.MaxStatementLength, elapsedTime));
                     list.Add(BinaryDescriptor.GetDescriptor(string.Format("{0} {1}", TdrTitleAnalysisStatement, l + 1), buf, iPlusPlus(ref offset, dobj.MaxStatementBytes), dobj.MaxStatementBytes, dobj.AnalysisStatements[l], elapsedTime));
                 } // end for
             }
