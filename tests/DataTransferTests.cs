@@ -135,6 +135,19 @@ namespace Tests
         }
 
         [Fact]
+        public void DefibFireEventDto_TotalByteCount_IsTheLengthOfItsRecordInEachVersion()
+        {
+            foreach (ushort version in new ushort[] { 1, 2 })
+            {
+                DefibFireEvent fire = new DefibFireEvent { Header = XmlDomainTests.Header(RecordId.DefibFireEvent) };
+                fire.Header.RecordVersion = version;
+                var dto = new DefibFireEventDto(fire);
+
+                Assert.Equal(dto.Binary.Length, dto.TotalByteCount);
+            }
+        }
+
+        [Fact]
         public void Compare_ARecordWithALinkAgainstOneWithout_IsAMismatch()
         {
             var viewer = new AnnotationEventDto(NewAnnotationEvent()) { LinkDataRecord = new AnnotationEventDto(NewAnnotationEvent()) };

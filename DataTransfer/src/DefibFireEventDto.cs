@@ -139,9 +139,9 @@ namespace DataTransfer
 
         public override int TotalByteCount
         {
-            // The size is the standard header plus a fixed 20-byte body, whatever the record
-            // version.
-            get { return StandardHeaderTdrMapper.TotalByteCount() + 20; }
+            // The size is the standard header plus the body of the record's version, as the
+            // binary mapper writes it.
+            get { return DefibFireEventTdrMapper.TotalByteCount(DefibFireEvent); }
         }
 
         public override List<DisplayAttribute> DisplayAttributes
