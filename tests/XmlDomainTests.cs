@@ -193,6 +193,27 @@ namespace Tests
             }
         }
 
+        /// <summary>
+        /// Written while an old file's version 3 is set, a report takes the v4 layout that its
+        /// children have, so the saved file (schema 5) gives it back whole.
+        /// </summary>
+        [Fact]
+        public void SnapshotReport_WrittenUnderVersion3_ReadsBackFromTheSavedFile()
+        {
+            var report = new SnapshotReport { Header = Header(RecordId.SnapshotReport), SnapshotId = "S-7", SnapshotType = 2 };
+            report.Trend = new TrendDataElement(report);
+            TdrProperties.XmlFileVersion = 3;
+            XElement xml = SnapshotReportXmlMapper.ToXml(report, NewMediaInfo());
+            TdrProperties.XmlFileVersion = 5;
+
+            var back = Assert.IsType<SnapshotReportDto>(DtoObjectFactory.GetDtoObject(null, xml, "Part1")).SnapshotReport;
+
+            Assert.Equal("S-7", back.SnapshotId);
+            Assert.Equal((byte)2, back.SnapshotType);
+            Assert.Equal(report.Header.LocalDateTime, back.Header.LocalDateTime);
+            Assert.Equal(report.Header.ElapsedTime, back.Header.ElapsedTime);
+        }
+
         [Fact]
         public void StandardHeader_WithoutMediaInfo_ToXmlAndBack()
         {

@@ -57,8 +57,8 @@ namespace XmlDomain
         {
             get
             {
-                // Files of version 3 and below use the older root element name, so the writer and
-                // the readers must agree on this switch.
+                // Files of version 3 and below use the older root element name, so the readers
+                // must agree on this switch; ToXml writes only the v4 layout and its name.
                 if (TdrProperties.XmlFileVersion <= 3)
                 {
                     return XNameSnapshotReport_v3;
@@ -73,12 +73,12 @@ namespace XmlDomain
         #region Xml conversion
 
         /// <summary>
-        /// Builds the report element for the configured file version. Child order follows the field
-        /// order that FromXmlV4Plus expects.
+        /// Builds the report element in the v4 layout, whatever the configured file version. Child
+        /// order follows the field order that FromXmlV4Plus expects.
         /// </summary>
         public static XElement ToXml(SnapshotReport dobj, IMediaInfo mediaInfo)
         {
-            XElement xml = new XElement(XNameSnapshotReport);
+            XElement xml = new XElement(XNameSnapshotReport_v4);
             try
             {
                 // Fields under OptionalXml are also optional on reading, where each falls back to

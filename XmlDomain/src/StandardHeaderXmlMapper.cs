@@ -47,12 +47,12 @@ namespace XmlDomain
     }
 
     /// <summary>
-    /// Every failure is collected into mediaInfo, so mediaInfo must not be null when an exception
-    /// occurs.
+    /// Writes the v4 layout, whatever the configured file version. Every failure is collected
+    /// into mediaInfo, so mediaInfo must not be null when an exception occurs.
     /// </summary>
     public static XElement ToXml(StandardHeader dobj, Case caseInfo, IMediaInfo mediaInfo)
     {
-      XElement xc = new XElement(XNameStandardHeader);
+      XElement xc = new XElement(XNameStandardHeader_v4);
       try
       {
         xc.Add(new XElement(XNameMillisecondMarker, dobj.MillisecondMarker.ToString()));
