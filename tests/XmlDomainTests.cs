@@ -215,6 +215,19 @@ namespace Tests
         }
 
         [Fact]
+        public void CaseSummary_OfAnOpenCase_ToXmlAndBack_StaysOpen()
+        {
+            var mediaInfo = NewMediaInfo();
+            var summary = new CaseSummary { Header = Header(RecordId.CaseSummary), CaseClosed = false };
+            summary.Patient = new PatientDataElement(summary);
+
+            CaseSummary back = CaseSummaryXmlMapper.FromXml(CaseSummaryXmlMapper.ToXml(summary, mediaInfo), mediaInfo);
+
+            Assert.False(mediaInfo.HasExceptions);
+            Assert.False(back.CaseClosed);
+        }
+
+        [Fact]
         public void StandardHeader_WithoutMediaInfo_ToXmlAndBack()
         {
             StandardHeader back = StandardHeaderXmlMapper.FromXml(StandardHeaderXmlMapper.ToXml(Header(RecordId.TrendEvent), null, null), null);

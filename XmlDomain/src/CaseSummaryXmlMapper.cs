@@ -66,7 +66,7 @@ namespace XmlDomain
 
 
 
-				// CaseClosed is written as an attribute, but neither reader restores it.
+				// CaseClosed is written as an attribute; the v4 reader restores it, closed when absent.
 				xml.Add ( new XAttribute ( XNameCaseClosed, dobj.CaseClosed ) );
 				xml.Add ( StandardHeaderXmlMapper.ToXml ( dobj.Header, dobj.Case, mediaInfo));
 				// v4 stores times as XML date-time text. v3 files hold the raw Unix number, which
@@ -129,6 +129,7 @@ namespace XmlDomain
 			dobj.Header.RecordId			= (ushort) RecordId.CaseSummary;
 			// The default record version is 4 here, while the other mappers default to 1.
 			dobj.Header.RecordVersion		= (ushort) byte.Parse ( GetAttr ( xml, "TdrRecVer", "4" ) );
+			dobj.CaseClosed					= GetBoolAttr ( xml, XNameCaseClosed, true );
 
 			// The default is the Unix epoch, so a missing start time converts to 0.
 			string fromDate					= GetValue ( xml, XNameCaseStartTime, "1970-01-01T00:00:00.00" );
