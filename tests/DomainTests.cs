@@ -133,7 +133,8 @@ namespace Tests
             file.XidCode = 7;
             Assert.True(viewer.Compare(file));
 
-            // A file record of another type, shorter arrays or a missing dictionary are mismatches.
+            // A file record of another type, shorter or longer arrays and lists, or a missing
+            // dictionary are mismatches.
             Assert.False(viewer.Compare(new AnnotationAlarm { XidCode = 7 }));
             Assert.False(viewer.Comparison.RequiredEqual);
             Assert.False(new Ecg12Lead { LeadI = new short[] { 1, 2 } }.Compare(new Ecg12Lead { LeadI = new short[] { 1 } }));
@@ -141,6 +142,14 @@ namespace Tests
             Assert.False(wave.Compare(new ContinuousWaveform { Waveforms = new[] { new WaveformDataElement(null) } }));
             Assert.False(wave.Compare(new ContinuousWaveform()));
             Assert.False(wave.Comparison.RequiredEqual);
+            Assert.False(new Ecg12Lead { LeadI = new short[] { 1 } }.Compare(new Ecg12Lead { LeadI = new short[] { 1, 2 } }));
+            Assert.False(new ContinuousWaveform { Waveforms = new[] { new WaveformDataElement(null) } }.Compare(wave));
+            SelfTestFailure tests = new SelfTestFailure(), moreTests = new SelfTestFailure();
+            tests.AddSelfTest(new SelfTestDataElement(tests));
+            moreTests.AddSelfTest(new SelfTestDataElement(moreTests));
+            moreTests.AddSelfTest(new SelfTestDataElement(moreTests));
+            Assert.False(tests.Compare(moreTests));
+            Assert.False(tests.Comparison.RequiredEqual);
             DataChannelConfiguration channels = new DataChannelConfiguration();
             channels.DataChannels.Add(1, new DataChannel(channels, 1, 10, 2, 0));
             Assert.False(channels.Compare(new DataChannelConfiguration { DataChannels = null }));

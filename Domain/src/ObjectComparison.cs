@@ -342,7 +342,7 @@ namespace Domain {
                     Array arry1 = (Array)val1;
                     Array arry2 = (Array)val2;
                     // Walks the viewer array's length and indexes the file array in step. Missing file
-                    // elements compare against null, and extra file elements are ignored.
+                    // elements compare against null, and extra file elements are a mismatch.
                     for (int index = 0; index < arry1.Length; index++) {
                         bool isEqual;
                         isEqual = (arry1.GetValue(index) as DomainBase).Compare(index < arry2.Length ? arry2.GetValue(index) as DomainBase : null);
@@ -359,6 +359,13 @@ namespace Domain {
                                 mMismatchList.Add(result);
                             }
                         };
+                    }
+                    if (arry2.Length > arry1.Length) {
+                        mAllEqual = false;
+                        if (required) {
+                            mRequiredEqual = false;
+                        }
+                        AddComment(string.Format("Viewer has less {0} elements than the file.", name));
                     }
                 } else {
                     mAllEqual = false;
@@ -464,10 +471,14 @@ namespace Domain {
                         }
                     }
                 }
-                // Checks for leftover file items. Unlike the "more" case, having fewer viewer
-                // elements only adds a comment and does not clear AllEqual.
+                // Checks for leftover file items. As in the "more" case, having fewer viewer
+                // elements clears AllEqual, and RequiredEqual for a required member.
                 val2HasNext = enum2.MoveNext();
                 if (val2HasNext) {
+                    mAllEqual = false;
+                    if (required) {
+                        mRequiredEqual = false;
+                    }
                     AddComment(string.Format("Viewer has less {0} elements than the file.", name));
                 }
 
@@ -496,7 +507,7 @@ namespace Domain {
                     int firstIndex = 0;
                     int mismatchCount = 0;
                     // Walks val1's length, and elements missing from a shorter file array compare
-                    // as null. A longer one has its extra elements ignored.
+                    // as null. A longer one is a mismatch.
                     for (int i = 0; i < val1Array.Length; i++)
                     {
                         object item2 = i < val2Array.Length ? val2Array.GetValue(i) : null;
@@ -523,6 +534,13 @@ namespace Domain {
                     if (firstIndex > 0)
                     {
                         result.Comment = string.Format("First array mismatch was at index {0} with a total of {1} mismatches", firstIndex, mismatchCount);
+                    }
+                    else if (val2Array.Length > val1Array.Length)
+                    {
+                        areEqual = false;
+                        result.Value1 = string.Format("{0} elements", val1Array.Length);
+                        result.Value2 = string.Format("{0} elements", val2Array.Length);
+                        result.Comment = "The file array is longer";
                     }
                 }
                 else
