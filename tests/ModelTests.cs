@@ -724,6 +724,28 @@ namespace Tests
         }
 
         [Fact]
+        public void ConnectToServer_LengthSplitAcrossReceives_AddsBothReports()
+        {
+            ClientConnectionModel client = (ClientConnectionModel)ModelHelper.ClientConnectionModel;
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            bool connected = false;
+            List<string> added = new List<string>();
+            client.SubscribeConnectSuccess(obj => connected = true);
+            mData.SubscribeAddXml12LeadReport(obj => added.Add(((Report12LeadDto)obj).Ecg12LeadDto.Ecg12Lead.TwelveLeadId));
+            byte[] first = Message(Reports("12L-1"));
+            // The first receive ends two bytes into the second report's length.
+            Thread server = Serve(listener, first.Concat(Message(Reports("12L-2"))).ToArray(), () => connected, obj => { }, first.Length + 2);
+
+            client.ConnectToServer("127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port.ToString());
+            server.Join();
+            client.DisconnectFromServer();
+            listener.Stop();
+
+            Assert.Equal(new[] { "12L-1", "12L-2" }, added);
+        }
+
+        [Fact]
         public void SelectedWaveform_DetailsShowItsChannel_AndItsGraphExportsToCsv()
         {
             byte[] waveRecord = WaveRecord();
@@ -774,9 +796,10 @@ namespace Tests
 
         /// <summary>
         /// A local 12-lead server: it answers the client's login, sends the messages in one send once
-        /// the client is connected, and holds the connection for two seconds.
+        /// the client is connected (in two, half a second apart, when split gives the first one's
+        /// length), and holds the connection for two seconds.
         /// </summary>
-        private static Thread Serve(TcpListener listener, byte[] messages, Func<bool> connected, Action<string> login)
+        private static Thread Serve(TcpListener listener, byte[] messages, Func<bool> connected, Action<string> login, int split = 0)
         {
             Thread server = new Thread(() =>
             {
@@ -787,7 +810,12 @@ namespace Tests
                     socket.Send(Encoding.UTF8.GetBytes("?"));
                     login(realm + "/" + Encoding.UTF8.GetString(Receive(socket, "YOUR_AUTH_TOKEN".Length)));
                     SpinWait.SpinUntil(connected, 10000);
-                    socket.Send(messages);
+                    if (split > 0)
+                    {
+                        socket.Send(messages, split, SocketFlags.None);
+                        Thread.Sleep(500);
+                    }
+                    socket.Send(messages, split, messages.Length - split, SocketFlags.None);
                     Thread.Sleep(2000);
                 }
             });

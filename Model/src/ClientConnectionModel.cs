@@ -25,6 +25,8 @@ namespace Model {
 		byte[] mMsgBuffer = null;
 		int mMsgSize = 0;
 		int mFullMsgCount = 0;
+		byte[] mSizeBytes = new byte[4];
+		int mSizeCount = 0;
 
 		public ClientConnectionModel() {
 			ModelHelper.ClientConnectionModel = this;
@@ -175,16 +177,24 @@ namespace Model {
 
 		/// <summary>
 		/// Messages arrive as a 4-byte length followed by that many compressed bytes. Partial
-		/// messages carry over between receives in mMsgSize, mMsgBuffer and mFullMsgCount. Each
-		/// message this receive completes is queued in mImportQueue.
+		/// lengths and messages carry over between receives in mSizeBytes, mSizeCount, mMsgSize,
+		/// mMsgBuffer and mFullMsgCount. Each message this receive completes is queued in mImportQueue.
 		/// </summary>
 		private void readCompressedMessage(SocketAsyncEventArgs e) {
 			int offset = 0;
 			while(offset < e.BytesTransferred) {
 				//get length of data
 				if(mMsgSize == 0) {
-					int size = ConversionUtil.GetInt(e.Buffer, offset);
-					offset += 4;
+					// The length may itself be split across receives; its bytes carry over in mSizeBytes.
+					int count = Math.Min(4 - mSizeCount, e.BytesTransferred - offset);
+					Buffer.BlockCopy(e.Buffer, offset, mSizeBytes, mSizeCount, count);
+					offset += count;
+					mSizeCount += count;
+					if(mSizeCount < 4) {
+						break;
+					}
+					mSizeCount = 0;
+					int size = ConversionUtil.GetInt(mSizeBytes, 0);
 					if(size < 0) {
 						throw new InvalidDataException("Invalid message length: " + size);
 					}
