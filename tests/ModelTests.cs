@@ -746,6 +746,31 @@ namespace Tests
         }
 
         [Fact]
+        public void ConnectToServer_MessageThatDoesNotDecompress_IsReportedAndTheNextIsAdded()
+        {
+            ClientConnectionModel client = (ClientConnectionModel)ModelHelper.ClientConnectionModel;
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            bool connected = false;
+            List<string> added = new List<string>();
+            List<string> said = new List<string>();
+            client.SubscribeConnectSuccess(obj => connected = true);
+            client.SubscribeMessageEvent(obj => said.Add((string)obj));
+            mData.SubscribeAddXml12LeadReport(obj => added.Add(((Report12LeadDto)obj).Ecg12LeadDto.Ecg12Lead.TwelveLeadId));
+            byte[] notZipped = Encoding.UTF8.GetBytes("<Reports/>");
+            byte[] bad = ConversionUtil.GetBytes(notZipped.Length).Concat(notZipped).ToArray();
+            Thread server = Serve(listener, bad.Concat(Message(Reports("12L-2"))).ToArray(), () => connected, obj => { });
+
+            client.ConnectToServer("127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port.ToString());
+            server.Join();
+            client.DisconnectFromServer();
+            listener.Stop();
+
+            Assert.Contains(said, line => line.StartsWith("Error reading data from socket"));
+            Assert.Equal(new[] { "12L-2" }, added);
+        }
+
+        [Fact]
         public void SelectedWaveform_DetailsShowItsChannel_AndItsGraphExportsToCsv()
         {
             byte[] waveRecord = WaveRecord();

@@ -216,9 +216,14 @@ namespace Model {
 					mFullMsgCount += full;
 				}
 				// The state is reset before the loop continues, so any bytes left in this receive
-				// start with a fresh length prefix.
+				// start with a fresh length prefix. A message that does not decompress is reported
+				// and dropped.
 				if(mFullMsgCount == mMsgSize) {
-					mImportQueue.Enqueue(ConversionUtil.UnZipData(mMsgBuffer));
+					try {
+						mImportQueue.Enqueue(ConversionUtil.UnZipData(mMsgBuffer));
+					} catch(Exception exc) {
+						sayException("Error reading data from socket", exc);
+					}
 					mMsgSize = 0;
 					mMsgBuffer = null;
 					mFullMsgCount = 0;
