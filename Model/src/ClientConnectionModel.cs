@@ -61,7 +61,7 @@ namespace Model {
 				if(!IPAddress.TryParse(serverUrl, out ipAddress)) {
 					IPHostEntry ipe = Dns.GetHostEntry(serverUrl);
 					if(ipe.AddressList.Length > 0) {
-						ipAddress = ipe.AddressList[0];
+						ipAddress = ipe.AddressList.FirstOrDefault(a => a.AddressFamily == AddressFamily.InterNetwork) ?? ipe.AddressList[0];
 					} else {
 						throw new System.ApplicationException("IP address specified could not be resolved");
 					}
@@ -69,8 +69,9 @@ namespace Model {
 				Byte[] ipAddressByteArray = ipAddress.GetAddressBytes();
 				say("IP bytes len: " + ipAddressByteArray.Length);
 				IPEndPoint ip = new IPEndPoint(ipAddress, serverPortInt);
-				// The socket is IPv4 only, so a resolved IPv6 address fails in Connect and is
-				// reported through connectFailEvent.
+				// The socket is IPv4 only, so a host name's first IPv4 address is taken; an IPv6
+				// address (given, or the only one resolved) fails in Connect and is reported through
+				// connectFailEvent.
 				mLocalSocket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
 				mLocalSocket.Connect(ip);
 				Byte[] rcvBuffer = new Byte[1];
