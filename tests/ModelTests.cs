@@ -771,6 +771,33 @@ namespace Tests
         }
 
         [Fact]
+        public void ConnectToServer_AfterAConnectionEndedPartwayThroughAMessage_AddsTheNewConnectionsReport()
+        {
+            ClientConnectionModel client = (ClientConnectionModel)ModelHelper.ClientConnectionModel;
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            bool connected = false;
+            List<string> added = new List<string>();
+            client.SubscribeConnectSuccess(obj => connected = true);
+            mData.SubscribeAddXml12LeadReport(obj => added.Add(((Report12LeadDto)obj).Ecg12LeadDto.Ecg12Lead.TwelveLeadId));
+            string port = ((IPEndPoint)listener.LocalEndpoint).Port.ToString();
+            byte[] first = Message(Reports("12L-1"));
+
+            Thread server = Serve(listener, first.Take(first.Length / 2).ToArray(), () => connected, obj => { });
+            client.ConnectToServer("127.0.0.1", port);
+            server.Join();
+            client.DisconnectFromServer();
+            connected = false;
+            server = Serve(listener, Message(Reports("12L-2")), () => connected, obj => { });
+            client.ConnectToServer("127.0.0.1", port);
+            server.Join();
+            client.DisconnectFromServer();
+            listener.Stop();
+
+            Assert.Equal(new[] { "12L-2" }, added);
+        }
+
+        [Fact]
         public void SelectedWaveform_DetailsShowItsChannel_AndItsGraphExportsToCsv()
         {
             byte[] waveRecord = WaveRecord();

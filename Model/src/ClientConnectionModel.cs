@@ -99,6 +99,11 @@ namespace Model {
 				} catch(System.Net.Sockets.SocketException) {
 					//Server may send a response before the first message without handling the login protocol; ignored.
 				}
+				// A message left partway by an earlier connection is dropped, so this one starts with a length.
+				mMsgSize = 0;
+				mMsgBuffer = null;
+				mFullMsgCount = 0;
+				mSizeCount = 0;
 				rcvBuffer = new Byte[10000];
 				SocketAsyncEventArgs saea = new SocketAsyncEventArgs();
 				saea.SetBuffer(rcvBuffer, 0, rcvBuffer.Length);
