@@ -484,6 +484,19 @@ namespace Tests
                 .Invoke(parser, new[] { root, results, NewParserObject("Trend"), data });
 
             Assert.Equal(VitalAlarm.None, Assert.IsAssignableFrom<IVitalTemperature>(Assert.Single(results.Vitals)).Temperature1Alarm);
+
+            // An alarmed reading of 400 against channel 1's high limit of 380 is a high alarm.
+            data.GetType().GetMethod("SetHighAlarmLimit").Invoke(data, new object[] { (short)380, AlarmType.Temperature, (short)1 });
+            var reading = (IDictionary<string, object>)NewParserObject("ReaderObject");
+            reading["value"] = 400;
+            reading["alarm"] = 1;
+            reading["downloadTimestamp"] = NewParserObject("ReaderObject");
+            probe["state"] = 0;
+            probe["reading"] = reading;
+            results.Vitals.Clear();
+            typeof(VersatileXParser).GetMethod("ProcessTemperatureInfo", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                .Invoke(parser, new[] { root, results, NewParserObject("Trend"), data });
+            Assert.Equal(VitalAlarm.High, Assert.IsAssignableFrom<IVitalTemperature>(Assert.Single(results.Vitals)).Temperature0Alarm);
         }
 
         [Fact]

@@ -873,11 +873,10 @@ namespace RALBEREN.EvmeFen.Parser
                 TrendValueStatus status;
                 double value;
                 VitalAlarm alarm;
-                // Every channel is checked against the Temperature high limit stored under
-                // sub-kind 0, not the per-channel limits that ProcessAlarmInfo stores under
-                // sub-kinds 1 to 3. The multiplier falls back to 1.0 when the channel type has
-                // none recorded.
-                ParseHighlightsTrend( internalDataList[key], (int)data.HighAlarmLimit( AlarmType.Temperature, 0 ), data.GetChannelMultiplier( (Int16)channelTypeMap[key], 1.0 ), out status, out value, out alarm );
+                // Each channel is checked against its own Temperature high limit, which
+                // ProcessAlarmInfo stores under sub-kinds 1 to 3. The multiplier falls back to 1.0
+                // when the channel type has none recorded.
+                ParseHighlightsTrend( internalDataList[key], (int)data.HighAlarmLimit( AlarmType.Temperature, key ), data.GetChannelMultiplier( (Int16)channelTypeMap[key], 1.0 ), out status, out value, out alarm );
                 statusList[key] = status;
                 valueList[key] = value;
                 alarmList[key] = alarm;
