@@ -37,6 +37,10 @@ namespace RALBEREN.EvmeFen.Parser
         /// <returns>Enumerable SecondData list.</returns>
         public static IEnumerable<SecondData> FromInterval(this Measurements measurements, int interval)
         {
+            // Zero or a negative value filters nothing, as on the trend path: one bucket a second.
+            if (interval <= 0)
+                interval = 1;
+
             // Computes the desired interval.
             Int32? NextInterval()
             {
@@ -45,8 +49,7 @@ namespace RALBEREN.EvmeFen.Parser
                     return null;
 
                 // Round down to a multiple of interval, for example second 17 with interval 5
-                // gives 17 - 2 = 15. The interval must be non-zero, because % by zero throws
-                // DivideByZeroException. With C# remainder semantics a negative second rounds
+                // gives 17 - 2 = 15. With C# remainder semantics a negative second rounds
                 // toward zero, for example -3 gives 0.
                 int second = measurements.Vitals.Min(v => v.ReferenceSecond);
                 // Round down to nearest interval
