@@ -164,8 +164,8 @@ namespace RALBEREN.EvmeFen.Rendering
       bool createEtco2 = data.ContainsEtco2 || data.ContainsRespirationRate;
 
       // Units come from the first sample that carries the value. First with a predicate throws if
-      // no sample matches.
-      Co2Units etco2Units = createEtco2 ? data.First( sd => sd.Etco2 != null ).Etco2.Units : Co2Units.Percent;
+      // no sample matches, so the EtCO2 units are looked up only when EtCO2 samples exist.
+      Co2Units etco2Units = data.ContainsEtco2 ? data.First( sd => sd.Etco2 != null ).Etco2.Units : Co2Units.Percent;
       PressureUnits nibpUnits = createNibp ? data.First( sd => sd.Nibp != null ).Nibp.Units : PressureUnits.Mmhg;
 
       style = CreateHeaderAndStyle( document,
