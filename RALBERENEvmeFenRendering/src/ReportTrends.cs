@@ -725,7 +725,7 @@ namespace RALBEREN.EvmeFen.Rendering
 
       if( createSpHb )
       {
-        paragraph.AddText( createHeader ? Resources.Spo2UnitsPercent : Resources.UnitsGdl );
+        paragraph.AddText( Resources.UnitsGdl );
         paragraph.AddTab();
       }
 
