@@ -153,11 +153,10 @@ namespace RALBEREN.EvmeFen.Transfer
                     {
                         File.Copy(tempFilePath, filePath);
                     }
-
-                    if (_lastTransferError.Length > 0)
-                        throw new Exception(_lastTransferError);
-
                 }
+
+                if (_lastTransferError.Length > 0)
+                    throw new Exception(_lastTransferError);
             }
             finally
             {
