@@ -171,12 +171,22 @@ namespace Telranor.eNet.midaTra
         }
 
         /// <summary>
-        /// Every login callback type leads back to answering, including when it came from Join or
-        /// Hang Up And Answer.
+        /// loginCallbackType is not consulted; the action repeated after login follows Type.
         /// </summary>
         void ILoginCallbackTarget.Execute(LoginCallbackType loginCallbackType)
         {
-            AnswerCall();
+            if(Type == IncomingCallAlertType.Conference)
+            {
+                _hangupAndAnswerButton_Click(this, null);
+            }
+            else if(Type == IncomingCallAlertType.Join)
+            {
+                _joinButton_Click(this, null);
+            }
+            else
+            {
+                AnswerCall();
+            }
         }
 
         private void _hangupAndAnswerButton_Click(object sender, RoutedEventArgs e)
