@@ -538,6 +538,7 @@ namespace Telranor.eNet.Dashboard
             }
 
             Cards.Remove(card);
+            card.Unsubscribe();
             // The card is deleted from the repo as well as the board, so AddCard will reject it
             // from then on.
             _caseRepo?.DeleteCard(card); // Locally delete card to prevent its re-addition.
@@ -549,6 +550,10 @@ namespace Telranor.eNet.Dashboard
 
         private void RemoveAllCards(string reason)
         {
+            foreach (var card in Cards)
+            {
+                card.Unsubscribe();
+            }
             Cards.Clear();
             _logger.Info($"Removed all dashboard cards due to {reason}");
         }

@@ -342,20 +342,20 @@ namespace Telranor.eNet.Dashboard.ViewModels
 
         public Card(Dtos.Card card)
         {
-            // These handlers are never removed, so Globals.Settings.Dashboard keeps a reference to
-            // every card created.
-            Globals.Settings.Dashboard.HeaderFontNameChanged                                += (name) => HeaderFontFamily = name;
-            Globals.Settings.Dashboard.HeaderFontSizeChanged                                += (size) => HeaderFontSize = size;
-            Globals.Settings.Dashboard.IsHeaderFontBoldChanged                              += (isBold) => HeaderFontWeight = isBold ? "Bold" : "Normal";
-            Globals.Settings.Dashboard.HeaderFontColorChanged                               += (color) => HeaderFontColor = color;
-            Globals.Settings.Dashboard.ContentFontNameChanged                               += (name) => ContentFontFamily = name;
-            Globals.Settings.Dashboard.ContentFontSizeChanged                               += (size) => ContentFontSize = size;
-            Globals.Settings.Dashboard.IsFontBoldChanged                                    += (isBold) => ContentFontWeight = isBold ? "Bold" : "Normal";
-            Globals.Settings.Dashboard.IsContentFontColorDeterminedByPriorityChanged        += (isDeterminedByPriority) => IsContentFontColorDeterminedByPriority = isDeterminedByPriority;
-            Globals.Settings.Dashboard.ContentFontColorChanged                              += (color) => ContentFontColor = color;
-            Globals.Settings.Dashboard.ContentBackgroundColorChanged                        += (color) => ContentBackgroundColor = color;
-            Globals.Settings.Dashboard.HighlightColorChanged                                += (color) => HighlightColor = color;
-            Globals.Settings.Dashboard.HighlightOpacityPercentageChanged                    += (opacity) => HighlightOpacity = (float)(opacity / 100.0);
+            // These handlers stay until Unsubscribe, which the dashboard calls when it removes the
+            // card.
+            Globals.Settings.Dashboard.HeaderFontNameChanged                                += OnHeaderFontNameChanged;
+            Globals.Settings.Dashboard.HeaderFontSizeChanged                                += OnHeaderFontSizeChanged;
+            Globals.Settings.Dashboard.IsHeaderFontBoldChanged                              += OnIsHeaderFontBoldChanged;
+            Globals.Settings.Dashboard.HeaderFontColorChanged                               += OnHeaderFontColorChanged;
+            Globals.Settings.Dashboard.ContentFontNameChanged                               += OnContentFontNameChanged;
+            Globals.Settings.Dashboard.ContentFontSizeChanged                               += OnContentFontSizeChanged;
+            Globals.Settings.Dashboard.IsFontBoldChanged                                    += OnIsFontBoldChanged;
+            Globals.Settings.Dashboard.IsContentFontColorDeterminedByPriorityChanged        += OnIsContentFontColorDeterminedByPriorityChanged;
+            Globals.Settings.Dashboard.ContentFontColorChanged                              += OnContentFontColorChanged;
+            Globals.Settings.Dashboard.ContentBackgroundColorChanged                        += OnContentBackgroundColorChanged;
+            Globals.Settings.Dashboard.HighlightColorChanged                                += OnHighlightColorChanged;
+            Globals.Settings.Dashboard.HighlightOpacityPercentageChanged                    += OnHighlightOpacityPercentageChanged;
 
             // DispatcherTimer ticks on the dispatcher of the creating thread, so ETA refreshes run
             // on the thread that created the card.
@@ -364,6 +364,39 @@ namespace Telranor.eNet.Dashboard.ViewModels
 
             // Update can start the timer, so it has to come after the timer is created.
             Update(card);
+        }
+
+        private void OnHeaderFontNameChanged(string name) => HeaderFontFamily = name;
+        private void OnHeaderFontSizeChanged(int size) => HeaderFontSize = size;
+        private void OnIsHeaderFontBoldChanged(bool isBold) => HeaderFontWeight = isBold ? "Bold" : "Normal";
+        private void OnHeaderFontColorChanged(string color) => HeaderFontColor = color;
+        private void OnContentFontNameChanged(string name) => ContentFontFamily = name;
+        private void OnContentFontSizeChanged(int size) => ContentFontSize = size;
+        private void OnIsFontBoldChanged(bool isBold) => ContentFontWeight = isBold ? "Bold" : "Normal";
+        private void OnIsContentFontColorDeterminedByPriorityChanged(bool isDeterminedByPriority) => IsContentFontColorDeterminedByPriority = isDeterminedByPriority;
+        private void OnContentFontColorChanged(string color) => ContentFontColor = color;
+        private void OnContentBackgroundColorChanged(string color) => ContentBackgroundColor = color;
+        private void OnHighlightColorChanged(string color) => HighlightColor = color;
+        private void OnHighlightOpacityPercentageChanged(int opacity) => HighlightOpacity = (float)(opacity / 100.0);
+
+        /// <summary>
+        /// Detaches the twelve settings handlers attached in the constructor, so a removed card is
+        /// no longer held or changed by Globals.Settings.Dashboard.
+        /// </summary>
+        public void Unsubscribe()
+        {
+            Globals.Settings.Dashboard.HeaderFontNameChanged                                -= OnHeaderFontNameChanged;
+            Globals.Settings.Dashboard.HeaderFontSizeChanged                                -= OnHeaderFontSizeChanged;
+            Globals.Settings.Dashboard.IsHeaderFontBoldChanged                              -= OnIsHeaderFontBoldChanged;
+            Globals.Settings.Dashboard.HeaderFontColorChanged                               -= OnHeaderFontColorChanged;
+            Globals.Settings.Dashboard.ContentFontNameChanged                               -= OnContentFontNameChanged;
+            Globals.Settings.Dashboard.ContentFontSizeChanged                               -= OnContentFontSizeChanged;
+            Globals.Settings.Dashboard.IsFontBoldChanged                                    -= OnIsFontBoldChanged;
+            Globals.Settings.Dashboard.IsContentFontColorDeterminedByPriorityChanged        -= OnIsContentFontColorDeterminedByPriorityChanged;
+            Globals.Settings.Dashboard.ContentFontColorChanged                              -= OnContentFontColorChanged;
+            Globals.Settings.Dashboard.ContentBackgroundColorChanged                        -= OnContentBackgroundColorChanged;
+            Globals.Settings.Dashboard.HighlightColorChanged                                -= OnHighlightColorChanged;
+            Globals.Settings.Dashboard.HighlightOpacityPercentageChanged                    -= OnHighlightOpacityPercentageChanged;
         }
 
         public void Update(Dtos.Card card)
