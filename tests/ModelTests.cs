@@ -706,72 +706,41 @@ namespace Tests
         [Fact]
         public void ConnectToServer_TwoReportsInOneReceive_AddsBoth()
         {
-            ClientConnectionModel client = (ClientConnectionModel)ModelHelper.ClientConnectionModel;
-            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            bool connected = false;
-            List<string> added = new List<string>();
-            client.SubscribeConnectSuccess(obj => connected = true);
-            mData.SubscribeAddXml12LeadReport(obj => added.Add(((Report12LeadDto)obj).Ecg12LeadDto.Ecg12Lead.TwelveLeadId));
-            Thread server = Serve(listener, Message(Reports("12L-1")).Concat(Message(Reports("12L-2"))).ToArray(), () => connected, obj => { });
-
-            client.ConnectToServer("127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port.ToString());
-            server.Join();
-            client.DisconnectFromServer();
-            listener.Stop();
-
-            Assert.Equal(new[] { "12L-1", "12L-2" }, added);
+            Assert.Equal(new[] { "12L-1", "12L-2" }, Added12Leads(0, Message(Reports("12L-1")).Concat(Message(Reports("12L-2"))).ToArray()));
         }
 
         [Fact]
         public void ConnectToServer_LengthSplitAcrossReceives_AddsBothReports()
         {
-            ClientConnectionModel client = (ClientConnectionModel)ModelHelper.ClientConnectionModel;
-            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            bool connected = false;
-            List<string> added = new List<string>();
-            client.SubscribeConnectSuccess(obj => connected = true);
-            mData.SubscribeAddXml12LeadReport(obj => added.Add(((Report12LeadDto)obj).Ecg12LeadDto.Ecg12Lead.TwelveLeadId));
             byte[] first = Message(Reports("12L-1"));
             // The first receive ends two bytes into the second report's length.
-            Thread server = Serve(listener, first.Concat(Message(Reports("12L-2"))).ToArray(), () => connected, obj => { }, first.Length + 2);
-
-            client.ConnectToServer("127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port.ToString());
-            server.Join();
-            client.DisconnectFromServer();
-            listener.Stop();
-
-            Assert.Equal(new[] { "12L-1", "12L-2" }, added);
+            Assert.Equal(new[] { "12L-1", "12L-2" }, Added12Leads(first.Length + 2, first.Concat(Message(Reports("12L-2"))).ToArray()));
         }
 
         [Fact]
         public void ConnectToServer_MessageThatDoesNotDecompress_IsReportedAndTheNextIsAdded()
         {
-            ClientConnectionModel client = (ClientConnectionModel)ModelHelper.ClientConnectionModel;
-            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            bool connected = false;
-            List<string> added = new List<string>();
             List<string> said = new List<string>();
-            client.SubscribeConnectSuccess(obj => connected = true);
-            client.SubscribeMessageEvent(obj => said.Add((string)obj));
-            mData.SubscribeAddXml12LeadReport(obj => added.Add(((Report12LeadDto)obj).Ecg12LeadDto.Ecg12Lead.TwelveLeadId));
+            ModelHelper.ClientConnectionModel.SubscribeMessageEvent(obj => said.Add((string)obj));
             byte[] notZipped = Encoding.UTF8.GetBytes("<Reports/>");
             byte[] bad = ConversionUtil.GetBytes(notZipped.Length).Concat(notZipped).ToArray();
-            Thread server = Serve(listener, bad.Concat(Message(Reports("12L-2"))).ToArray(), () => connected, obj => { });
 
-            client.ConnectToServer("127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port.ToString());
-            server.Join();
-            client.DisconnectFromServer();
-            listener.Stop();
-
+            Assert.Equal(new[] { "12L-2" }, Added12Leads(0, bad.Concat(Message(Reports("12L-2"))).ToArray()));
             Assert.Contains(said, line => line.StartsWith("Error reading data from socket"));
-            Assert.Equal(new[] { "12L-2" }, added);
         }
 
         [Fact]
         public void ConnectToServer_AfterAConnectionEndedPartwayThroughAMessage_AddsTheNewConnectionsReport()
+        {
+            byte[] first = Message(Reports("12L-1"));
+            Assert.Equal(new[] { "12L-2" }, Added12Leads(0, first.Take(first.Length / 2).ToArray(), Message(Reports("12L-2"))));
+        }
+
+        /// <summary>
+        /// Connects the client to a local 12-lead server once for each of the given sends (split as
+        /// Serve splits them) and returns the ids of the 12-lead reports the model added.
+        /// </summary>
+        private List<string> Added12Leads(int split, params byte[][] connections)
         {
             ClientConnectionModel client = (ClientConnectionModel)ModelHelper.ClientConnectionModel;
             TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
@@ -780,21 +749,16 @@ namespace Tests
             List<string> added = new List<string>();
             client.SubscribeConnectSuccess(obj => connected = true);
             mData.SubscribeAddXml12LeadReport(obj => added.Add(((Report12LeadDto)obj).Ecg12LeadDto.Ecg12Lead.TwelveLeadId));
-            string port = ((IPEndPoint)listener.LocalEndpoint).Port.ToString();
-            byte[] first = Message(Reports("12L-1"));
-
-            Thread server = Serve(listener, first.Take(first.Length / 2).ToArray(), () => connected, obj => { });
-            client.ConnectToServer("127.0.0.1", port);
-            server.Join();
-            client.DisconnectFromServer();
-            connected = false;
-            server = Serve(listener, Message(Reports("12L-2")), () => connected, obj => { });
-            client.ConnectToServer("127.0.0.1", port);
-            server.Join();
-            client.DisconnectFromServer();
+            foreach (byte[] messages in connections)
+            {
+                connected = false;
+                Thread server = Serve(listener, messages, () => connected, obj => { }, split);
+                client.ConnectToServer("127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port.ToString());
+                server.Join();
+                client.DisconnectFromServer();
+            }
             listener.Stop();
-
-            Assert.Equal(new[] { "12L-2" }, added);
+            return added;
         }
 
         [Fact]
