@@ -100,10 +100,7 @@ namespace Model {
 					//Server may send a response before the first message without handling the login protocol; ignored.
 				}
 				// A message left partway by an earlier connection is dropped, so this one starts with a length.
-				mMsgSize = 0;
-				mMsgBuffer = null;
-				mFullMsgCount = 0;
-				mSizeCount = 0;
+				resetMessageState();
 				rcvBuffer = new Byte[10000];
 				SocketAsyncEventArgs saea = new SocketAsyncEventArgs();
 				saea.SetBuffer(rcvBuffer, 0, rcvBuffer.Length);
@@ -230,11 +227,19 @@ namespace Model {
 					} catch(Exception exc) {
 						sayException("Error reading data from socket", exc);
 					}
-					mMsgSize = 0;
-					mMsgBuffer = null;
-					mFullMsgCount = 0;
+					resetMessageState();
 				}
 			}
+		}
+
+		/// <summary>
+		/// Clears a partial length and message, so the next byte read starts a length prefix.
+		/// </summary>
+		private void resetMessageState() {
+			mMsgSize = 0;
+			mMsgBuffer = null;
+			mFullMsgCount = 0;
+			mSizeCount = 0;
 		}
 
 		private string readUncompressedMessage(SocketAsyncEventArgs e) {
