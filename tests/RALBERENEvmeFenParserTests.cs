@@ -480,8 +480,8 @@ namespace Tests
             var data = Activator.CreateInstance(typeof(VersatileXParser).GetNestedType("InternalData", System.Reflection.BindingFlags.NonPublic), true);
             var results = new ParseResults { Vitals = new List<IVital>() };
 
-            typeof(VersatileXParser).GetMethod("ProcessTemperatureInfo", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
-                .Invoke(parser, new[] { root, results, NewParserObject("Trend"), data });
+            var processTemperatureInfo = typeof(VersatileXParser).GetMethod("ProcessTemperatureInfo", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+            processTemperatureInfo.Invoke(parser, new[] { root, results, NewParserObject("Trend"), data });
 
             Assert.Equal(VitalAlarm.None, Assert.IsAssignableFrom<IVitalTemperature>(Assert.Single(results.Vitals)).Temperature1Alarm);
 
@@ -494,8 +494,7 @@ namespace Tests
             probe["state"] = 0;
             probe["reading"] = reading;
             results.Vitals.Clear();
-            typeof(VersatileXParser).GetMethod("ProcessTemperatureInfo", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
-                .Invoke(parser, new[] { root, results, NewParserObject("Trend"), data });
+            processTemperatureInfo.Invoke(parser, new[] { root, results, NewParserObject("Trend"), data });
             Assert.Equal(VitalAlarm.High, Assert.IsAssignableFrom<IVitalTemperature>(Assert.Single(results.Vitals)).Temperature0Alarm);
         }
 
